@@ -1,0 +1,11 @@
+namespace Fenbeto.Connection.Enums
+{
+    public enum AggregateFunction
+    {
+        Avg,
+        Count,
+        Max,
+        Min,
+        Sum
+    }
+}

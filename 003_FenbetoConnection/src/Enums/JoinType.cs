@@ -1,0 +1,10 @@
+namespace Fenbeto.Connection.Enums
+{
+    public enum JoinType
+    {
+        InnerJoin,
+        LeftJoin,
+        RightJoin,
+        FullJoin
+    }
+}

@@ -1,0 +1,11 @@
+namespace Fenbeto.Connection.Enums
+{
+    public enum OperatorType
+    {
+        None,
+        And,
+        Or,
+        AndNot,
+        OrNot,
+    }
+}

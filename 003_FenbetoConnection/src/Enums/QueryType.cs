@@ -1,0 +1,10 @@
+namespace Fenbeto.Connection.Enums
+{
+    public enum QueryType
+    {
+        Select,
+        Insert,
+        Update,
+        Delete
+    }
+}

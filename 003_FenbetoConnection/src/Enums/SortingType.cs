@@ -1,0 +1,8 @@
+namespace Fenbeto.Connection.Enums
+{
+    public enum SortingType
+    {
+        Ascending,
+        Descending
+    }
+}

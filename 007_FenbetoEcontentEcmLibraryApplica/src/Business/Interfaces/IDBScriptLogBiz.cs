@@ -1,0 +1,7 @@
+namespace Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces
+{
+	public interface IDBScriptLogBiz
+	{
+		void Save(string userLogin, int appId, string fileName);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces
+{
+	public interface IOwnerTypeBiz
+	{
+		TResult Get<TResult>(TResult result, int? id, string name, string alias);
+	}
+}

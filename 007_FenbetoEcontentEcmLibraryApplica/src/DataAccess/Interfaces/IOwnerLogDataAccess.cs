@@ -1,0 +1,21 @@
+using Fenbeto.Connection;
+using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
+
+namespace Fenbeto.Econtent.Ecm.Library.Application.DataAccess.Interfaces
+{
+    public interface IOwnerLogDataAccess
+    {
+        int Save(
+            OwnerLogType logType,
+            int ownerId,
+            int userId,
+            bool isSsl,
+            string machineClient,
+            string ipClient,
+            string serverName,
+            string ipServer,
+            string xml,
+            string url,
+            IFenbetoConnection connection);
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
+{
+    public class CompanyCollection : System.Collections.ObjectModel.Collection<ACompanyEntity>
+    {
+        /// <summary>
+        /// Gets the all.
+        /// </summary>
+        /// <value>
+        /// The all.
+        /// </value>
+        public List<ACompanyEntity> All
+        {
+            get { return Items.ToList(); }
+        }
+
+        /// <summary>
+        /// Gets the <see cref="ACompanyEntity"/> with the specified name.
+        /// </summary>
+        /// <param name="name">The name.</param>
+        /// <returns></returns>
+        public ACompanyEntity this[string name]
+        {
+            get { return Items.Where(items => items.Name.Equals(name)).FirstOrDefault(); }
+        }
+
+        /// <summary>
+        /// Adds the specified id.
+        /// </summary>
+        /// <param name="id">The id.</param>
+        /// <param name="name">The name.</param>
+        /// <param name="alias">The alias.</param>
+        /// <returns></returns>
+        public CompanyEntity Add(int id, string name, string alias)
+        {
+            CompanyEntity item = new CompanyEntity(id, name, alias);
+            Add(item);
+            return item;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data.SqlClient;
+using System.Linq;
+
+namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
+{
+    /// <summary>
+    /// Armazena uma coleção de Storages.
+    /// </summary>
+    public class StorageCollection : Collection<AStorageEntity>
+    {
+        /// <summary>
+        /// Separa cada storage de cada item.
+        /// </summary>
+        public List<AStorageEntity> All
+        {
+            get { return this.Items.ToList(); }
+        }
+
+        /// <summary>
+        /// Adiciona um storage.
+        /// </summary>
+        public StorageEntity Add(int id, string name, string alias, string parentPath, bool allowInsert)
+        {
+            var newStorage = new StorageEntity(id, name, alias, parentPath, allowInsert);
+            this.Add(newStorage);
+            return newStorage;
+        }
+
+        /// <summary>
+        /// Adiciona um storage.
+        /// </summary>
+        public StorageApplicationEntity Add(int id, string name, string alias, string parentPath, int order, bool allowInsert, int applicationId)
+        {
+            var newStorage = new StorageApplicationEntity(id, name, alias, parentPath, order, allowInsert, applicationId);
+            this.Add(newStorage);
+            return newStorage;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Fenbeto.Econtent.Ecm.Library.Application.Enumerators
+{
+    public enum StorageType
+    {
+        Basic,
+        Details,
+        Application
+    }
+}

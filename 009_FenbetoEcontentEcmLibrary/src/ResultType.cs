@@ -1,0 +1,12 @@
+namespace Fenbeto.Econtent.Ecm.Library
+{
+	/// <summary>
+	/// Retrieve ResultType
+	/// </summary>
+	public enum ResultType
+	{
+		Basic,
+		Detailed
+	}
+
+}

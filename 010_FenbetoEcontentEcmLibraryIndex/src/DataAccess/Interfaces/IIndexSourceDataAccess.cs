@@ -1,0 +1,12 @@
+using Fenbeto.Econtent.Ecm.Library.Helper;
+using System.Data;
+
+namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces
+{
+    public interface IIndexSourceDataAccess
+    {
+        DataTable Get(ResultType resultType, Filter filter, out int? count);
+        DataTable Get(ResultType resultType, int? id, string name, bool? systemDefault, int? eventId, string eventName);
+        void Save(string name, string alias, string description, int eventId);
+    }
+}

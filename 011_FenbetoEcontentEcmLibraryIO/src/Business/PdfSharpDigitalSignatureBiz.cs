@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using global::PdfSharp.Pdf.IO;
+using Fenbeto.Econtent.Ecm.Library.IO.Business.Interfaces;
+
+namespace Fenbeto.Econtent.Ecm.Library.IO.Business;
+
+public class PdfSharpDigitalSignatureBiz : IPdfSharpDigitalSignatureBiz
+{
+    public IEnumerable<X509Certificate2> ExtractCertificates(Stream file)
+    {
+        using var document = PdfReader.Open(file);
+        foreach (var page in document.Pages)
+        {
+            var signatureAnnotations = GetSignatureAnnotations(page);
+            foreach (var annotation in signatureAnnotations)
+                yield return GetSignatureX509Certificate(annotation);
+        }
+    }
+
+    public IEnumerable<(X509Certificate2 certificate, string signName)> ExtractCertificates(Stream file,
+        IList<string> signNameList)
+    {
+        using var document = PdfReader.Open(file);
+        var indexSign = -1;
+        foreach (var page in document.Pages)
+        {
+            var signatureAnnotations = GetSignatureAnnotations(page);
+            foreach (var annotation in signatureAnnotations)
+                yield return (GetSignatureX509Certificate(annotation), signNameList[++indexSign]);
+        }
+    }
+
+    private IEnumerable<global::PdfSharp.Pdf.Annotations.PdfAnnotation> GetSignatureAnnotations(
+        global::PdfSharp.Pdf.PdfPage page)
+    {
+        return page.Annotations.OfType<global::PdfSharp.Pdf.Annotations.PdfAnnotation>()
+            .Where(annotation =>
+                annotation.Elements.GetString("/Subtype") == "/Widget" && annotation.Elements.GetString("/FT") == "/Sig");
+    }
+
+    private X509Certificate2 GetSignatureX509Certificate(global::PdfSharp.Pdf.Annotations.PdfAnnotation annotation)
+    {
+        var value = (global::PdfSharp.Pdf.PdfDictionary)(((global::PdfSharp.Pdf.Advanced.PdfReference)annotation
+            .Elements["/V"])!).Value;
+        var content = value.Elements.GetString("/Contents");
+        return new X509Certificate2(ConvertToBytes(content));
+    }
+
+    private byte[] ConvertToBytes(string text)
+    {
+        var length = text.Length;
+        var bytes = new byte[length];
+
+        for (var i = 0; i < length; i++) bytes[i] = (byte)text[i];
+
+        return bytes;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fenbeto.Econtent.Ecm.Library.IO.PdfSharp.Interfaces
+{
+    public interface IPdfSharpDocument
+    {
+        int GetPagesNumber(string filePath);
+    }
+}

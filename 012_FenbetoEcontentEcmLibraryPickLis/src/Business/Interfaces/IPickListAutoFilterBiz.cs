@@ -1,0 +1,10 @@
+using Fenbeto.Econtent.Ecm.Library.PickList.Entities;
+
+namespace Fenbeto.Econtent.Ecm.Library.PickList.Business.Interfaces
+{
+    public interface IPickListAutoFilterBiz
+    {
+        TResult Get<TResult>(TResult result, int? pickId, string fieldName, string dataName);
+        void Save(int pickListId, PickListAutoFilterCollection queryFieldsCollection, string userLogin);
+    }
+}

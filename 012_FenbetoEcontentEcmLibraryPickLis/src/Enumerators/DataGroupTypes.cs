@@ -1,0 +1,11 @@
+namespace Fenbeto.Econtent.Ecm.Library.PickList.Enumerators
+{
+    public enum DataGroupTypes
+    {
+        Text,
+        Numeric,
+        DateTime,
+        Expression,
+        None = 9
+    }
+}

@@ -1,0 +1,8 @@
+namespace Fenbeto.Econtent.Ecm.Library.PickList.Enumerators
+{
+    public enum PicklistType
+    {
+        Simple,
+        Advanced
+    }
+}

@@ -1,0 +1,9 @@
+using System.Data;
+
+namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess.Interfaces
+{
+    public interface IPermissionDataAccess
+    {
+        DataTable Permissions { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Fenbeto.Security.Enums
+{
+    [Flags]
+    public enum DESKeySize
+    {
+        None = 0,
+        Bits64 = 64,
+    }
+}
