@@ -364,7 +364,7 @@ namespace Fenbeto.CustomException
                     break;
             }
 
-            return fileLogPath;
+            return fileLogPath.Replace('\\', Path.DirectorySeparatorChar);
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace WelvoRia
                             }
                         }
 
-                        metadataFilename = Path.GetDirectoryName(directoyFile) + "\\" + metadataFilename;
+                        metadataFilename = Path.Combine(Path.GetDirectoryName(directoyFile), metadataFilename);
                         attachExtension = Path.GetExtension(metadataFilename);
                         attachWrite.WriteStartElement("file");
                         attachWrite.WriteAttributeString("extension", attachExtension);
@@ -388,7 +388,7 @@ namespace WelvoRia
                                         {
                                             metadataFilename = auxFilePath.ToString();
                                             isRunning = true;
-                                            attachWriter = new BinaryWriter(File.Open(metadataFilepath + "\\" + metadataFilename, FileMode.Create));
+                                            attachWriter = new BinaryWriter(File.Open(Path.Combine(metadataFilepath, metadataFilename), FileMode.Create));
                                         }
                                     }
                                 }

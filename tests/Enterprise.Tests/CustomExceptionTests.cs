@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Fenbeto.CustomException;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    public class CustomExceptionTests
+    {
+        private static Exception Thrown()
+        {
+            try { throw new InvalidOperationException("falha"); }
+            catch (Exception ex) { return ex; }
+        }
+
+        [Fact]
+        public void DailyLog_CountsTheSameStackTraceInOneEntry()
+        {
+            var folder = ProgramRunner.NewFolder();
+            var inner = Thrown();
+
+            new FenbetoCustomException("erro", inner, "Log", folder, "Daily", "0", "3600");
+            var again = new FenbetoCustomException("erro", inner, "Log", folder, "Daily", "0", "3600");
+
+            Assert.True(again.RegisteredLog);
+            var log = XElement.Load(Directory.GetFiles(folder).Single()).Elements("log").Single();
+            Assert.Equal("falha", log.Element("message").Value);
+            Assert.Equal("2", log.Element("stackTrace").Attribute("Count").Value);
+        }
+
+        [Fact]
+        public void PerCodeLog_WritesOneFilePerLogCode_InTheYearMonthDayStructure()
+        {
+            var folder = ProgramRunner.NewFolder();
+
+            var logged = new FenbetoCustomException("erro", Thrown(), "Log", folder, "PerCode", "1", "0");
+
+            Assert.True(logged.RegisteredLog);
+            var today = DateTime.Now;
+            var file = Directory.GetFiles(Path.Combine(folder, today.Year.ToString(), today.Month.ToString(), today.Day.ToString())).Single();
+            Assert.EndsWith("_" + logged.LogCode + ".xml", file);
+        }
+    }
+}

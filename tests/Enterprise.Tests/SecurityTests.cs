@@ -1,0 +1,50 @@
+using System.IO;
+using Fenbeto.Security.Criptography;
+using Fenbeto.Security.Enums;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    public class SecurityTests
+    {
+        [Fact]
+        public void RSAText_RoundTripsALongText()
+        {
+            var rsa = new RSAText(RSAKeySize.Bits1024);
+            rsa.GenerateKeys();
+            var text = new string('x', 300) + " ção";
+
+            var encrypted = rsa.Encrypt(text);
+
+            Assert.NotEqual(text, encrypted);
+            Assert.Equal(text, rsa.Decrypt(encrypted));
+        }
+
+        [Fact]
+        public void RSAFile_RoundTripsAFile()
+        {
+            var folder = ProgramRunner.NewFolder();
+            var source = Path.Combine(folder, "plain.bin");
+            File.WriteAllText(source, "linha 1\nlinha 2 ção\n" + new string('z', 400));
+            var rsa = new RSAFile(RSAKeySize.Bits1024);
+            rsa.GenerateKeys();
+
+            rsa.Encrypt(source, Path.Combine(folder, "crypt.bin"));
+            rsa.Decrypt(Path.Combine(folder, "crypt.bin"), Path.Combine(folder, "back.bin"));
+
+            Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(Path.Combine(folder, "back.bin")));
+        }
+
+        [Fact]
+        public void TripleDESText_RoundTripsOnlyWithTheSameKey()
+        {
+            var encrypted = new TripleDESText("chave").Encrypt("Server=127.0.0.1;Senha=ç");
+
+            Assert.Equal("Server=127.0.0.1;Senha=ç", new TripleDESText("chave").Decrypt(encrypted));
+            string other;
+            try { other = new TripleDESText("outra").Decrypt(encrypted); }
+            catch (System.Security.Cryptography.CryptographicException) { other = null; }
+            Assert.NotEqual("Server=127.0.0.1;Senha=ç", other);
+        }
+    }
+}
