@@ -693,7 +693,7 @@ namespace SolraFen
             {
                 pathUser = Environment.ExpandEnvironmentVariables("%SystemDrive%") + "\\Users\\" + Environment.UserName;
             }
-            pathUser += "\\Zeev Docs";
+            pathUser = Path.Combine(pathUser, "Zeev Docs");
             if (!Directory.Exists(pathUser))
             {
                 Directory.CreateDirectory(pathUser);
@@ -781,7 +781,7 @@ namespace SolraFen
                 // Process the list of XML files found in the directory.
                 String wildCard = "*.xml";
 
-                String[] xmlFiles = Directory.GetFiles(path, wildCard);
+                String[] xmlFiles = Directory.GetFiles(path).Where(f => f.EndsWith(wildCard.TrimStart('*'), StringComparison.OrdinalIgnoreCase)).ToArray();
                 foreach (String arquivo in xmlFiles)
                 {
                     String FileXML = Path.GetFileName(Path.Combine(path, arquivo));
@@ -973,7 +973,7 @@ namespace SolraFen
                     newFileName = pathTrans + "//CWD_" + appCode + "_" + Id + "(" + Convert.ToString(newID) + ").XML";
                     newID += 1;
                 }
-                return newFileName.ToUpper();
+                return pathTrans + newFileName.Substring(pathTrans.Length).ToUpper();
             }
             catch (Exception e)
             {
@@ -1057,7 +1057,7 @@ namespace SolraFen
             }
 
 
-            var xmlFiles = Directory.GetFiles(path, "*.xml");
+            var xmlFiles = Directory.GetFiles(path).Where(f => f.EndsWith(".xml", StringComparison.OrdinalIgnoreCase)).ToArray();
             XDocument doc = null;
             XElement element;
             string id, url, source, appCode, appAlias;
@@ -1120,7 +1120,7 @@ namespace SolraFen
 
                     error = string.Empty;
                     length = 0;
-                    string uploadFilePath = filePath.ToUpperInvariant().Replace(".XML", ".UPL");
+                    string uploadFilePath = Path.ChangeExtension(filePath, ".upl");
                     if (File.Exists(uploadFilePath))
                     {
                         var fileControl = new FileControl();
@@ -1320,14 +1320,14 @@ namespace SolraFen
                 File.Delete(filePath);
             }
 
-            if (File.Exists(filePath.ToUpperInvariant().Replace(".XML", ".UPL")))
+            if (File.Exists(Path.ChangeExtension(filePath, ".upl")))
             {
-                File.Delete(filePath.ToUpperInvariant().Replace(".XML", ".UPL"));
+                File.Delete(Path.ChangeExtension(filePath, ".upl"));
             }
 
-            if (File.Exists(filePath.ToUpperInvariant().Replace(".XML", ".SUCCESS")))
+            if (File.Exists(Path.ChangeExtension(filePath, ".success")))
             {
-                File.Delete(filePath.ToUpperInvariant().Replace(".XML", ".SUCCESS"));
+                File.Delete(Path.ChangeExtension(filePath, ".success"));
             }
 
             if (!string.IsNullOrEmpty(protocol))
@@ -1415,14 +1415,14 @@ namespace SolraFen
                     File.Delete(filePath);
                 }
 
-                if (File.Exists(filePath.ToUpperInvariant().Replace(".XML", ".UPL")))
+                if (File.Exists(Path.ChangeExtension(filePath, ".upl")))
                 {
-                    File.Delete(filePath.ToUpperInvariant().Replace(".XML", ".UPL"));
+                    File.Delete(Path.ChangeExtension(filePath, ".upl"));
                 }
 
-                if (File.Exists(filePath.ToUpperInvariant().Replace(".XML", ".SUCCESS")))
+                if (File.Exists(Path.ChangeExtension(filePath, ".success")))
                 {
-                    File.Delete(filePath.ToUpperInvariant().Replace(".XML", ".SUCCESS"));
+                    File.Delete(Path.ChangeExtension(filePath, ".success"));
                 }
 
                 XDocument doc;
