@@ -42,6 +42,14 @@ namespace Fenbeto.Connection.Collections
 			return AddParameters(name, direction, value, dataType, isNullable, size);
 		}
 
+		/// <summary>
+		/// Cria um parâmetro e o adiciona à coleção; sem allowNulls, o parâmetro pode ser nulo.
+		/// </summary>
+		public Parameters Add(string name, ParameterDirection direction, object value, DbType dataType, bool? allowNulls = null)
+		{
+			return AddParameters(name, direction, value, dataType, allowNulls ?? true, null);
+		}
+
 		private Parameters AddParameters(string name, ParameterDirection direction, object value, DbType dataType, bool isNullable, int? size)
 		{
 			var parameter = new Parameters(name, direction, value, dataType, isNullable, size);

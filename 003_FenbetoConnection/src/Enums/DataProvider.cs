@@ -5,6 +5,10 @@ namespace Fenbeto.Connection.Enums
         Oracle = 0,
         SqlServer = 1,
         Odbc = 2,
-        OleDB = 3
+        OleDB = 3,
+        OracleProvider = Oracle,
+        SqlProvider = SqlServer,
+        OdbcProvider = Odbc,
+        OleDbProvider = OleDB
     }
 }

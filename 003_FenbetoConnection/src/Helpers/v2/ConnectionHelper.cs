@@ -88,7 +88,7 @@ namespace Fenbeto.Connection.Helpers.v2
             }
             else
             {
-                string exepath = exefile.CodeBase.Replace("file:///", "");
+                string exepath = new Uri(exefile.CodeBase).LocalPath;
                 return ConfigurationManager.OpenExeConfiguration(exepath).FilePath;
             }
         }
