@@ -1,18 +1,25 @@
 using Aspose.BarCode.Generation;
 using Aspose.Pdf;
-using Aspose.Pdf.Annotations;
 using Aspose.Pdf.Facades;
 using Aspose.Pdf.Forms;
-using Aspose.Pdf.Text;
 using Fenbeto.Econtent.Ecm.Library.IO.Aspose.Interfaces;
 using System.Drawing;
 using System.IO;
-using Image = Aspose.Pdf.Image;
 
 namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
 {
     public class PdfAsposeCoverCreator : IPdfAsposeCoverCreator
     {
+        /// <summary>
+        /// Sets the value of a PDF form field; a field the document doesn't have is skipped
+        /// </summary>
+        public void SetFieldOnPdfDocument(ref Document pdfDocument, string fieldName, string fieldValue)
+        {
+            var field = pdfDocument.Form[fieldName];
+            if (field != null)
+                field.Value = fieldValue;
+        }
+
         public void CreateQrCode(ref Document pdfDocument,
             string content,
             float lowerLeftX,

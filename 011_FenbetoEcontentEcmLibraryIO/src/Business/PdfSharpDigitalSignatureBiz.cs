@@ -20,7 +20,7 @@ public class PdfSharpDigitalSignatureBiz : IPdfSharpDigitalSignatureBiz
         }
     }
 
-    public IEnumerable<(X509Certificate2 certificate, string signName)> ExtractCertificates(Stream file,
+    public IEnumerable<(X509Certificate2, string)> ExtractCertificates(Stream file,
         IList<string> signNameList)
     {
         using var document = PdfReader.Open(file);

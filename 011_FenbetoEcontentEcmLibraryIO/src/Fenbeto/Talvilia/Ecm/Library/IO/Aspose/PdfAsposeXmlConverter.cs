@@ -7,14 +7,14 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using System.Security.Cryptography.X509Certificates;
-using Fenbeto.Talvilia.Ecm.Library.IO.Aspose.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.IO.Entities;
+using Fenbeto.Econtent.Ecm.Library.IO.Aspose.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.IO.Entities;
 using Aspose.Pdf;
 using Aspose.Pdf.Facades;
 using Aspose.BarCode.Generation;
 using System.Drawing.Imaging;
 
-namespace Fenbeto.Talvilia.Ecm.Library.IO.Aspose
+namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
 {
     /// <summary>
     /// XML to PDF Aspose Converter
