@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PdfSharp.Pdf;
-using PdfSharp.Pdf.AcroForms;
 using PdfSharp.Pdf.Advanced;
 using PdfSharp.Pdf.IO;
 
@@ -23,6 +22,7 @@ namespace Aspose.Pdf
         public Document(Stream input) { Pdf = PdfReader.Open(input, PdfDocumentOpenMode.Modify); }
 
         public static bool IsLicensed => false;
+
 
         public PageCollection Pages => new PageCollection(this);
 
@@ -77,26 +77,30 @@ namespace Aspose.Pdf
 
         internal Form(Document document) { _document = document; }
 
-        public IEnumerable<Field> Fields
-        {
-            get
-            {
-                var form = _document.Pdf.AcroForm;
-                if (form == null) return new Field[0];
-                return Enumerable.Range(0, form.Fields.Count).Select(i => new Field(form.Fields[i])).ToList();
-            }
-        }
+        public IEnumerable<Field> Fields =>
+            Dictionaries((_document.Pdf.Internals.Catalog.Elements.GetObject("/AcroForm") as PdfDictionary)?.Elements.GetArray("/Fields"))
+                .Select(f => new Field(f)).ToList();
 
-        /// <summary>The field of this full name (parts joined by '.'), or null.</summary>
+        /// <summary>The field of this full name (partial names joined by '.'), or null.</summary>
         public Field this[string fullName]
         {
             get
             {
-                var form = _document.Pdf.AcroForm;
-                var field = form == null ? null : form.Fields[fullName];
-                return field == null ? null : new Field(field);
+                var level = (_document.Pdf.Internals.Catalog.Elements.GetObject("/AcroForm") as PdfDictionary)?.Elements.GetArray("/Fields");
+                PdfDictionary field = null;
+                foreach (var part in fullName.Split('.'))
+                {
+                    field = Dictionaries(level).FirstOrDefault(f => f.Elements.GetString("/T") == part);
+                    if (field == null) return null;
+                    level = field.Elements.GetArray("/Kids");
+                }
+                return new Field(field);
             }
         }
+
+        internal static IEnumerable<PdfDictionary> Dictionaries(PdfArray array) =>
+            array?.Elements.Select(i => (i as PdfReference)?.Value as PdfDictionary ?? i as PdfDictionary).Where(d => d != null)
+            ?? Enumerable.Empty<PdfDictionary>();
 
         internal PdfArray FieldArray()
         {
@@ -119,14 +123,15 @@ namespace Aspose.Pdf
 
     public class Field
     {
-        private readonly PdfAcroField _field;
+        private readonly PdfDictionary _field;
 
-        internal Field(PdfAcroField field) { _field = field; }
+        internal Field(PdfDictionary field) { _field = field; }
 
+        /// <summary>Bit 1 of the field flags (/Ff).</summary>
         public bool ReadOnly
         {
-            get => _field.ReadOnly;
-            set => _field.ReadOnly = value;
+            get => (_field.Elements.GetInteger("/Ff") & 1) != 0;
+            set => _field.Elements.SetInteger("/Ff", value ? _field.Elements.GetInteger("/Ff") | 1 : _field.Elements.GetInteger("/Ff") & ~1);
         }
 
         /// <summary>Sets the field's value; viewers draw it anew (NeedAppearances).</summary>
@@ -136,8 +141,7 @@ namespace Aspose.Pdf
             {
                 _field.Elements.SetString("/V", value);
                 _field.Elements.Remove("/AP");
-                foreach (var kid in _field.Elements.GetArray("/Kids")?.Elements.OfType<PdfReference>() ?? Enumerable.Empty<PdfReference>())
-                    (kid.Value as PdfDictionary)?.Elements.Remove("/AP");
+                foreach (var kid in Form.Dictionaries(_field.Elements.GetArray("/Kids"))) kid.Elements.Remove("/AP");
                 var form = _field.Owner.Internals.Catalog.Elements.GetObject("/AcroForm") as PdfDictionary;
                 form?.Elements.SetBoolean("/NeedAppearances", true);
             }

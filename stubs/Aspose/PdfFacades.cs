@@ -128,13 +128,13 @@ namespace Aspose.Pdf.Facades
 
             public string CertificateName => _signature.Certificate.GetNameInfo(X509NameType.SimpleName, false);
 
-            public async Task<int> GetSignatureSizeAsync() => (await GetSignatureAsync(new MemoryStream())).Length + 64;
+            public async Task<int> GetSignatureSizeAsync() => (await GetSignatureAsync(new MemoryStream(new byte[1]))).Length + 64;
 
             public Task<byte[]> GetSignatureAsync(Stream stream)
             {
-                var content = new MemoryStream();
-                stream.CopyTo(content);
-                var cms = new SignedCms(new ContentInfo(content.ToArray()), true);
+                var content = new byte[stream.Length];
+                for (int read, offset = 0; offset < content.Length && (read = stream.Read(content, offset, content.Length - offset)) > 0;) offset += read;
+                var cms = new SignedCms(new ContentInfo(content), true);
                 var signer = new System.Security.Cryptography.Pkcs.CmsSigner(_signature.Certificate)
                 {
                     DigestAlgorithm = new Oid("2.16.840.1.101.3.4.2.1"),

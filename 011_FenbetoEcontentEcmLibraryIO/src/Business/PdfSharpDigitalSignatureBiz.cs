@@ -46,7 +46,9 @@ public class PdfSharpDigitalSignatureBiz : IPdfSharpDigitalSignatureBiz
         var value = (global::PdfSharp.Pdf.PdfDictionary)(((global::PdfSharp.Pdf.Advanced.PdfReference)annotation
             .Elements["/V"])!).Value;
         var content = value.Elements.GetString("/Contents");
-        return new X509Certificate2(ConvertToBytes(content));
+        var signedCms = new System.Security.Cryptography.Pkcs.SignedCms(); // Mono's X509Certificate2 doesn't read PKCS#7
+        signedCms.Decode(ConvertToBytes(content));
+        return signedCms.SignerInfos[0].Certificate;
     }
 
     private byte[] ConvertToBytes(string text)
