@@ -172,6 +172,26 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void PdfConverter_MergesPdfAndImagePages_WithFooters()
+        {
+            var folder = ProgramRunner.NewFolder();
+            var converter = new PdfAsposeFileConverter();
+
+            var merged = converter.GetStreamPdfMergedSupportedFiles(new[]
+            {
+                (Pdf(folder, "a.pdf", 2), FileExtension.Pdf, "Documento 7"),
+                (Png(folder, "b.png", Color.Red), FileExtension.Png, (string)null)
+            }, out var pages, "Página");
+            var footed = converter.SetFooterPdf(Pdf(folder, "c.pdf", 2), "Página", "Impresso por teste");
+
+            Assert.Equal(3, pages);
+            using (var pdf = PdfReader.Open(merged, PdfDocumentOpenMode.Import))
+                Assert.Equal(new[] { 842, 842, 60 }, pdf.Pages.Cast<PdfPage>().Select(p => (int)p.Height.Point));
+            using (var pdf = PdfReader.Open(footed, PdfDocumentOpenMode.Import))
+                Assert.NotNull(pdf.Pages[1].Resources.Elements.GetDictionary("/Font"));
+        }
+
+        [Fact]
         public void CoverCreator_DrawsAQrCodeThatZxingReadsBack()
         {
             var folder = ProgramRunner.NewFolder();
@@ -192,7 +212,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void SignedPdf_SignatureIsFound_AndItsCertificateExtracted_WithTheNtpTime()
+        public async Task SignedPdf_SignatureIsFound_AndItsCertificateExtracted_WithTheNtpTime()
         {
             var folder = ProgramRunner.NewFolder();
             var certificate = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "io-signer.pfx"), "teste");
@@ -212,7 +232,7 @@ namespace Enterprise.Tests
                     ntp.Send(reply, reply.Length, client);
                 });
                 var size = new PdfAsposeFileSign().SignPdf(certificate, Pdf(folder, "contrato.pdf", 2), signed, true);
-                answer.Wait();
+                await answer;
                 Assert.Equal(new FileInfo(signed).Length, size);
             }
 
