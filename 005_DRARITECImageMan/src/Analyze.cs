@@ -23,11 +23,11 @@ namespace DRARITEC.ImageMan
             
             int[,] pixels = GetMonochromeBlackPixelCounts(img, area);
             x = 0;
-            if (0 < img.Height) {
+            if (0 < area.Height) {
                 do {
                     ret = pixels[0, x] + ret;                    
                     x = x + 1;
-                } while (x < img.Height);
+                } while (x < area.Height);
             }
             return ret;
         }

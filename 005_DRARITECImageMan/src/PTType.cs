@@ -35,7 +35,7 @@ namespace DRARITEC.ImageMan
   /// <summary>
   /// Provides a Watermark class.
   /// </summary>
-  public class Watermark
+  public partial class Watermark
   {
     public Watermark()
     {
