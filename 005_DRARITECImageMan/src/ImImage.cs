@@ -67,6 +67,14 @@ namespace DRARITEC.ImageMan
             }
         }
 
+        // Dots per inch (96 where the bitmap holds none)
+        internal float DpiX {
+            get { return _bitmap.HorizontalResolution > 0 ? _bitmap.HorizontalResolution : 96; }
+        }
+        internal float DpiY {
+            get { return _bitmap.VerticalResolution > 0 ? _bitmap.VerticalResolution : 96; }
+        }
+
         internal Bitmap Bitmap {
             get { return _bitmap; }
         }
@@ -158,7 +166,9 @@ namespace DRARITEC.ImageMan
                 }
                 bmp.UnlockBits(data);
             }
-            bmp.SetResolution(dpiX, dpiY);
+            if (dpiX > 0 && dpiY > 0) {
+                bmp.SetResolution(dpiX, dpiY);
+            }
             return bmp;
         }
 

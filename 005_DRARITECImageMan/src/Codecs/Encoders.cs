@@ -154,7 +154,7 @@ namespace DRARITEC.ImageMan.Codecs
                     }
                 }
             }
-            using (Bitmap bitmap = ImImage.Build(argb, w, h, PixelFormat.Format24bppRgb, null, page.Bitmap.HorizontalResolution, page.Bitmap.VerticalResolution))
+            using (Bitmap bitmap = ImImage.Build(argb, w, h, PixelFormat.Format24bppRgb, null, page.DpiX, page.DpiY))
             using (EncoderParameters parameters = new EncoderParameters(1))
             {
                 parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)quality);
@@ -189,8 +189,8 @@ namespace DRARITEC.ImageMan.Codecs
                             bitmap.Save(stream, ImageFormat.Png);
                     stream.Position = 0;
                     PdfSharp.Pdf.PdfPage pdfPage = document.AddPage();
-                    pdfPage.Width = PdfSharp.Drawing.XUnit.FromPoint(page.Width * 72.0 / page.Bitmap.HorizontalResolution);
-                    pdfPage.Height = PdfSharp.Drawing.XUnit.FromPoint(page.Height * 72.0 / page.Bitmap.VerticalResolution);
+                    pdfPage.Width = PdfSharp.Drawing.XUnit.FromPoint(page.Width * 72.0 / page.DpiX);
+                    pdfPage.Height = PdfSharp.Drawing.XUnit.FromPoint(page.Height * 72.0 / page.DpiY);
                     using (PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(pdfPage))
                     using (PdfSharp.Drawing.XImage image = PdfSharp.Drawing.XImage.FromStream(stream))
                         gfx.DrawImage(image, 0, 0, pdfPage.Width.Point, pdfPage.Height.Point);

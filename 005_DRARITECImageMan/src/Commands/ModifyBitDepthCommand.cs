@@ -44,7 +44,7 @@ namespace DRARITEC.ImageMan.Commands
         public virtual ImImage Process(ImImage image) {
             int w = image.Width, h = image.Height;
             int[] argb = image.GetArgb();
-            float dpiX = image.Bitmap.HorizontalResolution, dpiY = image.Bitmap.VerticalResolution;
+            float dpiX = image.DpiX, dpiY = image.DpiY;
             if (BitDepth > 8) {
                 PixelFormat format = 32 == BitDepth ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
                 return new ImImage(ImImage.Build(argb, w, h, format, null, dpiX, dpiY), true);

@@ -24,7 +24,9 @@ namespace DRARITEC.ImageMan.Winforms
                 for (int i = 0; i < frames; i++) {
                     file.SelectActiveFrame(FrameDimension.Page, i);
                     Bitmap page = file.Clone(new Rectangle(0, 0, file.Width, file.Height), file.PixelFormat);
-                    page.SetResolution(file.HorizontalResolution, file.VerticalResolution);
+                    if (file.HorizontalResolution > 0 && file.VerticalResolution > 0) {
+                        page.SetResolution(file.HorizontalResolution, file.VerticalResolution);
+                    }
                     _images.Add(new ImImage(page, true));
                 }
             }
