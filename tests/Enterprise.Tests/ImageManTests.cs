@@ -194,6 +194,41 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Viewer_SavesItsPagesAsPdf()
+        {
+            string path = Path.Combine(ProgramRunner.NewFolder(), "pages.pdf");
+            using (var viewer = new Viewer())
+            {
+                viewer.Images.Add(Page(true));
+                viewer.Images.Add(TextPage(Color.White, Brushes.Black, 3));
+                viewer.Save(path, new PdfEncoder { Compression = PdfCompression.JpegLossy, JpegLossyQuality = 60 });
+            }
+            using (var pdf = PdfSharp.Pdf.IO.PdfReader.Open(path, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+            {
+                Assert.Equal(2, pdf.PageCount);
+                Assert.Equal(400 * 72.0 / 96, pdf.Pages[0].Width.Point, 1);
+            }
+        }
+
+        [Fact]
+        public void ImageCollection_ProcessImage_ReplacesOnlyForNewImageCommands()
+        {
+            using (var viewer = new Viewer())
+            {
+                viewer.Images.AutoDispose = true;
+                var first = Page();
+                viewer.Images.Add(first);
+                viewer.Images.ProcessImage(new BlotCommand { BlotColor = Color.White, SourceArea = new Rectangle(0, 0, 400, 500) });
+                Assert.Same(first, viewer.Images.CurrentImage);
+                Assert.Equal(0, DarkPixels(first, new Rectangle(0, 0, 400, 500)));
+                viewer.Images.ProcessImage(new CropCommand(new Rectangle(10, 10, 100, 50)));
+                Assert.NotSame(first, viewer.Images.CurrentImage);
+                Assert.Equal(100, viewer.Images.CurrentImage.Width);
+                Assert.ThrowsAny<Exception>(() => first.Width); // the replaced image was disposed
+            }
+        }
+
+        [Fact]
         public void ModifyBitDepthCommand_MakesOneBitAndPalettedImages()
         {
             using (var page = Page(true))
