@@ -167,6 +167,8 @@ namespace Enterprise.Tests
                 var decoder = new BarcodeDecoder();
                 Assert.ThrowsAny<Exception>(() => decoder.Decode(blank, new List<BarcodeFormat> { BarcodeFormat.QRCode }));
                 Assert.ThrowsAny<Exception>(() => decoder.Decode(qr, new List<BarcodeFormat> { BarcodeFormat.Code128 }));
+                // no reader for Standard 2 of 5: nothing is read, not even the QR code
+                Assert.Throws<NotSupportedException>(() => decoder.Decode(qr, new List<BarcodeFormat> { BarcodeFormat.Standard2of5 }));
             }
         }
 
@@ -181,7 +183,7 @@ namespace Enterprise.Tests
             using (var viewer = new Viewer())
             {
                 viewer.Load(source);
-                Assert.Equal(1, viewer.Images.Count);
+                Assert.Single(viewer.Images);
                 viewer.Save(target, new TifEncoder { Compression = TifCompression.LZW });
             }
             // libgdiplus writes every TIFF uncompressed (it ignores the compression asked for): only the pixels are checked

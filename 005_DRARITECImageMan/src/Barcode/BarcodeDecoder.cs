@@ -42,6 +42,8 @@ namespace DRARITEC.ImageMan.Barcode
                 if (z.HasValue && !possible.Contains(z.Value))
                     possible.Add(z.Value);
             }
+            if (0 == possible.Count)
+                throw new NotSupportedException("None of the formats can be read.");
             _reader.Options.PossibleFormats = possible;
             _reader.Options.UseCode39ExtendedMode = formats.Contains(BarcodeFormat.Code39Extended) || formats.Contains(BarcodeFormat.CODE_39_Extended);
             ZXing.Result found;
