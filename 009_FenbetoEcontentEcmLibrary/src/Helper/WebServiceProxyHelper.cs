@@ -40,6 +40,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
 
 			//load the ServiceDescription
 			ServiceDescription description = ServiceDescription.Read(stream);
+			stream.Close();
 
 			ServiceCollection services = description.Services;
 			if (services.Count > 0)
@@ -76,6 +77,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
 
 			//load the ServiceDescription
 			ServiceDescription description = ServiceDescription.Read(stream);
+			stream.Close();
 
 			string serviceName = string.Empty;
 
