@@ -110,10 +110,10 @@ namespace Enterprise.Tests
                 var domain = RunWithAppSettings(SendWithV2AndV1, "smtpServerAddress", "127.0.0.1", "smtpServerPort", smtp.Port.ToString(),
                     "smtpFromMail", "sistema@example.com", "smtpFromAlias", "eContent", "smtpEnableSsl", "false",
                     "smtpCredentialUser", "", "smtpCredentialPassword", "");
-                AppDomain.Unload(domain);
 
                 var first = smtp.WaitForMessage(0, TimeSpan.FromSeconds(20));
                 var second = smtp.WaitForMessage(1, TimeSpan.FromSeconds(20));
+                AppDomain.Unload(domain);
                 Assert.NotNull(second);
                 var messages = new[] { first, second }.OrderBy(m => m.Recipients[0]).ToArray();
                 Assert.Equal("sistema@example.com", messages[0].From);
@@ -131,7 +131,6 @@ namespace Enterprise.Tests
 #pragma warning disable 618
             MailHelper.SendMail("paula@example.com", "Aviso V1", "corpo", false);
 #pragma warning restore 618
-            System.Threading.Thread.Sleep(3000);
         }
 
         [Fact]
