@@ -66,3 +66,9 @@ create table picklistadvancedqueryfield (
     aqf_order        integer,
     primary key (advquery_id, aqf_field)
 );
+
+-- Oracle's dictionary view ALL_SOURCE, read by 012 before it runs a picklist's package.procedure:
+-- here a package is a schema (NAME), TEXT the source of its functions.
+create view all_source as
+select upper(n.nspname)::varchar as name, p.proname::varchar as procedure_name, p.prosrc as text
+  from pg_proc p join pg_namespace n on n.oid = p.pronamespace;
