@@ -140,7 +140,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Process.Business
                         }
                     case "ProcessCollection":
                         {
-                            data = BindCollection(_dataAccess.Get(null, null, filter, null, null, type.Value), type.Value);
+                            data = BindCollection(_dataAccess.Get(null, applicationId, filter, null, null, type.Value), type.Value);
                             break;
                         }
                     default:

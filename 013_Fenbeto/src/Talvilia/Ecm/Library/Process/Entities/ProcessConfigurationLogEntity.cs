@@ -1,4 +1,4 @@
-namespace Fenbeto.Talvilia.Ecm.Library.Process.Entities
+namespace Fenbeto.Econtent.Ecm.Library.Process.Entities
 {
   using System;
 

@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Process.Entities
+namespace Fenbeto.Econtent.Ecm.Library.Process.Entities
 {
   /// <summary>
   /// Colecao de dados da classe <see cref="TaskEntity" />

@@ -4,11 +4,11 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Fenbeto.Talvilia.Ecm.Library.IO.Business.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Process.Business.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Process.Entities;
+using Fenbeto.Econtent.Ecm.Library.IO.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Process.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Process.Entities;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Process.Helpers
+namespace Fenbeto.Econtent.Ecm.Library.Process.Helpers
 {
   public class LimitSizeRules
   {
@@ -28,13 +28,13 @@ namespace Fenbeto.Talvilia.Ecm.Library.Process.Helpers
           processEntity = processBiz.Get<ProcessDetailsEntity>(processEntity, processId);
 
           if ((processEntity == null || processEntity.Id == 0) || string.IsNullOrEmpty(processEntity.Setting))
-            return;
+            continue;
 
           XDocument xml = XDocument.Parse(processEntity.Setting);
           XElement limitRules = xml.Descendants("limitRules").FirstOrDefault();
 
           if (limitRules == null)
-            return;
+            continue;
 
           Rules.AllowOnlyListedExtensions = "true".Equals(limitRules.Attribute("OnlyListedExt").Value, StringComparison.CurrentCultureIgnoreCase);
 
