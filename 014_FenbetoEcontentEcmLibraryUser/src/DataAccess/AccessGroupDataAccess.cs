@@ -59,7 +59,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess
         {
             int response = 0;
 
-            var accessGroupLogType = id != null && id.Value > 0 ? AccessGroupLogTypes.Update : AccessGroupLogTypes.CreaterGroup;
+            var accessGroupLogType = id != null && id.Value > 0 ? AccessGroupLogTypes.AlterGroup : AccessGroupLogTypes.CreaterGroup;
 
             var parameters = new ParameterCollection();
             parameters.Add("id", ParameterDirection.InputOutput, id, DbType.Int32, true);
@@ -245,7 +245,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess
            
             connection.Execute<int>(response, "p_AccessGroup", "spActiveAccessGroup", parameters);
 
-            _accessGroupLogDataAccess.Save(group, userId, logInfo, active ? AccessGroupLogTypes.ActiveGroup : AccessGroupLogTypes.DeactivateGroup, connection);
+            _accessGroupLogDataAccess.Save(group, userId, logInfo, active ? AccessGroupLogTypes.ActiveGroup : AccessGroupLogTypes.InactivateGroup, connection);
         }
 
         public void SavePermission(int accessGroupId, string permissions, IFenbetoConnection connection)

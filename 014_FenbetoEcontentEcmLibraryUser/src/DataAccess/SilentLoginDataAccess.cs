@@ -1,6 +1,5 @@
 using Fenbeto.Connection;
 using Fenbeto.Connection.Collections;
-using Fenbeto.Connection.Exceptions;
 using Fenbeto.Connection.Helpers;
 using Fenbeto.Econtent.Ecm.Library.User.DataAccess.Interfaces;
 using System;

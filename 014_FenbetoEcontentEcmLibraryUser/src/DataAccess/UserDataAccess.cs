@@ -459,7 +459,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
                 connection.Open();
                 connection.BeginTransaction(IsolationLevel.ReadCommitted);
                 connection.Execute<int>(id, "p_User", "spActiveUser", parameters);
-                _userLogDataAccess.Save(id, logOn, active ? UserLogTypes.Activate : UserLogTypes.Deactivate, adminUserId, adminUserName, null, null, logInfo, connection);
+                _userLogDataAccess.Save(id, logOn, active ? UserLogTypes.ActiveUser : UserLogTypes.InactivateUser, adminUserId, adminUserName, null, null, logInfo, connection);
                 connection.CommitTransaction();
             }
             catch (Exception error) {
@@ -477,7 +477,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
                                int? applicationPoolId, string adminUserName, int? homePageId, string cpf, string passport,
                                string mobile, int? fileId, string slRedirect, int adminUserId, bool forcenChangePassword, CommonLogInformation logInfo) {
 
-            UserLogTypes userAction = id != null ? UserLogTypes.AlterUser : UserLogTypes.InsertUser;
+            UserLogTypes userAction = id != null ? UserLogTypes.AlterUser : UserLogTypes.CreaterUser;
 
             // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
             ParameterCollection _parameterCollection = new ParameterCollection();

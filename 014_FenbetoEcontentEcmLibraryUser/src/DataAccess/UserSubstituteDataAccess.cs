@@ -194,7 +194,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess
             }
 
             _userSubstituteLogDataAccess.Save(admUserId,
-                id != null ? UserSubstituteLogTypes.UpdUserSubstitute : UserSubstituteLogTypes.InsUserSubstitute,
+                id != null ? UserSubstituteLogTypes.UpdserSubstitute : UserSubstituteLogTypes.AddUserSubstitute,
                 recUserId, subUserId, periodInitial, periodEnd, newObservation, logInfo, fenbetoConnection);
 
             #endregion

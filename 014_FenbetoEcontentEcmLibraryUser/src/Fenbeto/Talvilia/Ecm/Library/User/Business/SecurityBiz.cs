@@ -1,4 +1,4 @@
-namespace Fenbeto.Talvilia.Ecm.Library.User.Business
+namespace Fenbeto.Econtent.Ecm.Library.User.Business
 {
     #region Includes
     using System;
@@ -16,15 +16,14 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
     using Fenbeto.Security.Criptography;
     using Parameter.Helpers.Interfaces;
     using Fenbeto.CustomException;
-    using Fenbeto.Talvilia.Ecm.Library.Helper;
-    using Fenbeto.Talvilia.Ecm.Library.Process.Business;
+    using Fenbeto.Econtent.Ecm.Library.Helper;
     using Entities;
     using Helpers;
     using Interfaces;
     using Fenbeto.ExternalAuthentication.Library.Business;
     using Fenbeto.ExternalAuthentication.Library.Entities;
     using DataAccess.Interfaces;
-    using static Fenbeto.Talvilia.Ecm.Library.Helper.ExtendsHelper;
+    using static Fenbeto.Econtent.Ecm.Library.Helper.ExtendsHelper;
     using Bridanex.Security.Cryptography.Helper;
     #endregion
 
@@ -74,7 +73,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 try
                 {
-                    var authentication = Application.GetCookie(Uri);
+                    var authentication = GetCookie();
                     return string.IsNullOrEmpty(authentication) ? null : authentication;
                 }
                 catch
@@ -83,6 +82,8 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
                 }
             }
         }
+
+        private string GetCookie() => Application.GetCookie(Uri);
 
         #region Token and TicketAuthentication
 
@@ -103,7 +104,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 if (!this.ValidatePassword(user.Password, user.PasswordHash, password,user.LogOn))
                 {
-                    this._userDataAccess.UpdatePasswordRetryCount(user.Id);
+                    this._userDataAccess.UpdatePasswordRetryCount(user.Id, null);
                     return string.Empty;
                 }
 
@@ -154,7 +155,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 this._accessControlBiz.RecalculateToken(user.Id);
 
-                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user.Id);
+                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user.Id, false, null);
             }
 
             return this.CreateToken(user, logOn, null, user.CompanyId, user.Company, silentLogin, null, user.PoolId, appCode, appAlias, user.HomePageId, null);
@@ -200,7 +201,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             if (authenticationDomains.Rows.Count == 0)
                 return "DomainNotExists";
 
-            var user2 = _userBiz.Get(new UserDetailsEntity(), logOn, domain);
+            var user2 = _userBiz.Get(new UserDetailsEntity(), logOn, domain, null, null, null);
 
             if (user2 != null & silentLogin && !user2.SilentLogin)
             {
@@ -235,7 +236,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
                     {
                         if (!con2.ValidateCredentials(logOn, password, ContextOptions.Negotiate))
                         {
-                            _userDataAccess.UpdatePasswordRetryCount(user2.Id);
+                            _userDataAccess.UpdatePasswordRetryCount(user2.Id, null);
                             return string.Empty;
                         }
                         else
@@ -262,7 +263,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 this._accessControlBiz.RecalculateToken(user2.Id);
 
-                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user2.Id);
+                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user2.Id, false, null);
             }
 
             var tokenString = this.CreateToken(user2, logOn, null, user2.CompanyId, user2.Company, silentLogin, null, user2.PoolId, appCode, appAlias, user2.HomePageId, null);
@@ -292,7 +293,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             var userExistsInDomain = false;
             string domain = string.Empty;
             var splitUserDomain = logOn.Split('\\');
-            PrincipalContext contextDomain = null;
+            IDisposable contextDomain = null;
 
             if (splitUserDomain.Length == 1)
             {
@@ -302,9 +303,9 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 domain = splitUserDomain[0];
                 logOn = splitUserDomain[1];
-                contextDomain = new PrincipalContext(ContextType.Domain, domain);
+                contextDomain = NewDomainContext(domain);
 
-                using (var user = UserPrincipal.FindByIdentity(contextDomain, IdentityType.SamAccountName, logOn))
+                using (var user = FindDomainUser(contextDomain, logOn))
                 {
                     if (user == null)
                         return string.Empty;
@@ -317,7 +318,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             if (authenticationDomains.Rows.Count == 0)
                 return "DomainNotExists";
 
-            var user2 = _userBiz.Get(new UserDetailsEntity(), logOn, domain);
+            var user2 = _userBiz.Get(new UserDetailsEntity(), logOn, domain, null, null, null);
             if (user2 == null || user2.LogOn == null)
             {
                 user2 = this._userBiz.GetByMail(logOn, domain);
@@ -341,9 +342,9 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 using (var con2 = contextDomain)
                 {
-                    if (!con2.ValidateCredentials(logOn, password, ContextOptions.Negotiate))
+                    if (!ValidateDomainCredentials(con2, logOn, password))
                     {
-                        _userDataAccess.UpdatePasswordRetryCount(user2.Id);
+                        _userDataAccess.UpdatePasswordRetryCount(user2.Id, null);
                         return string.Empty;
                     }
                     else
@@ -359,7 +360,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 if (!this.ValidatePassword(user2.Password, user2.PasswordHash, password, user2.LogOn))
                 {
-                    this._userDataAccess.UpdatePasswordRetryCount(user2.Id);
+                    this._userDataAccess.UpdatePasswordRetryCount(user2.Id, null);
                     return string.Empty;
                 }
                 _userDataAccess.UpdatePasswordRetryCount(user2.Id, 0);
@@ -389,13 +390,19 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 this._accessControlBiz.RecalculateToken(user2.Id);
 
-                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user2.Id);
+                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user2.Id, false, null);
             }
 
             var token = this.CreateToken(user2, logOn, null, user2.CompanyId, user2.Company, false, serialNumber, user2.PoolId, appCode, appAlias, user2.HomePageId, null);
 
             return token;
         }
+
+        private static IDisposable NewDomainContext(string domain) => new PrincipalContext(ContextType.Domain, domain);
+
+        private static IDisposable FindDomainUser(IDisposable context, string logOn) => UserPrincipal.FindByIdentity((PrincipalContext)context, IdentityType.SamAccountName, logOn);
+
+        private static bool ValidateDomainCredentials(IDisposable context, string logOn, string password) => ((PrincipalContext)context).ValidateCredentials(logOn, password, ContextOptions.Negotiate);
 
         public string DoLogin(UserExternalEntity userExternal, string cookieDomain)
         {
@@ -404,7 +411,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
                 return null;
             }
 
-            var user = _userBiz.Get(new UserDetailsEntity(), userExternal.Id);
+            var user = _userBiz.Get(new UserDetailsEntity(), userExternal.Id, null, null);
             if (user == null || user.LogOn == null)
             {
                 return null;
@@ -449,7 +456,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             if (user.UpdateToken)
             {
                 this._accessControlBiz.RecalculateToken(user.Id);
-                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user.Id);
+                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user.Id, false, null);
             }
             string token = CreateToken(user, user.LogOn, null, user.CompanyId, user.Company, false, null, user.PoolId, appCode, appAlias, user.HomePageId, null);
             AuthenticationExternalTicket(token, user.LogOn, cookieDomain, userExternal.ExpireDate);
@@ -473,7 +480,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             if (authenticationDomains.Rows.Count == 0)
                 return "DomainNotExists";
 
-            var user2 = _userBiz.Get(new UserDetailsEntity(), logOn, domain);
+            var user2 = _userBiz.Get(new UserDetailsEntity(), logOn, domain, null, null, null);
 
             if (user2 != null & silentLogin && !user2.SilentLogin)
             {
@@ -508,7 +515,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
                     {
                         if (!con2.ValidateCredentials(logOn, password, ContextOptions.Negotiate))
                         {
-                            _userDataAccess.UpdatePasswordRetryCount(user2.Id);
+                            _userDataAccess.UpdatePasswordRetryCount(user2.Id, null);
                             return string.Empty;
                         }
                         else
@@ -535,7 +542,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 this._accessControlBiz.RecalculateToken(user2.Id);
 
-                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user2.Id);
+                this._accessGroupDataAccess.UpdateUserUpdateToken(null, user2.Id, false, null);
             }
 
             var tokenString = this.CreateToken(user2, logOn, null, user2.CompanyId, user2.Company, silentLogin, null, user2.PoolId, appCode, appAlias, user2.HomePageId, null);
@@ -563,7 +570,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
                 if (user.UpdateToken)
                 {
                     _accessControlBiz.RecalculateToken(user.Id);
-                    _accessGroupDataAccess.UpdateUserUpdateToken(null, user.Id);
+                    _accessGroupDataAccess.UpdateUserUpdateToken(null, user.Id, false, null);
                 }
             }
 
@@ -643,7 +650,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
             {
                 throw new Exception("UserEqualsPasswordError|Senha não pode ser igual o seu usuário de acesso");
             }
-            var userHelper = this._userBiz.Get(new UserEntity(), logOn, null, true);
+            var userHelper = this._userBiz.Get(new UserEntity(), logOn, null, true, null, null);
             if (userHelper == null || userHelper.LogOn == null)
             {
                 return null;
@@ -730,7 +737,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.User.Business
                 return null;
             }
 
-            var user = this._userBiz.Get(new UserDetailsEntity(), userLogged.LogOn, null, true);
+            var user = this._userBiz.Get(new UserDetailsEntity(), userLogged.LogOn, null, true, null, null);
             if (user == null || user.Id == 0)
             {
                 return null;
