@@ -20,7 +20,7 @@ public class PdfSharpDigitalSignatureBiz : IPdfSharpDigitalSignatureBiz
         }
     }
 
-    public IEnumerable<(X509Certificate2 certificate, string signName)> ExtractCertificates(Stream file,
+    public IEnumerable<(X509Certificate2, string)> ExtractCertificates(Stream file,
         IList<string> signNameList)
     {
         using var document = PdfReader.Open(file);
@@ -46,7 +46,9 @@ public class PdfSharpDigitalSignatureBiz : IPdfSharpDigitalSignatureBiz
         var value = (global::PdfSharp.Pdf.PdfDictionary)(((global::PdfSharp.Pdf.Advanced.PdfReference)annotation
             .Elements["/V"])!).Value;
         var content = value.Elements.GetString("/Contents");
-        return new X509Certificate2(ConvertToBytes(content));
+        var signedCms = new System.Security.Cryptography.Pkcs.SignedCms(); // Mono's X509Certificate2 doesn't read PKCS#7
+        signedCms.Decode(ConvertToBytes(content));
+        return signedCms.SignerInfos[0].Certificate;
     }
 
     private byte[] ConvertToBytes(string text)
