@@ -176,7 +176,7 @@ namespace Enterprise.Tests
         public void Viewer_ResavesTiffWithTheEncodersCompression()
         {
             string folder = ProgramRunner.NewFolder();
-            string source = Path.Combine(folder, "scan.tif"), target = Path.Combine(folder, "lzw.tif");
+            string source = Path.Combine(folder, "scan.tif"), target = Path.Combine(folder, "g4.tif");
             using (var page = Page(true))
             using (var bmp = page.GetBitmapImage())
                 bmp.Save(source, ImageFormat.Tiff);
@@ -184,14 +184,20 @@ namespace Enterprise.Tests
             {
                 viewer.Load(source);
                 Assert.Single(viewer.Images);
-                viewer.Save(target, new TifEncoder { Compression = TifCompression.LZW });
+                viewer.Images.Add(Page(true));
+                viewer.Save(target, new TifEncoder { Compression = TifCompression.CCITT4 });
             }
-            // libgdiplus writes every TIFF uncompressed (it ignores the compression asked for): only the pixels are checked
+            using (var tif = BitMiracle.LibTiff.Classic.Tiff.Open(target, "r"))
+            {
+                Assert.Equal(2, tif.NumberOfDirectories());
+                Assert.Equal(BitMiracle.LibTiff.Classic.Compression.CCITTFAX4, (BitMiracle.LibTiff.Classic.Compression)tif.GetField(BitMiracle.LibTiff.Classic.TiffTag.COMPRESSION)[0].ToInt());
+                Assert.Equal(1, tif.GetField(BitMiracle.LibTiff.Classic.TiffTag.BITSPERSAMPLE)[0].ToInt());
+            }
             using (var saved = new Bitmap(target))
             using (var original = new Bitmap(source))
             {
-                Assert.Equal(original.GetPixel(50, 70), saved.GetPixel(50, 70));
-                Assert.Equal(original.GetPixel(5, 5), saved.GetPixel(5, 5));
+                Assert.Equal(original.GetPixel(50, 70).GetBrightness() < 0.5, saved.GetPixel(50, 70).GetBrightness() < 0.5);
+                Assert.Equal(original.GetPixel(5, 5).GetBrightness() < 0.5, saved.GetPixel(5, 5).GetBrightness() < 0.5);
             }
         }
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using BitMiracle.LibTiff.Classic;
 using DRARITEC.ImageMan.Commands;
 
 namespace DRARITEC.ImageMan.Codecs
@@ -62,9 +63,10 @@ namespace DRARITEC.ImageMan.Codecs
         }
     }
 
-    // TIFF through System.Drawing. Its encoder writes none, LZW, CCITT RLE, CCITT3 and CCITT4 (these two on 1 bit
-    // pages: other pages are made 1 bit first); PackBits, Zlib, Flate and JPEG are written as LZW (lossless).
-    // The fill order is always 1 (most significant bit first).
+    // TIFF through LibTiff.Net (libgdiplus writes neither compressed, 1 bit nor multipage TIFF): one directory per
+    // page; 1 bit pages (and every page under CCITT, made 1 bit first) as black and white, gray palettes as 8 bit gray,
+    // the rest as 24 bit RGB. NotSet writes LZW; Zlib and Flate write Deflate. FillOrder NotSetOrder2 writes the bits
+    // least significant first, the others most significant first.
     public class TifEncoder : ImEncoder
     {
         public TifCompression Compression { get; set; } = TifCompression.NotSet;
@@ -72,53 +74,77 @@ namespace DRARITEC.ImageMan.Codecs
 
         internal override void Encode(IList<ImImage> pages, string path)
         {
-            List<EncoderParameter> parameters = new List<EncoderParameter>();
-            EncoderValue? value = GetCompression();
-            if (value.HasValue)
-                parameters.Add(new EncoderParameter(Encoder.Compression, (long)value.Value));
-            bool ccitt = EncoderValue.CompressionCCITT3 == value || EncoderValue.CompressionCCITT4 == value;
-            List<Bitmap> bitmaps = pages.Select(p => ccitt && 1 != p.BitDepth ? ImageProcessor.CopyToBpp(p.Bitmap, 1) : p.GetBitmapImage()).ToList();
-            try
+            Compression compression = GetCompression();
+            bool ccitt = BitMiracle.LibTiff.Classic.Compression.CCITTRLE == compression || BitMiracle.LibTiff.Classic.Compression.CCITTFAX3 == compression || BitMiracle.LibTiff.Classic.Compression.CCITTFAX4 == compression;
+            using (Tiff tif = Tiff.Open(path, "w"))
             {
-                ImageCodecInfo codec = Codec(ImageFormat.Tiff);
-                if (1 == bitmaps.Count)
+                for (int page = 0; page < pages.Count; page++)
                 {
-                    bitmaps[0].Save(path, codec, Parameters(parameters, null));
-                    return;
+                    ImImage image = pages[page];
+                    int w = image.Width, h = image.Height;
+                    bool bw = ccitt || 1 == image.BitDepth;
+                    int[] argb = ccitt && 1 != image.BitDepth ? ImImage.GetArgb(ImageProcessor.CopyToBpp(image.Bitmap, 1)) : image.GetArgb();
+                    bool gray = !bw && ImImage.IsIndexed(image.Bitmap.PixelFormat) && image.Bitmap.Palette.Entries.All(c => c.R == c.G && c.G == c.B);
+                    int samples = bw || gray ? 1 : 3;
+                    tif.SetField(TiffTag.IMAGEWIDTH, w);
+                    tif.SetField(TiffTag.IMAGELENGTH, h);
+                    tif.SetField(TiffTag.BITSPERSAMPLE, bw ? 1 : 8);
+                    tif.SetField(TiffTag.SAMPLESPERPIXEL, samples);
+                    tif.SetField(TiffTag.PHOTOMETRIC, bw ? Photometric.MINISWHITE : gray ? Photometric.MINISBLACK : Photometric.RGB);
+                    tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                    tif.SetField(TiffTag.COMPRESSION, !bw && ccitt ? BitMiracle.LibTiff.Classic.Compression.LZW : compression);
+                    tif.SetField(TiffTag.FILLORDER, TifFillOrder.NotSetOrder2 == FillOrder ? BitMiracle.LibTiff.Classic.FillOrder.LSB2MSB : BitMiracle.LibTiff.Classic.FillOrder.MSB2LSB);
+                    tif.SetField(TiffTag.ROWSPERSTRIP, h);
+                    tif.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
+                    tif.SetField(TiffTag.XRESOLUTION, image.DpiX);
+                    tif.SetField(TiffTag.YRESOLUTION, image.DpiY);
+                    if (pages.Count > 1)
+                    {
+                        tif.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
+                        tif.SetField(TiffTag.PAGENUMBER, page, pages.Count);
+                    }
+                    byte[] row = new byte[bw ? (w + 7) / 8 : w * samples];
+                    for (int y = 0; y < h; y++)
+                    {
+                        Array.Clear(row, 0, row.Length);
+                        for (int x = 0; x < w; x++)
+                        {
+                            int pixel = argb[y * w + x];
+                            if (bw)
+                            {
+                                if (ImImage.Luminance(pixel) < 128)
+                                    row[x >> 3] |= (byte)(0x80 >> (x & 7));
+                            }
+                            else if (gray)
+                                row[x] = (byte)ImImage.Luminance(pixel);
+                            else
+                            {
+                                row[x * 3] = (byte)(pixel >> 16);
+                                row[x * 3 + 1] = (byte)(pixel >> 8);
+                                row[x * 3 + 2] = (byte)pixel;
+                            }
+                        }
+                        tif.WriteScanline(row, y);
+                    }
+                    tif.WriteDirectory();
                 }
-                bitmaps[0].Save(path, codec, Parameters(parameters, EncoderValue.MultiFrame));
-                for (int i = 1; i < bitmaps.Count; i++)
-                    bitmaps[0].SaveAdd(bitmaps[i], Parameters(parameters, EncoderValue.FrameDimensionPage));
-                bitmaps[0].SaveAdd(Parameters(new List<EncoderParameter>(), EncoderValue.Flush));
-            }
-            finally
-            {
-                bitmaps.ForEach(b => b.Dispose());
             }
         }
 
-        private EncoderValue? GetCompression()
+        private Compression GetCompression()
         {
             switch (Compression)
             {
-                case TifCompression.NotSet: return null;
-                case TifCompression.None: return EncoderValue.CompressionNone;
-                case TifCompression.CCITTRLE: return EncoderValue.CompressionRle;
-                case TifCompression.CCITT3: return EncoderValue.CompressionCCITT3;
-                case TifCompression.CCITT4: return EncoderValue.CompressionCCITT4;
+                case TifCompression.None: return BitMiracle.LibTiff.Classic.Compression.NONE;
+                case TifCompression.CCITTRLE: return BitMiracle.LibTiff.Classic.Compression.CCITTRLE;
+                case TifCompression.CCITT3: return BitMiracle.LibTiff.Classic.Compression.CCITTFAX3;
+                case TifCompression.CCITT4: return BitMiracle.LibTiff.Classic.Compression.CCITTFAX4;
+                case TifCompression.JPEG: return BitMiracle.LibTiff.Classic.Compression.JPEG;
+                case TifCompression.PackBits: return BitMiracle.LibTiff.Classic.Compression.PACKBITS;
+                case TifCompression.Zlib:
+                case TifCompression.Flate: return BitMiracle.LibTiff.Classic.Compression.ADOBE_DEFLATE;
             }
-            return EncoderValue.CompressionLZW;
-        }
-
-        private static EncoderParameters Parameters(List<EncoderParameter> list, EncoderValue? saveFlag)
-        {
-            List<EncoderParameter> all = new List<EncoderParameter>(list);
-            if (saveFlag.HasValue)
-                all.Add(new EncoderParameter(Encoder.SaveFlag, (long)saveFlag.Value));
-            EncoderParameters parameters = new EncoderParameters(all.Count);
-            for (int i = 0; i < all.Count; i++)
-                parameters.Param[i] = all[i];
-            return parameters;
+            return BitMiracle.LibTiff.Classic.Compression.LZW;
         }
     }
 
