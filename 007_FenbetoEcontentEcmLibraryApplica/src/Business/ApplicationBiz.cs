@@ -201,10 +201,10 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
                 if (!id.HasValue)
                 {
                     OwnerDetailsEntity owner = null;
-                    owner = this._ownerBiz.Get<OwnerDetailsEntity>(owner, ownerId, currentUser.Id, null);
+                    owner = this._ownerBiz.Get<OwnerDetailsEntity>(owner, ownerId, currentUser.Id, null, null, ResultType.Details);
                     CompanyEntity company = null;
                     System.Nullable<int> companyCount = 0;
-                    company = this._companyBiz.Get<CompanyEntity>(company, owner.CompanyId, null, out companyCount, currentUser.Id);
+                    company = this._companyBiz.Get<CompanyEntity>(company, owner.CompanyId, null, out companyCount, currentUser.Id, ResultType.TableBasic);
 
                     XElement items = new XElement("xmlLog");
 
@@ -401,15 +401,15 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
 
             return new ApplicationEntity
                 (
-                t0: ExtendsHelper.ToInt(data.Rows[0]["APP_ID"].ToString()),
-                t1: data.Rows[0]["APP_CODE"].ToString(),
-                t2: data.Rows[0]["APP_NAME"].ToString(),
-                t3: data.Rows[0]["APP_ALIAS"].ToString(),
-                t4: ExtendsHelper.ToInt(data.Rows[0]["OWNR_ID"].ToString()),
-                t5: ExtendsHelper.ToBoolean(data.Rows[0]["APP_ACTIVE"].ToString(), false),
-                t6: ExtendsHelper.ToBoolean(data.Rows[0]["APP_VERSIONCONTROL"].ToString(), false),
-                t7: ExtendsHelper.ToInt(data.Rows[0]["APPTYPE_ID"].ToString()),
-                t8: uid
+                ExtendsHelper.ToInt(data.Rows[0]["APP_ID"].ToString()),
+                data.Rows[0]["APP_CODE"].ToString(),
+                data.Rows[0]["APP_NAME"].ToString(),
+                data.Rows[0]["APP_ALIAS"].ToString(),
+                ExtendsHelper.ToInt(data.Rows[0]["OWNR_ID"].ToString()),
+                ExtendsHelper.ToBoolean(data.Rows[0]["APP_ACTIVE"].ToString(), false),
+                ExtendsHelper.ToBoolean(data.Rows[0]["APP_VERSIONCONTROL"].ToString(), false),
+                ExtendsHelper.ToInt(data.Rows[0]["APPTYPE_ID"].ToString()),
+                uid
                 );
         }
 
@@ -423,22 +423,22 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
 
             return new ApplicationDetailsEntity
                 (
-                t0: ExtendsHelper.ToInt(data.Rows[0]["APP_ID"].ToString()),
-                t1: data.Rows[0]["APP_CODE"].ToString(),
-                t2: data.Rows[0]["APP_NAME"].ToString(),
-                t3: data.Rows[0]["APP_ALIAS"].ToString(),
-                t4: ExtendsHelper.ToInt(data.Rows[0]["OWNR_ID"].ToString()),
-                t5: data.Rows[0]["OWNR_ALIAS"].ToString(),
-                t6: ExtendsHelper.ToInt(data.Rows[0]["COMP_ID"].ToString()),
-                t7: data.Rows[0]["COMP_ALIAS"].ToString(),
-                t8: ExtendsHelper.ToBoolean(data.Rows[0]["APP_ACTIVE"].ToString(), false),
-                t9: ExtendsHelper.ToBoolean(data.Rows[0]["APP_VERSIONCONTROL"].ToString(), false),
-                t10: ExtendsHelper.ToInt(data.Rows[0]["APPTYPE_ID"].ToString()),
-                t11: data.Rows[0]["APP_DESCRIPTION"].ToString(),
-                t12: uid,
-                t13: ExtendsHelper.ToBoolean(data.Rows[0]["APP_FULLTEXT"].ToString(), false),
-                t14: ExtendsHelper.ToDateTime(data.Rows[0]["APP_INSERTDATE"].ToString()),
-                t15: ExtendsHelper.ToDateTime(data.Rows[0]["APP_UPDATEDATE"].ToString())
+                ExtendsHelper.ToInt(data.Rows[0]["APP_ID"].ToString()),
+                data.Rows[0]["APP_CODE"].ToString(),
+                data.Rows[0]["APP_NAME"].ToString(),
+                data.Rows[0]["APP_ALIAS"].ToString(),
+                ExtendsHelper.ToInt(data.Rows[0]["OWNR_ID"].ToString()),
+                data.Rows[0]["OWNR_ALIAS"].ToString(),
+                ExtendsHelper.ToInt(data.Rows[0]["COMP_ID"].ToString()),
+                data.Rows[0]["COMP_ALIAS"].ToString(),
+                ExtendsHelper.ToBoolean(data.Rows[0]["APP_ACTIVE"].ToString(), false),
+                ExtendsHelper.ToBoolean(data.Rows[0]["APP_VERSIONCONTROL"].ToString(), false),
+                ExtendsHelper.ToInt(data.Rows[0]["APPTYPE_ID"].ToString()),
+                data.Rows[0]["APP_DESCRIPTION"].ToString(),
+                uid,
+                ExtendsHelper.ToBoolean(data.Rows[0]["APP_FULLTEXT"].ToString(), false),
+                ExtendsHelper.ToDateTime(data.Rows[0]["APP_INSERTDATE"].ToString()),
+                ExtendsHelper.ToDateTime(data.Rows[0]["APP_UPDATEDATE"].ToString())
                 );
         }
 

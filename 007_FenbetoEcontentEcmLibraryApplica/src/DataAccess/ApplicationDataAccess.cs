@@ -1,6 +1,5 @@
 using Fenbeto.Connection;
 using Fenbeto.Connection.Collections;
-using Fenbeto.Connection.Extensions;
 using Fenbeto.Econtent.Ecm.Library.Application.DataAccess.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Helper;
 using System;
@@ -30,7 +29,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.DataAccess
         /// <param name="resultType">Returned result </param>
         /// <param name="isSilent">Silent</param>
         /// <returns>DataTable with the application data</returns>
-        public DataTable Get(int? id, string code, Guid uid, int currentUserId, string permissionName, Entities.ResultType resultType, bool? isSilent)
+        public DataTable Get(int? id, string code, Guid uid, int currentUserId, string permissionName, ResultType resultType, bool? isSilent)
         {
             /// Variaveis
             DataTable returnTable = null;
@@ -64,7 +63,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.DataAccess
             var fenbetoConnection = this.ConnectionHelper.FenbetoConnection;
             fenbetoConnection.Open();
 
-            if (resultType == Entities.ResultType.Default)
+            if (resultType == ResultType.Default)
                 returnTable = fenbetoConnection.Execute<DataTable>(returnTable, "p_Application", "spGetApplication", collection);
             else
                 returnTable = fenbetoConnection.Execute<DataTable>(returnTable, "p_Application", "spGetApplicationDetails", collection);

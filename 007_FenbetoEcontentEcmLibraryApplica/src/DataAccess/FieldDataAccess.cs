@@ -6,6 +6,7 @@ using Fenbeto.Connection.Collections;
 using Fenbeto.Econtent.Ecm.Library.Application.DataAccess.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Application.Entities;
 using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
+using FieldCollection = Fenbeto.Econtent.Ecm.Library.Application.Entities.FieldCollection;
 namespace Fenbeto.Econtent.Ecm.Library.Application.DataAccess
 {
     public class FieldDataAccess : BaseDataAccess, IFieldDataAccess

@@ -3,7 +3,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
     using System;
     using System.Data;
     using Business.Interfaces;
-    using Helper;
+    using Library.Helper;
 
     /// <summary> 
     /// Classe para armazenar informações de uma Aplicação.
@@ -150,7 +150,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
         {
             if (documentGroups == null)
             {
-                documentGroups = documentGroupBiz.Get(new DocumentGroupCollection(), null, null, null, null, null, null, Id);
+                documentGroups = documentGroupBiz.Get(new DocumentGroupCollection(), null, null, null, null, null, null, Id, null, ResultType.Simple, null, null, true, null, null);
             }
             return documentGroups;
         }
@@ -164,7 +164,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
             int? pageCount = 0;
             if (queues == null)
             {
-                queues = queueBiz.GetByApplication(new QueueCollection(), Id, null, null, new Filter(true), out pageCount, currentUserId);
+                queues = queueBiz.GetByApplication(new QueueCollection(), Id, null, null, new Filter(true), out pageCount, currentUserId, null, null, ResultType.Simple);
             }
             return queues;
         }
@@ -179,7 +179,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
             if (situationDocuments == null)
             {
                 situationDocuments = situationDocumentBiz.GetByApplication(new SituationDocumentCollection(), Id, currentUserId, null, null,
-                    new Filter(true), out pageCount);
+                    new Filter(true), out pageCount, null, null, ResultType.Simple);
             }
             return situationDocuments;
         }
@@ -193,7 +193,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
             int? pageCount = 0;
             if (pendencies == null)
             {
-                pendencies = pendencyBiz.GetByApplication(new PendencyCollection(), Id, null, null, null, new Filter(true), out pageCount);
+                pendencies = pendencyBiz.GetByApplication(new PendencyCollection(), Id, null, null, null, new Filter(true), out pageCount, null, null, ResultType.Basic);
             }
             return pendencies;
         }

@@ -1,5 +1,4 @@
 using Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces;
-using Fenbeto.Econtent.Ecm.Library.Application.Data.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Helper;
 
 namespace Fenbeto.Econtent.Ecm.Library.Application.Entities

@@ -1,4 +1,3 @@
-using Fenbeto.Econtent.Ecm.Library.IO.Data;
 
 namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
 {

@@ -1,7 +1,7 @@
 namespace Fenbeto.Econtent.Ecm.Library.Application.Entities
 {
     using System;
-    using Helper;
+    using Library.Helper;
 
     /// <summary>
     /// Classe para armazenar informações de Pendência.

@@ -9,6 +9,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Enumerators
         DeactiveCompany = 5,
         AddStartPage = 6,
         DeleteStartPage = 7,
-        EditStartPage = 8
+        EditStartPage = 8,
+        Insert = CreateCompany, Update = EditCompany, Enabled = ActiveCompany, Disabled = DeactiveCompany
     }
 }

@@ -6,6 +6,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Enumerators
         /// <summary>
         /// Somente os campos de reconhecimento de uma aplicação
         /// </summary>
-        Recognize
+        Recognize,
+        Common = Basic
     }
 }

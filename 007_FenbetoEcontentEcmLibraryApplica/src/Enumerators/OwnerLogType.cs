@@ -6,6 +6,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Enumerators
         Edit = 2,
         Delete = 3,
         Enable = 4,
-        Disable = 5
+        Disable = 5,
+        Insert = Create, Update = Edit, Enabled = Enable, Disabled = Disable
     }
 }

@@ -56,7 +56,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Helper
         public bool Remove(string applicationCode, int? accessGroupId, int? companyId, int userId, CommonLogInformation logInfo)
         {
             var application = new ApplicationEntity();
-            application = _applicationBiz.Get<ApplicationEntity>(application, applicationCode, userId);
+            application = _applicationBiz.Get<ApplicationEntity>(application, applicationCode, userId, null);
             if (application == null || application.Id == 0)
             {
                 return false;
@@ -80,7 +80,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Helper
 
             //Loga acão de exclusão da aplicação
             UserEntity user = null;
-            user = _userBiz.Get(user, userId);
+            user = _userBiz.Get(user, userId, null, null);
 
             var xml = new XElement("xmlLog");
 
@@ -92,7 +92,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Helper
 
             xml.Add(deletedAppElement);
 
-            _userLogBiz.Save(user.Id, user.LogOn, UserLogTypes.DeleteApplication, user.Id, user.LogOn, details: xml.ToString(), logInfo: logInfo);
+            _userLogBiz.Save(user.Id, user.LogOn, UserLogTypes.DeleteApplication, user.Id, user.LogOn, null, xml: xml.ToString(), logInfo: logInfo);
 
             return true;
         }

@@ -5,6 +5,6 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces
 {
 	public interface IOwnerLogBiz
 	{
-		int Save(OwnerLogType logType, int ownerId, int userId, Helper.CommonLogInformation logInfo, string xml, IFenbetoConnection connection);
+		int Save(OwnerLogType logType, int ownerId, int userId, Library.Helper.CommonLogInformation logInfo, string xml, IFenbetoConnection connection);
 	}
 }

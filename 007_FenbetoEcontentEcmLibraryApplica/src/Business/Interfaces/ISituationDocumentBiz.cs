@@ -9,14 +9,14 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces
 		bool ApplicationIsAssociated(int situationId, int applicationId);
         bool CheckSituation(int? compId, string situationName);
         void Delete(int situationId);
-		TResult Get<TResult>(TResult result, Helper.Filter filter, int currentUserId, out int? count, ResultType type);
-		TResult Get<TResult>(TResult result, Helper.Filter filter, int? applicationId, out int? count, int? compId, bool showGlobal, int currentUserId, string orderBy, string sortDir, ResultType type);
-		TResult Get<TResult>(TResult result, Helper.Filter filter, out int? count, int? compId, bool showGlobal, int currentUserId, string orderBy, string sortDir, ResultType type);
+		TResult Get<TResult>(TResult result, Library.Helper.Filter filter, int currentUserId, out int? count, ResultType type);
+		TResult Get<TResult>(TResult result, Library.Helper.Filter filter, int? applicationId, out int? count, int? compId, bool showGlobal, int currentUserId, string orderBy, string sortDir, ResultType type);
+		TResult Get<TResult>(TResult result, Library.Helper.Filter filter, out int? count, int? compId, bool showGlobal, int currentUserId, string orderBy, string sortDir, ResultType type);
 		TResult Get<TResult>(TResult result, int id, int? applicationId, int currentUserId);
 		TResult Get<TResult>(TResult result, int id, int? applicationId, int currentUserId, IFenbetoConnection connection);
 		TResult Get<TResult>(TResult result, int? applicationId, string alias, int currentUserId);
 		TResult Get<TResult>(TResult result, string name, int? applicationId, int currentUserId);
-		TResult GetByApplication<TResult>(TResult result, int? applicationId, int userId, string permissionName, int? compId, Helper.Filter filter, out int? count, string orderBy, string sortDir, ResultType type);
+		TResult GetByApplication<TResult>(TResult result, int? applicationId, int userId, string permissionName, int? compId, Library.Helper.Filter filter, out int? count, string orderBy, string sortDir, ResultType type);
 		TResult GetByName<TResult>(string name, int compId);
 		DataTable GetSituationDocApplication(int applicationId);
 		int GetSituationId(string situationName, int? compId);

@@ -1,12 +1,12 @@
-namespace Fenbeto.Talvilia.Ecm.Library.Application.Business
+namespace Fenbeto.Econtent.Ecm.Library.Application.Business
 {
     using Fenbeto.Connection;
     using Fenbeto.CustomException;
-    using Fenbeto.Talvilia.Ecm.Library.Application.Business.Interfaces;
-    using Fenbeto.Talvilia.Ecm.Library.Application.DataAccess.Interfaces;
-    using Fenbeto.Talvilia.Ecm.Library.Application.Entities;
-    using Fenbeto.Talvilia.Ecm.Library.Application.Enumerators;
-    using Fenbeto.Talvilia.Ecm.Library.Helper;
+    using Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces;
+    using Fenbeto.Econtent.Ecm.Library.Application.DataAccess.Interfaces;
+    using Fenbeto.Econtent.Ecm.Library.Application.Entities;
+    using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
+    using Fenbeto.Econtent.Ecm.Library.Helper;
     using System.Data;
 
     public class FieldBiz : IFieldBiz

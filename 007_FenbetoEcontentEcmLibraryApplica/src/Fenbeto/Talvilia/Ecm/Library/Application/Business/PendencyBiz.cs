@@ -1,14 +1,14 @@
 using Fenbeto.Connection;
 using Fenbeto.CustomException;
-using Fenbeto.Talvilia.Ecm.Library.Application.Business.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Application.DataAccess.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Application.Entities;
-using Fenbeto.Talvilia.Ecm.Library.Helper;
-using Fenbeto.Talvilia.Ecm.Library.User.Entities;
+using Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Application.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Application.Entities;
+using Fenbeto.Econtent.Ecm.Library.Helper;
+using Fenbeto.Econtent.Ecm.Library.User.Entities;
 using System;
 using System.Data;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Application.Business
+namespace Fenbeto.Econtent.Ecm.Library.Application.Business
 {
     public class PendencyBiz : IPendencyBiz
     {
