@@ -502,8 +502,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
             var appCodesList = string.IsNullOrEmpty(appCodes) ? new System.Collections.Generic.List<string>() : appCodes.Split(Convert.ToChar(",")).ToList();
 
             var directoryPath = Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath));
-            var xmlPath = string.Format("{0}\\{1}", directoryPath, "Picklist\\XML");
-            var appPath = string.Format("{0}\\{1}", directoryPath, "Application");
+            var xmlPath = Path.Combine(directoryPath, "Picklist", "XML");
+            var appPath = Path.Combine(directoryPath, "Application");
 
             /// Descompacta Zip
             FilesHelper.ExtractZipFile(filePath, directoryPath);
@@ -515,7 +515,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
                 foreach (var xmlPathFile in xmlFilesPath)
                 {
                     var fileName = Path.GetFileName(xmlPathFile);
-                    File.Copy(xmlPathFile, string.Format("{0}Picklist\\XML\\{1}", contentPath, fileName), true);
+                    File.Copy(xmlPathFile, Path.Combine(contentPath, "Picklist", "XML", fileName), true);
                 }
             }
 
@@ -523,9 +523,9 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
             var directories = Directory.GetDirectories(appPath);
             foreach (var directoryAppName in directories)
             {
-                var app = directoryAppName.Split(Convert.ToChar("\\")).Last();
+                var app = Path.GetFileName(directoryAppName);
                 if (appCodesList.Count == 0 || appCodesList.Contains(app))
-                    FilesHelper.CopyDirectoryTree(directoryAppName, string.Format("{0}\\Application\\{1}", contentPath, app));
+                    FilesHelper.CopyDirectoryTree(directoryAppName, Path.Combine(contentPath, "Application", app));
             }
         }
 
