@@ -11,31 +11,19 @@ using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 
 
-using ImagemanBarcodeLib;
-using ImagemanBarcodeLib.Mapper;
 
 
 using Fenbeto.Econtent.Ecm.Library.Capture.Helpers;
 using Fenbeto.Econtent.Ecm.Library.Capture.Entities;
 using Newtonsoft.Json;
-using Fenbeto.Econtent.Ecm.Library.Capture.Util;
-using DRARITEC.ImageMan.Transport;
 using DRARITEC.ImageMan.Codecs;
 using TWAINWorkingGroup.TWAIN;
 using TWAINWorkingGroupToolkit;
-using DRARITEC.ImageMan.Annotations;
-using DRARITEC.ImageMan.DimensionUtils;
-using DRARITEC.ImageMan.Util;
-using Barcode;
-using ImagemanBarcodeLib.Defect;
 using Fenbeto.Security;
-using Fenbeto.Econtent.Ecm.Library.Capture.TessOcr;
-using DRARITEC.ImageMan.TessOcr;
 using System.Security.Permissions;
 using System.Data.OleDb;
 using System.Web.Configuration;
 using System.Data;
-using DRARITEC.ImageMan.Crop;
 
 
 namespace Fenbeto.Econtent.Ecm.Library.Capture

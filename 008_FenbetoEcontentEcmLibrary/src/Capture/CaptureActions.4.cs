@@ -8,15 +8,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
     using System.Linq;
 
     using DRARITEC.ImageMan.Codecs;
-    using DRARITEC.ImageMan.Codecs.BMP;
-    using DRARITEC.ImageMan.Codecs.GIF;
-    using DRARITEC.ImageMan.Codecs.JPG;
-    using DRARITEC.ImageMan.Codecs.TIFF;
-    using DRARITEC.ImageMan.Core;
-    using DRARITEC.ImageMan.Common.Enums;
 
-    using DRARITEC.ImageMan.Controls;
-    using DRARITEC.ImageMan.Codecs.PDF;
     using System.Data;
     using Entities;
 

@@ -200,7 +200,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                     {
                         if (string.IsNullOrEmpty(tempPage.MainBarcode))
                         {
-                            tempPage.MainBarcode = this.GenerateBarcodeBreakQuantity();
+                            tempPage.MainBarcode = GenerateBarcodeBreakQuantity();
                             tempPage.BreakByBarcode = tempPage.MainBarcode;
                         }
 
@@ -211,7 +211,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                     {
                         if (string.IsNullOrEmpty(tempPage.MainBarcode))
                         {
-                            tempPage.MainBarcode = this.GenerateBarcodeBreakQuantity();
+                            tempPage.MainBarcode = GenerateBarcodeBreakQuantity();
                             tempPage.BreakByBarcode = tempPage.MainBarcode;
                         }
 
@@ -238,7 +238,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                     {
                         if (string.IsNullOrEmpty(tempPage.MainBarcode))
                         {
-                            tempPage.MainBarcode = this.GenerateBarcodeBreakQuantity();
+                            tempPage.MainBarcode = GenerateBarcodeBreakQuantity();
                             tempPage.BreakByBarcode = tempPage.MainBarcode;
                         }
 

@@ -105,7 +105,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
 
                     if ((coverElement == null))
                     {
-                        xmlBarcode = XElement.Parse(ImageProcessing.FindBarcode(tempFile.FullPath, possibileFormats, rules, factor, barcodeArea, directionValue, firstStop, jumpStart, jumpEnd, pageImage: tempFile.RawImage));
+                        xmlBarcode = XElement.Parse(ImageProcessing.FindBarcode(tempFile.FullPath, possibileFormats, rules, factor, barcodeArea, directionValue, firstStop, jumpStart, jumpEnd, rawImage: tempFile.RawImage));
 
                         XElement barcodeTag = null;
                         if (xmlBarcode != null)

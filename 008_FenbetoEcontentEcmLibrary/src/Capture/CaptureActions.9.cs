@@ -5,30 +5,18 @@ using System.Drawing.Imaging;
 using System.IO;
 using Fenbeto.Econtent.Ecm.Library.Capture.Entities;
 using Fenbeto.Econtent.Ecm.Library.Capture.Helpers;
-using Fenbeto.Econtent.Ecm.Library.FileAccess;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 using System.IO.Compression;
 using System.Security.Cryptography.X509Certificates;
 using Fenbeto.Security;
-using Fenbeto.Econtent.Ecm.Library.Capture.Twain;
-using DRARITEC.ImageMan.Twain.Args;
 using System.Windows.Forms;
 using DRARITEC.ImageMan.Codecs;
 using Fenbeto.Econtent.Ecm.Library.BarcodeManager.Entities;
-using Filter = Fenbeto.Econtent.Ecm.Library.Capture.Entities.Filter;
-using Fenbeto.Econtent.Ecm.Library.BarcodeProcessorManager;
-using Fenbeto.Econtent.Ecm.Library.BarcodeProcessor;
 using System.Text.RegularExpressions;
-using Fenbeto.Econtent.Ecm.Library.Capture.Entities.BarcodeProcessor;
-using Fenbeto.Econtent.Ecm.Library.Capture.Helpers.Constants;
 using System.Xml.Serialization;
 using TWAINWorkingGroup.TWAIN;
-using Fenbeto.Econtent.Ecm.Library.Capture.Twain.Constants;
 using System.Web;
-using SolraFen.ConnectUsers;
-using DRARITEC.ImageMan.Models;
-using static Fenbeto.Econtent.Ecm.Library.Capture.Twain.TwainExtensions;
 
 namespace Fenbeto.Econtent.Ecm.Library.Capture
 {

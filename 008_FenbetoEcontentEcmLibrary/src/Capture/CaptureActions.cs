@@ -109,6 +109,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
         public CaptureActions(string xmlSetting, bool imageManDebugOn)
         {
             IniatilizeCaptureActions(imageManDebugOn);
+            discartedBarcodes = new AcquiredFileCollection();
+            LoadSettings(xmlSetting);
         }
 
         private void IniatilizeCaptureActions(bool imageManDebugOn)
@@ -566,6 +568,29 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
         public string JustApplyFilters(string documentId, string saveFilesJSON = "")
         {
             return JsonConvert.SerializeObject(NewApplyFilter(documentId));
+        }
+
+        // Digitaliza uma página (a captura limitada a 1) e a devolve depois dos filtros e da leitura de códigos
+        private AcquiredFileEntity AcquireOne(string identifier, int? pagesCount, int factor, string direction,
+            bool firstStop, int jumpStart, int jumpEnd, int breakByFileQuantity, bool coverEnable)
+        {
+            addedPage = Guid.Empty;
+            JustAcquire(identifier, pagesCount, factor, direction, firstStop, jumpStart, jumpEnd, breakByFileQuantity, coverEnable);
+            Task.WaitAll(TaskQueueApplyList.Concat(TaskQueueBarcodeList).ToArray());
+            return AllFiles.FirstOrDefault(x => x.ID == addedPage);
+        }
+
+        public void Dispose()
+        {
+            if (twainToolKit != null)
+            {
+                string argValue = "0,0", argValue2 = "";
+                twainToolKit.Send("DG_CONTROL", "DAT_USERINTERFACE", "MSG_DISABLEDS", ref argValue, ref argValue2);
+            }
+            twainControl?.Dispose();
+            selectScanner?.Dispose();
+            SelectFile?.Dispose();
+            selectPrint?.Dispose();
         }
 
         #endregion public access

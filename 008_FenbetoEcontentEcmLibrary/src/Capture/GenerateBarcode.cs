@@ -21,8 +21,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
             encoder.BarcodeFormat = DRARITEC.ImageMan.Barcode.BarcodeFormat.QR;
             encoder.Content = content;
             encoder.ErrorCorrectionLevel = getErrorCorrectionLevel(correctionLevel);
-            encoder.Height = width;
-            encoder.Width = height;
+            encoder.Height = height;
+            encoder.Width = width;
             var iImage = encoder.GenerateBarcode().GetBitmapImage();
             return RemoveWhiteSpaceFromQRCode(iImage, width, height);
         }
