@@ -12,7 +12,6 @@ using Fenbeto.Econtent.Ecm.Library.Index.Helpers;
 using Fenbeto.Econtent.Ecm.Library.IO.Aspose.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.IO.Business;
 using Fenbeto.Econtent.Ecm.Library.IO.Business.Interfaces;
-using Fenbeto.Econtent.Ecm.Library.IO.DocumentFormat;
 using Fenbeto.Econtent.Ecm.Library.IO.PdfSharp.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.PickList.Entities;
 using Fenbeto.Econtent.Ecm.Library.Process.Enumerators;
@@ -58,7 +57,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
             IIndexLogBiz indexLogBiz, IFileStorageBiz fileStorageBiz,
             Fenbeto.Econtent.Ecm.Library.IO.Business.IImageBiz imageBiz,
             IPdfAsposeFileConverter pdfAsposeFileConverter, IDigitalSignatureBiz digitalSignatureBiz,
-            Fenbeto.Econtent.Ecm.Library.IO.PdfSharp.Interfaces.IPdfSharpDocument pdfSharpDocument)
+            Fenbeto.Econtent.Ecm.Library.IO.PdfSharp.Interfaces.IPdfSharpDocument pdfSharpDocument,
+            Parameter.Helpers.Interfaces.IParameterHelper parameterHelper)
         {
             _connectionHelper = connectionHelper;
             _dataAccess = dataAccess;
@@ -71,7 +71,9 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
             _pdfAsposeFileConverter = pdfAsposeFileConverter;
             _digitalSignatureBiz = digitalSignatureBiz;
             _pdfSharpDocument = pdfSharpDocument;
+            _parameterHelper = parameterHelper;
         }
+
 
         #endregion
 
@@ -1306,11 +1308,11 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
             {
                 var extension = _fileStorageBiz.GetFileExtensionEnum(Path.GetExtension(file.FullPath));
                 //Check for unsupported files types
-                if (extension == IO.Enums.FileExtension.unsupport)
+                if (extension == IO.Enums.FileExtension.None)
                 {
                     unsupportedFiles.Add(GetUnsupportedFileObject(file));
                 }
-                else if (extension == IO.Enums.FileExtension.pdf && _digitalSignatureBiz.HasSignature(file.FullPath))
+                else if (extension == IO.Enums.FileExtension.Pdf && _digitalSignatureBiz.HasSignature(file.FullPath))
                 {
                     unsignedFiles.Add(GetUnsupportedFileObject(file));
                 }

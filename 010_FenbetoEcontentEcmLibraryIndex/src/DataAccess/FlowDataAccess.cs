@@ -6,6 +6,8 @@ using System;
 using System.Data;
 using System.Globalization;
 using Fenbeto.Connection.Helpers;
+using Fenbeto.Econtent.Ecm.Library.Helper;
+using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
 
 namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 {
@@ -55,6 +57,39 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
                 spretInsert = fenbetoCon.Execute(spretInsert, packageName, string.Format(CultureInfo.CurrentCulture, procNameFormatCreate, applicationCode), paramColl);
 
                 return spretInsert;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            finally
+            {
+                fenbetoCon.Close();
+            }
+        }
+
+        /// <summary>
+        /// Deletes the record that defines which workflow was executed in the insertion of an index content
+        /// </summary>
+        /// <returns>Returns true or false identifying success or failure respectively</returns>
+        public bool Delete(long indId, LogTypes logType, CommonLogInformation commonLogInformation, Guid? codFlowExecuteUid = null, int? codFlowExecute = null, Guid? codFlowExecuteTaskUid = null, int? codFlowExecuteTask = null)
+        {
+            bool spretDelete = false;
+            IFenbetoConnection fenbetoCon = ConnectionHelper.FenbetoConnection;
+            fenbetoCon.Open();
+
+            try
+            {
+                ParameterCollection paramColl = new ParameterCollection();
+                paramColl.Add("IndId", ParameterDirection.Input, indId, DbType.Int64, false);
+                paramColl.Add("CodFlowExecuteUid", ParameterDirection.Input, codFlowExecuteUid, DbType.Guid, true);
+                paramColl.Add("CodFlowExecute", ParameterDirection.Input, codFlowExecute, DbType.Int32, true);
+                paramColl.Add("CodFlowExecuteTaskUid", ParameterDirection.Input, codFlowExecuteTaskUid, DbType.Guid, true);
+                paramColl.Add("CodFlowExecuteTask", ParameterDirection.Input, codFlowExecuteTask, DbType.Int32, true);
+
+                spretDelete = fenbetoCon.Execute(spretDelete, "p_Flow", "spDel_Flow", paramColl);
+
+                return spretDelete;
             }
             catch (Exception)
             {

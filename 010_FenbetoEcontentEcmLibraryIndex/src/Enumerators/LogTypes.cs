@@ -287,6 +287,12 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Enumerators
         CopyToDirectoryMyDocs = 72,
         CopyToUserMyDocs = 73,
         CopyToApplicationMyDocs = 74,
+        MoveMyDocuments = MoveFilesToFolderMyDocs,
+        ReceivedMoveMyDoc = MoveReceivedFilesMyDocs,
+        MoveFolderToUserMyDocs = MoveDirectoryToUserMyDocs,
+        ReceivedMoveFolder = MoveReceivedDirectoriesMyDocs,
+        MoveFolder = MoveDirectoriesMyDocs,
+
 
         /// <summary>
         /// Erro no WS do destino do service watcher

@@ -5,6 +5,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Enumerators
     public enum ResultIndexType
     {
         System = 0,
-        Data = 1
+        Data = 1,
+        IndexSystem = System
+
     }
 }

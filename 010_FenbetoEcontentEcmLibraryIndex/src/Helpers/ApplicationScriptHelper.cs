@@ -54,7 +54,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 
         #region | Constructor |
 
-        public ApplicationScriptHelper(IApplicationBiz applicationBiz, IStorageBiz storageBiz, IPickListAutoFilterBiz pickListAutoFilterBiz, IPickListQueryFieldBiz pickListQueryFieldBiz, IPickListQueryBiz pickListQueryBiz, IDocumentGroupBiz documentGroupBiz, IDocumentTypeBiz documentTypeBiz, IQueueBiz queueBiz, ISituationDocumentBiz situationDocumentBiz, IPendencyBiz pendencyBiz, IProcessBiz processBiz, IProcessProfileBiz processProfileBiz, IProfileBiz profileBiz, IAccessGroupBiz accessGroupBiz, IConnectionHelper connectionHelper, IIndexDataAccess indexDataAccess, IIndexScriptHelpers indexScriptHelpers)
+        public ApplicationScriptHelper(IApplicationBiz applicationBiz, IStorageBiz storageBiz, IPickListAutoFilterBiz pickListAutoFilterBiz, IPickListQueryFieldBiz pickListQueryFieldBiz, IPickListQueryBiz pickListQueryBiz, IDocumentGroupBiz documentGroupBiz, IDocumentTypeBiz documentTypeBiz, IQueueBiz queueBiz, ISituationDocumentBiz situationDocumentBiz, IPendencyBiz pendencyBiz, IProcessBiz processBiz, IProcessProfileBiz processProfileBiz, IProfileBiz profileBiz, IAccessGroupBiz accessGroupBiz, IConnectionHelper connectionHelper, IIndexDataAccess indexDataAccess, IIndexScriptHelpers indexScriptHelpers, IParameterHelper parameterHelper)
         {
             _applicationBiz = applicationBiz;
             _storageBiz = storageBiz;
@@ -73,7 +73,9 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
             _connectionHelper = connectionHelper;
             _indexDataAccess = indexDataAccess;
             _indexScriptHelpers = indexScriptHelpers;
+            _parameterHelper = parameterHelper;
         }
+
 
         #endregion
 

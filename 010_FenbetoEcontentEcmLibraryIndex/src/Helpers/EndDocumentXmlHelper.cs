@@ -139,7 +139,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
                     strFolderXML =  strPathXML.Substring(0, Math.Max(strPathXML.LastIndexOf("/"), strPathXML.LastIndexOf("\\")));
                     if (!strFolderXML.EndsWith("/") || !strPathXML.EndsWith("\\"))
                     {
-                        strFolderXML = strFolderXML + "\\";
+                        strFolderXML = strFolderXML + Path.DirectorySeparatorChar;
+
                     }
                     strFileXML = strPathXML.Substring(Math.Max(strPathXML.LastIndexOf("/"), strPathXML.LastIndexOf("\\")) + 1);
                     //Se o arquivo existir, carrega o conteúdo do arquivo

@@ -7,7 +7,6 @@ using Fenbeto.Econtent.Ecm.Library.Helper;
 using Fenbeto.Econtent.Ecm.Library.Index.Entities;
 using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
 using Fenbeto.Econtent.Ecm.Library.IO.Entities;
-using Fenbeto.Econtent.Ecm.Library.Parameter;
 using Fenbeto.Econtent.Ecm.Library.PickList.Entities;
 using Fenbeto.Econtent.Ecm.Library.User.Entities;
 namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers

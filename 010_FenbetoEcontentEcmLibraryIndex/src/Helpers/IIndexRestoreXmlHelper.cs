@@ -1,7 +1,6 @@
 using Fenbeto.Connection;
 using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
 using Fenbeto.Econtent.Ecm.Library.Index.Entities;
-using Fenbeto.Econtent.Ecm.Library.Parameter.Enumerators;
 
 namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 {

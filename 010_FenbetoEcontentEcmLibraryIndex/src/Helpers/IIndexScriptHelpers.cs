@@ -1,7 +1,6 @@
 using System;
 using Fenbeto.Econtent.Ecm.Library.Index.Entities.Index.Entities;
 using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
-using Fenbeto.Econtent.Ecm.Library.Parameter;
 using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
 using Fenbeto.Econtent.Ecm.Library.Process.PublishXmlEntities;
 

@@ -1,7 +1,5 @@
 using Fenbeto.Econtent.Ecm.Library.Helper;
 using System.Xml.Linq;
-using Fenbeto.Exception;
-using Fenbeto.Connection.Exception;
 using Fenbeto.Connection;
 using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
 

@@ -1,15 +1,14 @@
 using Fenbeto.CustomException;
-using Fenbeto.Talvilia.Ecm.Library.Helper;
-using Fenbeto.Talvilia.Ecm.Library.Index.Business.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.DataAccess.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.Entities;
-using Fenbeto.Talvilia.Ecm.Library.PickList.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Helper;
+using Fenbeto.Econtent.Ecm.Library.Index.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.Entities;
 using System;
 using System.Data;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
+namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 {
     /// <summary>
     /// Class responsible for the AnonymousAccess Business.
@@ -244,7 +243,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
     }
 }
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
+namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 {
     internal class Hash
     {

@@ -1,14 +1,14 @@
 using Fenbeto.CustomException;
-using Fenbeto.Talvilia.Ecm.Library.Helper;
-using Fenbeto.Talvilia.Ecm.Library.Index.DataAccess.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.Entities;
-using Fenbeto.Talvilia.Ecm.Library.User.Entities;
+using Fenbeto.Econtent.Ecm.Library.Helper;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.Entities;
+using Fenbeto.Econtent.Ecm.Library.User.Entities;
 using System;
 using System.Data;
-using Fenbeto.Talvilia.Ecm.Library.Index.Business.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.Enumerators;
+using Fenbeto.Econtent.Ecm.Library.Index.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
+namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 {
     public class FlowBiz : IFlowBiz
     {
@@ -21,9 +21,11 @@ namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
 
         #region [ Constructors ]
         
-        public FlowBiz(IFlowDataAccess dataAccess)
+        public FlowBiz(IFlowDataAccess dataAccess, IIndexDataAccess indexDataAccess)
         {
             _dataAccess = dataAccess;
+            _indexDataAccess = indexDataAccess;
+
         }
 
         #endregion

@@ -1,10 +1,10 @@
 using Fenbeto.CustomException;
-using Fenbeto.Talvilia.Ecm.Library.Helper;
-using Fenbeto.Talvilia.Ecm.Library.Index.Business.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Helper;
+using Fenbeto.Econtent.Ecm.Library.Index.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
 using System.Data;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
+namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 {
     public class IndexContentBiz : IIndexContentBiz
     {
@@ -41,7 +41,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
             return resultDs;
         }
 
-        public DataTable GetFiltalviLia(string appCode, long indexId, int? startRow, int? endRow)
+        public DataTable GetFileContent(string appCode, long indexId, int? startRow, int? endRow)
         {
             DataTable resultDs = null;
 
@@ -69,11 +69,11 @@ namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
             }
         }
 
-        public void InsertFiltalviLia(string appCode, long indexId, long fileId, string content)
+        public void InsertFileContent(string appCode, long indexId, long fileId, string content)
         {
             try
             {
-                _indexContentData.InsertFiltalviLia(appCode, indexId, fileId, content);
+                _indexContentData.InsertFileContent(appCode, indexId, fileId, content);
             }
             catch (FenbetoCustomException customEx)
             {

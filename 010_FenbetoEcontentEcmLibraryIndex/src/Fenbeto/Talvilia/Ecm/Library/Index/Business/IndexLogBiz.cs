@@ -1,16 +1,16 @@
 using System;
 using System.Data;
 using Fenbeto.CustomException;
-using Fenbeto.Talvilia.Ecm.Library.Helper;
-using Fenbeto.Talvilia.Ecm.Library.Index.Business.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.DataAccess.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.Entities;
-using Filter = Fenbeto.Talvilia.Ecm.Library.Helper.Filter;
-using UserLoggedEntity = Fenbeto.Talvilia.Ecm.Library.User.Entities.UserLoggedEntity;
-using Fenbeto.Talvilia.Ecm.Library.Index.Enumerators;
+using Fenbeto.Econtent.Ecm.Library.Helper;
+using Fenbeto.Econtent.Ecm.Library.Index.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.Entities;
+using Filter = Fenbeto.Econtent.Ecm.Library.Helper.Filter;
+using UserLoggedEntity = Fenbeto.Econtent.Ecm.Library.User.Entities.UserLoggedEntity;
+using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
 using Fenbeto.Connection;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
+namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 {
     public class IndexLogBiz : IIndexLogBiz
     {

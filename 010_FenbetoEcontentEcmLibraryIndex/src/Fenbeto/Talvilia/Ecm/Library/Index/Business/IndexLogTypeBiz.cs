@@ -1,12 +1,12 @@
 using System;
 using System.Data;
 using Fenbeto.CustomException;
-using Fenbeto.Talvilia.Ecm.Library.Index.Business.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.DataAccess.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.Entities;
-using Fenbeto.Talvilia.Ecm.Library.Helper;
+using Fenbeto.Econtent.Ecm.Library.Index.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.Entities;
+using Fenbeto.Econtent.Ecm.Library.Helper;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.Business
+namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 {
     public class IndexLogTypeBiz : IIndexLogTypeBiz
     {

@@ -1,13 +1,12 @@
 using Fenbeto.Connection;
 using Fenbeto.Connection.Collections;
 using Fenbeto.Connection.Helpers;
-using Fenbeto.Connection.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.DataAccess.Interfaces;
-using Fenbeto.Talvilia.Ecm.Library.Index.Entities;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.Entities;
 using System;
 using System.Data;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.DataAccess
+namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 {
     public class AnonymousAccessData : BaseDataAccess, IAnonymousAccessData
     {

@@ -4,14 +4,14 @@ using System.Xml.Linq;
 using Fenbeto.Connection;
 using Fenbeto.CustomException;
 using Fenbeto.Connection.Collections;
-using Fenbeto.Talvilia.Ecm.Library.Index.Enumerators;
-using Fenbeto.Talvilia.Ecm.Library.User.Entities;
+using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
+using Fenbeto.Econtent.Ecm.Library.User.Entities;
 using Fenbeto.Connection.Helpers;
-using Fenbeto.Talvilia.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
 using System.Globalization;
-using Fenbeto.Talvilia.Ecm.Library.Helper;
+using Fenbeto.Econtent.Ecm.Library.Helper;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.DataAccess
+namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 {
     /// <summary>
     /// Class responsible for the access to data.

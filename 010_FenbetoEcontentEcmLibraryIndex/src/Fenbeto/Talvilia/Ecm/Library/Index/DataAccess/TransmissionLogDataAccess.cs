@@ -3,9 +3,9 @@ using System.Data;
 using Fenbeto.Connection;
 using Fenbeto.Connection.Collections;
 using Fenbeto.Connection.Helpers;
-using Fenbeto.Talvilia.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.DataAccess
+namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 {
     public class TransmissionLogDataAccess : BaseDataAccess, ITransmissionLogDataAccess
     {

@@ -7,12 +7,11 @@ using System.Text;
 using Fenbeto.Connection.Builders;
 using Fenbeto.Connection.Collections;
 using Fenbeto.Connection.Enums;
-using Fenbeto.Connection.Generics;
 using Fenbeto.Connection.Helpers;
-using Fenbeto.Talvilia.Ecm.Library.Index.Enumerators;
+using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
 
 
-namespace Fenbeto.Talvilia.Ecm.Library.Index.Entities.Index.Entities
+namespace Fenbeto.Econtent.Ecm.Library.Index.Entities.Index.Entities
 {
     public class IndexFieldCollection : System.Collections.ObjectModel.Collection<IndexFieldEntity>
     {
@@ -324,7 +323,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.Index.Entities.Index.Entities
 
         }
 
-        public IndexFieldEntity Add(string name, string alias, int dataType, int length, int precision, int scale, Fenbeto.Talvilia.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes Operator, bool allowNull, bool multiSelect, bool ignoreSymbols, string pickIdField, string pickDisplayField, string pickSelect, DataAccess.Interfaces.IIndexDataAccess indexDataAccess)
+        public IndexFieldEntity Add(string name, string alias, int dataType, int length, int precision, int scale, Fenbeto.Econtent.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes Operator, bool allowNull, bool multiSelect, bool ignoreSymbols, string pickIdField, string pickDisplayField, string pickSelect, DataAccess.Interfaces.IIndexDataAccess indexDataAccess)
         {
             
             IndexFieldEntity indexField = new IndexFieldEntity(name, alias, dataType, length, precision, scale, allowNull, pickIdField, pickDisplayField, pickSelect);
@@ -332,7 +331,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.Index.Entities.Index.Entities
 
             this.CreateTable.Append(this.MakeFields(FormatCreateTable, name, dataType, length, precision, scale, allowNull, indexDataAccess));
 
-            if (Operator == Talvilia.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.interval)
+            if (Operator == Econtent.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.interval)
             {
                 this.ProcParameters.Append(this.MakeFields(FormatProcParameters, name, dataType, length, precision, scale, allowNull, indexDataAccess));
                 this.ProcParameters.Append(this.MakeFields(FormatProcParameters, name + "_A", dataType, length, precision, scale, allowNull, indexDataAccess));
@@ -347,7 +346,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.Index.Entities.Index.Entities
             }
             else
             {
-                int sizeField = (Operator == Talvilia.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.likeContains || Operator == Talvilia.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.likeEndsWith || Operator == Talvilia.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.likeStartsWith) ? (length + 10) : length;
+                int sizeField = (Operator == Econtent.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.likeContains || Operator == Econtent.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.likeEndsWith || Operator == Econtent.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.likeStartsWith) ? (length + 10) : length;
                 if (sizeField > 8000)
                     sizeField = 8000;
 
@@ -385,7 +384,7 @@ namespace Fenbeto.Talvilia.Ecm.Library.Index.Entities.Index.Entities
             string tunningSelect = (multiSelect ? TuningMulti : TuningWhereData);
             string conditionType = GetComparisonOperator(Operator);
 
-            if (Operator == Talvilia.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.interval)
+            if (Operator == Econtent.Ecm.Library.Index.Enumerators.ComparisonOperatorTypes.interval)
             {
                 if (dataType == 7) //DateTime
                 {
