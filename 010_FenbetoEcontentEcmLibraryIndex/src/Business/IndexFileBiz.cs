@@ -991,9 +991,9 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     indexSourceFile.PageQuantity = filesDetails.PageQuantity;
                 }
 
-                _storageBiz.AddFiles(storage, indexSourceFiles);
+                _storageBiz.AddFiles(storage, indexSourceFiles, false, null);
 
-                _storageBiz.Update((long)storage.Id.Value, indexSourceFiles.Count, totalFilesSize);
+                _storageBiz.Update((long)storage.Id.Value, indexSourceFiles.Count, totalFilesSize, null);
 
                 _dataAccess.AddFiles(indexId, indexSourceFiles, storage.Id.Value, applicationCode,
                     user, null, commonLogInformation);
@@ -2023,7 +2023,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     return footerTextTemplate;
 
                 var index = new DataTable();
-                var appBiz = _applicationBiz.Get(new ApplicationEntity(), applicationId, userId);
+                var appBiz = _applicationBiz.Get(new ApplicationEntity(), applicationId, userId, null);
                 if (appBiz.ApplicationTypeId == 1)
                 {
                     index = indexBiz.GetFieldData(index, lastIndexId, applicationId, applicationCode, userId);

@@ -333,7 +333,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                         indexSystem = indexBiz.Get(indexSystem, newFile.IndexId, applicationCode, user);
 
                         Fenbeto.Econtent.Ecm.Library.Application.Entities.DocumentTypeCollection docType = new Fenbeto.Econtent.Ecm.Library.Application.Entities.DocumentTypeCollection();
-                        docType = _documentTypeBiz.Get(docType, indexSystem.DocumentTypeId.ToString(), null, null, null, applicationId, user);
+                        docType = _documentTypeBiz.Get(docType, indexSystem.DocumentTypeId.ToString(), null, null, null, applicationId, user, ResultType.Simple);
 
                         string value = string.Format("Tipo de documento {0} da aplicação {1}", docType[0].Name, applicationAlias);
                         docTypeNames.Add(newFile.IndexId, value);
@@ -1257,7 +1257,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     bool file = dt.Rows[0]["FILENAME"] == DBNull.Value;
                     string indexPath = dt.Rows[0]["IND_PATH"].ToString().TrimEnd('\\');
                     UserEntity newOwner = null;
-                    newOwner = _userBiz.Get(newOwner, newOwnerId, null);
+                    newOwner = _userBiz.Get(newOwner, newOwnerId, null, null);
 
                     if (file)
                     {
@@ -1386,7 +1386,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                         CreateFieldDataCollection(newPath);
 
                         IndexFileCollection fileColl = null;
-                        fileColl = _indexFileBiz.BindCollection<IndexFileCollection>(_indexFileDataAccess.Get(null, index, null, user.PoolCode, ResultType.Loaded, false, out int? total, connection), ResultType.Loaded);
+                        fileColl = _indexFileBiz.BindCollection(_indexFileDataAccess.Get(null, index, null, user.PoolCode, ResultType.Loaded, false, out int? total, connection), ResultType.Loaded);
 
                         if (fileColl.Count != 0)
                         {

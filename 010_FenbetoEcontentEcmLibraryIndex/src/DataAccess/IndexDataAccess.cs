@@ -16,6 +16,8 @@ using Fenbeto.Connection.Collections;
 using Fenbeto.Connection.Helpers;
 using Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Application.Entities;
+using FieldCollection = Fenbeto.Econtent.Ecm.Library.Application.Entities.FieldCollection;
+
 
 namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 {

@@ -368,7 +368,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
                 {
                     if (user != null)
                     {
-                        sourceCollection.Add(sourceFilePath, aliasFile, fileSize, userName, sourceId);
+                        sourceCollection.Add(sourceFilePath, aliasFile, fileSize, userName, sourceId, version);
                         systemInput.SetSourceFileCollection(sourceCollection);
                         string addicionalMessage = null;
                         if ((position ?? "").Equals("end", StringComparison.CurrentCultureIgnoreCase))
@@ -462,7 +462,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 
                 if (connectionInternal)
                 {
-                    sourceCollection.Add(sourceFilePath, aliasFile, fileSize, userName, sourceId);
+                    sourceCollection.Add(sourceFilePath, aliasFile, fileSize, userName, sourceId, version);
                     systemInput.SetSourceFileCollection(sourceCollection);
                     string addicionalMessage = null;
                     if ((position ?? "").Equals("end", StringComparison.CurrentCultureIgnoreCase))
@@ -555,13 +555,13 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
                         indexSourceFile.NewId = connection.OutputParameters["indexFileId"].Value.ToString().ToLong();
 
                         if (indexSourceFile.ContentExtract != null) {
-                            _indexContentData.InsertFileContent(applicationCode: applicationCode,
+                            _indexContentData.InsertFileContent(appCode: applicationCode,
                                                                 indexId: indexId,
                                                                 fileId: indexSourceFile.NewId,
                                                                 content: indexSourceFile.ContentExtract,
                                                                 connection: connection);
 
-                            _indexContentData.UpdateFileToIndexed(applicationCode: applicationCode,
+                            _indexContentData.UpdateFileToIndexed(appCode: applicationCode,
                                                                   fileId: indexSourceFile.NewId,
                                                                   connection: connection);
                         }

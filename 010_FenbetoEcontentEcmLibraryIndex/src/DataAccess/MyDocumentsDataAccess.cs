@@ -7,6 +7,8 @@ using Fenbeto.Connection.Helpers;
 using Fenbeto.CustomException;
 using Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Application.Entities;
+using FieldCollection = Fenbeto.Econtent.Ecm.Library.Application.Entities.FieldCollection;
+
 using Fenbeto.Econtent.Ecm.Library.Helper;
 using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Index.Entities;

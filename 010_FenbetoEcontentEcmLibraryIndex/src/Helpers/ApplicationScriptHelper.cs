@@ -149,7 +149,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
         {
             // Load Application
             var copyApplication = new ApplicationEntity();
-            copyApplication = _applicationBiz.Get(copyApplication, SourceAppCode, UserId);
+            copyApplication = _applicationBiz.Get(copyApplication, SourceAppCode, UserId, null);
             if (copyApplication == null || copyApplication.Id == 0)
             {
                 return null;
@@ -311,7 +311,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
         private string GetApplicationScript()
         {
             var copyApplication = new ApplicationDetailsEntity();
-            copyApplication = _applicationBiz.Get(copyApplication, SourceAppId, UserId);
+            copyApplication = _applicationBiz.Get(copyApplication, SourceAppId, UserId, null);
 
             const string appTemplate = "00-Insert_Application.sql";
             var appScript = ReadFileTemplate(appTemplate);
@@ -371,7 +371,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 
             // Get another storage in application
             var storages = new StorageCollection();
-            storages = _storageBiz.GetByApplication(storages, SourceAppId, StorageType.All);
+            storages = _storageBiz.GetByApplication(storages, SourceAppId, StorageType.Application);
             if (storages != null && storages.Count > 0)
             {
                 // Select last inserted storage

@@ -17,7 +17,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
         string GenerateBlockDocumentAdHocXml(string userName, string blockedTo);
         string GenerateBlockDocumentNewDocumentXml();
         string GenerateBlockDocumentPreIndexXml();
-        string GenerateXml(AIndexEntity indexEntity, AIndexInputEntity indexInputEntity, DataTable fieldData, string singleMessageXml);
+        string GenerateXml(AIndexEntity indexEntity, AIndexInputEntity indexInputEntity, DataTable fieldData = null, string singleMessageXml = null);
         string GenerateCoverFileXml(string fileName);
         string GenerateChangeObservationXml(string filePath, string oldObservation, string newObservation);
         string GenerateCreateFolderXml(string folderFullPath);

@@ -176,10 +176,10 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 
             switch (applicationType)
             {
-                case ApplicationType.ApplicationDefault:
+                case ApplicationType.Default:
                     files.AddRange(Directory.GetFiles(commonTemplatesPath + "\\Procedures\\ApplicationDefault\\"));
                     break;
-                case ApplicationType.ApplicationPool:
+                case ApplicationType.Pool:
                     files.AddRange(Directory.GetFiles(commonTemplatesPath + "\\Procedures\\ApplicationPool\\"));
                     CreatePoolValue(ref DirectoryLevelParameters, ref DirectoryLevelFields, ref DirectoryLevelWhere, ref DirectoryLevelOrderBy, ref DirectoryLevelValues, ref CheckLevelWhere, ref IndexLogicalPath, ref SetUpdateFields, ref SetUpdateFieldsNull, ref updateRenameParameters, fields);
                     break;
@@ -331,7 +331,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 
             switch (applicationType)
             {
-                case ApplicationType.ApplicationDefault:
+                case ApplicationType.Default:
                     applicationTypeColumns = "[IDXQUEUE_ID] [int] NOT NULL, [IDXSITDOC_ID] [int] NOT NULL, [PNDRSN_ID] [int] NULL, [DOCTYPE_ID] [int] NULL,";
                     applicationTypeContrainsts = @"CONSTRAINT [FK_{0}_SYSTEM_IDXQUEUE] FOREIGN KEY ([IDXQUEUE_ID]) REFERENCES [IDXQUEUE]([IDXQUEUE_ID]), " +
                     @"CONSTRAINT [FK_{0}_SYSTEM_IDXSITUATIONDOC] FOREIGN KEY ([IDXSITDOC_ID]) REFERENCES [IDXSITUATIONDOC]([IDXSITDOC_ID])," +
@@ -342,7 +342,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
                         "CREATE INDEX IX_{0}_SYSTEM_IDXSITUATIONDOC ON {0}_SYSTEM (IDXSITDOC_ID);" + Environment.NewLine +
                         "CREATE INDEX IX_{0}_SYSTEM_PENDREASON ON {0}_SYSTEM (PNDRSN_ID);" + Environment.NewLine;
                     break;
-                case ApplicationType.ApplicationPool:
+                case ApplicationType.Pool:
                     applicationTypeColumns = "[OWNER_ID] [int] NOT NULL, [USER_ID] [int] NOT NULL, [RECIVED] [BIT],";
                     applicationTypeContrainsts = @"CONSTRAINT [FK_{0}_OWNER_SYSTEM_USER] FOREIGN KEY ([OWNER_ID]) REFERENCES [USER]([USER_ID]), " +
                @"CONSTRAINT [FK_{0}_USER_SYSTEM_USER] FOREIGN KEY ([USER_ID]) REFERENCES [USER]([USER_ID])";

@@ -170,7 +170,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business.Interfaces
         /// <returns></returns>
         TResult GetByIndex<TResult>(TResult result, long indexId, Filter filter, out int? count, int applicationId, string applicationCode);
 
-        TResult GetByIndex<TResult>(TResult result, long indexId, int applicationId, string applicationCode, ResultType type);
+        TResult GetByIndex<TResult>(TResult result, long indexId, int applicationId, string applicationCode, ResultType type = ResultType.One);
 
         TResult GetByIndex<TResult>(TResult result, long indexId, int applicationId, string applicationCode, ResultType type, IFenbetoConnection connection);
 

@@ -6,7 +6,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces
     public interface IIndexSourceDataAccess
     {
         DataTable Get(ResultType resultType, Filter filter, out int? count);
-        DataTable Get(ResultType resultType, int? id, string name, bool? systemDefault, int? eventId, string eventName);
+        DataTable Get(ResultType resultType, int? id = null, string name = null, bool? systemDefault = null, int? eventId = null, string eventName = null);
         void Save(string name, string alias, string description, int eventId);
     }
 }

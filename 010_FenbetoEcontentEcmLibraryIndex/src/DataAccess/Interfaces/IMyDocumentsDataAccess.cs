@@ -10,7 +10,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces
         bool CheckLevelExists(IndexFieldDataCollection fieldDataCollection, string applicationCode, int ownerId, bool recived, IFenbetoConnection connection);
         void Delete(long indexId, int ownerId, string applicationCode, IFenbetoConnection connection);
         DataTable DeleteFolder(string path, int ownerId, string applicationCode, bool received, IFenbetoConnection connection);
-        DataTable Get(IndexFieldDataCollection fieldDataCollection, string appCode, int ownerId, bool? deleted, bool? received, bool onlyFolders, IFenbetoConnection connection);
+        DataTable Get(IndexFieldDataCollection fieldDataCollection, string appCode, int ownerId, bool? deleted, bool? received, bool onlyFolders, IFenbetoConnection connection = null);
         DataTable Get(string applicationCode, int ownerId, string fulltext);
         DataTable GetAllContentInPath(string path, int ownerId, string applicationCode, int top, bool recived);
         DataTable GetAllFilesInPath(string path, int ownerId, string applicationCode, int top, bool recived);
