@@ -16,7 +16,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture.Helpers
             var start = Environment.OSVersion.Platform == PlatformID.Win32NT
                 ? new ProcessStartInfo(file) { Verb = "printto", Arguments = "\"" + printerName + "\"" }
                 : new ProcessStartInfo("lp", "-d \"" + printerName + "\" \"" + file + "\"") { UseShellExecute = false };
-            using (var process = Process.Start(start))
+            using (var process = System.Diagnostics.Process.Start(start))
                 process.WaitForExit();
         }
     }
