@@ -58,8 +58,10 @@ namespace Oracle.ManagedDataAccess.Client
 
         public object ExecuteScalar()
         {
+            // A procedure's output parameters (and a void result) are no scalar: Oracle gives null, as callers that cast it to Type expect.
             var table = Run();
-            return table.Rows.Count > 0 && table.Columns.Count > 0 ? table.Rows[0][0] : null;
+            var value = table.Rows.Count > 0 && table.Columns.Count > 0 ? table.Rows[0][0] : null;
+            return value is DBNull || Parameters.Any(p => p.Direction != ParameterDirection.Input && p.ParameterName.Equals(table.Columns[0].ColumnName, StringComparison.OrdinalIgnoreCase)) ? null : value;
         }
 
         public void Dispose()

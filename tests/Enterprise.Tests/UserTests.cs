@@ -57,7 +57,7 @@ namespace Enterprise.Tests
 
         public void Dispose() => HttpContext.Current = null;
 
-        private static void NewWebRequest(Dictionary<string, string> extra = null)
+        internal static void NewWebRequest(Dictionary<string, string> extra = null)
         {
             var headers = new Dictionary<string, string> { { "User-Agent", "Mozilla/5.0 (X11; Linux)" }, { "Accept-Language", "pt-BR" } };
             foreach (var header in extra ?? new Dictionary<string, string>()) headers[header.Key] = header.Value;
