@@ -44,14 +44,14 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
         {
             get
             {
-                return "{0}\\{1}_{2}_{3}_SQL_IndexScript.sql";
+                return "{0}/{1}_{2}_{3}_SQL_IndexScript.sql";
             }
         }
 
         public void Init(string applicationContentPath)
         {
-            SqlTemplatesPath = applicationContentPath + "Templates\\SqlServer";
-            OracleTemplatesPath = applicationContentPath + "Templates\\Oracle";
+            SqlTemplatesPath = applicationContentPath + "Templates/SqlServer";
+            OracleTemplatesPath = applicationContentPath + "Templates/Oracle";
         }
 
         public void SetupTemplatesPath(string sqlTemplatePath, string oracleTemplatePath)
@@ -80,7 +80,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 
             if (fulltext && hasToUpdateFulltextView)
             {
-                var dropFullText = Directory.GetFiles(Path.Combine(commonTemplatesPath, "FulltextSearch\\Drop\\"));
+                var dropFullText = Directory.GetFiles(Path.Combine(commonTemplatesPath, "FulltextSearch/Drop/"));
                 var dropText = ReadFiles(dropFullText);
                 dropText = dropText.Replace("{0}", applicationCode);
                 script.Append(dropText);
@@ -172,27 +172,27 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
             string updateRenameParameters = string.Empty;
             string SetUpdateFieldsNull = string.Empty;
 
-            files.AddRange(Directory.GetFiles(commonTemplatesPath + "\\Procedures\\Application\\"));
+            files.AddRange(Directory.GetFiles(commonTemplatesPath + "/Procedures/Application/"));
 
             switch (applicationType)
             {
                 case ApplicationType.Default:
-                    files.AddRange(Directory.GetFiles(commonTemplatesPath + "\\Procedures\\ApplicationDefault\\"));
+                    files.AddRange(Directory.GetFiles(commonTemplatesPath + "/Procedures/ApplicationDefault/"));
                     break;
                 case ApplicationType.Pool:
-                    files.AddRange(Directory.GetFiles(commonTemplatesPath + "\\Procedures\\ApplicationPool\\"));
+                    files.AddRange(Directory.GetFiles(commonTemplatesPath + "/Procedures/ApplicationPool/"));
                     CreatePoolValue(ref DirectoryLevelParameters, ref DirectoryLevelFields, ref DirectoryLevelWhere, ref DirectoryLevelOrderBy, ref DirectoryLevelValues, ref CheckLevelWhere, ref IndexLogicalPath, ref SetUpdateFields, ref SetUpdateFieldsNull, ref updateRenameParameters, fields);
                     break;
             }
 
             if (versionControl)
             {
-                files.AddRange(Directory.GetFiles(commonTemplatesPath + "\\Version_Control\\Procedures\\"));
+                files.AddRange(Directory.GetFiles(commonTemplatesPath + "/Version_Control/Procedures/"));
             }
 
             if (fulltext)
             {
-                files.AddRange(Directory.GetFiles(commonTemplatesPath + "\\FulltextSearch\\Procedures\\"));
+                files.AddRange(Directory.GetFiles(commonTemplatesPath + "/FulltextSearch/Procedures/"));
             }
         
             Regex replaceOnceLogicalPath = new Regex(Regex.Escape("ISNULL('\\' +"));
@@ -270,7 +270,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
             script.Append(string.Format(commentText, applicationCode, processId, DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss")));
 
             List<string> files = new List<string>();
-            files.Add(commonTemplatesPath + "\\Procedures\\Specific\\spGet_{0}_Documents{procId}.sql");
+            files.Add(commonTemplatesPath + "/Procedures/Specific/spGet_{0}_Documents{procId}.sql");
             IndexFieldCollection fields = new IndexFieldCollection(_connectionHelper);
 
 

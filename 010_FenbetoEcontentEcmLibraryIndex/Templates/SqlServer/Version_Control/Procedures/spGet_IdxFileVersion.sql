@@ -1,0 +1,5 @@
+CREATE OR ALTER PROCEDURE [dbo].[spGet_{0}_IdxFileVersion]
+ @indexId bigint
+AS
+ SELECT * FROM [dbo].[{0}_FILES_VERSION] WHERE IND_ID = @indexId ORDER BY IDXIMG_VERSION DESC;
+GO

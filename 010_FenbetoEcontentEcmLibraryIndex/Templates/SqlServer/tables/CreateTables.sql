@@ -1,0 +1,22 @@
+CREATE TABLE [dbo].[{0}_SYSTEM] (
+ [IND_ID] [bigint] IDENTITY(1,1) NOT NULL CONSTRAINT [PK_{0}_SYSTEM] PRIMARY KEY,
+ [INDTYPE_ID] [int] NOT NULL,
+ {applicationTypeColumns}
+ [APP_ID] [int] NOT NULL,
+ [IND_DELETED] [bit] NOT NULL DEFAULT 0,
+ [IND_USINGDOC] [bit] NOT NULL DEFAULT 0,
+ [IND_MACHINE] [varchar](100) NULL,
+ [IND_BARCODE] [varchar](100) NULL,
+ [IND_PAGECOUNT] [int] NULL,
+ [IND_IDENTIFIER] [varchar](100) NULL,
+ [IND_INSERTDATE] [datetime] NOT NULL DEFAULT GETDATE(),
+ [IND_UPDATEDATE] [datetime] NULL,
+ {applicationTypeContrainsts}
+);
+GO
+{systemIndexes}
+GO
+CREATE TABLE [dbo].[{0}_DATA] (
+ [IND_ID] [bigint] NOT NULL CONSTRAINT [PK_{0}_DATA] PRIMARY KEY CONSTRAINT [FK_{0}_DATA_SYSTEM] REFERENCES [dbo].[{0}_SYSTEM]([IND_ID]),{1}
+);
+GO

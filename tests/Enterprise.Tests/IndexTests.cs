@@ -1,0 +1,148 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Fenbeto.Connection.Enums;
+using Fenbeto.Connection.Helpers;
+using Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
+using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.Index.Entities;
+using Fenbeto.Econtent.Ecm.Library.Index.Entities.Index.Entities;
+using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
+using Fenbeto.Econtent.Ecm.Library.Index.Helpers;
+using Fenbeto.Econtent.Ecm.Library.IO.Business;
+using Moq;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>Desktop capture closing: the transmission XML that the upload service sends, in the user's TransmissionFiles.</summary>
+    [Collection("USERPROFILE")]
+    public class IndexEndDocumentTests : IDisposable
+    {
+        private readonly string _savedProfile = Environment.GetEnvironmentVariable("USERPROFILE");
+        private readonly string _profile = ProgramRunner.NewFolder();
+
+        private readonly System.Globalization.CultureInfo _savedCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+
+        // the closing date comes from the pt-BR date formats (GetDateTimeFormats()[48])
+        public IndexEndDocumentTests() { Environment.SetEnvironmentVariable("USERPROFILE", _profile); System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pt-BR"); }
+
+        public void Dispose() { Environment.SetEnvironmentVariable("USERPROFILE", _savedProfile); System.Threading.Thread.CurrentThread.CurrentCulture = _savedCulture; }
+
+        private string Transmission => Path.Combine(_profile, "Zeev Docs", "TransmissionFiles");
+
+        [Fact]
+        public void CaptureEndDocument_WritesOneTransmissionXmlPerDocument_WithFieldsUploadSettingsAndEmbeddedFiles()
+        {
+            var source = ProgramRunner.NewFolder();
+            var pages = new[] { "a.tif", "b.tif", "c.tif" }.Select((n, i) => { var p = Path.Combine(source, n); File.WriteAllBytes(p, Enumerable.Repeat((byte)(i + 1), 100).ToArray()); return p; }).ToArray();
+            var fields = new IndexFieldDataCollection { new IndexFieldDataEntity("CPF", "123", "123") };
+            var id = EndDocumentHelper.GenerateIndentification(false);
+
+            var protocols = new EndDocumentHelper(null, "/backup", 5000, 2, 3).CaptureEndDocument(id, fields, pages, "http://127.0.0.1/upload.asmx", "ana", 7,
+                42, true, 3, "APP", "Application", "1", "FullTime", 2, false, new[] { "<barcode value=\"X1\"/>", null, null }, false);
+
+            Assert.Equal(2, protocols.Length);
+            var xmls = Directory.GetFiles(Transmission, "*.xml").Select(XDocument.Load).Select(x => x.Root.Element("document")).ToList();
+            Assert.Equal(protocols.OrderBy(p => p), xmls.Select(d => (string)d.Attribute("protocol")).OrderBy(p => p));
+            var first = xmls.Single(d => d.Element("attachments").Elements("attach").Count() == 2);
+            Assert.Equal(id, (string)first.Attribute("id"));
+            Assert.Equal("42", (string)first.Attribute("indid"));
+            Assert.Equal("APP", (string)first.Attribute("appcode"));
+            Assert.Equal("123", (string)first.Element("fields").Element("field").Attribute("value"));
+            var upload = first.Element("closure").Element("upload");
+            Assert.Equal("http://127.0.0.1/upload.asmx", (string)upload.Element("server"));
+            Assert.Equal("5000", (string)upload.Element("bufferSize"));
+            Assert.Equal("1", (string)upload.Element("backup").Attribute("enabled"));
+            Assert.Equal("X1", (string)first.Element("attachments").Elements("attach").First().Element("barcode").Attribute("value"));
+            // the files travel inside the XML; the copies and the working XML are gone
+            Assert.All(first.Element("attachments").Elements("attach"), a => Assert.NotEmpty((string)a.Element("file")));
+            Assert.Empty(Directory.GetFiles(Transmission).Where(f => !f.EndsWith(".xml")));
+            Assert.True(File.Exists(pages[0]));
+        }
+
+        [Fact]
+        public void EndDocument_FromServerAddress_OneDocumentPerFileWhenAsked_AndUniqueNamesForRepeatedFiles()
+        {
+            var source = ProgramRunner.NewFolder();
+            var page = Path.Combine(source, "page.pdf");
+            File.WriteAllText(page, "%PDF");
+            var helper = new EndDocumentHelper("{0}/webscan/services/upload.asmx", null, 50000, 1, 3);
+
+            helper.EndDocument(new IndexFieldDataCollection(), new[] { page, page }, "http://127.0.0.1", "ana", 7, 3, "APP", "Application", null, "AutoStore", true, false, null);
+            helper.EndDocument(new IndexFieldDataCollection(), new[] { page, page }, "http://127.0.0.1", "ana", 7, 3, "APP", "Application", null, "AutoStore", false, true, null);
+
+            var docs = Directory.GetFiles(Transmission, "*.xml").Select(f => XDocument.Load(f).Root.Element("document")).ToList();
+            Assert.Equal(3, docs.Count);
+            Assert.All(docs, d => Assert.Equal("http://127.0.0.1/webscan/services/upload.asmx", (string)d.Element("closure").Element("upload").Element("server")));
+            Assert.All(docs, d => Assert.Equal("0", (string)d.Attribute("indid")));
+            var joined = docs.Single(d => d.Element("attachments").Elements("attach").Count() == 2);
+            Assert.Equal("true", (string)joined.Attribute("appPool"));
+            Assert.Equal(new[] { "page(1).pdf", "page.pdf" }, joined.Element("attachments").Elements("attach").Select(a => (string)a.Attribute("path")).OrderBy(p => p));
+            Assert.Equal("0", (string)joined.Element("closure").Element("upload").Element("backup").Attribute("enabled"));
+        }
+    }
+
+    public class IndexScriptTests
+    {
+        private static string Templates => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "010_FenbetoEcontentEcmLibraryIndex", "Templates", "SqlServer");
+
+        private static (IndexScriptHelpers helper, IndexFieldCollection fields) NewHelper(Mock<IFieldBiz> fieldBiz)
+        {
+            var connection = new Mock<IConnectionHelper>();
+            connection.Setup(c => c.ProviderType).Returns(DataProvider.SqlServer);
+            var indexData = new Mock<IIndexDataAccess>();
+            indexData.Setup(d => d.GetDbType(It.IsAny<int>())).Returns<int>(t => t == 3 ? DbType.Int32 : t == 7 ? DbType.DateTime : DbType.String);
+            var helper = new IndexScriptHelpers(fieldBiz.Object, indexData.Object, connection.Object, new FileStorageBiz());
+            helper.SetupTemplatesPath(Templates, null);
+            var fields = new IndexFieldCollection(connection.Object);
+            return (helper, fields);
+        }
+
+        [Fact]
+        public void CreateIndexScript_NewDefaultApplication_WritesTablesProceduresVersionAndFulltextFromTheTemplates()
+        {
+            var fieldBiz = new Mock<IFieldBiz>();
+            var (helper, fields) = NewHelper(fieldBiz);
+            var indexData = new Mock<IIndexDataAccess>();
+            indexData.Setup(d => d.GetDbType(It.IsAny<int>())).Returns<int>(t => t == 3 ? DbType.Int32 : DbType.String);
+            fields.Add("CPF", "Cpf", 200, 20, 0, 0, ComparisonOperatorTypes.equal, true, false, false, null, null, null, indexData.Object);
+            fields.Add("NUM", "Numero", 3, 0, 0, 0, ComparisonOperatorTypes.equal, true, false, false, null, null, null, indexData.Object);
+            var folder = ProgramRunner.NewFolder();
+
+            helper.CreateIndexScript("APP", folder, fields, false, true, true, ApplicationType.Default, true);
+
+            var script = File.ReadAllText(Path.Combine(folder, helper.ScriptFileName));
+            Assert.Matches(@"^APP_\d{8}_\d{4}_SQL_IndexScript\.sql$", helper.ScriptFileName);
+            Assert.DoesNotMatch(@"\{[A-Za-z0-9_]+\}", script);
+            foreach (var part in new[] { "CREATE TABLE [dbo].[APP_SYSTEM]", "[IDXQUEUE_ID] [int] NOT NULL", "CREATE TABLE [dbo].[APP_DATA]", "CPF", "CREATE TABLE [dbo].[APP_FILES_VERSION]",
+                "APP_DATA_CATALOG", "[vw_APP_FullText]", "spSave_APP_IdxSystem", "spSave_APP_IdxFieldData", "@pCPF", "spGet_APP_DocumentFulltext", "' Cpf: ' + ISNULL(CPF, '')" })
+                Assert.Contains(part, script);
+            Assert.DoesNotContain("spSave_APP_IndexPool", script);
+        }
+
+        [Fact]
+        public void CreateIndexScript_PoolApplication_FillsTheDirectoryLevels()
+        {
+            var fieldBiz = new Mock<IFieldBiz>();
+            var (helper, fields) = NewHelper(fieldBiz);
+            var indexData = new Mock<IIndexDataAccess>();
+            indexData.Setup(d => d.GetDbType(It.IsAny<int>())).Returns(DbType.String);
+            fields.Add("DirectoryLevel_1", "Nivel 1", 200, 100, 0, 0, ComparisonOperatorTypes.equal, true, false, false, null, null, null, indexData.Object);
+            fields.Add("DirectoryLevel_2", "Nivel 2", 200, 100, 0, 0, ComparisonOperatorTypes.equal, true, false, false, null, null, null, indexData.Object);
+            fields.Add("FILENAME", "Arquivo", 200, 100, 0, 0, ComparisonOperatorTypes.equal, true, false, false, null, null, null, indexData.Object);
+            var folder = ProgramRunner.NewFolder();
+
+            helper.CreateIndexScript("POOL", folder, fields, false, false, false, ApplicationType.Pool, false);
+            var script = File.ReadAllText(Path.Combine(folder, helper.ScriptFileName));
+            Assert.Contains("[OWNER_ID] [int] NOT NULL", script);
+            Assert.Contains("spSave_POOL_IndexPool", script);
+            Assert.Contains("ISNULL( DirectoryLevel_1, '') + ISNULL('\\' + DirectoryLevel_2, '')", script);
+            Assert.Contains("@pDirectoryLevel_2 IS NULL", script);
+            Assert.DoesNotMatch(@"\{[A-Za-z0-9_]+\}", script);
+        }
+    }
+}
