@@ -89,7 +89,8 @@ begin
     return query select count(*) from app_doctype k where k.doctype_id = doctypeid::integer;
 end $$;
 
--- spSaveDocumentType: inserts (id null) or updates a type; its id comes back as "id".
+-- spSaveDocumentType: inserts (id null or 0, as DocumentGroupBiz sends a new type of the group) or updates a type;
+-- its id comes back as "id".
 create function p_documenttype.spsavedocumenttype(
     id integer default null, name varchar default null, command varchar default null, description varchar default null,
     compid integer default null, documentgroupid integer default null, userlogin varchar default null,
@@ -97,7 +98,7 @@ create function p_documenttype.spsavedocumenttype(
 returns setof p_documenttype.tid
 language plpgsql as $$
 begin
-    if id is null then
+    if coalesce(id, 0) = 0 then
         return query
         insert into documenttype (doctype_name, doctype_command, doctype_desc, comp_id, groupdoc_id, user_login,
                                   doctype_temporality_day)

@@ -96,10 +96,10 @@ begin
 end $$;
 
 -- spUpdStorageFiles: adds fileCount files and size bytes to a storage's counts (negative when files go).
-create function p_storage.spupdstoragefiles(id bigint default null, filecount bigint default 0, size double precision default 0)
+create function p_storage.spupdstoragefiles(id bigint default null, filecount bigint default 0, psize double precision default 0)
 returns void language plpgsql as $$
 begin
-    update storage s set str_filecount = s.str_filecount + filecount, str_size = s.str_size + size, str_updatedate = now()
+    update storage s set str_filecount = s.str_filecount + filecount, str_size = s.str_size + psize, str_updatedate = now()
      where s.str_id = spupdstoragefiles.id;
 end $$;
 
@@ -108,7 +108,7 @@ end $$;
 create function p_storage.spsavestorage(
     id integer default null, name varchar default null, alias varchar default null, description varchar default null,
     parentpath varchar default null, childpath varchar default null, childlevel integer default 0,
-    folderlimit integer default 0, filecount integer default 0, size double precision default 0,
+    folderlimit integer default 0, filecount integer default 0, psize double precision default 0,
     allowinsert boolean default true, groupdate boolean default false, mirrorpath varchar default null,
     applicationid integer default null)
 returns setof p_storage.tid
@@ -119,14 +119,14 @@ begin
     if newid is null then
         insert into storage (str_name, str_alias, str_description, str_parentpath, str_childpath, str_childlevels,
                              str_folderlimit, str_filecount, str_size, str_allowinsert, str_groupdate, str_mirrorpath)
-        values (name, alias, description, parentpath, childpath, childlevel, folderlimit, filecount, size, allowinsert,
+        values (name, alias, description, parentpath, childpath, childlevel, folderlimit, filecount, psize, allowinsert,
                 groupdate, mirrorpath)
         returning str_id into newid;
     else
         update storage s
            set str_name = name, str_alias = alias, str_description = description, str_parentpath = parentpath,
                str_childpath = childpath, str_childlevels = childlevel, str_folderlimit = folderlimit,
-               str_filecount = filecount, str_size = size, str_allowinsert = allowinsert, str_groupdate = groupdate,
+               str_filecount = filecount, str_size = psize, str_allowinsert = allowinsert, str_groupdate = groupdate,
                str_mirrorpath = mirrorpath, str_updatedate = now()
          where s.str_id = newid;
     end if;
