@@ -261,6 +261,7 @@ begin
     else
         return query execute format('select count(*) from %I where doctype_id = $1', tablename) using documenttypeid;
     end if;
+end $$;
 
 -- 014 User
 -- spGetApplicationPool (014 UserDataAccess): the code and alias of a user's application pool.

@@ -1,7 +1,7 @@
 -- Package p_Field: the index fields of an application and the external-integration log (007 FieldDataAccess,
 -- ExternalIntegrationLogDataAccess), schema p_field. plpgsql, so the tables (tables_application.sql) are read at
 -- call time.
-create schema p_field;
+create schema if not exists p_field;
 
 create type p_field.tfield as (fld_id integer, app_id integer, picklist_id integer, fld_name varchar, fld_alias varchar,
     fld_description varchar, fld_datatype smallint, fld_order integer, fld_length integer, fld_zoomactivated boolean,
@@ -120,6 +120,7 @@ begin
     insert into externallog (user_id, extlog_isssl, extlog_machinename, extlog_machineip, extlog_servername,
                              extlog_serverip, logdtl_url, logdtl_xml)
     values (userid, extlogisssl, extlogmachinename, extlogmachineip, extlogservername, extlogserverip, logdtlurl, logdtlxml);
+end $$;
 
 -- 014 User
 -- spInsUserSubstituteLog (014 UserSubstituteLogDataAccess): one entry of the substitutes' audit.
