@@ -101,6 +101,12 @@ namespace Fenbeto.EContent.Integration.Helper.Enums
         /// Windows
         /// </summary>
         [Description("MS-Windows")]
-        Windows
+        Windows,
+
+        /// <summary>
+        /// Xerox AutoStore
+        /// </summary>
+        [Description("AutoStore")]
+        AutoStore
     }
 }
