@@ -7,7 +7,6 @@ using Fenbeto.Econtent.Ecm.Library.Helper;
 using Fenbeto.Econtent.Ecm.Library.Index.Entities;
 using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
 using Fenbeto.Econtent.Ecm.Library.IO.Entities;
-using Fenbeto.Econtent.Ecm.Library.Parameter;
 using Fenbeto.Econtent.Ecm.Library.PickList.Entities;
 using Fenbeto.Econtent.Ecm.Library.User.Entities;
 namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
@@ -18,7 +17,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
         string GenerateBlockDocumentAdHocXml(string userName, string blockedTo);
         string GenerateBlockDocumentNewDocumentXml();
         string GenerateBlockDocumentPreIndexXml();
-        string GenerateXml(AIndexEntity indexEntity, AIndexInputEntity indexInputEntity, DataTable fieldData, string singleMessageXml);
+        string GenerateXml(AIndexEntity indexEntity, AIndexInputEntity indexInputEntity, DataTable fieldData = null, string singleMessageXml = null);
         string GenerateCoverFileXml(string fileName);
         string GenerateChangeObservationXml(string filePath, string oldObservation, string newObservation);
         string GenerateCreateFolderXml(string folderFullPath);
