@@ -13,8 +13,8 @@ namespace Fenbeto.EContent.Integration.Helper
             SolraFen.ConnectUsers mLogon = new SolraFen.ConnectUsers();
 
             ////Cria o nome da pasta e seus caminhos
-            string pathMyDocuments = mLogon.GetPathCurrentUser + @"\Integration Log\" + DateTime.Now.Year +
-                                  @"\" + DateTime.Now.Month + @"\" + DateTime.Now.Day;
+            string pathMyDocuments = Path.Combine(mLogon.GetPathCurrentUser, "Integration Log", DateTime.Now.Year.ToString(),
+                                  DateTime.Now.Month.ToString(), DateTime.Now.Day.ToString());
 
             // Verifica se a pasta existe, caso não crie
             try
