@@ -36,7 +36,8 @@ namespace EContentServices
                     while (_pages.IsListening)
                         ApplicationList(_pages.GetContext(), service, settings["applications"] ?? "");
                 }
-                catch (Exception) when (!_pages.IsListening) { }
+                catch (HttpListenerException) { }
+                catch (ObjectDisposedException) { }
             }) { IsBackground = true }.Start();
         }
 
