@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Enterprise.Tests
 {
+    [Collection("USERPROFILE")]
     public class CaptureTests
     {
         // A white A6-like page at 24 bits, a Code 128 barcode (made by 008's GenerateBarcode) when given
