@@ -93,6 +93,187 @@ namespace Enterprise.Tests
             }
         }
 
+        // A white page with a black frame (a scanner's unscanned edge) and some lines of "text"
+        private static string FramedPage(string folder, string name)
+        {
+            using (var bmp = new Bitmap(600, 800, PixelFormat.Format24bppRgb))
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.Black);
+                g.FillRectangle(Brushes.White, 30, 30, 540, 740);
+                for (int i = 0; i < 20; i++)
+                    g.FillRectangle(Brushes.Black, 80 + (i * 37) % 300, 100 + i * 30, 120, 8);
+                string path = Path.Combine(folder, name);
+                bmp.Save(path, ImageFormat.Png);
+                return path;
+            }
+        }
+
+        private static string SaveSettings(string extension, int format, int bits, string filters) =>
+            "<settings><saveFile extension=\"" + extension + "\" bitsPixel=\"" + bits + "\" format=\"" + format + "\" dither=\"3\" palette=\"3\"><additionalSetting><item name=\"compression\" value=\"4\"/><item name=\"lossyQuality\" value=\"75\"/></additionalSetting></saveFile>" +
+            "<import applyFilter=\"1\" multi=\"1\"/><filters>" + filters + "</filters></settings>";
+
+        private static JArray ImportAndRead(CaptureActions capture, string batch, string[] pages, int breakByFileQuantity = 0, bool coverEnable = false)
+        {
+            Assert.Contains("success", capture.JustImportFile(batch, pages, 1, "TOPDOWN", false, 1, 1, 0, breakByFileQuantity, coverEnable));
+            return JArray.Parse(capture.JustReadBarcode(batch, 1, "TOPDOWN", false, 1, 1, breakByFileQuantity, coverEnable));
+        }
+
+        [Fact]
+        public void PagesMoveInTheBatchAndTheBreakStaysOnTheFirst()
+        {
+            string folder = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            using (var capture = new CaptureActions(Settings("", DocRule), false))
+            {
+                var files = ImportAndRead(capture, "b", new[] { Page(folder, "a.png", "DOC-001"), Page(folder, "b.png", null), Page(folder, "c.png", null) });
+                var ids = files.Select(x => Guid.Parse((string)x["Id"])).ToArray();
+                capture.MoveDownFile("b", ids[0]);
+                var batch = capture.GetFileByIdentifier("b");
+                Assert.Equal(new[] { ids[1], ids[0], ids[2] }, batch.Select(x => x.ID));
+                Assert.Equal(new[] { "DOC-001", "", "" }, batch.Select(x => x.BreakByBarcode));
+                capture.MoveUpFile("b", ids[2]);
+                Assert.Equal(new[] { ids[1], ids[2], ids[0] }, capture.GetFileByIdentifier("b").Select(x => x.ID));
+                capture.MoveUpFile("b", ids[2]);
+                Assert.Equal(new[] { "DOC-001", "", "" }, capture.GetFileByIdentifier("b").Select(x => x.BreakByBarcode));
+                Assert.Equal(ids[2], capture.GetFileByIdentifier("b")[0].ID);
+            }
+        }
+
+        [Fact]
+        public void BatchSplitsByBarcodeRulesAndByCount()
+        {
+            string folder = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            string rules = DocRule + "<rule order=\"2\" searchType=\"RegularExpression\" argument=\"^INV-\\d+$\" exception=\"False\"><fields><field name=\"kind\" value=\"invoice\" description=\"Kind\"/></fields></rule>";
+            using (var capture = new CaptureActions(Settings("", rules), false))
+            {
+                var files = ImportAndRead(capture, "b", new[] { Page(folder, "1.png", "DOC-001"), Page(folder, "2.png", null), Page(folder, "3.png", "INV-42"), Page(folder, "4.png", null) });
+                Assert.Equal(new[] { "DOC-001", "", "INV-42", "" }, files.Select(x => (string)x["WithBarcode"]));
+                Assert.Equal("invoice", capture.GetFieldsByRule("INV-42")[0].Value);
+                Assert.Empty(capture.GetFieldsByRule("XYZ"));
+                Assert.Contains("DOC-001♥♥☺INV-42♥♥", capture.GetBatchesToPreIndex(new[] { "b" }));
+                var moved = JArray.Parse(capture.BreakToNewBatch("b", "b2", 2));
+                Assert.Equal(2, moved.Count);
+                Assert.All(capture.GetFileByIdentifier("b2"), x => Assert.Equal("b2", Path.GetFileName(Path.GetDirectoryName(x.FullPath))));
+                Assert.Equal("BatchAlreadyExists", capture.BreakToNewBatch("b", "b2", 1));
+
+                var counted = ImportAndRead(capture, "c", new[] { Page(folder, "5.png", null), Page(folder, "6.png", null), Page(folder, "7.png", null) }, breakByFileQuantity: 2);
+                Assert.StartsWith("BARDEF_", (string)counted[0]["WithBarcode"]);
+                Assert.Equal("", (string)counted[1]["WithBarcode"]);
+                Assert.StartsWith("BARDEF_", (string)counted[2]["WithBarcode"]);
+            }
+        }
+
+        [Fact]
+        public void CoverSheetStartsItsBatch()
+        {
+            string folder = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            string cover = Path.Combine(folder, "0.png");
+            using (var qr = new GenerateBarcode().QRCode("<cover u=\"LOTCOVER\"><ac>LOTE-42</ac><index>42</index><batch id=\"7\" ct=\"2\" qd=\"1\" qf=\"3\" r=\"0\"/></cover>", 220, 220, Fenbeto.Econtent.Ecm.Library.Capture.ErrorCorrectionLevel.M))
+            using (var page = new Bitmap(900, 1200, PixelFormat.Format24bppRgb))
+            using (var g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.White);
+                g.DrawImage(qr, 660, 10, 220, 220);
+                page.Save(cover, ImageFormat.Png);
+            }
+            using (var capture = new CaptureActions(Settings("", DocRule), false))
+            {
+                var files = ImportAndRead(capture, "scan", new[] { cover, Page(folder, "1.png", null) }, coverEnable: true);
+                Assert.Equal(new[] { "LOTE-42", "LOTE-42" }, files.Select(x => (string)x["DocumentId"]));
+                Assert.Equal("LOTE-42", (string)files[0]["WithBarcode"]);
+                Assert.Contains("LOTCOVER", capture.GetCoversToValidate(new[] { "LOTE-42" }));
+                var info = System.Xml.Linq.XElement.Parse("<batch><info creationDate=\"\" identification=\"\"><limits><document/><files/></limits></info></batch>");
+                capture.ReallocateCoverFiles(info);
+                Assert.All(capture.GetFileByIdentifier("LOTE-42"), x => Assert.Equal("LOTE-42", Path.GetFileName(Path.GetDirectoryName(x.FullPath))));
+                var saved = System.Xml.Linq.XElement.Load(Path.Combine(capture.PathToSaveTemporarily, "LOTE-42", "LOTE-42.xml"));
+                Assert.Equal("LOTE-42", saved.Element("info").Attribute("identification").Value);
+                Assert.Equal("3", saved.Element("info").Element("limits").Element("files").Value);
+            }
+        }
+
+        [Fact]
+        public void TiffIsSavedAgainWithTheCompressionAsked()
+        {
+            string tiff = Path.Combine(ProgramRunner.NewFolder(), "crop.tif");
+            using (var bmp = new Bitmap(FramedPage(Path.GetDirectoryName(tiff), "crop.png")))
+                bmp.Save(tiff, ImageFormat.Tiff);
+            long size = new FileInfo(tiff).Length;
+            CaptureActions.GetTiffCompressionAndSave(new System.Collections.Generic.Dictionary<int, string> { { 7, "TifLzw" } }, tiff);
+            using (var tif = BitMiracle.LibTiff.Classic.Tiff.Open(tiff, "r"))
+                Assert.Equal(BitMiracle.LibTiff.Classic.Compression.LZW, (BitMiracle.LibTiff.Classic.Compression)tif.GetField(BitMiracle.LibTiff.Classic.TiffTag.COMPRESSION)[0].ToInt());
+            Assert.True(new FileInfo(tiff).Length < size);
+            CaptureActions.GetTiffCompressionAndSave(new System.Collections.Generic.Dictionary<int, string> { { 5, "TifGroup4" } }, tiff);
+            using (var tif = BitMiracle.LibTiff.Classic.Tiff.Open(tiff, "r"))
+            {
+                Assert.Equal(BitMiracle.LibTiff.Classic.Compression.CCITTFAX4, (BitMiracle.LibTiff.Classic.Compression)tif.GetField(BitMiracle.LibTiff.Classic.TiffTag.COMPRESSION)[0].ToInt());
+                Assert.Equal(1, tif.GetField(BitMiracle.LibTiff.Classic.TiffTag.BITSPERSAMPLE)[0].ToInt());
+            }
+        }
+
+        [Fact]
+        public void ImportedPagesAreMadeOneBitBeforeSaving()
+        {
+            string folder = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            using (var capture = new CaptureActions(SaveSettings("pdf", 5, 1, ""), false))
+            {
+                var files = ImportAndRead(capture, "b", new[] { FramedPage(folder, "a.png") });
+                string pdf = File.ReadAllText((string)files[0]["Full_Path"], System.Text.Encoding.ASCII);
+                Assert.Contains("/BitsPerComponent 1", pdf);
+            }
+        }
+
+        [Fact]
+        public void BordersAreCleanedAndBlankPagesDropped()
+        {
+            string folder = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            string filters = "<filter id=\"6\" type=\"CLEANBORDER\" enabled=\"1\"/><filter id=\"7\" type=\"BLANKPAGEREMOVAL\" enabled=\"1\"><additionalSetting><item name=\"size\" value=\"12000\"/></additionalSetting></filter>";
+            using (var capture = new CaptureActions(SaveSettings("jpg", 8, 24, filters), false))
+            {
+                var files = ImportAndRead(capture, "b", new[] { FramedPage(folder, "a.png"), Page(folder, "b.png", null) });
+                var kept = capture.GetFileByIdentifier("b");
+                Assert.Single(kept);
+                Assert.StartsWith("I-a_", Path.GetFileName(kept[0].FullPath));
+                Assert.Single(Directory.GetFiles(Path.GetDirectoryName(kept[0].FullPath)));
+                using (var page = new Bitmap(kept[0].FullPath))
+                    Assert.True(page.GetPixel(5, 5).R > 200 && page.GetPixel(595, 795).R > 200);
+            }
+        }
+
+        [Fact]
+        public void ScannedPageIsReplacedByANewScan()
+        {
+            string user = ProgramRunner.NewFolder(), scanner = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", user);
+            Environment.SetEnvironmentVariable("TWAIN_SCANNER_FOLDER", scanner);
+            Page(scanner, "p1.png", "DOC-003");
+            Page(scanner, "p2.png", null);
+            var form = UiForm();
+            using (var capture = new CaptureActions(Settings("", DocRule), false))
+            {
+                capture.CreateControlTwain((IntPtr)form.Invoke(new Func<IntPtr>(() => form.Handle)), form);
+                capture.JustAcquire("batch4", null, 1, "TOPDOWN", false, 1, 1, 0, false);
+                var files = JArray.Parse(capture.JustReadBarcode("batch4", 1, "TOPDOWN", false, 1, 1, 0, false));
+                var first = Guid.Parse((string)files[0]["Id"]);
+                string old = capture.GetFilePath(first);
+                foreach (string page in Directory.GetFiles(scanner))
+                    File.Delete(page);
+                Page(scanner, "p3.png", null);
+                var replaced = JArray.Parse(capture.ReplaceFile(first, 1, "TOPDOWN", false, 1, 1, 0));
+                var batch = capture.GetFileByIdentifier("batch4");
+                Assert.Equal(2, batch.Count);
+                Assert.Equal((string)replaced[0]["ID"], batch[0].ID.ToString());
+                Assert.Equal("DOC-003", batch[0].BreakByBarcode);
+                Assert.True(File.Exists(batch[0].FullPath));
+                Assert.False(File.Exists(old));
+            }
+            form.Invoke(new Action(form.Close));
+        }
+
         [Fact]
         public void GeneratedQRCodeIsReadBack()
         {
