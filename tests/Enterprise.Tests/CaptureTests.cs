@@ -166,6 +166,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ExceptionRuleDiscardsItsPagesUpToTheNextBarcode()
+        {
+            string folder = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            string rules = DocRule + "<rule order=\"2\" searchType=\"StartWith\" argument=\"SKIP\" exception=\"True\"><fields><field name=\"kind\" value=\"none\" description=\"Kind\"/></fields></rule>";
+            using (var capture = new CaptureActions(Settings("", rules), false))
+            {
+                string[] pages = { Page(folder, "1.png", "DOC-001"), Page(folder, "2.png", null), Page(folder, "3.png", "SKIP-1"), Page(folder, "4.png", null), Page(folder, "5.png", "DOC-002") };
+                var files = ImportAndRead(capture, "b", pages);
+                Assert.Equal(new[] { "DOC-001", "", "DOC-002" }, files.Select(x => (string)x["WithBarcode"]));
+                Assert.Equal(3, Directory.GetFiles(Path.GetDirectoryName((string)files[0]["Full_Path"])).Length);
+            }
+        }
+
+        [Fact]
         public void CoverSheetStartsItsBatch()
         {
             string folder = ProgramRunner.NewFolder();
