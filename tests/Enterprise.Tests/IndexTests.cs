@@ -122,6 +122,11 @@ namespace Enterprise.Tests
                 "APP_DATA_CATALOG", "[vw_APP_FullText]", "spSave_APP_IdxSystem", "spSave_APP_IdxFieldData", "@pCPF", "spGet_APP_DocumentFulltext", "' Cpf: ' + ISNULL(CPF, '')" })
                 Assert.Contains(part, script);
             Assert.DoesNotContain("spSave_APP_IndexPool", script);
+            // every per-application procedure that 010's DataAccess classes call for a default application
+            foreach (var proc in ("Idx IndexFieldData IndexFieldDataById IndexFieldDataService IndexFieldDataId IndexByPermission IndexSystem IndexData IndexesDeleted BlockedUser IndexesStatus " +
+                "DocumentFreetext DocumentFulltext IdxFileVersion FilesCover").Split(' ').Select(n => "spGet_APP_" + n)
+                .Concat("spSave_APP_IdxSystem spSave_APP_IdxFieldData spUpd_APP_IdxStatus spBlockUnBlock_APP_System spSave_APP_IdxFile spIns_APP_IndexFilesData spSave_APP_IdxFileVersion spSave_APP_IdxFileRollbackVersion spIns_APP_IndexLog spIns_APP_Flow spUpd_APP_FlowCodFlowExecute spIns_APP_FilesCover spUpd_APP_FilesCover spDel_APP_FilesCover spDel_APP_PhysicalFileCover".Split(' ')))
+                Assert.Contains("[dbo].[" + proc + "]", script);
         }
 
         [Fact]
@@ -142,6 +147,11 @@ namespace Enterprise.Tests
             Assert.Contains("spSave_POOL_IndexPool", script);
             Assert.Contains("ISNULL( DirectoryLevel_1, '') + ISNULL('\\' + DirectoryLevel_2, '')", script);
             Assert.Contains("@pDirectoryLevel_2 IS NULL", script);
+            foreach (var proc in ("spGet_POOL_IndexByDirectory spGet_POOL_IndexPool spGet_POOL_Recents spGet_POOL_IndexPoolInfo spGet_POOL_Deleted spGet_POOL_TotalFiles spGet_POOL_AllFileByPath spGet_POOL_AllContentByPath " +
+                "spCheck_POOL_Level spDel_POOL_MyDocuments spRestore_POOL_MyDocuments spSave_POOL_Path spSave_POOL_PathFolder spDel_POOL_MyDocumentsFolder spUpd_POOL_RenameMyDocument spSave_POOL_IndexOwner " +
+                "spSave_POOL_PathOwner spSave_POOL_Observation spRestore_POOL_Path spGet_POOL_MyDocumentFulltext spGet_POOL_MyDocumentFreetext spSave_POOL_IdxFile spIns_POOL_IndexLog").Split(' '))
+                Assert.Contains("[dbo].[" + proc + "]", script);
+            Assert.DoesNotContain("POOL_SYSTEM] SET IDXQUEUE_ID", script);
             Assert.DoesNotMatch(@"\{[A-Za-z0-9_]+\}", script);
         }
     }

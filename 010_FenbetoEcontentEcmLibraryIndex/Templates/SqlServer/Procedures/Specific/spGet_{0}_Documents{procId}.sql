@@ -1,5 +1,5 @@
-CREATE OR ALTER PROCEDURE [dbo].[spGet_{0}_Documents{procId}]
- @currentDate datetime = NULL
+CREATE OR ALTER PROCEDURE [dbo].[spGet_{0}_Documents{procId}]{DeclareParameters}
+ @docTypeId int = NULL, @queueId int = NULL, @situationDocId int = NULL, @pendencyId int = NULL, @ignoreQueues varchar(max) = NULL, @currentDate datetime = NULL
 AS
 BEGIN
  SET @currentDate = ISNULL(@currentDate, CONVERT(date, GETDATE()));

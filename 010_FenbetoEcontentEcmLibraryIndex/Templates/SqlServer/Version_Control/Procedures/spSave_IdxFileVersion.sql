@@ -1,6 +1,12 @@
 CREATE OR ALTER PROCEDURE [dbo].[spSave_{0}_IdxFileVersion]
- @indexId bigint, @indexFileId bigint, @version int, @storageId int, @childPath varchar(500), @aliasFile varchar(255), @fileSize bigint, @userName varchar(100)
+ @moveIdxImgIds varchar(max) = NULL, @newIdxImgIds varchar(max) = NULL, @indexId bigint, @updateIdxImgIdOnly bit = 0, @version int = NULL
 AS
- INSERT INTO [dbo].[{0}_FILES_VERSION] (IND_ID, IDXIMG_ID, IDXIMG_VERSION, STR_ID, IDXIMG_CHILDPATH, IDXIMG_ALIASFILE, IDXIMG_FILESIZE, USER_NAME)
- VALUES (@indexId, @indexFileId, @version, @storageId, @childPath, @aliasFile, @fileSize, @userName);
+BEGIN
+ IF ISNULL(@updateIdxImgIdOnly, 0) = 0
+  INSERT INTO [dbo].[{0}_FILES_VERSION] (IND_ID, IDXIMG_ID, IDXIMG_VERSION, STR_ID, IDXIMG_CHILDPATH, IDXIMG_ALIASFILE, IDXIMG_FILESIZE, IDXIMG_ORDER, USER_NAME)
+  SELECT IND_ID, IDXIMG_ID, ISNULL(@version, IDXIMG_VERSION), STR_ID, IDXIMG_CHILDPATH, IDXIMG_ALIASFILE, IDXIMG_FILESIZE, IDXIMG_ORDER, USER_NAME
+  FROM [dbo].[{0}_FILES] WHERE IND_ID = @indexId AND IDXIMG_ID IN (SELECT CAST(value AS bigint) FROM STRING_SPLIT(@moveIdxImgIds, ','));
+ UPDATE [dbo].[{0}_FILES] SET IDXIMG_DELETED = 1 WHERE IND_ID = @indexId AND IDXIMG_ID IN (SELECT CAST(value AS bigint) FROM STRING_SPLIT(@moveIdxImgIds, ','));
+ UPDATE [dbo].[{0}_FILES] SET IDXIMG_VERSION = ISNULL(@version, 0) + 1 WHERE IND_ID = @indexId AND IDXIMG_ID IN (SELECT CAST(value AS bigint) FROM STRING_SPLIT(@newIdxImgIds, ','));
+END
 GO

@@ -1,5 +1,0 @@
-CREATE OR ALTER PROCEDURE [dbo].[spGet_{0}_Idx]
- @indexId bigint
-AS
- SELECT S.*, APP_DATA.* FROM [dbo].[{0}_SYSTEM] S LEFT JOIN [dbo].[{0}_DATA] APP_DATA ON APP_DATA.IND_ID = S.IND_ID WHERE S.IND_ID = @indexId;
-GO

@@ -1,0 +1,6 @@
+CREATE OR ALTER PROCEDURE [dbo].[spGet_{0}_IndexData]
+ @startRow int = NULL, @endRow int = NULL
+AS
+ SELECT * FROM (SELECT APP_DATA.*, COUNT(1) OVER () AS TOTALRECORDS, ROW_NUMBER() OVER (ORDER BY APP_DATA.IND_ID) AS RN FROM [dbo].[{0}_DATA] APP_DATA) T
+ WHERE (@startRow IS NULL OR RN >= @startRow) AND (@endRow IS NULL OR RN <= @endRow);
+GO

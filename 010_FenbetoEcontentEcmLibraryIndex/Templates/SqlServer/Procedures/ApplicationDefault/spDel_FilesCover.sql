@@ -1,0 +1,8 @@
+CREATE OR ALTER PROCEDURE [dbo].[spDel_{0}_FilesCover]
+ @cvrId bigint
+AS
+BEGIN
+ UPDATE [dbo].[{0}_FILESCOVER] SET CVR_DELETED = 1 WHERE CVR_ID = @cvrId;
+ SELECT IDXIMG_ID FROM [dbo].[{0}_FILESCOVER] WHERE CVR_ID = @cvrId;
+END
+GO

@@ -1,0 +1,9 @@
+CREATE OR ALTER PROCEDURE [dbo].[spGet_{0}_IndexFieldDataId]{DeclareParameters}
+ @indexId bigint = NULL, @pGROUPDOC_ID int = NULL, @pDOCTYPE_ID int = NULL, @pIDXQUEUE_ID int = NULL, @pIDXSITDOC_ID int = NULL, @pPNDRSN_ID int = NULL,
+ @pIND_MACHINE varchar(100) = NULL, @pIND_BARCODE varchar(100) = NULL, @pIND_PAGECOUNT int = NULL, @pIND_INSERTDATE datetime = NULL, @pIND_UPDATEDATE datetime = NULL,
+ @pIND_USINGDOC bit = NULL, @pAPP_ID int = NULL, @pCurrentUserId int = NULL, @listIndexIds varchar(max) = NULL, @top int = NULL
+AS
+ SELECT TOP (ISNULL(@top, 2147483647)) S.IND_ID FROM [dbo].[{0}_SYSTEM] S INNER JOIN [dbo].[{0}_DATA] APP_DATA ON APP_DATA.IND_ID = S.IND_ID
+ WHERE {WhereFields} (@indexId IS NULL OR S.IND_ID = @indexId) AND S.IND_DELETED = 0 AND (@pDOCTYPE_ID IS NULL OR S.DOCTYPE_ID = @pDOCTYPE_ID)
+  AND (@pIDXQUEUE_ID IS NULL OR S.IDXQUEUE_ID = @pIDXQUEUE_ID) AND (@pIDXSITDOC_ID IS NULL OR S.IDXSITDOC_ID = @pIDXSITDOC_ID);
+GO

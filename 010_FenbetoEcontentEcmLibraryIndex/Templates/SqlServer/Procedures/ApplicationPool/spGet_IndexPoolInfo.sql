@@ -1,0 +1,7 @@
+CREATE OR ALTER PROCEDURE [dbo].[spGet_{0}_IndexPoolInfo]
+ @indexId bigint = NULL, @ownerId int = NULL
+AS
+ SELECT S.*, DATA.*, {IndexLogicalPath} AS IND_PATH,
+  (SELECT ISNULL(SUM(F.IDXIMG_FILESIZE), 0) FROM [dbo].[{0}_FILES] F WHERE F.IND_ID = S.IND_ID AND F.IDXIMG_DELETED = 0) AS IDXIMG_FILESIZE
+ FROM [dbo].[{0}_SYSTEM] S INNER JOIN [dbo].[{0}_DATA] DATA ON DATA.IND_ID = S.IND_ID WHERE S.IND_ID = @indexId AND (@ownerId IS NULL OR S.OWNER_ID = @ownerId);
+GO
