@@ -154,5 +154,56 @@ namespace Enterprise.Tests
             Assert.DoesNotContain("POOL_SYSTEM] SET IDXQUEUE_ID", script);
             Assert.DoesNotMatch(@"\{[A-Za-z0-9_]+\}", script);
         }
+    
+        [Fact]
+        public void CreateApplicationMigrateScript_CopiesTheApplicationAsInsertsAndItsStructure_IntoScriptDbCopy()
+        {
+            var content = ProgramRunner.NewFolder() + "/";
+            var templates = Path.GetFullPath(Path.Combine(Templates, ".."));
+            foreach (var file in Directory.GetFiles(templates, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(content, "Templates", file.Substring(templates.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            var field = new DataTable();
+            foreach (var c in "FLD_ID FLD_NAME FLD_ALIAS FLD_DESCRIPTION FLD_DATATYPE FLD_LENGTH FLD_PRECISION FLD_SERIALIZEFILE FLD_SCALE FLD_ZOOMACTIVATED FLD_POSITION_BOTTOM FLD_POSITION_TOP FLD_POSITION_LEFT FLD_POSITION_RIGHT FLD_ORDER PICKLIST_ID FLD_MASK FLD_SAVEMASK FLD_WIDTH FLD_OPERATOR FLD_IGNORESYMBOLS PICK_IDFIELD PICK_DISPFIELD PICK_SELECTSTRING PICK_SELECTTYPE".Split(' '))
+                field.Columns.Add(c);
+            field.Rows.Add("1", "CPF", "O'Cpf", "doc", "200", "20", "0", "0", "0", "0", "0", "0", "0", "0", "1", null, null, "0", "100", "1", "0", null, null, null, "0");
+            var connection = new Mock<IConnectionHelper>();
+            connection.Setup(c => c.ProviderType).Returns(DataProvider.SqlServer);
+            var db = new Mock<Fenbeto.Connection.IFenbetoConnection>();
+            db.Setup(c => c.Execute(It.IsAny<DataTable>(), It.IsAny<string>())).Returns<DataTable, string>((d, q) => q.Contains("FROM FIELD") ? field : null);
+            connection.Setup(c => c.FenbetoConnection).Returns(db.Object);
+            var indexData = new Mock<IIndexDataAccess>();
+            indexData.Setup(d => d.GetDbType(It.IsAny<int>())).Returns(DbType.String);
+            var app = new Mock<IApplicationBiz>();
+            app.SetReturnsDefault(new Fenbeto.Econtent.Ecm.Library.Application.Entities.ApplicationEntity { Id = 5 });
+            app.SetReturnsDefault(new Fenbeto.Econtent.Ecm.Library.Application.Entities.ApplicationDetailsEntity { Name = "Contratos", Alias = "Contratos", ApplicationTypeId = 1, VersionControl = true });
+            var storage = new Mock<Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces.IStorageBiz>();
+            storage.SetReturnsDefault(new Fenbeto.Econtent.Ecm.Library.Application.Entities.StorageCollection());
+            var parameters = new Mock<Fenbeto.Econtent.Ecm.Library.Parameter.Helpers.Interfaces.IParameterHelper>();
+            parameters.Setup(p => p.StorageDefaultPath).Returns("/storage");
+            T Empty<T, TC>() where T : class where TC : new() { var m = new Mock<T>(); m.SetReturnsDefault(new TC()); return m.Object; }
+            var helper = new ApplicationScriptHelper(app.Object, storage.Object, Mock.Of<Fenbeto.Econtent.Ecm.Library.PickList.Business.Interfaces.IPickListAutoFilterBiz>(),
+                Mock.Of<Fenbeto.Econtent.Ecm.Library.PickList.Business.Interfaces.IPickListQueryFieldBiz>(), Mock.Of<Fenbeto.Econtent.Ecm.Library.PickList.Business.Interfaces.IPickListQueryBiz>(),
+                Empty<IDocumentGroupBiz, Fenbeto.Econtent.Ecm.Library.Application.Entities.DocumentGroupCollection>(), Mock.Of<IDocumentTypeBiz>(),
+                Empty<IQueueBiz, Fenbeto.Econtent.Ecm.Library.Application.Entities.QueueCollection>(), Empty<ISituationDocumentBiz, Fenbeto.Econtent.Ecm.Library.Application.Entities.SituationDocumentCollection>(),
+                Empty<IPendencyBiz, Fenbeto.Econtent.Ecm.Library.Application.Entities.PendencyCollection>(), Empty<Fenbeto.Econtent.Ecm.Library.Process.Business.Interfaces.IProcessBiz, Fenbeto.Econtent.Ecm.Library.Process.Entities.ProcessCollection>(),
+                Mock.Of<Fenbeto.Econtent.Ecm.Library.User.Business.Interfaces.IProcessProfileBiz>(), Mock.Of<Fenbeto.Econtent.Ecm.Library.User.Business.Interfaces.IProfileBiz>(),
+                Empty<Fenbeto.Econtent.Ecm.Library.User.Business.Interfaces.IAccessGroupBiz, Fenbeto.Econtent.Ecm.Library.User.Entities.AccessGroupCollection>(), connection.Object, indexData.Object,
+                new IndexScriptHelpers(new Mock<IFieldBiz>().Object, indexData.Object, connection.Object, new FileStorageBiz()), parameters.Object);
+
+            helper.Load("CTR", "NEW", 2, 3, 4, 7, "ana", content);
+            var script = helper.CreateApplicationMigrateScript(false);
+
+            var copies = Directory.GetFiles(Path.Combine(content, "Application", "NEW", "ScriptDB", "Copy"));
+            Assert.Equal(2, copies.Length);
+            Assert.All(copies, f => Assert.Equal(script, File.ReadAllText(f)));
+            Assert.Single(Directory.GetFiles(Path.Combine(content, "Application", "NEW", "ScriptDB"), "NEW_*_SQL_IndexScript.sql"));
+            foreach (var part in new[] { "Application Code: CTR", "New Application Code: NEW", "Contratos", "'O''Cpf'", "/storage/NEW", "STOR_NEW", "CREATE TABLE [dbo].[NEW_DATA]", "CREATE TABLE [dbo].[NEW_FILES_VERSION]", "[dbo].[spSave_NEW_IdxSystem]" })
+                Assert.Contains(part, script);
+            Assert.DoesNotMatch(@"\{[A-Za-z0-9_]+\}", script);
+        }
     }
 }

@@ -143,7 +143,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
             DocGroupVariables = new Dictionary<int, string>();
             DocTypeVariables = new Dictionary<int, string>();
             ApplicationContentPath = applicationContentPath;
-            SqlTemplatesPath = applicationContentPath + @"Templates\SqlServer\ApplicationMigrate";
+            SqlTemplatesPath = applicationContentPath + "Templates/SqlServer/ApplicationMigrate";
         }
         public string CreateApplicationMigrateScript(bool executeScript)
         {
@@ -163,10 +163,10 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
             var structureCopyScript = ReadFileTemplate(structureScript);
 
             // Script Location
-            var location = ApplicationContentPath + @"Application\" + NewAppCode + @"\ScriptDB\Copy\";
+            var location = ApplicationContentPath + "Application/" + NewAppCode + "/ScriptDB/Copy/";
             var scriptCopy = copyScript + structureCopyScript;
 
-            var onlyCopyName = $@"{location.TrimEnd('\\')}\{NewAppCode}_{DateTime.Now:yyyyMMdd}_{DateTime.Now:HHmm}_SQL_only_migrate_script.sql";
+            var onlyCopyName = $@"{location.TrimEnd('/')}/{NewAppCode}_{DateTime.Now:yyyyMMdd}_{DateTime.Now:HHmm}_SQL_only_migrate_script.sql";
             if (!Directory.Exists(location))
             {
                 Directory.CreateDirectory(location);
@@ -196,7 +196,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
             }
 
             // full structure copy
-            string fullCopyName = $@"{location.TrimEnd('\\')}\{NewAppCode}_{DateTime.Now:yyyyMMdd}_{DateTime.Now:HHmm}_SQL_full_migrate_script.sql";
+            string fullCopyName = $@"{location.TrimEnd('/')}/{NewAppCode}_{DateTime.Now:yyyyMMdd}_{DateTime.Now:HHmm}_SQL_full_migrate_script.sql";
             if (File.Exists(fullCopyName))
             {
                 File.Delete(fullCopyName);
@@ -270,7 +270,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 
         private string CreateStructureScript()
         {
-            var location = ApplicationContentPath + @"Application\" + NewAppCode + @"\ScriptDB\";
+            var location = ApplicationContentPath + "Application/" + NewAppCode + "/ScriptDB/";
 
             _indexScriptHelpers.Init(ApplicationContentPath);
             _indexScriptHelpers.CreateIndexScript(NewAppCode, location, SourceField, true, SourceAppVersion, SourceFullText,
