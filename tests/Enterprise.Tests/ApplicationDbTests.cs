@@ -12,6 +12,13 @@ using Fenbeto.Econtent.Ecm.Library.Application.Entities;
 using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
 using Fenbeto.Econtent.Ecm.Library.Helper;
 using Fenbeto.Econtent.Ecm.Library.IO.Business;
+using Fenbeto.Econtent.Ecm.Library.Parameter.Helpers.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.User.Business;
+using Fenbeto.Econtent.Ecm.Library.User.DataAccess;
+using Fenbeto.Econtent.Ecm.Library.User.Entities;
+using Fenbeto.Econtent.Ecm.Library.User.Enumerators;
+using Fenbeto.ExternalAuthentication.Library.Business;
+using Moq;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -20,14 +27,16 @@ namespace Enterprise.Tests
     /// 007's jobs as its caller joins them: the Biz and DataAccess classes on ConnectionHelperSingleTenant, against the
     /// PostgreSQL that .ci/run starts (database/p_Application.sql, p_Company.sql, ... and tables_application.sql).
     /// </summary>
-    public class ApplicationDbTests
+    public class ApplicationDbTests : IDisposable
     {
         private static readonly ConnectionHelperSingleTenant Connection = new ConnectionHelperSingleTenant();
         private static readonly CommonLogInformation LogInfo = new CommonLogInformation(false, "estacao", "127.0.0.1", "http://localhost/");
         private static readonly CompanyBiz CompanyBiz = new CompanyBiz(new CompanyDataAccess(Connection, new CompanyLogDataAccess(Connection)), Connection, new CompanyLogBiz(new CompanyLogDataAccess(Connection)));
         private static readonly OwnerBiz OwnerBiz = new OwnerBiz(Connection, new OwnerDataAccess(Connection), new OwnerLogBiz(new OwnerLogDataAccess(Connection)));
         private static readonly ApplicationDataAccess ApplicationDataAccess = new ApplicationDataAccess(Connection);
-        private static readonly ApplicationBiz ApplicationBiz = new ApplicationBiz(ApplicationDataAccess, CompanyBiz, OwnerBiz, null, new FileStorageBiz(), null);
+        private static readonly UserLogDataAccess UserLogDataAccess = new UserLogDataAccess(Connection);
+        private static readonly UserLogBiz UserLogBiz = new UserLogBiz(UserLogDataAccess);
+        private static readonly ApplicationBiz ApplicationBiz = new ApplicationBiz(ApplicationDataAccess, CompanyBiz, OwnerBiz, UserLogBiz, new FileStorageBiz(), null);
         private static readonly DocumentGroupBiz GroupBiz = new DocumentGroupBiz(new DocumentGroupDataAccess(Connection), new DocumentTypeDataAccess(Connection), Connection);
         private static readonly DocumentTypeBiz TypeBiz = new DocumentTypeBiz(new DocumentTypeDataAccess(Connection));
 
@@ -40,7 +49,7 @@ namespace Enterprise.Tests
         private static int NewOwner(int companyId, string alias) => OwnerBiz.Save(null, companyId, "Dono " + alias, alias, "REG", 2, 1, LogInfo);
 
         /// <summary>A company, an owner and an application (saved by ApplicationDataAccess: ApplicationBiz logs a new
-        /// application through 014's user log).</summary>
+        /// application under a logged user, see the first test).</summary>
         private static (int company, int owner, int app, string code) NewApplication()
         {
             var code = Unique("A");
@@ -50,10 +59,41 @@ namespace Enterprise.Tests
             return (company, owner, app, code);
         }
 
+        /// <summary>A user of the company saved by 014's UserBiz.</summary>
+        private static (int id, string login) NewUser(int company, int? fileId)
+        {
+            var login = "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var users = new UserBiz(new UserDataAccess(Connection, UserLogBiz, UserLogDataAccess), new AuthenticationDomainBiz(new AuthenticationDomainDataAccess(Connection)));
+            return (users.Save(null, login, "Senha#123", "Nome " + login, login + "@example.com", 1, "Analista", company, "R1", 1, null, null, false, false, null, "admin", null, null, null, null, fileId, null, 1, LogInfo).Value, login);
+        }
+
+        public void Dispose() => System.Web.HttpContext.Current = null;
+
+        /// <summary>The user logged in by password through 014's SecurityBiz, inside a web request (the token carries the
+        /// device's fingerprint).</summary>
+        private static UserLoggedEntity Login(string login)
+        {
+            UserTests.NewWebRequest();
+            var userDataAccess = new UserDataAccess(Connection, UserLogBiz, UserLogDataAccess);
+            var domains = new AuthenticationDomainBiz(new AuthenticationDomainDataAccess(Connection));
+            var groups = new AccessGroupDataAccess(Connection, new AccessGroupLogDataAccess(Connection));
+            var security = new SecurityBiz(groups, new AccessControlBiz(new AccessControlDataAccess(Connection), groups), new UserBiz(userDataAccess, domains),
+                userDataAccess, domains, new Mock<IExternalAuthenticationBiz>().Object, new Mock<IParameterHelper>().Object);
+            return new UserLoggedEntity(security.GetTokenToLogin(login, "Senha#123", false, false, null, false));
+        }
+
         [Fact]
         public void Applications_Save_GetByIdCodeUid_Paged_Structure_Public()
         {
-            var (company, owner, app, code) = NewApplication();
+            var code = Unique("A");
+            var company = NewCompany(Unique("C"));
+            var owner = NewOwner(company, Unique("O"));
+            var user = Login(NewUser(company, null).login);
+            var app = ApplicationBiz.Save(null, code, "Aplicação " + code, "alias " + code, owner, true, "descrição", true, 1, false, null, null, null, null, user, LogInfo);
+            var log = UserLogBiz.get(user.LogOn, null, null, null, UserLogTypes.CreateApplication, null, out int? logCount);
+            Assert.Equal(1, logCount);
+            Assert.Contains("<appCode>" + code + "</appCode>", log.Rows[0]["USERLOG_XML"].ToString());
+            Assert.Contains("<owner>" + owner + " - ", log.Rows[0]["USERLOG_XML"].ToString());
 
             var details = ApplicationBiz.Get(new ApplicationDetailsEntity(), app, 1, null);
             Assert.Equal(new object[] { code, "Aplicação " + code, owner, company, true, true },
@@ -299,12 +339,16 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Files_SaveAndGet_AsBase64()
+        public void Files_SaveAndGet_AsBase64_AndTheUsersPicture()
         {
             var files = new FileBiz(new FileDataAccess(Connection));
             var id = files.Save(null, "logo", "logo.png", "Logotipo", new byte[] { 1, 2, 3, 250 }, "admin");
             var file = files.Get(new FileEntity(), id);
             Assert.Equal(new object[] { "logo.png", Convert.ToBase64String(new byte[] { 1, 2, 3, 250 }), "admin" }, new object[] { file.FileName, file.RawData, file.UserLogin });
+
+            var company = NewCompany(Unique("C"));
+            Assert.Equal(file.RawData, files.GetUserImageProfile(NewUser(company, id).id));
+            Assert.Equal(string.Empty, files.GetUserImageProfile(NewUser(company, null).id));
         }
 
         [Fact]
