@@ -1,0 +1,627 @@
+-- Index tables (010), PostgreSQL stand-in for the Oracle schema: the global lookups and logs (INDTYPE_*, IDXSRC_*,
+-- LOGTYPE_*, TRNLOG_*, anonymous links, full-text search log) and, for each application, its 12 tables
+-- ({APP}_SYSTEM, _DATA, _FILES, _FILES_DATA, _FILES_CONTENT, _FILES_VERSION, _FILES_RELATED_VERSION, _FILES_COVER,
+-- _LOCKED, _LOG, _LOGDETAIL, _FLOW) and its per-application procedures (spGet_{APP}_Idx, spSave_{APP}_IdxFile, ...),
+-- made by create_index_application(code) from the application's fields. Seeded: company FENBETO, owner, the
+-- default application DEF (fields NOME varchar, VALOR decimal, EMISSAO date; a document type, queue, situation and
+-- pendency) and the pool application POOL ("Meus Documentos", no fields).
+
+create table indextype (
+    indtype_id         integer primary key,
+    indtype_name       varchar(100) not null,
+    indtype_alias      varchar(100) not null,
+    indtype_details    varchar(500),
+    indtype_insertdate timestamp not null default now(),
+    indtype_updatedate timestamp
+);
+insert into indextype (indtype_id, indtype_name, indtype_alias, indtype_details) values
+    (1, 'Document', 'Documento', 'Documento indexado'), (2, 'Join', 'Junção', 'Documento juntado a outro'),
+    (3, 'Version', 'Versão', 'Versão de documento');
+
+create table indexsource (
+    idxsrc_id         serial primary key,
+    idxsrc_name       varchar(100) not null,
+    idxsrc_alias      varchar(100),
+    idxsrc_details    varchar(500),
+    idxsrc_default    boolean not null default false,
+    event_id          integer,
+    idxsrc_insertdate timestamp not null default now(),
+    idxsrc_updatedate timestamp
+);
+insert into indexsource (idxsrc_name, idxsrc_alias, idxsrc_details, idxsrc_default) values
+    ('Web', 'Web', 'Incluído pela web', true), ('Capture', 'Captura', 'Captura do desktop', false),
+    ('Service', 'Serviço', 'Serviço de importação', false);
+
+-- Tipos de log de documento (LogTypes), per application type (1 default, 2 pool; null: both).
+create table indexlogtype (
+    logtype_id   integer primary key,
+    logtype_desc varchar(200) not null,
+    apptype_id   integer
+);
+-- As 010's LogTypes names them.
+insert into indexlogtype values
+    (2, 'Editar Documento', null), (3, 'Reordenar arquivo de um documento', null), (4, 'Adicionar arquivo a um documento', null), (5, 'Excluir logico de arquivo', null),
+    (6, 'Juntar índice', null), (7, '(Re)Indexar - Índice de um documento', null), (8, '(Multi)Indexar - Índice de um documento', null), (9, 'Excluir documento logico', null),
+    (10, 'Consulta ao documento', null), (11, 'Importar arquivo por um serviço', null), (12, 'Restauração de documento', null), (13, 'Importação de documento', null),
+    (14, 'Bloqueio de documento', null), (15, 'Desbloqueio de documento', null), (16, 'Pre-Indexar - Pre-Índice de um documento', null), (17, 'Converter arquivo por um serviço', null),
+    (18, 'Excluir documento permanente', null), (19, 'Excluir arquivo permanente', null), (20, 'Excluir arquivo (ReIndexar)', null), (21, 'Excluir documento (ReIndexar)', null),
+    (22, 'Excluir documento (Juntar)', null), (23, 'Bloqueio de documento por bloqueio ad-hoc', null), (24, 'Editar documento por editar ad-hoc', null), (25, 'Adicionar nova versão ao arquivo de um documento', null),
+    (26, 'Rollback - Restaura versão anterior de um arquivo', null), (27, 'Enviar documento por email', null), (28, 'Download de arquivos do documento', null), (29, 'Excluir documento permanente por service', null),
+    (30, 'Excluir arquivo permanente por service', null), (31, 'Renomear documento na lixeira', null), (32, 'Excluir documento (Juntar) por VersionJoin', null), (33, 'Juntar com versionamento', null),
+    (34, 'Excluir documento logico por VersionJoin', null), (35, 'Juntar com opção de substituir alvo ao invés de substituir origem com o alvo', null), (36, 'DiscardVersion', null), (38, 'Copiar documento', null),
+    (39, 'Substituir Arquivos de um documento', null), (40, 'Documento impresso na consulta de documento', null), (41, 'AddFileDocumentImport', null), (42, 'AddFileDocumentWebScan', null),
+    (43, 'AddNewFileVersionImport', null), (44, 'AddNewFileVersionWebScan', null), (45, 'DownloadFilesVersion', null), (46, 'ReplaceFilesImport', null),
+    (47, 'ReplaceFilesWebScan', null), (48, 'ViewDocumentEdit', null), (49, 'UnblockDocumentAdHoc', null), (50, 'ReorderDocumentEdit', null),
+    (51, 'SendToPool', null), (52, 'ReceivedFile', null), (53, 'Copiar para aplicação', null), (54, 'Mover para aplicação', null),
+    (55, 'Substituir arquivos por convert', null), (56, 'Usuario AdHoc do watcher (pode usar pra visualizar o documento)', null), (57, 'Inicio da chamada do WS do destino do service watcher', null), (58, 'Termino da chamada do WS do destino do service watcher', null),
+    (59, 'Código do service watcher (log de consulta de documento)', null), (60, 'Exclusão do documento por service watcher', null), (61, 'Criar pasta na Área de Trabalho', null), (62, 'Importar na Área de Trabalho', null),
+    (63, 'Mover files para pasta - Área de Trabalho', null), (64, 'Alterar observação - Área de Trabalho', null), (65, 'Enviar arquivo para usuario - Área de Trabalho', null), (66, 'Mover received para pasta - Área de Trabalho', null),
+    (67, 'Visualização de arquivo de documento na Área de Trabalho', null), (68, 'MoveDirectoryToUserMyDocs', null), (69, 'MoveReceivedDirectoriesMyDocs', null), (70, 'MoveDirectoriesMyDocs', null),
+    (71, 'AddNewFileVersionConvert', null), (72, 'CopyToDirectoryMyDocs', null), (73, 'CopyToUserMyDocs', null), (74, 'CopyToApplicationMyDocs', null),
+    (75, 'Erro no WS do destino do service watcher', null), (76, 'DocumentMigration', null), (77, 'Pesquisa de documentos', null), (78, 'Acesso a log do documento', null),
+    (79, 'AddNewFileVersionSilentLogin', null), (80, 'AddFileDocumentSilentLogin', null), (81, 'ReplaceFilesSilentLogin', null), (82, 'RestoreFile', null),
+    (83, 'DownloadFilesMyDocuments', null), (84, 'CreateDocumentPreIndex', null), (85, 'EditDocumentPreIndex', null), (86, 'DeleteDocumentPreIndex', null),
+    (87, 'PrintDocumentPreIndex', null), (88, 'DownloadDocumentPreIndex', null), (89, 'SendDocumentEmailPreIndex', null), (90, 'IncludeFilePreIndex', null),
+    (91, 'ReplaceFilesPreIndex', null), (92, 'UpdateDocumentScan', null), (93, 'UploadCompleted', null), (94, 'EndDocumentError', null),
+    (95, 'RestoreIdentifiers', null), (96, 'DiscardIdentifiers', null), (97, 'DeleteIdentifiers', null), (98, 'RestructureError', null),
+    (99, 'RestructureSuccess', null), (100, 'RemovalFilePermanentBySilentLogin', null), (101, 'ReplaceByEditFile', null), (102, 'AddNewVersionByEditFile', null),
+    (103, 'ReplaceFileByDigitalSignature', null), (104, 'AddNewVersionByDigitalSignature', null), (105, 'CreateDocumentPreIndexDesktop', null), (106, 'CreateOfficeDocument', null),
+    (107, 'ListLibraries', null);
+
+create table fulltextlog (
+    ftlog_id          bigserial primary key,
+    ftlog_searchkey   varchar(1000),
+    ftlog_elapsedtime integer,
+    ftlog_retrieved   smallint,
+    ftlog_inapp       varchar(200),
+    user_id           integer,
+    assume_user_id    integer,
+    ftlog_isssl       boolean,
+    ftlog_machine     varchar(100),
+    ftlog_ip          varchar(50),
+    ftlog_servername  varchar(100),
+    ftlog_serverip    varchar(50),
+    ftlog_date        timestamp not null default now()
+);
+
+create table transmissionstatus (trnstt_id integer primary key, trnstt_alias varchar(100) not null);
+insert into transmissionstatus values (1, 'Aguardando'), (2, 'Transmitindo'), (3, 'Concluído'), (4, 'Erro');
+create table transmissionlog (
+    trnlog_protocol    uuid primary key,
+    ind_id             bigint,
+    trnlog_identifier  varchar(200),
+    app_id             integer,
+    trnlog_workstation varchar(200),
+    trnlog_closingdate timestamp,
+    trnlog_filesize    bigint,
+    trnlog_attempts    integer not null default 0,
+    trnlog_server      varchar(200),
+    user_login         varchar(100),
+    trnstt_id          integer,
+    trnlog_error       text,
+    trnlog_endpath     varchar(1000),
+    trnlog_initdate    timestamp,
+    trnlog_enddate     timestamp
+);
+create table transmissionlog_history (
+    trnloghst_id         bigserial primary key,
+    trnlog_protocol      uuid not null,
+    trnstt_id            integer,
+    trnloghst_insertdate timestamp not null default now()
+);
+
+create table anonymousaccess (
+    anac_id          bigserial primary key,
+    anac_token       varchar(300) not null,
+    anac_key         uuid not null,
+    app_id           integer,
+    app_code         varchar(20),
+    ind_id           bigint,
+    idximg_id        bigint,
+    idximg_order     integer,
+    anac_expiresdate timestamp,
+    anac_insertdate  timestamp not null default now(),
+    user_id          integer
+);
+
+-- Seeded company, owner and the two applications (DEF default, POOL pool) with their lookups.
+insert into company (comp_name, comp_alias) values ('Fenbeto', 'FENBETO');
+insert into owner (comp_id, ownr_name, ownr_alias, ownrtype_id) select comp_id, 'Fenbeto', 'FENBETO', 1 from company where comp_alias = 'FENBETO';
+insert into application (app_code, app_name, app_alias, ownr_id, apptype_id, app_fulltext)
+select v.code, v.name, v.name, o.ownr_id, v.apptype, v.fulltext from owner o,
+       (values ('DEF', 'Documentos', 1, true), ('POOL', 'Meus Documentos', 2, true)) v(code, name, apptype, fulltext)
+ where o.ownr_alias = 'FENBETO';
+insert into field (app_id, fld_name, fld_alias, fld_datatype, fld_order, fld_length, fld_operator)
+select a.app_id, v.* from application a,
+       (values ('NOME', 'Nome', 200, 1, 200, 1), ('VALOR', 'Valor', 4, 2, null, 1), ('EMISSAO', 'Emissão', 135, 3, null, 8)) v
+ where a.app_code = 'DEF';
+insert into documentgroup (groupdoc_name, comp_id) select 'Geral', comp_id from company where comp_alias = 'FENBETO';
+insert into documenttype (doctype_name, groupdoc_id, comp_id) select 'Contrato', groupdoc_id, comp_id from documentgroup where groupdoc_name = 'Geral';
+insert into app_doctype (app_id, doctype_id) select a.app_id, d.doctype_id from application a, documenttype d where d.doctype_name = 'Contrato';
+insert into idxqueue (idxqueue_name, idxqueue_alias, comp_id) select 'Entrada', 'Entrada', comp_id from company where comp_alias = 'FENBETO';
+insert into idxqueue (idxqueue_name, idxqueue_alias, comp_id) select 'Arquivo', 'Arquivo', comp_id from company where comp_alias = 'FENBETO';
+insert into app_idxqueue (app_id, idxqueue_id) select a.app_id, q.idxqueue_id from application a, idxqueue q;
+insert into idxsituationdoc (idxsitdoc_name, idxsitdoc_alias, comp_id) select 'Aberto', 'Aberto', comp_id from company where comp_alias = 'FENBETO';
+insert into app_idxsituationdoc (app_id, idxsitdoc_id) select a.app_id, s.idxsitdoc_id from application a, idxsituationdoc s;
+insert into pendreason (pndrsn_name, pndrsn_alias, comp_id) select 'Nenhuma', 'Nenhuma', comp_id from company where comp_alias = 'FENBETO';
+insert into app_pendreason (app_id, pndrsn_id) select a.app_id, p.pndrsn_id from application a, pendreason p;
+
+-- The PostgreSQL type of an index field's data type (FieldEntity.DataType, as IndexDataAccess.GetDbType maps it).
+create function index_field_type(datatype integer) returns text language sql immutable as $$
+    select case datatype when 2 then 'smallint' when 3 then 'integer' when 4 then 'numeric' when 5 then 'double precision'
+        when 6 then 'boolean' when 7 then 'timestamp' when 15 then 'real' when 20 then 'bigint' when 135 then 'timestamp'
+        else 'varchar' end;
+$$;
+
+-- create_index_application(code): an application's 12 tables, its document view and its per-application procedures
+-- (p_index, p_indexfile, p_indexlog, p_mydocuments, p_preindex, p_flow), the field columns and parameters taken from
+-- its fields (FIELD rows), as 010's IndexScriptHelpers does on SQL Server.
+create function create_index_application(code varchar) returns void language plpgsql as $g$
+declare
+    app text := lower(code);
+    appid integer := (select a.app_id from application a where upper(a.app_code) = upper(code));
+    f record;
+    frag text[] := array['', '', '', '', '', '', '', ''];
+    ddl text;
+begin
+    for f in select lower(fld_name) as n, index_field_type(fld_datatype) as ty, fld_operator as op
+               from field where app_id = appid order by fld_order, fld_id loop
+        frag[1] := frag[1] || format(', %I %s', f.n, f.ty);                                   -- {datacols}
+        frag[2] := frag[2] || format(', %I %s default null', 'p' || f.n, f.ty);              -- {fieldparams}
+        frag[3] := frag[3] || format(', d.%I', f.n);                                          -- {fieldsel}
+        frag[4] := frag[4] || case when f.ty = 'varchar'
+            then format(' and (%1$I is null or upper(v.%2$I) like ''%%'' || upper(%1$I) || ''%%'')', 'p' || f.n, f.n)
+            else format(' and (%1$I is null or v.%2$I = %1$I)', 'p' || f.n, f.n) end;     -- {fieldfilter}
+        frag[5] := frag[5] || format(', %I = coalesce(%I, d.%I)', f.n, 'p' || f.n, f.n);    -- {fieldupdate}
+        if f.op = 8 then
+            frag[2] := frag[2] || format(', %I %s default null, %I %s default null', 'p' || f.n || '_a', f.ty, 'p' || f.n || '_b', f.ty);
+            frag[4] := frag[4] || format(' and (%1$I is null or v.%3$I >= %1$I) and (%2$I is null or v.%3$I <= %2$I)',
+                'p' || f.n || '_a', 'p' || f.n || '_b', f.n);
+        end if;
+        frag[6] := frag[6] || format(' or v.%I::text ilike ''%%'' || key || ''%%''', f.n);  -- {fieldsearch}
+    end loop;
+    ddl := $t$
+create table {app}_system (
+    ind_id         bigserial primary key,
+    app_id         integer,
+    indtype_id     integer not null default 1,
+    doctype_id     integer,
+    idxqueue_id    integer,
+    idxsitdoc_id   integer,
+    pndrsn_id      integer,
+    ind_machine    varchar(200),
+    ind_barcode    varchar(200),
+    ind_identifier varchar(200),
+    ind_pagecount  integer not null default 0,
+    ind_usingdoc   boolean not null default false,
+    ind_deleted    boolean not null default false,
+    ind_deletedate timestamp,
+    ind_path       varchar(1000),
+    ind_observation text,
+    user_id        integer,
+    ind_lastaccess timestamp,
+    ind_insertdate timestamp not null default now(),
+    ind_updatedate timestamp
+);
+create table {app}_data (ind_id bigint primary key references {app}_system on delete cascade {datacols});
+create table {app}_files (
+    idximg_id           bigserial primary key,
+    ind_id              bigint not null references {app}_system on delete cascade,
+    str_id              integer,
+    idximg_childpath    varchar(1000),
+    idximg_aliasfile    varchar(260),
+    idximg_filesize     bigint,
+    user_name           varchar(200),
+    idximg_version      integer,
+    idximg_order        integer,
+    idximg_deleted      boolean not null default false,
+    idxsrc_id           integer,
+    idximg_pathhashcode bigint,
+    idximg_hash256      varchar(100),
+    idximg_pagequantity bigint,
+    idximg_signed       boolean not null default false,
+    idximg_indexed      boolean not null default false,
+    idximg_insertdate   timestamp not null default now(),
+    idximg_updatedate   timestamp
+);
+create table {app}_files_data (idximg_id bigint primary key, ind_id bigint, inddata_barcode text);
+create table {app}_files_content (idximg_id bigint primary key, ind_id bigint, fc_content text);
+create table {app}_files_version (
+    idximgvrs_id        bigserial primary key,
+    idximg_id           bigint,
+    ind_id              bigint,
+    idximgvrs_version   integer,
+    str_id              integer,
+    idximg_childpath    varchar(1000),
+    idximg_aliasfile    varchar(260),
+    idximg_filesize     bigint,
+    user_name           varchar(200),
+    idximg_order        integer,
+    idxsrc_id           integer,
+    idximg_hash256      varchar(100),
+    idximg_pagequantity bigint,
+    idximg_signed       boolean not null default false,
+    idximg_insertdate   timestamp not null default now()
+);
+create table {app}_files_related_version (idximg_id bigint not null, idximgvrs_id bigint not null, primary key (idximg_id, idximgvrs_id));
+create table {app}_files_cover (
+    cvr_id          bigserial primary key,
+    ind_id          bigint,
+    cvr_identifier  varchar(200),
+    cvr_path        varchar(1000),
+    cvr_used        boolean not null default false,
+    user_id         integer,
+    cvr_insertdate  timestamp not null default now()
+);
+create table {app}_locked (ind_id bigint primary key, user_id integer, locked_date timestamp not null default now());
+create table {app}_log (
+    idxlog_id      bigserial primary key,
+    ind_id         bigint,
+    logtype_id     integer,
+    user_id        integer,
+    assume_user_id integer,
+    idxlog_url     varchar(2000),
+    idxlog_xml     text,
+    idxlog_isssl   boolean,
+    idxlog_machine varchar(100),
+    idxlog_ip      varchar(50),
+    idxlog_server  varchar(100),
+    idxlog_serverip varchar(50),
+    idxlog_date    timestamp not null default now()
+);
+create table {app}_logdetail (idxlogdtl_id bigserial primary key, idxlog_id bigint, idxlogdtl_xml text);
+create table {app}_flow (
+    ind_id                 bigint not null,
+    codflowexecuteuid      uuid,
+    codflowexecute         integer,
+    codflowexecutetaskuid  uuid,
+    codflowexecutetask     integer
+);
+
+-- A document: its system columns, the names of its type, queue, situation and pendency, and its fields.
+create view {app}_vindex as
+select s.ind_id, s.app_id, s.indtype_id, s.doctype_id, dt.doctype_name, dt.groupdoc_id, s.idxqueue_id, q.idxqueue_name,
+       s.idxsitdoc_id, sd.idxsitdoc_name, s.pndrsn_id, p.pndrsn_name, s.ind_machine, s.ind_barcode, s.ind_identifier,
+       s.ind_pagecount, s.ind_usingdoc, s.ind_deleted, s.ind_deletedate, s.ind_path, s.user_id, s.ind_insertdate,
+       s.ind_updatedate {fieldsel}
+  from {app}_system s
+  left join {app}_data d on d.ind_id = s.ind_id
+  left join documenttype dt on dt.doctype_id = s.doctype_id
+  left join idxqueue q on q.idxqueue_id = s.idxqueue_id
+  left join idxsituationdoc sd on sd.idxsitdoc_id = s.idxsitdoc_id
+  left join pendreason p on p.pndrsn_id = s.pndrsn_id;
+create view {app}_vindexpaged as select v.*, 0::bigint as totalrecords from {app}_vindex v where false;
+
+-- spGet_{APP}_Idx: documents by id, type, queue, situation, pendency (at most rowcount).
+create function p_index.spget_{app}_idx(indexid bigint default null, doctypeid integer default null, queueid integer default null,
+    situationid integer default null, pendencyid integer default null, rowcount integer default null)
+returns setof {app}_vindex language plpgsql stable as $$
+begin
+    return query select v.* from {app}_vindex v
+     where (indexid is null or v.ind_id = indexid) and (doctypeid is null or v.doctype_id = doctypeid)
+       and (queueid is null or v.idxqueue_id = queueid) and (situationid is null or v.idxsitdoc_id = situationid)
+       and (pendencyid is null or v.pndrsn_id = pendencyid)
+     order by v.ind_id limit rowcount;
+end $$;
+
+-- spGet_{APP}_IndexFieldDataById / IndexFieldDataService: one document with its fields (its last access noted).
+create function p_index.spget_{app}_indexfielddatabyid(indexid bigint default null, papp_id integer default null,
+    pcurrentuserid integer default null, embedded boolean default null)
+returns setof {app}_vindex language plpgsql as $$
+begin
+    update {app}_system set ind_lastaccess = now() where ind_id = indexid;
+    return query select v.* from {app}_vindex v where v.ind_id = indexid;
+end $$;
+create function p_index.spget_{app}_indexfielddataservice(indexid bigint default null, papp_id integer default null,
+    pcurrentuserid integer default null)
+returns setof {app}_vindex language plpgsql stable as $$
+begin
+    return query select v.* from {app}_vindex v where v.ind_id = indexid;
+end $$;
+
+-- spGet_{APP}_IndexFieldData: the documents whose fields and system columns match the filters (text fields by part,
+-- between-fields by their _A/_B bounds, lists as comma-separated ids), rows startRow..endRow, with TOTALRECORDS.
+create function p_index.spget_{app}_indexfielddata(indexid bigint default null {fieldparams},
+    pgroupdoc_id varchar default null, pdoctype_id varchar default null, pidxqueue_id varchar default null,
+    pidxsitdoc_id varchar default null, ppndrsn_id varchar default null, pidsblocklist varchar default null,
+    pind_machine varchar default null, pind_barcode varchar default null, pind_identifier varchar default null,
+    pind_pagecount integer default null, pind_insertdate_a timestamp default null, pind_insertdate_b timestamp default null,
+    pind_updatedate_a timestamp default null, pind_updatedate_b timestamp default null, pind_usingdoc boolean default null,
+    papp_id integer default null, pcurrentuserid integer default null, pind_deleted boolean default false,
+    pidximg_aliasfile varchar default null, pidximg_signed varchar default null, allqueue boolean default null,
+    alldoc boolean default null, pcodflowexecuteuid varchar default null, pcodflowexecuteid integer default null,
+    pcodflowexecutetaskuid varchar default null, pcodflowexecutetaskid integer default null,
+    listindexids varchar default null, startrow integer default null, endrow integer default null,
+    sortexpr varchar default null, sortdir varchar default null)
+returns setof {app}_vindexpaged language plpgsql stable as $$
+begin
+    return query
+    select (r.v).*, r.total from (
+        select v, count(*) over () as total,
+               row_number() over (order by case when upper(sortdir) = 'DESC' then -v.ind_id else v.ind_id end) as rn
+          from {app}_vindex v
+         where (indexid is null or v.ind_id = indexid)
+           and (coalesce(pind_deleted, false) or not v.ind_deleted)
+           and (listindexids is null or v.ind_id::text = any (string_to_array(replace(listindexids, ' ', ''), ',')))
+           and (pgroupdoc_id is null or v.groupdoc_id::text = any (string_to_array(pgroupdoc_id, ',')))
+           and (pdoctype_id is null or v.doctype_id::text = any (string_to_array(pdoctype_id, ',')))
+           and (pidxqueue_id is null or v.idxqueue_id::text = any (string_to_array(pidxqueue_id, ',')))
+           and (pidxsitdoc_id is null or v.idxsitdoc_id::text = any (string_to_array(pidxsitdoc_id, ',')))
+           and (ppndrsn_id is null or v.pndrsn_id::text = any (string_to_array(ppndrsn_id, ',')))
+           and (pind_machine is null or v.ind_machine ilike '%' || pind_machine || '%')
+           and (pind_barcode is null or v.ind_barcode ilike '%' || pind_barcode || '%')
+           and (pind_identifier is null or v.ind_identifier ilike '%' || pind_identifier || '%')
+           and (pind_pagecount is null or v.ind_pagecount = pind_pagecount)
+           and (pind_insertdate_a is null or v.ind_insertdate >= pind_insertdate_a)
+           and (pind_insertdate_b is null or v.ind_insertdate <= pind_insertdate_b)
+           and (pind_updatedate_a is null or v.ind_updatedate >= pind_updatedate_a)
+           and (pind_updatedate_b is null or v.ind_updatedate <= pind_updatedate_b)
+           and (pind_usingdoc is null or v.ind_usingdoc = pind_usingdoc)
+           and (pidximg_aliasfile is null or exists (select 1 from {app}_files fl where fl.ind_id = v.ind_id
+                    and not fl.idximg_deleted and fl.idximg_aliasfile ilike '%' || pidximg_aliasfile || '%'))
+           and (pcodflowexecuteuid is null or exists (select 1 from {app}_flow fw where fw.ind_id = v.ind_id
+                    and fw.codflowexecuteuid::text = lower(pcodflowexecuteuid)))
+           and (pcodflowexecuteid is null or exists (select 1 from {app}_flow fw where fw.ind_id = v.ind_id
+                    and fw.codflowexecute = pcodflowexecuteid))
+           {fieldfilter}) r
+     where (startrow is null or r.rn >= startrow) and (endrow is null or r.rn <= endrow)
+     order by r.rn;
+end $$;
+
+-- spGet_{APP}_IndexFieldDataId: the ids (at most top) of the documents that match the fields and system columns.
+create function p_index.spget_{app}_indexfielddataid(indexid bigint default null {fieldparams},
+    pgroupdoc_id integer default null, pdoctype_id integer default null, pidxqueue_id integer default null,
+    pidxsitdoc_id integer default null, ppndrsn_id integer default null, pind_machine varchar default null,
+    pind_barcode varchar default null, pind_pagecount integer default null, pind_insertdate timestamp default null,
+    pind_updatedate timestamp default null, pind_usingdoc boolean default null, papp_id integer default null,
+    pcurrentuserid integer default null, listindexids varchar default null, top integer default null)
+returns table (ind_id bigint) language plpgsql stable as $$
+begin
+    return query select v.ind_id from {app}_vindex v
+     where not v.ind_deleted and (indexid is null or v.ind_id = indexid)
+       and (pgroupdoc_id is null or v.groupdoc_id = pgroupdoc_id) and (pdoctype_id is null or v.doctype_id = pdoctype_id)
+       and (pidxqueue_id is null or v.idxqueue_id = pidxqueue_id) and (pidxsitdoc_id is null or v.idxsitdoc_id = pidxsitdoc_id)
+       and (ppndrsn_id is null or v.pndrsn_id = ppndrsn_id) and (pind_barcode is null or v.ind_barcode = pind_barcode)
+       {fieldfilter}
+     order by v.ind_id limit nullif(top, 0);
+end $$;
+
+-- spSave_{APP}_IdxSystem: a new document (indexId null or 0) or its system columns updated; gives indexId.
+create function p_index.spsave_{app}_idxsystem(inout indexid bigint default null, applicationid integer default null,
+    typeid integer default null, documenttypeid integer default null, queueid integer default null,
+    situationid integer default null, pendencyid integer default null, indexsystemmachine varchar default null,
+    indexsystembarcode varchar default null, indexsystemidentify varchar default null, usingdoc boolean default null)
+language plpgsql as $$
+declare
+    newid bigint := nullif(indexid, 0);
+begin
+    if newid is null then
+        insert into {app}_system (app_id, indtype_id, doctype_id, idxqueue_id, idxsitdoc_id, pndrsn_id, ind_machine,
+                                  ind_barcode, ind_identifier, ind_usingdoc)
+        values (applicationid, coalesce(typeid, 1), documenttypeid, queueid, situationid, pendencyid, indexsystemmachine,
+                indexsystembarcode, indexsystemidentify, coalesce(usingdoc, false))
+        returning ind_id into newid;
+    else
+        update {app}_system s set indtype_id = coalesce(typeid, s.indtype_id), doctype_id = coalesce(documenttypeid, s.doctype_id),
+               idxqueue_id = coalesce(queueid, s.idxqueue_id), idxsitdoc_id = coalesce(situationid, s.idxsitdoc_id),
+               pndrsn_id = coalesce(pendencyid, s.pndrsn_id), ind_machine = coalesce(indexsystemmachine, s.ind_machine),
+               ind_barcode = coalesce(indexsystembarcode, s.ind_barcode),
+               ind_identifier = coalesce(indexsystemidentify, s.ind_identifier),
+               ind_usingdoc = coalesce(usingdoc, s.ind_usingdoc), ind_updatedate = now()
+         where s.ind_id = newid;
+    end if;
+    indexid := newid;
+end $$;
+
+-- spSave_{APP}_IdxFieldData: the document's field values (a field left out or null keeps its value).
+create function p_index.spsave_{app}_idxfielddata(indexid bigint default null {fieldparams})
+returns void language plpgsql as $$
+begin
+    insert into {app}_data (ind_id) values (indexid) on conflict do nothing;
+    update {app}_data d set ind_id = d.ind_id {fieldupdate} where d.ind_id = indexid;
+end $$;
+
+-- spUpd_{APP}_IdxStatus: the document's queue, situation and pendency.
+create function p_index.spupd_{app}_idxstatus(indexid bigint default null, queueid integer default null,
+    situationid integer default null, pendencyid integer default null)
+returns void language plpgsql as $$
+begin
+    update {app}_system s set idxqueue_id = coalesce(queueid, s.idxqueue_id), idxsitdoc_id = coalesce(situationid, s.idxsitdoc_id),
+           pndrsn_id = coalesce(pendencyid, s.pndrsn_id), ind_updatedate = now()
+     where s.ind_id = indexid;
+end $$;
+
+-- spBlockUnBlock_{APP}_System: locks (usingDoc 1) or unlocks the document for the user.
+create function p_index.spblockunblock_{app}_system(indexid bigint default null, usingdoc integer default null, userid integer default null)
+returns void language plpgsql as $$
+begin
+    update {app}_system set ind_usingdoc = usingdoc = 1 where ind_id = indexid;
+    delete from {app}_locked where ind_id = indexid;
+    if usingdoc = 1 then
+        insert into {app}_locked (ind_id, user_id) values (indexid, userid);
+    end if;
+end $$;
+
+-- spGet_{APP}_BlockedUser: the login of the user who locked the document.
+create function p_index.spget_{app}_blockeduser(indexid bigint default null)
+returns table (user_login varchar) language plpgsql stable as $$
+begin
+    return query select u.user_login from {app}_locked l join users u on u.user_id = l.user_id where l.ind_id = indexid;
+end $$;
+
+-- spGet_{APP}_IndexesStatus: the status of the documents in indIds (comma-separated) for the user.
+create function p_index.spget_{app}_indexesstatus(userid integer default null, indids varchar default null)
+returns table (ind_id bigint, ind_usingdoc boolean, ind_deleted boolean, blocked_user_id integer, blocked_by_me boolean)
+language plpgsql stable as $$
+begin
+    return query select s.ind_id, s.ind_usingdoc, s.ind_deleted, l.user_id, coalesce(l.user_id = userid, false)
+      from {app}_system s left join {app}_locked l on l.ind_id = s.ind_id
+     where s.ind_id::text = any (string_to_array(replace(indids, ' ', ''), ',')) order by s.ind_id;
+end $$;
+
+-- spGet_{APP}_IndexesDeleted: the documents deleted more than afterDays ago (at most rowCount).
+create function p_index.spget_{app}_indexesdeleted(afterdays integer default null, rowcount integer default null,
+    queueid integer default null, situationid integer default null, pendencyid integer default null)
+returns setof {app}_vindex language plpgsql stable as $$
+begin
+    return query select v.* from {app}_vindex v
+     where v.ind_deleted and v.ind_deletedate <= now() - make_interval(days => coalesce(afterdays, 0))
+       and (queueid is null or v.idxqueue_id = queueid) and (situationid is null or v.idxsitdoc_id = situationid)
+       and (pendencyid is null or v.pndrsn_id = pendencyid)
+     order by v.ind_id limit nullif(rowcount, 0);
+end $$;
+
+-- spGet_{APP}_IndexByPermission: whether the document exists and is not deleted (the user's access groups are 014's).
+create function p_index.spget_{app}_indexbypermission(indexid bigint default null, papp_id integer default null,
+    pcurrentuserid integer default null, permissionid integer default null, isintegration boolean default null,
+    isweb boolean default null)
+returns table (ispermittedindexid boolean) language plpgsql stable as $$
+begin
+    return query select exists (select 1 from {app}_system s where s.ind_id = indexid and not s.ind_deleted);
+end $$;
+
+-- spGet_{APP}_DocumentFulltext / Freetext (and the MyDocument ones): documents whose file contents or fields hold
+-- the key, best first (at most topRank).
+create function p_index.spget_{app}_documentfulltext(key varchar default null, toprank integer default null,
+    currentuserid integer default null, appid integer default null)
+returns table (ind_id bigint, app_id integer, app_code varchar, rank real) language plpgsql stable as $$
+begin
+    return query
+    select v.ind_id, v.app_id, upper('{app}')::varchar,
+           coalesce(max(ts_rank(to_tsvector('simple', c.fc_content), plainto_tsquery('simple', key))), 0)::real as rank
+      from {app}_vindex v left join {app}_files_content c on c.ind_id = v.ind_id
+     where not v.ind_deleted
+       and (to_tsvector('simple', coalesce(c.fc_content, '')) @@ plainto_tsquery('simple', key) or false {fieldsearch})
+     group by v.ind_id, v.app_id order by 4 desc, v.ind_id limit nullif(toprank, 0);
+end $$;
+create function p_index.spget_{app}_documentfreetext(key varchar default null, toprank integer default null,
+    currentuserid integer default null, appid integer default null)
+returns table (ind_id bigint, app_id integer, app_code varchar, rank real) language sql stable as $$
+    select * from p_index.spget_{app}_documentfulltext(replace(key, '"', ''), toprank, currentuserid, appid);
+$$;
+create function p_index.spget_{app}_mydocumentfulltext(key varchar default null, toprank integer default null,
+    currentuserid integer default null)
+returns table (ind_id bigint, app_id integer, app_code varchar, rank real) language sql stable as $$
+    select * from p_index.spget_{app}_documentfulltext(key, toprank, currentuserid);
+$$;
+create function p_index.spget_{app}_mydocumentfreetext(key varchar default null, toprank integer default null,
+    currentuserid integer default null)
+returns table (ind_id bigint, app_id integer, app_code varchar, rank real) language sql stable as $$
+    select * from p_index.spget_{app}_documentfulltext(replace(key, '"', ''), toprank, currentuserid);
+$$;
+
+-- spIns_{APP}_IndexLog: one entry of the document's log.
+create function p_indexlog.spins_{app}_indexlog(indexid bigint default null, logtypeid integer default null,
+    userid integer default null, url varchar default null, xml text default null, assumeuserid integer default null,
+    isssl boolean default null, machineclient varchar default null, machineip varchar default null,
+    servername varchar default null, serverip varchar default null)
+returns void language plpgsql as $$
+begin
+    insert into {app}_log (ind_id, logtype_id, user_id, assume_user_id, idxlog_url, idxlog_xml, idxlog_isssl, idxlog_machine,
+                           idxlog_ip, idxlog_server, idxlog_serverip)
+    values (indexid, logtypeid, userid, assumeuserid, url, xml, isssl, machineclient, machineip, servername, serverip);
+end $$;
+
+-- spSave_{APP}_IdxFile: a new file of the document (at fileOrder, or last), or (indexFileId given) the file moved to
+-- another storage/path; gives indexFileId.
+create function p_indexfile.spsave_{app}_idxfile(indexid bigint default null, indexfilepath varchar default null,
+    indexfilestorageid integer default null, indexaliasfile varchar default null, indexfilesize bigint default null,
+    username varchar default null, indexfileversion integer default null, inout indexfileid bigint default null,
+    sourceid integer default null, pathhashcode bigint default null, fileorder integer default null,
+    hash256 varchar default null, pagequantity bigint default null, signed boolean default null,
+    storageid integer default null)
+language plpgsql as $$
+declare
+    newid bigint := indexfileid;
+begin
+    if newid is null then
+        insert into {app}_files (ind_id, str_id, idximg_childpath, idximg_aliasfile, idximg_filesize, user_name, idximg_version,
+                                 idximg_order, idxsrc_id, idximg_pathhashcode, idximg_hash256, idximg_pagequantity, idximg_signed)
+        values (indexid, indexfilestorageid, indexfilepath, indexaliasfile, indexfilesize, username, indexfileversion,
+                coalesce(fileorder, (select coalesce(max(f.idximg_order), 0) + 1 from {app}_files f where f.ind_id = indexid and not f.idximg_deleted)),
+                sourceid, pathhashcode, hash256, pagequantity, coalesce(signed, false))
+        returning idximg_id into newid;
+        update {app}_system set ind_pagecount = ind_pagecount + coalesce(pagequantity, 0), ind_updatedate = now() where ind_id = indexid;
+    else
+        update {app}_files f set str_id = coalesce(storageid, f.str_id), idximg_childpath = coalesce(indexfilepath, f.idximg_childpath),
+               idximg_pathhashcode = coalesce(pathhashcode, f.idximg_pathhashcode),
+               idximg_pagequantity = coalesce(pagequantity, f.idximg_pagequantity), idximg_updatedate = now()
+         where f.idximg_id = newid;
+    end if;
+    indexfileid := newid;
+end $$;
+
+-- spIns_{APP}_IndexFilesData: the barcodes read on a file.
+create function p_indexfile.spins_{app}_indexfilesdata(indid bigint default null, idximgid bigint default null, inddatabarcode text default null)
+returns void language plpgsql as $$
+begin
+    insert into {app}_files_data (idximg_id, ind_id, inddata_barcode) values (idximgid, indid, inddatabarcode)
+    on conflict (idximg_id) do update set inddata_barcode = excluded.inddata_barcode;
+end $$;
+
+-- spSave_{APP}_IdxFileVersion: the files moveIdxImgIds become versions (of version `version`) of the new files.
+create function p_indexfile.spsave_{app}_idxfileversion(moveidximgids varchar default null, newidximgids varchar default null,
+    indexid bigint default null, updateidximgidonly boolean default null, version integer default null)
+returns void language plpgsql as $$
+declare
+    moved bigint[] := string_to_array(replace(coalesce(moveidximgids, ''), ' ', ''), ',')::bigint[];
+    added bigint[] := string_to_array(replace(coalesce(newidximgids, ''), ' ', ''), ',')::bigint[];
+begin
+    with v as (
+        insert into {app}_files_version (idximg_id, ind_id, idximgvrs_version, str_id, idximg_childpath, idximg_aliasfile,
+               idximg_filesize, user_name, idximg_order, idxsrc_id, idximg_hash256, idximg_pagequantity, idximg_signed)
+        select f.idximg_id, f.ind_id, coalesce(f.idximg_version, version, 0), f.str_id, f.idximg_childpath, f.idximg_aliasfile,
+               f.idximg_filesize, f.user_name, f.idximg_order, f.idxsrc_id, f.idximg_hash256, f.idximg_pagequantity, f.idximg_signed
+          from {app}_files f where f.idximg_id = any (moved)
+        returning idximgvrs_id)
+    insert into {app}_files_related_version (idximg_id, idximgvrs_id) select a, v.idximgvrs_id from v, unnest(added) a;
+    delete from {app}_files where idximg_id = any (moved);
+end $$;
+
+-- spGet_{APP}_IdxFileVersion: oldVersion: the stored version idxImgId (as a file row); else the versions behind the file.
+create function p_indexfile.spget_{app}_idxfileversion(idximgid bigint default null, oldversion boolean default null)
+returns table (idximgvrs_id bigint, idximg_id bigint, ind_id bigint, str_id integer, idximg_childpath varchar,
+    idximg_aliasfile varchar, idximg_filesize bigint, user_name varchar, idximg_version integer, idximg_order integer,
+    idximg_deleted boolean, idxsrc_id integer, idxsrc_alias varchar, idximg_insertdate timestamp, idximg_updatedate timestamp,
+    idximg_pagequantity bigint, inddata_barcode text, idximg_hash256 varchar, idximg_signed boolean)
+language plpgsql stable as $$
+begin
+    return query
+    select v.idximgvrs_id, case when oldversion then v.idximgvrs_id else v.idximg_id end, v.ind_id, v.str_id, v.idximg_childpath,
+           v.idximg_aliasfile, v.idximg_filesize, v.user_name, v.idximgvrs_version, v.idximg_order, false, v.idxsrc_id,
+           s.idxsrc_alias, v.idximg_insertdate, null::timestamp, v.idximg_pagequantity, null::text, v.idximg_hash256, v.idximg_signed
+      from {app}_files_version v left join indexsource s on s.idxsrc_id = v.idxsrc_id
+     where (oldversion and v.idximgvrs_id = idximgid)
+        or (not oldversion and v.idximgvrs_id in (select r.idximgvrs_id from {app}_files_related_version r where r.idximg_id = idximgid))
+     order by v.idximgvrs_version desc, v.idximg_order;
+end $$;
+
+-- spSave_{APP}_IdxFileRollbackVersion: the files newIdxImgIds give way to the version `version` (moveIdxImgIds
+-- are its version rows): the versions come back as files, which are returned.
+create function p_indexfile.spsave_{app}_idxfilerollbackversion(moveidximgids varchar default null, newidximgids varchar default null,
+    indexid bigint default null, version integer default null)
+returns table (idximg_id bigint, str_id integer, str_parentpath varchar, idximg_childpath varchar, idximg_aliasfile varchar,
+    idximg_filesize bigint, idxsrc_id integer)
+language plpgsql as $$
+declare
+    back bigint[] := string_to_array(replace(coalesce(moveidximgids, ''), ' ', ''), ',')::bigint[];
+begin
+    perform p_indexfile.spsave_{app}_idxfileversion(newidximgids, null, indexid, false, null);
+    return query
+    with r as (
+        insert into {app}_files (ind_id, str_id, idximg_childpath, idximg_aliasfile, idximg_filesize, user_name, idximg_version,
+               idximg_order, idxsrc_id, idximg_hash256, idximg_pagequantity, idximg_signed)
+        select v.ind_id, v.str_id, v.idximg_childpath, v.idximg_aliasfile, v.idximg_filesize, v.user_name, v.idximgvrs_version,
+               v.idximg_order, v.idxsrc_id, v.idximg_hash256, v.idximg_pagequantity, v.idximg_signed
+          from {app}_files_version v where v.ind_id = indexid and (v.idximgvrs_id = any (back) or (cardinality(back) = 0 and v.idximgvrs_version = version))
+        returning *)
+    select r.idximg_id, r.str_id, st.str_parentpath, r.idximg_childpath, r.idximg_aliasfile, r.idximg_filesize, r.idxsrc_id
+      from r left join storage st on st.str_id = r.str_id;
+end $$;
+$t$;
+    ddl := replace(replace(replace(replace(replace(replace(replace(ddl, '{app}', app), '{datacols}', frag[1]),
+        '{fieldparams}', frag[2]), '{fieldsel}', frag[3]), '{fieldfilter}', frag[4]), '{fieldupdate}', frag[5]), '{fieldsearch}', frag[6]);
+    execute ddl;
+end $g$;
+
+select create_index_application(app_code) from application where app_code in ('DEF', 'POOL');
