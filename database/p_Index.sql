@@ -109,3 +109,99 @@ begin
             and not s.ind_deleted', lower(a.app_code) || '_system') using a.app_id, a.app_code, a.app_alias;
     end loop;
 end $$;
+
+-- spSaveTransmissionLog: an upload of a captured document (by its protocol) recorded or brought up to date; each
+-- status it takes is kept in its history.
+create function p_index.spsavetransmissionlog(protocol uuid default null, indexid bigint default null, identifier varchar default null,
+    applicationid integer default null, workstation varchar default null, closingdate timestamp default null,
+    filesize bigint default null, attempts integer default null, server varchar default null, userlogin varchar default null,
+    transstatusid integer default null, error text default null, endpath varchar default null)
+returns void language plpgsql as $$
+begin
+    insert into transmissionlog as t (trnlog_protocol, ind_id, trnlog_identifier, app_id, trnlog_workstation, trnlog_closingdate,
+        trnlog_filesize, trnlog_attempts, trnlog_server, user_login, trnstt_id, trnlog_error, trnlog_endpath, trnlog_initdate)
+    values (protocol, indexid, identifier, applicationid, workstation, closingdate, filesize, coalesce(attempts, 0), server,
+        userlogin, transstatusid, error, endpath, now())
+    on conflict (trnlog_protocol) do update set ind_id = coalesce(excluded.ind_id, t.ind_id), trnlog_attempts = excluded.trnlog_attempts,
+        trnlog_server = excluded.trnlog_server, trnstt_id = excluded.trnstt_id, trnlog_error = excluded.trnlog_error,
+        trnlog_endpath = excluded.trnlog_endpath,
+        trnlog_enddate = case when excluded.trnstt_id in (3, 4, 8) then now() else t.trnlog_enddate end;
+    insert into transmissionlog_history (trnlog_protocol, trnstt_id) values (protocol, transstatusid);
+end $$;
+
+-- spChangeTransmissionLogStatus / spDeleteTransmissionLog.
+create function p_index.spchangetransmissionlogstatus(protocol uuid default null, transstatusid integer default null)
+returns void language plpgsql as $$
+begin
+    update transmissionlog set trnstt_id = transstatusid where trnlog_protocol = protocol;
+    insert into transmissionlog_history (trnlog_protocol, trnstt_id) values (protocol, transstatusid);
+end $$;
+create function p_index.spdeletetransmissionlog(protocol uuid default null)
+returns void language plpgsql as $$
+begin
+    delete from transmissionlog_history h where h.trnlog_protocol = protocol;
+    delete from transmissionlog t where t.trnlog_protocol = protocol;
+end $$;
+
+-- spGetTransmissionLog: the uploads by protocol, document, identifier, application, workstation, dates and status,
+-- with the status's name, its last change, SUCCESS and TOTALRECORDS, rows startRow..endRow.
+create function p_index.spgettransmissionlog(protocol uuid default null, indexid bigint default null, identifier varchar default null,
+    applicationid integer default null, workstation varchar default null, startclosingdate timestamp default null,
+    endclosingdate timestamp default null, transstatusid integer default null, startdate timestamp default null,
+    enddate timestamp default null, currentuserid bigint default null, startrow integer default null, endrow integer default null)
+returns table (trnlog_protocol uuid, ind_id bigint, trnlog_identifier varchar, app_alias varchar, trnlog_workstation varchar,
+    trnlog_closingdate timestamp, trnlog_filesize bigint, trnlog_attempts integer, trnlog_initdate timestamp, trnlog_enddate timestamp,
+    trnlog_server varchar, user_login varchar, trnstt_alias varchar, trnlog_error text, trnloghst_insertdate timestamp,
+    trnlog_endpath varchar, success integer, totalrecords bigint)
+language plpgsql stable as $$
+begin
+    return query
+    select q.trnlog_protocol, q.ind_id, q.trnlog_identifier, q.app_alias, q.trnlog_workstation, q.trnlog_closingdate, q.trnlog_filesize,
+           q.trnlog_attempts, q.trnlog_initdate, q.trnlog_enddate, q.trnlog_server, q.user_login, q.trnstt_alias, q.trnlog_error,
+           q.lastchange, q.trnlog_endpath, q.success, q.total
+      from (select t.*, a.app_alias, s.trnstt_alias,
+                   (select max(h.trnloghst_insertdate) from transmissionlog_history h where h.trnlog_protocol = t.trnlog_protocol) as lastchange,
+                   case when t.trnstt_id = 3 then 1 else 0 end as success, count(*) over () as total,
+                   row_number() over (order by t.trnlog_closingdate desc, t.trnlog_protocol) as rn
+              from transmissionlog t left join application a on a.app_id = t.app_id left join transmissionstatus s on s.trnstt_id = t.trnstt_id
+             where (protocol is null or t.trnlog_protocol = protocol) and (indexid is null or t.ind_id = indexid)
+               and (identifier is null or t.trnlog_identifier ilike '%' || identifier || '%') and (applicationid is null or t.app_id = applicationid)
+               and (workstation is null or t.trnlog_workstation = workstation)
+               and (startclosingdate is null or t.trnlog_closingdate >= startclosingdate) and (endclosingdate is null or t.trnlog_closingdate <= endclosingdate)
+               and (transstatusid is null or t.trnstt_id = transstatusid)
+               and (startdate is null or t.trnlog_initdate >= startdate) and (enddate is null or t.trnlog_initdate <= enddate)) q
+     where (startrow is null or q.rn >= startrow) and (endrow is null or q.rn <= endrow) order by q.rn;
+end $$;
+
+-- spGetPendingTransmissionActions (cut to 30 characters): the uploads of a workstation waiting for an action (retransmit, exclude).
+create function p_index.spgetpendingtransmissionaction(workstation varchar default null)
+returns table (trnlog_protocol uuid, trnlog_identifier varchar, trnstt_id integer, trnlog_endpath varchar)
+language plpgsql stable as $$
+begin
+    return query select t.trnlog_protocol, t.trnlog_identifier, t.trnstt_id, t.trnlog_endpath from transmissionlog t
+     where t.trnlog_workstation = workstation and t.trnstt_id in (6, 7) order by t.trnlog_closingdate;
+end $$;
+
+-- spInsertAnonymousAccess / spGetAnonymousAccess / spGetLastAnonymousAccessByIndexId: the anonymous links to a file.
+create function p_index.spinsertanonymousaccess(token varchar default null, key uuid default null, appid integer default null,
+    appcode varchar default null, indexid bigint default null, fileid bigint default null, fileorder integer default null,
+    expiresdate timestamp default null, insertdate timestamp default null, userid integer default null)
+returns void language plpgsql as $$
+begin
+    insert into anonymousaccess (anac_token, anac_key, app_id, app_code, ind_id, idximg_id, idximg_order, anac_expiresdate, anac_insertdate, user_id)
+    values (token, key, appid, appcode, indexid, fileid, fileorder, expiresdate, date_trunc('second', coalesce(insertdate, now())), userid);
+end $$;
+create function p_index.spgetanonymousaccess(token varchar default null)
+returns table (anac_id bigint, anac_token varchar, anac_key uuid, app_id integer, app_code varchar, ind_id bigint, idximg_id bigint,
+    idximg_order integer, anac_expiresdate timestamp, anac_insertdate timestamp, user_id integer) language plpgsql stable as $$
+begin
+    return query select a.* from anonymousaccess a where a.anac_token = token order by a.anac_id desc limit 1;
+end $$;
+create function p_index.spgetlastanonymousaccessbyindexid(appid integer default null, indexids varchar default null)
+returns table (anac_id bigint, anac_token varchar, anac_key uuid, app_id integer, app_code varchar, ind_id bigint, idximg_id bigint,
+    idximg_order integer, anac_expiresdate timestamp, anac_insertdate timestamp, user_id integer) language plpgsql stable as $$
+begin
+    return query select distinct on (a.ind_id) a.* from anonymousaccess a
+     where a.app_id = appid and a.ind_id::text = any (string_to_array(replace(indexids, ' ', ''), ','))
+     order by a.ind_id, a.anac_id desc;
+end $$;

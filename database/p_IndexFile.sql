@@ -123,3 +123,20 @@ begin
     return query execute format('select count(*) from %1$I f join %1$I o on o.idximg_hash256 = f.idximg_hash256
         and o.idximg_id <> f.idximg_id and not o.idximg_deleted where f.idximg_id = $1', lower(appcode) || '_files') using fileid;
 end $$;
+
+-- spUpdateFileToIndexed: the file's content has been read.
+create function p_indexfile.spupdatefiletoindexed(appcode varchar default null, fileid bigint default null)
+returns void language plpgsql as $$
+begin
+    execute format('update %I set idximg_indexed = true where idximg_id = $1', lower(appcode) || '_files') using fileid;
+end $$;
+
+-- spInsertContentFile: the text read from a file, searched by the full-text procedures.
+create function p_indexfile.spinsertcontentfile(appcode varchar default null, indid bigint default null, fileid bigint default null,
+    content text default null)
+returns void language plpgsql as $$
+begin
+    execute format('insert into %I (idximg_id, ind_id, fc_content) values ($1, $2, $3)
+        on conflict (idximg_id) do update set fc_content = excluded.fc_content', lower(appcode) || '_files_content')
+        using fileid, indid, content;
+end $$;

@@ -85,7 +85,8 @@ create table fulltextlog (
 );
 
 create table transmissionstatus (trnstt_id integer primary key, trnstt_alias varchar(100) not null);
-insert into transmissionstatus values (1, 'Aguardando'), (2, 'Transmitindo'), (3, 'Concluído'), (4, 'Erro');
+insert into transmissionstatus values (1, 'Disponível para transmissão'), (2, 'Em transmissão'), (3, 'Concluído com sucesso'),
+    (4, 'Concluído com falha'), (5, 'Não transmitido'), (6, 'Retransmitir'), (7, 'Excluir'), (8, 'Excluído com sucesso');
 create table transmissionlog (
     trnlog_protocol    uuid primary key,
     ind_id             bigint,
@@ -178,7 +179,6 @@ begin
             frag[4] := frag[4] || format(' and (%1$I is null or v.%3$I >= %1$I) and (%2$I is null or v.%3$I <= %2$I)',
                 'p' || f.n || '_a', 'p' || f.n || '_b', f.n);
         end if;
-        frag[6] := frag[6] || format(' or v.%I::text ilike ''%%'' || key || ''%%''', f.n);  -- {fieldsearch}
     end loop;
     ddl := $t$
 create table {app}_system (
@@ -484,29 +484,37 @@ end $$;
 -- the key, best first (at most topRank).
 create function p_index.spget_{app}_documentfulltext(key varchar default null, toprank integer default null,
     currentuserid integer default null, appid integer default null)
-returns table (ind_id bigint, app_id integer, app_code varchar, rank real) language plpgsql stable as $$
+returns table (rank1 integer, app_id integer, ind_id bigint, idximg_id bigint, idximg_aliasfile varchar, fc_content text,
+    str_parentpath varchar, idximg_childpath varchar, idximg_order integer, insertdate varchar, ind_data varchar)
+language plpgsql stable as $$
+declare
+    words text := coalesce(nullif(split_part(key, '"', 2), ''), replace(key, '*', ''));
 begin
     return query
-    select v.ind_id, v.app_id, upper('{app}')::varchar,
-           coalesce(max(ts_rank(to_tsvector('simple', c.fc_content), plainto_tsquery('simple', key))), 0)::real as rank
-      from {app}_vindex v left join {app}_files_content c on c.ind_id = v.ind_id
-     where not v.ind_deleted
-       and (to_tsvector('simple', coalesce(c.fc_content, '')) @@ plainto_tsquery('simple', key) or false {fieldsearch})
-     group by v.ind_id, v.app_id order by 4 desc, v.ind_id limit nullif(toprank, 0);
+    select (100 * ts_rank(to_tsvector('simple', c.fc_content), plainto_tsquery('simple', words)))::integer, s.app_id, s.ind_id,
+           f.idximg_id, f.idximg_aliasfile, c.fc_content, st.str_parentpath, f.idximg_childpath, f.idximg_order,
+           to_char(s.ind_insertdate, 'YYYY-MM-DD HH24:MI:SS')::varchar, null::varchar
+      from {app}_files_content c join {app}_files f on f.idximg_id = c.idximg_id join {app}_system s on s.ind_id = c.ind_id
+      left join storage st on st.str_id = f.str_id
+     where not s.ind_deleted and not f.idximg_deleted and to_tsvector('simple', c.fc_content) @@ plainto_tsquery('simple', words)
+     order by 1 desc, s.ind_id limit nullif(toprank, 0);
 end $$;
 create function p_index.spget_{app}_documentfreetext(key varchar default null, toprank integer default null,
     currentuserid integer default null, appid integer default null)
-returns table (ind_id bigint, app_id integer, app_code varchar, rank real) language sql stable as $$
+returns table (rank1 integer, app_id integer, ind_id bigint, idximg_id bigint, idximg_aliasfile varchar, fc_content text,
+    str_parentpath varchar, idximg_childpath varchar, idximg_order integer, insertdate varchar, ind_data varchar) language sql stable as $$
     select * from p_index.spget_{app}_documentfulltext(replace(key, '"', ''), toprank, currentuserid, appid);
 $$;
 create function p_index.spget_{app}_mydocumentfulltext(key varchar default null, toprank integer default null,
     currentuserid integer default null)
-returns table (ind_id bigint, app_id integer, app_code varchar, rank real) language sql stable as $$
+returns table (rank1 integer, app_id integer, ind_id bigint, idximg_id bigint, idximg_aliasfile varchar, fc_content text,
+    str_parentpath varchar, idximg_childpath varchar, idximg_order integer, insertdate varchar, ind_data varchar) language sql stable as $$
     select * from p_index.spget_{app}_documentfulltext(key, toprank, currentuserid);
 $$;
 create function p_index.spget_{app}_mydocumentfreetext(key varchar default null, toprank integer default null,
     currentuserid integer default null)
-returns table (ind_id bigint, app_id integer, app_code varchar, rank real) language sql stable as $$
+returns table (rank1 integer, app_id integer, ind_id bigint, idximg_id bigint, idximg_aliasfile varchar, fc_content text,
+    str_parentpath varchar, idximg_childpath varchar, idximg_order integer, insertdate varchar, ind_data varchar) language sql stable as $$
     select * from p_index.spget_{app}_documentfulltext(replace(key, '"', ''), toprank, currentuserid);
 $$;
 
@@ -619,9 +627,21 @@ begin
       from r left join storage st on st.str_id = r.str_id;
 end $$;
 $t$;
-    ddl := replace(replace(replace(replace(replace(replace(replace(ddl, '{app}', app), '{datacols}', frag[1]),
-        '{fieldparams}', frag[2]), '{fieldsel}', frag[3]), '{fieldfilter}', frag[4]), '{fieldupdate}', frag[5]), '{fieldsearch}', frag[6]);
+    ddl := replace(replace(replace(replace(replace(replace(ddl, '{app}', app), '{datacols}', frag[1]),
+        '{fieldparams}', frag[2]), '{fieldsel}', frag[3]), '{fieldfilter}', frag[4]), '{fieldupdate}', frag[5]);
     execute ddl;
 end $g$;
 
 select create_index_application(app_code) from application where app_code in ('DEF', 'POOL');
+
+-- OracleBuilder sends procedure names cut to 30 characters (spGet_POOL_IndexFieldDataService, spGetLastAnonymousAccessByIndexId):
+-- the functions are named so.
+do $$
+declare
+    r record;
+begin
+    for r in select p.oid::regprocedure as sig, p.proname from pg_proc p join pg_namespace n on n.oid = p.pronamespace
+              where n.nspname in ('p_index', 'p_indexfile', 'p_indexlog', 'p_mydocuments', 'p_preindex', 'p_flow') and length(p.proname) > 30 loop
+        execute format('alter function %s rename to %I', r.sig, left(r.proname, 30));
+    end loop;
+end $$;

@@ -127,5 +127,55 @@ namespace Enterprise.Tests
             var log = LogBiz.Get(new IndexLogCollection(), id, null, null, null, null, new Filter(1, 50), app, "DEF", out total);
             Assert.True(total >= 5);
         }
+
+        [Fact]
+        public void ContentQueue_FullTextSearchAndItsLog_SourcesTypes_TransmissionLog_AnonymousLinks()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            NewStorage(app);
+            var word = "palavra" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var id = SaveDocument(app, user, "Busca", "1", NewSource("c.txt", "texto com " + word));
+
+            var content = new IndexContentBiz(new IndexContentData(Connection));
+            var queued = content.GetFile("DEF", 1000).Rows.Cast<DataRow>().Single(r => Convert.ToInt64(r["IND_ID"]) == id);
+            var fileId = Convert.ToInt64(queued["IDXIMG_ID"]);
+            content.InsertFileContent("DEF", id, fileId, File.ReadAllText(Path.Combine(queued["STR_PARENTPATH"].ToString(), new Fenbeto.Security.Criptography.TripleDESText(null).Decrypt(queued["IDXIMG_CHILDPATH"].ToString()))));
+            content.UpdateFileToIndexed("DEF", fileId);
+            Assert.DoesNotContain(content.GetFile("DEF", 1000).Rows.Cast<DataRow>(), r => Convert.ToInt64(r["IND_ID"]) == id);
+            Assert.Contains(word, content.GetFileContent("DEF", id, 1, 10).Rows[0]["FC_CONTENT"].ToString());
+
+            var dataAccess = new ApplicationDataAccess(Connection);
+            var indexBiz = new IndexBiz(IndexDataAccess, new ApplicationBiz(dataAccess, null, null, null, new FileStorageBiz(), null), FileBiz, LogXml, LogDataAccess, StorageBiz, Connection, FileDataAccess, LogBiz, null);
+            var found = indexBiz.GetDocumentFullTextSearch(word, "DEF", 10, "POOL", null, user.Id, null, null, LogInfo);
+            Assert.Equal(new object[] { id, fileId, "c.txt" }, new[] { found.Rows[0]["IND_ID"], found.Rows[0]["IDXIMG_ID"], found.Rows[0]["IDXIMG_ALIASFILE"] });
+            Assert.Equal(1L, Convert.ToInt64(Scalar($"select ftlog_retrieved from fulltextlog where ftlog_searchkey = '{word}'")));
+
+            var sources = new IndexSourceBiz(new IndexSourceDataAccess(Connection));
+            var name = "Origem" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            sources.Save(name, "Origem de teste", "detalhes", 1);
+            int? sourceCount;
+            Assert.Contains(name, sources.Get(new IndexSourceCollection(), new Filter(1, 100), out sourceCount, ResultType.One).Cast<IndexSourceEntity>().Select(x => x.Name));
+            Assert.Equal("Versão", new IndexTypeBiz(new IndexTypeDataAccess(Connection)).Get(new IndexTypeEntity(), 3).Alias);
+
+            var transmission = new TransmissionLogBiz(new TransmissionLogDataAccess(Connection));
+            var protocol = Guid.NewGuid();
+            transmission.Save(protocol, id, "captura", app, "estacao-" + protocol, DateTime.Now, 10, 1, "servidor", user.LogOn, TransmissionStatus.InTransmission, null, null);
+            transmission.ChangeStatus(protocol, TransmissionStatus.Retransmit);
+            Assert.Equal(protocol, transmission.GetPendingActions("estacao-" + protocol, user.Id).Rows[0]["TRNLOG_PROTOCOL"]);
+            int count;
+            var logs = transmission.Get(new TransmissionLogCollection(), protocol, null, null, null, null, null, null, null, null, null, user.Id, new Filter(1, 10), out count);
+            Assert.Equal(1, count);
+            transmission.Delete(protocol);
+            transmission.Get(new TransmissionLogCollection(), protocol, null, null, null, null, null, null, null, null, null, user.Id, new Filter(1, 10), out count);
+            Assert.Equal(0, count);
+
+            var anonymous = new AnonymousAccessBiz(new AnonymousAccessData(Connection));
+            var token = anonymous.Add(app, "DEF", id, (int)fileId, 1, DateTime.Now.AddDays(1), user.Id);
+            Assert.Equal(id, anonymous.Get(token).IndexId);
+            var expired = anonymous.Add(app, "DEF", id, (int)fileId, 1, DateTime.Now.AddDays(-1), user.Id);
+            Assert.Equal(0, anonymous.Get(expired).Id);
+            Assert.Equal(0, anonymous.Get("desconhecido").Id);
+        }
     }
 }
