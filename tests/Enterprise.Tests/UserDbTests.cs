@@ -180,6 +180,7 @@ namespace Enterprise.Tests
             Assert.Equal("falhou", list.Rows[1]["SL_ERROR"]);
 
             biz.Delete(expired);
+            Assert.Equal("Home", UserDataAccess.GetUserSilentLoginRedirect(NewUser(NewLogin(), "Senha#123", NewCompany(), true)));
             biz.Get(null, null, null, null, null, null, null, null, null, null, out count, mark, null, null, null, null, null, null);
             Assert.Equal(1, count);
         }
@@ -260,6 +261,7 @@ namespace Enterprise.Tests
             Assert.True(biz.VerifyExistWhoCanIAssume(substitute));
             Assert.Equal(new[] { owner }, biz.GetUserWhoCanIAssume(null, substitute, null).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["USER_ID"])));
             Assert.Equal(1, biz.GetUserWhoCanIAssumePeriodToExpire(null, substitute, owner).Rows.Count);
+            Assert.Equal(new[] { owner }, UserBiz.GetUserToAssume(new Filter(true) { StartRow = 1, EndRow = 5 }, out int? count, null, null, "E" + company, 1, substitute).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["USER_ID"])));
 
             Assert.Equal(id, biz.SaveSubstitutes(id, owner, 1, owner, substitute, DateTime.Now.AddDays(2), DateTime.Now.AddDays(5), "depois", LogInfo));
             Assert.False(biz.VerifyExistWhoCanIAssume(substitute));
