@@ -317,7 +317,8 @@ begin
 end $$;
 
 -- User profiles: spGetUserProfile (the profiles of a user / users of a profile), spGetUserProfileGroup (by user
--- name and state), spSaveUserProfile / spDeleteUserProfile (comma lists of profile and user ids: every pair).
+-- name and state), spSaveUserProfile / spDeleteUserProfile (comma lists of profile and user ids: every pair; for the
+-- delete, a list left null (UserProfileDataAccess sends an empty one so) matches any, both null none).
 create function p_user.spgetuserprofile(profileid integer default null, userid integer default null,
     startrow integer default null, endrow integer default null)
 returns table (user_id integer, user_name varchar, prf_id integer, prf_name varchar, comp_id integer, comp_name varchar,
@@ -366,7 +367,9 @@ returns void
 language plpgsql as $$
 begin
     delete from user_profile
-     where user_id::text = any (string_to_array(userids, ',')) and prf_id::text = any (string_to_array(profileids, ','));
+     where (userids is not null or profileids is not null)
+       and (userids is null or user_id::text = any (string_to_array(userids, ',')))
+       and (profileids is null or prf_id::text = any (string_to_array(profileids, ',')));
 end $$;
 
 -- Silent login protocols: the XML of a protocol (active, not expired; validateAccess: within its access limit),

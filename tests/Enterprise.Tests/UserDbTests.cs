@@ -221,6 +221,12 @@ namespace Enterprise.Tests
             Assert.Equal(2, count);
             Assert.Contains("profileId=\"" + second + "\"", log.Rows[1]["USERLOG_XML"].ToString());
 
+            // No profile ids: every profile of the user goes; the other user keeps his.
+            var other = NewUser(NewLogin(), "Senha#123", company);
+            userProfiles.Save(new[] { second }, new[] { other }, 1, "admin", LogInfo);
+            userProfiles.Delete(new int[0], new[] { userId }, 1, "admin", new[] { second }, LogInfo);
+            Assert.Equal(new[] { other }, userProfiles.Get(new UserProfileCollection(), second, null, null, null, out count).Select(p => p.UserId));
+
             processProfiles.Delete(70, second);
             Assert.Null(processProfiles.Get(new ProcessProfileEntity(), second, 70));
             profiles.Delete(second);
