@@ -284,7 +284,7 @@ begin
 end $$;
 
 -- spGetUserPreference / spSaveUserPreference / spDeleteUserPreference: a user's saved value for a process,
--- profile or picklist and a search type (null matches null).
+-- profile or picklist and a search type (null matches null; the delete with no user: every user's).
 create function p_user.spgetuserpreference(userid integer default null, processid integer default null, profileid integer default null,
     picklistid integer default null, userprefsearchtype varchar default null)
 returns table (user_id integer, proc_id integer, prf_id integer, pick_id integer, usrprf_value text, usrprf_searchtype varchar)
@@ -302,7 +302,7 @@ returns void
 language plpgsql as $$
 begin
     delete from user_preference p
-     where p.user_id = userid and p.proc_id is not distinct from processid and p.prf_id is not distinct from profileid
+     where (userid is null or p.user_id = userid) and p.proc_id is not distinct from processid and p.prf_id is not distinct from profileid
        and p.pick_id is not distinct from picklistid and p.usrprf_searchtype is not distinct from userprefsearchtype;
 end $$;
 

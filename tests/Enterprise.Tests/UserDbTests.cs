@@ -251,6 +251,13 @@ namespace Enterprise.Tests
             biz.Delete(userId, 70, null, null, "Simple");
             Assert.Null(biz.Get(new UserPreferenceEntity(), userId, 70, null, null, "Simple").Value);
             Assert.Equal("<colunas>c</colunas>", biz.Get(new UserPreferenceEntity(), userId, 70, null, null, "Advanced").Value);
+
+            // No user: the process's preference goes for every user.
+            var other = NewUser(NewLogin(), "Senha#123", NewCompany());
+            biz.Save(other, 70, null, null, "<colunas>d</colunas>", "Advanced");
+            biz.Delete(null, 70, null, null, "Advanced");
+            Assert.Null(biz.Get(new UserPreferenceEntity(), userId, 70, null, null, "Advanced").Value);
+            Assert.Null(biz.Get(new UserPreferenceEntity(), other, 70, null, null, "Advanced").Value);
         }
 
         [Fact]
