@@ -284,7 +284,7 @@ begin
 end $$;
 
 -- spGetUserPreference / spSaveUserPreference / spDeleteUserPreference: a user's saved value for a process,
--- profile or picklist and a search type (null matches null).
+-- profile or picklist and a search type (null matches null; the delete with no user: every user's).
 create function p_user.spgetuserpreference(userid integer default null, processid integer default null, profileid integer default null,
     picklistid integer default null, userprefsearchtype varchar default null)
 returns table (user_id integer, proc_id integer, prf_id integer, pick_id integer, usrprf_value text, usrprf_searchtype varchar)
@@ -302,7 +302,7 @@ returns void
 language plpgsql as $$
 begin
     delete from user_preference p
-     where p.user_id = userid and p.proc_id is not distinct from processid and p.prf_id is not distinct from profileid
+     where (userid is null or p.user_id = userid) and p.proc_id is not distinct from processid and p.prf_id is not distinct from profileid
        and p.pick_id is not distinct from picklistid and p.usrprf_searchtype is not distinct from userprefsearchtype;
 end $$;
 
@@ -317,7 +317,8 @@ begin
 end $$;
 
 -- User profiles: spGetUserProfile (the profiles of a user / users of a profile), spGetUserProfileGroup (by user
--- name and state), spSaveUserProfile / spDeleteUserProfile (comma lists of profile and user ids: every pair).
+-- name and state), spSaveUserProfile / spDeleteUserProfile (comma lists of profile and user ids: every pair; for the
+-- delete, a list left null (UserProfileDataAccess sends an empty one so) matches any, both null none).
 create function p_user.spgetuserprofile(profileid integer default null, userid integer default null,
     startrow integer default null, endrow integer default null)
 returns table (user_id integer, user_name varchar, prf_id integer, prf_name varchar, comp_id integer, comp_name varchar,
@@ -366,7 +367,9 @@ returns void
 language plpgsql as $$
 begin
     delete from user_profile
-     where user_id::text = any (string_to_array(userids, ',')) and prf_id::text = any (string_to_array(profileids, ','));
+     where (userids is not null or profileids is not null)
+       and (userids is null or user_id::text = any (string_to_array(userids, ',')))
+       and (profileids is null or prf_id::text = any (string_to_array(profileids, ',')));
 end $$;
 
 -- Silent login protocols: the XML of a protocol (active, not expired; validateAccess: within its access limit),
