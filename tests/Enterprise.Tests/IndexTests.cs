@@ -7,12 +7,14 @@ using Fenbeto.Connection.Enums;
 using Fenbeto.Connection.Helpers;
 using Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
+using Fenbeto.Econtent.Ecm.Library.Index.Business;
 using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Index.Entities;
 using Fenbeto.Econtent.Ecm.Library.Index.Entities.Index.Entities;
 using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
 using Fenbeto.Econtent.Ecm.Library.Index.Helpers;
 using Fenbeto.Econtent.Ecm.Library.IO.Business;
+using Fenbeto.Econtent.Ecm.Library.Process.PublishXmlEntities;
 using Moq;
 using Xunit;
 
@@ -83,6 +85,66 @@ namespace Enterprise.Tests
             Assert.Equal("true", (string)joined.Attribute("appPool"));
             Assert.Equal(new[] { "page(1).pdf", "page.pdf" }, joined.Element("attachments").Elements("attach").Select(a => (string)a.Attribute("path")).OrderBy(p => p));
             Assert.Equal("0", (string)joined.Element("closure").Element("upload").Element("backup").Attribute("enabled"));
+        }
+
+        [Fact]
+        public void EndDocumentXml_UpdatesFieldsInPlace_NumbersAttachments_AndRefusesAClosedTransmission()
+        {
+            var folder = ProgramRunner.NewFolder();
+            var users = new SolraFen.ConnectUsers();
+            var scan = Path.Combine(ProgramRunner.NewFolder(), "scan.tif");
+            File.WriteAllText(scan, "tif");
+            File.WriteAllText(Path.Combine(folder, "capa.pdf"), "pdf");
+            var xml = new EndDocumentXmlHelper { Id = "DOC1", IndId = "", AppCode = "APP", AppAlias = "", Source = "", AppPool = "false", ExistDocument = "false", AttachMode = "1", UserName = "ana" };
+            xml.PathXML = Path.Combine(folder, "CWD_APP_DOC1.XML");
+
+            xml.setField(new IndexFieldDataCollection { new IndexFieldDataEntity("CPF", "1", "1") });
+            xml.setField(new IndexFieldDataCollection { new IndexFieldDataEntity("cpf", "2", null), new IndexFieldDataEntity("UF", null) });
+            Assert.Equal(0, xml.AttachAdd("capa.pdf", "", "Capa"));
+            xml.AttachAdd(new System.Collections.Generic.List<Tuple<string, string>> { Tuple.Create(scan, "Fujitsu") }, folder, users, null);
+            xml.AttachAdd(new[] { scan }, folder, users, new[] { "<barcode value=\"B\"/>" });
+            File.WriteAllText(Path.Combine(folder, "CWD_APP_DOC1.xml"), "<cvgwebscan/>");
+            var protocol = xml.EndDocument(folder, null, 0, false, null, 0, 0);
+
+            var sent = Path.Combine(folder, "CWD_APP_DOC1(0).xml");
+            var doc = XDocument.Load(sent).Root.Element("document");
+            Assert.Equal(protocol, (string)doc.Attribute("protocol"));
+            Assert.Equal(new[] { "CPF=2/", "UF=/" }, doc.Element("fields").Elements().Select(f => (string)f.Attribute("name") + "=" + (string)f.Attribute("value") + "/" + (string)f.Attribute("display")));
+            Assert.Equal(new[] { "0 1 capa.pdf Capa", "1 2 scan.tif scan.tif Fujitsu", "2 3 scan(1).tif scan.tif B" }, doc.Element("attachments").Elements("attach")
+                .Select(a => string.Join(" ", a.Attribute("index").Value, a.Attribute("alias").Value, a.Attribute("path").Value, a.Attribute("name").Value, (string)a.Element("barcode")?.Attribute("value") ?? (string)a.Attribute("scanner"))).Select(t => t.TrimEnd()));
+            // the attachments travel inside the XML: copies and working XML are gone, an earlier transmission is kept
+            Assert.Equal(new[] { "CWD_APP_DOC1(0).xml", "CWD_APP_DOC1.xml" }, Directory.GetFileSystemEntries(folder).Select(Path.GetFileName).OrderBy(n => n));
+            var reopened = new EndDocumentXmlHelper();
+            Assert.Contains("Arquivo já foi encerrado.", Assert.Throws<Exception>(() => reopened.PathXML = sent).Message);
+        }
+    }
+
+    public class IndexAnonymousAccessTests
+    {
+        [Fact]
+        public void AnonymousLink_TokenIsTheHashOfTheStoredRow_RefusedWhenTheRowDiffersOrExpired()
+        {
+            Fenbeto.Econtent.Ecm.Library.Index.Entities.AnonymousAccessEntity saved = null;
+            var data = new Mock<IAnonymousAccessData>();
+            data.Setup(d => d.Insert(It.IsAny<Fenbeto.Econtent.Ecm.Library.Index.Entities.AnonymousAccessEntity>())).Callback<Fenbeto.Econtent.Ecm.Library.Index.Entities.AnonymousAccessEntity>(a => saved = a);
+            var biz = new AnonymousAccessBiz(data.Object);
+            DataTable Row(DateTime? expires, int userId)
+            {
+                var t = new DataTable();
+                foreach (var c in "ANAC_ID ANAC_TOKEN ANAC_KEY APP_ID APP_CODE IND_ID IDXIMG_ID IDXIMG_ORDER ANAC_EXPIRESDATE ANAC_INSERTDATE USER_ID".Split(' ')) t.Columns.Add(c, c.EndsWith("DATE") ? typeof(DateTime) : typeof(string));
+                t.Rows.Add("1", saved.Token, saved.Key.ToString(), "3", "APP", "42", "5", "1", (object)expires ?? DBNull.Value, saved.InsertDate, userId.ToString());
+                return t;
+            }
+
+            var token = biz.Add(3, "APP", 42, 5, 1, null, 7);
+            Assert.Equal(128, token.Length);
+            data.Setup(d => d.Get(token)).Returns(() => Row(null, 7));
+            Assert.Equal(42, biz.Get(token).IndexId);
+            data.Setup(d => d.Get(token)).Returns(() => Row(null, 8));
+            Assert.Equal(0, biz.Get(token).Id);
+            data.Setup(d => d.Get(token)).Returns(() => Row(DateTime.Now.AddMinutes(-1), 7));
+            Assert.Equal(0, biz.Get(token).Id);
+            Assert.NotEqual(token, biz.Add(3, "APP", 42, 5, 1, null, 7));
         }
     }
 
@@ -156,6 +218,31 @@ namespace Enterprise.Tests
         }
     
         [Fact]
+        public void CreateWatcherProcedureScript_FiltersByFieldDaysOrDocumentTypeTemporality()
+        {
+            var (helper, _) = NewHelper(new Mock<IFieldBiz>());
+            var folder = ProgramRunner.NewFolder();
+            var watched = new WatcherFieldCollection { new WatcherFieldEntity { FieldName = "VENC", FieldAlias = "Vencimento", Operator = "=" },
+                new WatcherFieldEntity { FieldName = "IND_INSERTDATE", Operator = "<=", ByDocType = true } };
+
+            helper.CreateWatcherProcedureScript("APP", folder, watched, 12, 5, "DESC");
+
+            var script = File.ReadAllText(Path.Combine(folder, helper.ScriptFileName));
+            Assert.Contains("[dbo].[spGet_APP_Documents12]", script);
+            Assert.Contains("@pVENC", script.Substring(0, script.IndexOf("AS\n")));
+            Assert.Contains("(VENC >= DATEADD(dd, (-1 *  ' +CONVERT(VARCHAR(30),@pVENC) +N' ), ' + CONVERT(VARCHAR(30),@currentDate) + N')  + '00:00:00' AND VENC <= DATEADD(dd,", script);
+            Assert.Contains("IND_INSERTDATE <= DATEADD(dd, (-1 * DOCTYPE.DOCTYPE_TEMPORALITY_DAY), GETDATE()) AND  S.IND_DELETED = 0 ORDER BY S.IND_INSERTDATE DESC", script);
+            Assert.Contains("SELECT TOP(5) S.IND_ID", script);
+            Assert.DoesNotContain("@pIND_INSERTDATE", script);
+            Assert.DoesNotMatch(@"\{[A-Za-z0-9_]+\}", script);
+
+            helper.CreateWatcherProcedureScript("APP", folder, new WatcherFieldCollection(), 13, null, null);
+            script = File.ReadAllText(Path.Combine(folder, helper.ScriptFileName));
+            Assert.Contains("SELECT  S.IND_ID, NOFIELDUSER FROM", script);
+            Assert.Contains("S.IND_DELETED = 0 ';", script);
+        }
+
+        [Fact]
         public void CreateApplicationMigrateScript_CopiesTheApplicationAsInsertsAndItsStructure_IntoScriptDbCopy()
         {
             var content = ProgramRunner.NewFolder() + "/";
@@ -204,6 +291,96 @@ namespace Enterprise.Tests
             foreach (var part in new[] { "Application Code: CTR", "New Application Code: NEW", "Contratos", "'O''Cpf'", "/storage/NEW", "STOR_NEW", "CREATE TABLE [dbo].[NEW_DATA]", "CREATE TABLE [dbo].[NEW_FILES_VERSION]", "[dbo].[spSave_NEW_IdxSystem]" })
                 Assert.Contains(part, script);
             Assert.DoesNotMatch(@"\{[A-Za-z0-9_]+\}", script);
+        }
+    }
+
+    /// <summary>Audit-log XML: what a save changed against the stored data, and the file/move logs.</summary>
+    public class IndexLogXmlTests
+    {
+        [Fact]
+        public void GenerateXml_MarksChangedValuesWithStar_UsingTheApplicationFieldAliasesAndTypes()
+        {
+            // the web site's default path Content\Application\{code}\XML\fenbetoGeneral.xml: on Linux File.Exists takes it as one name and
+            // XDocument.Load reads \ as /, so the file is made at both
+            var site = ProgramRunner.NewFolder() + "/";
+            Directory.CreateDirectory(site + "Content/Application/APP/XML");
+            File.WriteAllText(site + "Content/Application/APP/XML/fenbetoGeneral.xml", "<eContent><structure><fields>" +
+                "<field name=\"NOME\" alias=\"Nome\" dataType=\"string\"/><field name=\"VENC\" alias=\"Vencimento\" dataType=\"datetime\"/>" +
+                "<field name=\"ATIVO\" alias=\"Ativo\" dataType=\"bool\"/><field name=\"PAGO\" alias=\"Pago\" dataType=\"bool\"/></fields></structure></eContent>");
+            File.Copy(site + "Content/Application/APP/XML/fenbetoGeneral.xml", site + @"Content\Application\APP\XML\fenbetoGeneral.xml");
+            var domain = HelperTests.RunWithAppSettings(BuildSaveLog, "site", site);
+            var xml = XElement.Parse((string)domain.GetData("xml"));
+            AppDomain.Unload(domain);
+
+            Assert.Equal(new[] { "Nome=ana", "Vencimento=25/12/2020", "*Ativo=Não", "Pago=Sim", "*OUTRO=x" },
+                xml.Element("fields").Elements().Select(f => (string)f.Attribute("alias") + "=" + (string)f.Attribute("value")));
+            Assert.Equal("a.pdf|/s/a.pdf|10", string.Join("|", xml.Element("files").Element("file").Attributes().Select(a => a.Value)));
+            Assert.Equal("sistema 1.0", (string)xml.Element("singleMessage"));
+        }
+
+        private static void BuildSaveLog()
+        {
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", System.Configuration.ConfigurationManager.AppSettings["site"]);
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("pt-BR");
+            var old = new DataTable();
+            foreach (var c in "NOME ATIVO PAGO OUTRO".Split(' ')) old.Columns.Add(c);
+            old.Columns.Add("VENC", typeof(DateTime));
+            old.Rows.Add("ANA", "sim", "Sim", "y", new DateTime(2020, 12, 25));
+            var input = new IndexSystemInputEntity { ApplicationCode = "APP" };
+            input.SetFieldDataCollection(new IndexFieldDataCollection { new IndexFieldDataEntity("NOME", "ana"), new IndexFieldDataEntity("VENC", "25/12/2020"),
+                new IndexFieldDataEntity("ATIVO", "0"), new IndexFieldDataEntity("PAGO", "1"), new IndexFieldDataEntity("OUTRO", "x") });
+            var files = new IndexSourceFileCollection();
+            files.Add("/s/a.pdf", "a.pdf", 10, "ana", 1, null);
+            input.SetSourceFileCollection(files);
+            AppDomain.CurrentDomain.SetData("xml", new IndexLogXmlHelper().GenerateXml(null, input, old, "sistema 1.0"));
+        }
+
+        [Fact]
+        public void FileSearchAndMoveLogs_KeepTheirRules()
+        {
+            var log = new IndexLogXmlHelper();
+            var search = XElement.Parse(log.GenerateSearchDocumentXml(new IndexFieldDataCollection { new IndexFieldDataEntity("UF", "SP"), new IndexFieldDataEntity("CID", "1", "Santos") }));
+            Assert.Equal(new[] { "SP", "Santos" }, search.Elements("filter").Select(f => (string)f.Attribute("display")));
+
+            var current = new IndexSourceFileCollection();
+            current.Add("/s/a2.pdf", "a.pdf", 20, "ana", 1, 2);
+            var returned = new IndexSourceFileCollection();
+            returned.Add("/s/a1.pdf", "a.pdf", 10, "ana", 1, 1);
+            var rollback = XElement.Parse(log.GenerateVersionRollbackControlXml(current, returned, 1));
+            Assert.Equal("/s/a2.pdf", (string)rollback.Element("currentFiles").Element("file").Attribute("path"));
+            Assert.Equal("1", (string)rollback.Element("returnedFiles").Element("file").Attribute("fileVersion"));
+            Assert.Equal("2", (string)XElement.Parse(log.GenerateVersionControlXml(current, returned)).Element("currentFiles").Element("file").Attribute("version"));
+
+            var download = XElement.Parse(log.GenerateDownloadMyDocumentFileXml(new[] { "a.pdf|10", "b.txt|3" }, "Baixar"));
+            Assert.Equal(new[] { "a.pdf:10", "b.txt:3" }, download.Element("files").Elements().Select(f => (string)f.Attribute("aliasFile") + ":" + (string)f.Attribute("fileSize")));
+
+            // a received item has no old path; a folder moved to another user is named as a folder
+            Assert.Null(XElement.Parse(log.GenerateMoveXml("/ana/a", "/bia/a", true)).Element("oldPath"));
+            Assert.Equal("/ana/a", (string)XElement.Parse(log.GenerateMoveXml("/ana/a", "/bia/a", false)).Element("oldPath"));
+            var moved = XElement.Parse(log.GenerateMoveToUserXml("Contratos", new Fenbeto.Econtent.Ecm.Library.User.Entities.UserLoggedEntity(null) { Name = "Ana", LogOn = "ana" },
+                new Fenbeto.Econtent.Ecm.Library.User.Entities.UserEntity { Name = "Bia", LogOn = "bia" }, true));
+            Assert.Equal(new[] { "folderName:Contratos", "user:Ana (ana)", "newOwner:Bia (bia)" }, moved.Elements().Select(e => e.Name + ":" + e.Value));
+
+            var mail = XElement.Parse(log.GenerateSendMailXml(new[] { "a@x", "b@x" }, null, false, null));
+            Assert.Equal("a@x, b@x", (string)mail.Element("to"));
+            Assert.Null(mail.Element("mailFiles"));
+        }
+
+        [Fact]
+        public void GenerateIndexRestoreXml_ListsTheDocumentsFilesDeletedOnesIncluded()
+        {
+            var files = new DataTable();
+            foreach (var c in "IDXIMG_ALIASFILE IDXIMG_CHILDPATH IDXIMG_FILESIZE".Split(' ')) files.Columns.Add(c);
+            files.Rows.Add("a.pdf", "/s/1/a.pdf", "10");
+            files.Rows.Add("b.pdf", "/s/1/b.pdf", "20");
+            int? count;
+            var data = new Mock<IIndexFileDataAccess>();
+            data.Setup(d => d.Get(null, 42, null, "APP", Fenbeto.Econtent.Ecm.Library.ResultType.Full, true, out count, null)).Returns(files);
+
+            var xml = XElement.Parse(new IndexRestoreXmlHelper(data.Object).GenerateIndexRestoreXml(42, 3, "APP", null));
+
+            Assert.Equal(new[] { "a.pdf /s/1/a.pdf 10", "b.pdf /s/1/b.pdf 20" }, xml.Element("files").Elements("file").Select(f => string.Join(" ", f.Attributes().Select(a => a.Value))));
         }
     }
 }
