@@ -316,6 +316,12 @@ namespace Enterprise.Tests
                 xml.Element("fields").Elements().Select(f => (string)f.Attribute("alias") + "=" + (string)f.Attribute("value")));
             Assert.Equal("a.pdf|/s/a.pdf|10", string.Join("|", xml.Element("files").Element("file").Attributes().Select(a => a.Value)));
             Assert.Equal("sistema 1.0", (string)xml.Element("singleMessage"));
+
+            // the Windows service (a token in its settings) doesn't read the site's field list: names, and values compared as text
+            domain = HelperTests.RunWithAppSettings(BuildSaveLog, "site", site, "token", "servico");
+            xml = XElement.Parse((string)domain.GetData("xml"));
+            AppDomain.Unload(domain);
+            Assert.Equal(new[] { "NOME", "*VENC", "*ATIVO", "*PAGO", "*OUTRO" }, xml.Element("fields").Elements().Select(f => (string)f.Attribute("alias")));
         }
 
         private static void BuildSaveLog()
