@@ -1,5 +1,5 @@
 // Stand-in for the eContent server's web services: hosts them on the address of appSetting "address"
-// (e.g. http://127.0.0.1:8085/) until Enter is pressed or the process is stopped: DesktopIntegration.svc and the
+// (e.g. http://127.0.0.1:8085/) until Enter is pressed or the process is stopped: DesktopIntegration.svc, SilentLogin.svc and the
 // page pages/applicationlist.aspx (the applications of appSetting "applications", "id:code:alias,...", as XML, for a
 // token this server issued).
 using System;
@@ -18,6 +18,7 @@ namespace EContentServices
     {
         private readonly ServiceHost _desktopIntegration;
         private readonly HttpListener _pages = new HttpListener();
+        public readonly SilentLoginService SilentLogin;
 
         /// <summary>Serves DesktopIntegration at &lt;address&gt;Services/DesktopIntegration.svc.</summary>
         public EContentServer(string address, NameValueCollection settings)
@@ -27,6 +28,7 @@ namespace EContentServices
             _desktopIntegration.Open();
 
             var service = (DesktopIntegrationService)_desktopIntegration.SingletonInstance;
+            SilentLogin = SilentLoginService.Open(address, service);
             _pages.Prefixes.Add("http://*:" + new Uri(address).Port + "/pages/");
             _pages.Start();
             new Thread(() =>
@@ -59,6 +61,7 @@ namespace EContentServices
         {
             _pages.Close();
             _desktopIntegration.Close();
+            SilentLogin.Close();
         }
 
         static void Main()
