@@ -78,8 +78,8 @@ namespace Fenbeto.Econtent.AutoStore
                         argsDesktop += "\"" + f + "\" ";
                     }
 
-                    var script = Assembly.GetExecutingAssembly().Location.Substring(0, Assembly.GetExecutingAssembly().Location.LastIndexOf("\\"))
-                                        + "\\Fenbeto.EContent.Integration.exe";
+                    var script = Assembly.GetExecutingAssembly().Location.Substring(0, Assembly.GetExecutingAssembly().Location.LastIndexOf(Path.DirectorySeparatorChar))
+                                        + Path.DirectorySeparatorChar + "Fenbeto.EContent.Integration.exe";
                     var psi = new ProcessStartInfo(script, argsDesktop);
 
                     Process.Start(psi);

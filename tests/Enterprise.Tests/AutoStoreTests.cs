@@ -177,5 +177,35 @@ namespace Enterprise.Tests
             Assert.Empty(Documents());
             Assert.True(File.Exists(files[0]));
         }
+
+        [Fact]
+        public void DesktopIntegration_StartsTheIntegrationProgramWithTheFiles()
+        {
+            var files = Scan("a.pdf", "b.pdf");
+
+            // Not through ProgramRunner: the started program keeps the redirected output open.
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "Fenbeto.Econtent.AutoStore.exe /desktopintegration \"" + files[0] + "\"")
+                { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory }).WaitForExit();
+
+            // The program's window stays open: find it by its command line, then close it.
+            string[] started = null;
+            int pid = 0;
+            for (int i = 0; i < 300 && started == null; i++, Thread.Sleep(100))
+                foreach (var process in Directory.GetDirectories("/proc").Where(d => Path.GetFileName(d).All(char.IsDigit)))
+                {
+                    string[] args;
+                    try { args = File.ReadAllText(Path.Combine(process, "cmdline")).Split('\0'); }
+                    catch (IOException) { continue; }
+                    catch (UnauthorizedAccessException) { continue; }
+                    if (args.Any(a => a.EndsWith("Fenbeto.EContent.Integration.exe")) && args.Contains(files[0]))
+                    {
+                        started = args.SkipWhile(a => !a.EndsWith("Fenbeto.EContent.Integration.exe")).Skip(1).Where(a => a != "").ToArray();
+                        pid = int.Parse(Path.GetFileName(process));
+                    }
+                }
+            Assert.NotNull(started);
+            System.Diagnostics.Process.GetProcessById(pid).Kill();
+            Assert.Equal(new[] { "/send" }.Concat(files.OrderBy(f => f)), new[] { started[0] }.Concat(started.Skip(1).OrderBy(f => f)));
+        }
     }
 }
