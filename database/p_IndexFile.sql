@@ -68,7 +68,8 @@ begin
     end if;
 end $$;
 
--- spReOrder_Index: a file put at indexFileOrder (the others of the document shifted), or at position 1 first / 2 last.
+-- spReOrder_Index: a file put at indexFileOrder (the others of the document shifted), or at position 0 first / 1 last
+-- (FilePositions First, End).
 create function p_indexfile.spreorder_index(indexfileid bigint default null, "position" bigint default null,
     indexfileorder integer default null, appcode varchar default null)
 returns void language plpgsql as $$
@@ -78,7 +79,7 @@ declare
     target integer;
 begin
     execute format('select ind_id from %I where idximg_id = $1', t) into doc using indexfileid;
-    target := case "position" when 1 then 0 when 2 then 2147483647 else indexfileorder end;
+    target := case "position" when 0 then 0 when 1 then 1073741823 else indexfileorder end;
     execute format('update %I f set idximg_order = o.rn from (select idximg_id, row_number() over (order by
             case when idximg_id = $2 then $3 * 2 - 1 else idximg_order * 2 end, idximg_id) as rn
           from %I where ind_id = $1 and not idximg_deleted) o where f.idximg_id = o.idximg_id', t, t)

@@ -291,6 +291,7 @@ select s.ind_id, s.app_id, s.indtype_id, s.doctype_id, dt.doctype_name, dt.group
   left join idxsituationdoc sd on sd.idxsitdoc_id = s.idxsitdoc_id
   left join pendreason p on p.pndrsn_id = s.pndrsn_id;
 create view {app}_vindexpaged as select v.*, 0::bigint as totalrecords from {app}_vindex v where false;
+{split}
 
 -- spGet_{APP}_Idx: documents by id, type, queue, situation, pendency (at most rowcount).
 create function p_index.spget_{app}_idx(indexid bigint default null, doctypeid integer default null, queueid integer default null,
@@ -304,19 +305,20 @@ begin
      order by v.ind_id limit rowcount;
 end $$;
 
--- spGet_{APP}_IndexFieldDataById / IndexFieldDataService: one document with its fields (its last access noted).
+-- spGet_{APP}_IndexFieldDataById / IndexFieldDataService: one document with its fields (its last access noted), the
+-- columns named in upper case as Oracle gives them ({app}_vindexupper; IndexFileBiz's PDF footer matches them by name).
 create function p_index.spget_{app}_indexfielddatabyid(indexid bigint default null, papp_id integer default null,
     pcurrentuserid integer default null, embedded boolean default null)
-returns setof {app}_vindex language plpgsql as $$
+returns setof {app}_vindexupper language plpgsql as $$
 begin
     update {app}_system set ind_lastaccess = now() where ind_id = indexid;
-    return query select v.* from {app}_vindex v where v.ind_id = indexid;
+    return query select v.* from {app}_vindexupper v where v."IND_ID" = indexid;
 end $$;
 create function p_index.spget_{app}_indexfielddataservice(indexid bigint default null, papp_id integer default null,
     pcurrentuserid integer default null)
-returns setof {app}_vindex language plpgsql stable as $$
+returns setof {app}_vindexupper language plpgsql stable as $$
 begin
-    return query select v.* from {app}_vindex v where v.ind_id = indexid;
+    return query select v.* from {app}_vindexupper v where v."IND_ID" = indexid;
 end $$;
 
 -- spGet_{APP}_IndexFieldData: the documents whose fields and system columns match the filters (text fields by part,
@@ -604,32 +606,56 @@ begin
      order by v.idximgvrs_version desc, v.idximg_order;
 end $$;
 
--- spSave_{APP}_IdxFileRollbackVersion: the files newIdxImgIds give way to the version `version` (moveIdxImgIds
--- are its version rows): the versions come back as files, which are returned.
+-- spSave_{APP}_IdxFileRollbackVersion: the files moveIdxImgIds give way (they become versions) to the stored versions
+-- newIdxImgIds (or, none given, those of version `version`), which come back as files and are returned.
 create function p_indexfile.spsave_{app}_idxfilerollbackversion(moveidximgids varchar default null, newidximgids varchar default null,
     indexid bigint default null, version integer default null)
 returns table (idximg_id bigint, str_id integer, str_parentpath varchar, idximg_childpath varchar, idximg_aliasfile varchar,
     idximg_filesize bigint, idxsrc_id integer)
 language plpgsql as $$
 declare
-    back bigint[] := string_to_array(replace(coalesce(moveidximgids, ''), ' ', ''), ',')::bigint[];
+    back bigint[] := string_to_array(replace(coalesce(newidximgids, ''), ' ', ''), ',')::bigint[];
 begin
-    perform p_indexfile.spsave_{app}_idxfileversion(newidximgids, null, indexid, false, null);
+    if cardinality(back) = 0 then
+        back := array(select v.idximgvrs_id from {app}_files_version v where v.ind_id = indexid and v.idximgvrs_version = version);
+    end if;
+    perform p_indexfile.spsave_{app}_idxfileversion(moveidximgids, null, indexid, false, null);
     return query
     with r as (
         insert into {app}_files (ind_id, str_id, idximg_childpath, idximg_aliasfile, idximg_filesize, user_name, idximg_version,
                idximg_order, idxsrc_id, idximg_hash256, idximg_pagequantity, idximg_signed)
         select v.ind_id, v.str_id, v.idximg_childpath, v.idximg_aliasfile, v.idximg_filesize, v.user_name, v.idximgvrs_version,
                v.idximg_order, v.idxsrc_id, v.idximg_hash256, v.idximg_pagequantity, v.idximg_signed
-          from {app}_files_version v where v.ind_id = indexid and (v.idximgvrs_id = any (back) or (cardinality(back) = 0 and v.idximgvrs_version = version))
+          from {app}_files_version v where v.ind_id = indexid and v.idximgvrs_id = any (back)
         returning *)
     select r.idximg_id, r.str_id, st.str_parentpath, r.idximg_childpath, r.idximg_aliasfile, r.idximg_filesize, r.idxsrc_id
       from r left join storage st on st.str_id = r.str_id;
 end $$;
+-- spIns_{APP}_Flow: the document joined to a workflow execution (and task); spUpd_{APP}_FlowCodFlowExecute: the
+-- execution's number set by its uid. True when a row was written.
+create function p_flow.spins_{app}_flow(indid bigint default null, codflowexecuteuid varchar default null, codflowexecute integer default null,
+    codflowexecutetaskuid varchar default null, codflowexecutetask integer default null)
+returns boolean language plpgsql as $$
+begin
+    insert into {app}_flow (ind_id, codflowexecuteuid, codflowexecute, codflowexecutetaskuid, codflowexecutetask)
+    values (indid, codflowexecuteuid::uuid, codflowexecute, codflowexecutetaskuid::uuid, codflowexecutetask);
+    return true;
+end $$;
+create function p_flow.spupd_{app}_flowcodflowexecute(codflowexecuteuid varchar default null, codflowexecute integer default null)
+returns boolean language plpgsql as $$
+begin
+    update {app}_flow f set codflowexecute = spupd_{app}_flowcodflowexecute.codflowexecute
+     where f.codflowexecuteuid = spupd_{app}_flowcodflowexecute.codflowexecuteuid::uuid;
+    return found;
+end $$;
 $t$;
     ddl := replace(replace(replace(replace(replace(replace(ddl, '{app}', app), '{datacols}', frag[1]),
         '{fieldparams}', frag[2]), '{fieldsel}', frag[3]), '{fieldfilter}', frag[4]), '{fieldupdate}', frag[5]);
-    execute ddl;
+    execute split_part(ddl, '{split}', 1);
+    execute (select format('create view %I as select ', app || '_vindexupper') || string_agg(format('%I as %I', c.column_name,
+        upper(c.column_name)), ', ' order by c.ordinal_position) || format(' from %I', app || '_vindex')
+        from information_schema.columns c where c.table_schema = 'public' and c.table_name = app || '_vindex');
+    execute split_part(ddl, '{split}', 2);
 end $g$;
 
 select create_index_application(app_code) from application where app_code in ('DEF', 'POOL');

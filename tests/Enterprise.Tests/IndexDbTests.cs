@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Security.Principal;
+using System.Web;
 using Fenbeto.Connection.Helpers.v2;
 using Fenbeto.Econtent.Ecm.Library;
 using Fenbeto.Econtent.Ecm.Library.Application.Business;
@@ -13,9 +16,16 @@ using Fenbeto.Econtent.Ecm.Library.Index.DataAccess;
 using Fenbeto.Econtent.Ecm.Library.Index.Entities;
 using Fenbeto.Econtent.Ecm.Library.Index.Enumerators;
 using Fenbeto.Econtent.Ecm.Library.Index.Helpers;
+using Fenbeto.Econtent.Ecm.Library.IO.Aspose;
+using Fenbeto.Econtent.Ecm.Library.IO.Aspose.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.IO.Business;
+using Fenbeto.Econtent.Ecm.Library.IO.Enums;
 using Fenbeto.Econtent.Ecm.Library.IO.PdfSharp;
 using Fenbeto.Econtent.Ecm.Library.User.Entities;
+using Fenbeto.Security.Criptography;
+using Moq;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -25,7 +35,7 @@ namespace Enterprise.Tests
     /// (fields NOME, VALOR, EMISSAO; its tables and per-application procedures made by create_index_application in
     /// database/tables_index.sql), files kept on disk through 007's StorageBiz.
     /// </summary>
-    public class IndexDbTests
+    public class IndexDbTests : IDisposable
     {
         private static readonly ConnectionHelperSingleTenant Connection = new ConnectionHelperSingleTenant();
         private static readonly CommonLogInformation LogInfo = new CommonLogInformation(false, "estacao", "127.0.0.1", "http://localhost/");
@@ -40,6 +50,8 @@ namespace Enterprise.Tests
             new QueueBiz(new QueueDataAccess(Connection)), new SituationDocumentBiz(new SituationDocumentDataAccess(Connection)),
             new PendencyBiz(new PendencyDataAccess(Connection)), FileBiz, LogDataAccess, LogXml, new IndexRestoreXmlHelper(FileDataAccess));
         private static readonly IndexBiz IndexBiz = new IndexBiz(IndexDataAccess, null, FileBiz, LogXml, LogDataAccess, StorageBiz, Connection, FileDataAccess, LogBiz, null);
+
+        public void Dispose() => HttpContext.Current = null;
 
         private static object Scalar(string sql) => Connection.FenbetoConnection.Execute<object>(null, sql);
 
@@ -126,6 +138,160 @@ namespace Enterprise.Tests
             int? total;
             var log = LogBiz.Get(new IndexLogCollection(), id, null, null, null, null, new Filter(1, 50), app, "DEF", out total);
             Assert.True(total >= 5);
+        }
+
+        /// <summary>The user's token as the web layer holds it (HttpContext.Current.User.Identity.Name), which the
+        /// DataAccess classes read back with UserLoggedEntity.</summary>
+        private static void WebUser(UserLoggedEntity user)
+        {
+            var xml = $"<User><Id>{user.Id}</Id><Name>{user.Name}</Name><LogOn>{user.LogOn}</LogOn><DisplayLogon>{user.LogOn}</DisplayLogon>" +
+                "<Active>true</Active><PermissionToken /><CompanyId>1</CompanyId><CompanyAlias>FENBETO</CompanyAlias></User>";
+            UserTests.NewWebRequest();
+            HttpContext.Current.User = new GenericPrincipal(new GenericIdentity(new TripleDESText(null).Encrypt(xml)), new string[0]);
+        }
+
+        private static IndexFileEntity[] Files(long id, int app) =>
+            FileBiz.GetByIndex(new IndexFileCollection(), id, app, "DEF", ResultType.One).Cast<IndexFileEntity>().ToArray();
+
+        private static string Pdf(int pages)
+        {
+            var path = Path.Combine(ProgramRunner.NewFolder(), "doc.pdf");
+            using (var document = new PdfDocument())
+            {
+                for (var i = 0; i < pages; i++) document.AddPage();
+                document.Save(path);
+            }
+            return path;
+        }
+
+        [Fact]
+        public void Files_AddAtEndAndBefore_Reorder_Alias_NewVersionRollbackDiscard_Overwrite_Delete()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            var root = NewStorage(app);
+            var id = SaveDocument(app, user, "Arquivos", "1", NewSource("a.txt", "a1"), NewSource("b.txt", "b"));
+
+            var cId = FileBiz.AddFile(id, NewSource("c.txt", "c"), false, "c.txt", 1, user.LogOn, 1, app, "DEF", user, LogTypes.AddFileDocument, null, "end", LogInfo);
+            var before = new IndexSourceFileCollection();
+            before.Add(NewSource("d.txt", "d"), "d.txt", 1, user.LogOn, 1, null);
+            FileBiz.AddFilesBefore(id, before, app, "DEF", user, LogTypes.AddFileDocument, LogInfo);
+            Assert.Equal(new[] { "d.txt", "a.txt", "b.txt", "c.txt" }, Files(id, app).Select(f => f.AliasFile));
+            FileBiz.REOrder(id, new[] { cId }, 2, app, "DEF", user, LogTypes.ReorderDocument, LogInfo);
+            Assert.Equal(new[] { "d.txt", "c.txt", "a.txt", "b.txt" }, Files(id, app).Select(f => f.AliasFile));
+            Assert.Equal(4, FileBiz.GetIndexFileCount(id, "DEF"));
+
+            WebUser(user);
+            var a = Files(id, app)[2];
+            FileBiz.UpdateFileAlias(id, a.Id, "DEF", "a.txt", "contrato.txt", LogInfo);
+
+            // A new version of the file: the old one is kept behind it, comes back by rollback, and is discarded.
+            var newer = new IndexSourceFileCollection();
+            newer.Add(NewSource("a2.txt", "a2"), "a2.txt", 2, user.LogOn, 1, 2);
+            var a2 = FileBiz.NewFileVersion(newer, a.Id.ToString(), id, false, false, app, "DEF", user, LogTypes.AddNewFileVersion, LogInfo).Single();
+            var version = FileBiz.GetFileVerion(a2, "DEF").Rows.Cast<DataRow>().Single();
+            Assert.Equal("contrato.txt", version["IDXIMG_ALIASFILE"]);
+            Assert.Equal(new[] { "d.txt", "c.txt", "b.txt", "a2.txt" }, Files(id, app).Select(f => f.AliasFile));
+            var versionId = Convert.ToInt64(version["IDXIMGVRS_ID"]);
+            Assert.Equal("a1", File.ReadAllText(FileBiz.GetFileFullPath(versionId, app, "DEF", true)));
+            FileBiz.RollbackFileVersion(a2.ToString(), versionId.ToString(), id, 1, 1, app, "DEF", "http://localhost/", user, LogInfo);
+            var restored = Files(id, app).Single(f => f.AliasFile == "contrato.txt");
+            Assert.Equal("a1", File.ReadAllText(FileBiz.GetFileFullPath(restored.Id, app, "DEF")));
+            Assert.DoesNotContain(Files(id, app), f => f.Id == a2);
+            FileBiz.DiscardFileVersion(versionId, "contrato.txt", 1, null, id, app, "DEF", "http://localhost/", user, LogInfo);
+            Assert.Equal(0, FileBiz.GetFileVerion(a2, "DEF").Rows.Count);
+
+            // Files replaced: the new ones in, those given out (removed from the storage too); one file deleted.
+            var replacing = new IndexSourceFileCollection();
+            replacing.Add(NewSource("e.txt", "e"), "e.txt", 1, user.LogOn, 1, null);
+            var removed = FileBiz.GetFiles(id, app, "DEF").Where(f => f.AliasFile == "d.txt" || f.AliasFile == "c.txt").ToArray();
+            var toRemove = new IndexFilePrintCollection();
+            foreach (var f in removed) toRemove.Add(f);
+            FileBiz.OverwriteFiles(id, replacing, toRemove, app, "DEF", user, "http://localhost/", LogTypes.ReplaceFiles, LogInfo);
+            Assert.Equal(new[] { "b.txt", "contrato.txt", "e.txt" }, Files(id, app).Select(f => f.AliasFile).OrderBy(n => n));
+            Assert.False(File.Exists(removed[0].FullPath));
+            FileBiz.Delete(Files(id, app).Single(f => f.AliasFile == "b.txt").Id, app, "DEF", false, false, LogTypes.RemovalFileLogic, user, LogInfo);
+            Assert.Equal(2, FileBiz.GetIndexFileCount(id, "DEF"));
+
+            int? total;
+            var logTypes = LogBiz.Get(new IndexLogCollection(), id, null, null, null, null, new Filter(1, 50), app, "DEF", out total)
+                .Cast<IndexLogEntity>().Select(l => l.LogTypeId).ToList();
+            Assert.Contains((int)LogTypes.RenameFileAlias, logTypes);
+            Assert.Contains((int)LogTypes.RollbackFileVersion, logTypes);
+        }
+
+        private delegate Stream Merge((string, FileExtension, string)[] files, out int pages, string pageTranslated);
+
+        /// <summary>Thumbnails (appSetting ThumbWidth, in a domain of their own), then a PDF's footer filled from the
+        /// document's fields and the files merged for printing, through 011's converter (the footers it is handed are
+        /// noted on the way).</summary>
+        [Fact]
+        public void Files_Thumbnails_PdfFooterFromFields_MergeToPrint()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            NewStorage(app);
+            var png = Path.Combine(ProgramRunner.NewFolder(), "foto.png");
+            using (var bitmap = new System.Drawing.Bitmap(200, 100)) bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            Environment.SetEnvironmentVariable("INDEX_THUMB_DOC", SaveDocument(app, user, "Miniatura", "1", png).ToString());
+            Assert.Equal(40, (int)HelperTests.RunWithAppSettings(MakeThumbnails, "ThumbWidth", "40").GetData("width"));
+
+            var id = SaveDocument(app, user, "Rodapé", "7.5", Pdf(2), NewSource("notas.xyz", "texto"));
+            var footers = new List<string>();
+            var real = new PdfAsposeFileConverter();
+            var converter = new Mock<IPdfAsposeFileConverter>();
+            converter.Setup(c => c.SetFooterPdf(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()))
+                .Returns((string path, string page, string footer) => { footers.Add(footer); return real.SetFooterPdf(path, page, footer); });
+            converter.Setup(c => c.GetStreamPdfMergedSupportedFiles(It.IsAny<(string, FileExtension, string)[]>(), out It.Ref<int>.IsAny, It.IsAny<string>()))
+                .Returns(new Merge(((string, FileExtension, string)[] files, out int pages, string page) => { footers.AddRange(files.Select(f => f.Item3)); return real.GetStreamPdfMergedSupportedFiles(files, out pages, page); }));
+            var applications = new ApplicationBiz(new ApplicationDataAccess(Connection), null, null, null, new FileStorageBiz(), null);
+            var fileBiz = new IndexFileBiz(Connection, FileDataAccess, StorageBiz, applications, LogXml, LogBiz, new FileStorageBiz(),
+                new ImageBiz(new FileStorageBiz()), converter.Object, new DigitalSignatureBiz(new FileStorageBiz(), new PdfSharpDigitalSignatureBiz()), new PdfSharpDocument(), null);
+            var files = fileBiz.GetFiles(id, app, "DEF");
+
+            using (var footed = fileBiz.SetFooterPdf(files[0].FullPath, id, app, "DEF", "Documento {NOME} de {VALOR} {OUTRO}", user.Id, "Página", IndexBiz))
+                Assert.Equal(2, PdfReader.Open(footed, PdfDocumentOpenMode.Import).PageCount);
+            var printed = Path.Combine(ProgramRunner.NewFolder(), "impressao.pdf");
+            var unsupported = fileBiz.MergeFilesToPrintPdf(files.ToArray(), printed, out var pages, out _, out var converted, app, "DEF",
+                "Impresso: {NOME}", user.Id, "Página", IndexBiz).Item1;
+            Assert.Equal(new[] { "Documento Rodapé de 7.5 ", "Impresso: Rodapé" }, footers.Where(f => f != null));
+            Assert.Equal(new object[] { 2, 1, 2, "notas.xyz" }, new object[] { pages, converted, PdfReader.Open(printed, PdfDocumentOpenMode.Import).PageCount,
+                unsupported.Single().GetType().GetProperty("FileName").GetValue(unsupported.Single()) });
+        }
+
+        /// <summary>In a domain of its own: once System.Web is at work (IndexLogXmlHelper reads HttpRuntime when a
+        /// document is saved) Mono reads the settings as a web application's, so the document is saved outside.</summary>
+        private static void MakeThumbnails()
+        {
+            var fileBiz = new IndexFileBiz(Connection, FileDataAccess, StorageBiz, null, LogXml, LogBiz, new FileStorageBiz(),
+                new ImageBiz(new FileStorageBiz()), null, null, new PdfSharpDocument(), new Fenbeto.Econtent.Ecm.Library.Parameter.Helpers.ParameterHelper());
+            var thumbnail = fileBiz.GetThumbnails(long.Parse(Environment.GetEnvironmentVariable("INDEX_THUMB_DOC")), AppId("DEF"), "DEF").Single();
+            using (var image = System.Drawing.Image.FromFile(thumbnail))
+                AppDomain.CurrentDomain.SetData("width", image.Width);
+        }
+
+        [Fact]
+        public void Flows_DocumentJoinedToAnExecution_ItsNumberSetByUid_Removed()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            NewStorage(app);
+            var id = SaveDocument(app, user, "Fluxo", "1");
+            var flows = new FlowBiz(new FlowDataAccess(Connection), IndexDataAccess);
+            var execution = Guid.NewGuid();
+            Func<object> number = () => Scalar($"select string_agg(codflowexecute::text, ',') from def_flow where codflowexecuteuid = '{execution}'");
+
+            Assert.True(flows.Save(id, execution, null, Guid.NewGuid(), 3, "DEF", user, LogTypes.EditDocument, LogInfo));
+            Assert.True(flows.UpdateCodFlowExecuteByUid(execution, "41", "DEF"));
+            Assert.Equal("41", number());
+            int count;
+            var found = IndexDataAccess.GetFieldData(new IndexFieldDataCollection(), null, app, "DEF", user.Id, null, false, null, null, new Filter(1, 10), execution.ToString(), null, null, null, out count, null);
+            Assert.Equal(new object[] { 1, id }, new object[] { count, Convert.ToInt64(found.Rows[0]["IND_ID"]) });
+            Assert.Equal("CodFlowExecuteUidIsNull", Assert.Throws<Fenbeto.CustomException.FenbetoCustomException>(
+                () => flows.Save(id, null, 1, null, null, "DEF", user, LogTypes.EditDocument, LogInfo)).Code);
+            flows.Delete(id, user, LogTypes.EditDocument, LogInfo, execution);
+            Assert.Null(number());
+            Assert.False(flows.UpdateCodFlowExecuteByUid(execution, "42", "DEF"));
         }
 
         [Fact]
