@@ -4,7 +4,7 @@
 -- _LOCKED, _LOG, _LOGDETAIL, _FLOW) and its per-application procedures (spGet_{APP}_Idx, spSave_{APP}_IdxFile, ...),
 -- made by create_index_application(code) from the application's fields. Seeded: company FENBETO, owner, the
 -- default application DEF (fields NOME varchar, VALOR decimal, EMISSAO date; a document type, queue, situation and
--- pendency) and the pool application POOL ("Meus Documentos", no fields).
+-- pendency) and the pool application POOL ("Meus Documentos", fields DIRECTORYLEVEL_01..05).
 
 create table indextype (
     indtype_id         integer primary key,
@@ -67,6 +67,8 @@ insert into indexlogtype values
     (99, 'RestructureSuccess', null), (100, 'RemovalFilePermanentBySilentLogin', null), (101, 'ReplaceByEditFile', null), (102, 'AddNewVersionByEditFile', null),
     (103, 'ReplaceFileByDigitalSignature', null), (104, 'AddNewVersionByDigitalSignature', null), (105, 'CreateDocumentPreIndexDesktop', null), (106, 'CreateOfficeDocument', null),
     (107, 'ListLibraries', null);
+-- Those of my documents (Área de Trabalho) belong to the pool applications.
+update indexlogtype set apptype_id = 2 where logtype_id between 61 and 74 and logtype_id <> 71 or logtype_id = 83;
 
 create table fulltextlog (
     ftlog_id          bigserial primary key,
@@ -136,6 +138,9 @@ insert into field (app_id, fld_name, fld_alias, fld_datatype, fld_order, fld_len
 select a.app_id, v.* from application a,
        (values ('NOME', 'Nome', 200, 1, 200, 1), ('VALOR', 'Valor', 4, 2, null, 1), ('EMISSAO', 'Emissão', 135, 3, null, 8)) v
  where a.app_code = 'DEF';
+-- The pool's directory levels (MyDocumentsBiz: a path A\B is DirectoryLevel_01 = A, DirectoryLevel_02 = B).
+insert into field (app_id, fld_name, fld_alias, fld_datatype, fld_order, fld_length, fld_operator)
+select a.app_id, 'DIRECTORYLEVEL_0' || n, 'Nível ' || n, 200, n, 200, 1 from application a, generate_series(1, 5) n where a.app_code = 'POOL';
 insert into documentgroup (groupdoc_name, comp_id) select 'Geral', comp_id from company where comp_alias = 'FENBETO';
 insert into documenttype (doctype_name, groupdoc_id, comp_id) select 'Contrato', groupdoc_id, comp_id from documentgroup where groupdoc_name = 'Geral';
 insert into app_doctype (app_id, doctype_id) select a.app_id, d.doctype_id from application a, documenttype d where d.doctype_name = 'Contrato';
@@ -154,6 +159,14 @@ create function index_field_type(datatype integer) returns text language sql imm
         else 'varchar' end;
 $$;
 
+-- A pool path's levels (DirectoryLevel_01..): how many lead before the first empty one, and the path they make (A\B).
+create function pool_depth(levels varchar[]) returns integer language sql immutable as $$
+    select coalesce(array_position(levels, null) - 1, cardinality(levels));
+$$;
+create function pool_path(levels varchar[]) returns varchar language sql immutable as $$
+    select array_to_string(levels[1:pool_depth(levels)], '\');
+$$;
+
 -- create_index_application(code): an application's 12 tables, its document view and its per-application procedures
 -- (p_index, p_indexfile, p_indexlog, p_mydocuments, p_preindex, p_flow), the field columns and parameters taken from
 -- its fields (FIELD rows), as 010's IndexScriptHelpers does on SQL Server.
@@ -162,7 +175,8 @@ declare
     app text := lower(code);
     appid integer := (select a.app_id from application a where upper(a.app_code) = upper(code));
     f record;
-    frag text[] := array['', '', '', '', '', '', '', ''];
+    frag text[] := array['', '', '', '', '', '', '', '', '', ''];
+    pool boolean := (select a.apptype_id = 2 from application a where a.app_id = appid);
     ddl text;
 begin
     for f in select lower(fld_name) as n, index_field_type(fld_datatype) as ty, fld_operator as op
@@ -174,6 +188,11 @@ begin
             then format(' and (%1$I is null or upper(v.%2$I) like ''%%'' || upper(%1$I) || ''%%'')', 'p' || f.n, f.n)
             else format(' and (%1$I is null or v.%2$I = %1$I)', 'p' || f.n, f.n) end;     -- {fieldfilter}
         frag[5] := frag[5] || format(', %I = coalesce(%I, d.%I)', f.n, 'p' || f.n, f.n);    -- {fieldupdate}
+        frag[6] := frag[6] || format(', v.%I::varchar', f.n);                                 -- {levelarray}
+        frag[7] := frag[7] || format(', %I::varchar', 'p' || f.n);                            -- {paramarray}
+        frag[8] := frag[8] || format(', %I', f.n);                                            -- {fieldcols}
+        frag[9] := frag[9] || format(', %I', 'p' || f.n);                                     -- {fieldvals}
+        frag[10] := frag[10] || format(', %1$I = excluded.%1$I', f.n);                        -- {fieldset}
         if f.op = 8 then
             frag[2] := frag[2] || format(', %I %s default null, %I %s default null', 'p' || f.n || '_a', f.ty, 'p' || f.n || '_b', f.ty);
             frag[4] := frag[4] || format(' and (%1$I is null or v.%3$I >= %1$I) and (%2$I is null or v.%3$I <= %2$I)',
@@ -199,6 +218,7 @@ create table {app}_system (
     ind_path       varchar(1000),
     ind_observation text,
     user_id        integer,
+    owner_id       integer,
     ind_lastaccess timestamp,
     ind_insertdate timestamp not null default now(),
     ind_updatedate timestamp
@@ -247,11 +267,13 @@ create table {app}_files_related_version (idximg_id bigint not null, idximgvrs_i
 create table {app}_files_cover (
     cvr_id          bigserial primary key,
     ind_id          bigint,
-    cvr_identifier  varchar(200),
-    cvr_path        varchar(1000),
-    cvr_used        boolean not null default false,
-    user_id         integer,
-    cvr_insertdate  timestamp not null default now()
+    idximg_id       bigint,
+    cvr_deleted     boolean not null default false,
+    cvr_isused      boolean not null default false,
+    cvr_reusable    boolean not null default true,
+    cvr_xml         text,
+    cvr_insertdate  timestamp not null default now(),
+    cvr_updatedate  timestamp
 );
 create table {app}_locked (ind_id bigint primary key, user_id integer, locked_date timestamp not null default now());
 create table {app}_log (
@@ -648,14 +670,149 @@ begin
      where f.codflowexecuteuid = spupd_{app}_flowcodflowexecute.codflowexecuteuid::uuid;
     return found;
 end $$;
+-- The cover sheets of pre-indexed documents (010 PreIndexDataAccess): spGet_{APP}_FilesCover by cover, file or
+-- document; spIns_ gives the new CVR_ID; spUpd_ rewrites one; spDel_{APP}_FilesCover removes it giving its file's id;
+-- spDel_{APP}_PhysicalFileCover removes it.
+create function p_preindex.spget_{app}_filescover(coverid bigint default null, idximgid bigint default null, indid bigint default null)
+returns setof {app}_files_cover language sql stable as $$
+    select c.* from {app}_files_cover c where (coverid is null or c.cvr_id = coverid) and (idximgid is null or c.idximg_id = idximgid)
+       and (indid is null or c.ind_id = indid) and not c.cvr_deleted order by c.cvr_id;
+$$;
+create function p_preindex.spins_{app}_filescover(idximgid bigint default null, indid bigint default null, cvrdeleted boolean default null,
+    cvrisused boolean default null, cvrreusable boolean default null, cvrxml text default null)
+returns table (cvr_id bigint) language sql as $$
+    insert into {app}_files_cover (idximg_id, ind_id, cvr_deleted, cvr_isused, cvr_reusable, cvr_xml)
+    values (idximgid, indid, coalesce(cvrdeleted, false), coalesce(cvrisused, false), coalesce(cvrreusable, true), cvrxml) returning cvr_id;
+$$;
+create function p_preindex.spupd_{app}_filescover(cvrid bigint default null, idximgid bigint default null, cvrisused boolean default null,
+    cvrreusable boolean default null, cvrxml text default null)
+returns void language sql as $$
+    update {app}_files_cover c set idximg_id = coalesce(idximgid, c.idximg_id), cvr_isused = coalesce(cvrisused, c.cvr_isused),
+           cvr_reusable = coalesce(cvrreusable, c.cvr_reusable), cvr_xml = coalesce(cvrxml, c.cvr_xml), cvr_updatedate = now()
+     where c.cvr_id = cvrid;
+$$;
+create function p_preindex.spdel_{app}_filescover(cvrid bigint default null)
+returns table (idximg_id bigint) language sql as $$
+    delete from {app}_files_cover c where c.cvr_id = cvrid returning c.idximg_id;
+$$;
+create function p_preindex.spdel_{app}_physicalfilecover(cvrid bigint default null)
+returns void language sql as $$
+    delete from {app}_files_cover c where c.cvr_id = cvrid;
+$$;
+-- spGet_{APP}_IndexSystem / spGet_{APP}_IndexData: documents by id with their system columns (and fields), rows
+-- startRow..endRow with TOTALRECORDS.
+create function p_index.spget_{app}_indexdata(indexid bigint default null, startrow integer default null, endrow integer default null)
+returns setof {app}_vindexpaged language sql stable as $$
+    select (r.v).*, r.total from (select v, count(*) over () as total, row_number() over (order by v.ind_id) as rn
+      from {app}_vindex v where indexid is null or v.ind_id = indexid) r
+     where (startrow is null or r.rn >= startrow) and (endrow is null or r.rn <= endrow) order by r.rn;
+$$;
+create function p_index.spget_{app}_indexsystem(indexid bigint default null, startrow integer default null, endrow integer default null)
+returns setof {app}_vindexpaged language sql stable as $$
+    select * from p_index.spget_{app}_indexdata(indexid, startrow, endrow);
+$$;
+{pool}
+-- The pool's (my documents) records: folders (ind_usingdoc false) and files (true) by their directory levels, with
+-- the path they stand in (IND_PATH), the file's name (FILENAME, null for a folder) and whether another user sent it.
+create view {app}_vpool as
+select v.*, pool_path(array[{levelarray}]) as ind_path, f.idximg_id, f.idximg_aliasfile as filename, f.idximg_filesize,
+       coalesce(v.user_id <> v.owner_id, false) as recived
+  from (select s.ind_id, s.app_id, s.user_id, s.owner_id, s.ind_usingdoc, s.ind_deleted, s.ind_deletedate, s.ind_observation,
+               s.ind_machine, s.ind_insertdate, s.ind_updatedate, s.ind_lastaccess {fieldsel}
+          from {app}_system s left join {app}_data d on d.ind_id = s.ind_id) v
+  left join lateral (select fl.idximg_id, fl.idximg_aliasfile, fl.idximg_filesize from {app}_files fl
+                      where fl.ind_id = v.ind_id and not fl.idximg_deleted order by fl.idximg_order limit 1) f on v.ind_usingdoc;
+
+-- spCheck_{APP}_Level: whether the owner's folder at the path exists.
+create function p_mydocuments.spcheck_{app}_level(ownerid integer default null, recived boolean default null {fieldparams})
+returns table (total bigint) language sql stable as $$
+    select count(*) from {app}_vpool v where v.owner_id = $1 and not v.ind_deleted and not v.ind_usingdoc
+       and v.recived = coalesce($2, false) and array[{levelarray}] is not distinct from array[{paramarray}];
+$$;
+
+-- spSave_{APP}_IndexPool: a folder or file record saved at the path (indexId null: a new one); gives indexId.
+create function p_mydocuments.spsave_{app}_indexpool(inout indexid bigint default null, applicationid integer default null,
+    typeid integer default null, indexsystemmachine varchar default null, indexsystembarcode varchar default null,
+    indexsystemidentify varchar default null, usingdoc boolean default null, userid integer default null,
+    ownerid integer default null {fieldparams}, pobservation varchar default null)
+language plpgsql as $$
+declare
+    newid bigint := nullif(indexid, 0);
+begin
+    if newid is null then
+        insert into {app}_system (app_id, indtype_id, ind_machine, ind_barcode, ind_identifier, ind_usingdoc, user_id, owner_id, ind_observation)
+        values (applicationid, coalesce(typeid, 1), indexsystemmachine, indexsystembarcode, indexsystemidentify, coalesce(usingdoc, false),
+                userid, coalesce(ownerid, userid), pobservation)
+        returning ind_id into newid;
+    else
+        update {app}_system s set ind_observation = coalesce(pobservation, s.ind_observation), ind_updatedate = now() where s.ind_id = newid;
+    end if;
+    insert into {app}_data (ind_id {fieldcols}) values (newid {fieldvals})
+    on conflict (ind_id) do update set ind_id = excluded.ind_id {fieldset};
+    indexid := newid;
+end $$;
+
+-- spGet_{APP}_IndexByDirectory: what the owner's folder at the path holds: its files and its sub-folders (only those
+-- when onlyFolders), deleted or not, received or not (null: both).
+create function p_mydocuments.spget_{app}_indexbydirectory(ownerid integer default null, onlyfolders boolean default null,
+    deleted boolean default null, received boolean default null {fieldparams})
+returns setof {app}_vpool language sql stable as $$
+    select v.* from {app}_vpool v
+     where v.owner_id = ownerid and v.ind_deleted = coalesce(deleted, false) and (received is null or v.recived = received)
+       and (array[{levelarray}])[1:pool_depth(array[{paramarray}])] is not distinct from (array[{paramarray}])[1:pool_depth(array[{paramarray}])]
+       and ((v.ind_usingdoc and not coalesce(onlyfolders, false) and pool_depth(array[{levelarray}]) = pool_depth(array[{paramarray}]))
+         or (not v.ind_usingdoc and pool_depth(array[{levelarray}]) = pool_depth(array[{paramarray}]) + 1))
+     order by v.ind_usingdoc, v.ind_path, v.filename;
+$$;
+
+-- spGet_{APP}_IndexPoolInfo: one record of the owner (sent to or by him).
+create function p_mydocuments.spget_{app}_indexpoolinfo(indexid bigint default null, ownerid integer default null)
+returns setof {app}_vpool language sql stable as $$
+    select v.* from {app}_vpool v where v.ind_id = indexid and (ownerid is null or ownerid in (v.owner_id, v.user_id));
+$$;
+
+-- spGet_{APP}_Deleted: the owner's deleted records.
+create function p_mydocuments.spget_{app}_deleted(ownerid integer default null)
+returns setof {app}_vpool language sql stable as $$
+    select v.* from {app}_vpool v where v.owner_id = ownerid and v.ind_deleted order by v.ind_deletedate desc, v.ind_id;
+$$;
+
+-- spSave_{APP}_Path: a file moved to the path.
+create function p_mydocuments.spsave_{app}_path(ownerid integer default null, indexid bigint default null {fieldparams})
+returns void language sql as $$
+    insert into {app}_data (ind_id {fieldcols}) values (indexid {fieldvals})
+    on conflict (ind_id) do update set ind_id = excluded.ind_id {fieldset};
+    update {app}_system set ind_updatedate = now() where ind_id = indexid;
+$$;
+
+-- spDel_{APP}_MyDocuments / spRestore_{APP}_MyDocuments: a record marked deleted / back; spRestore_{APP}_Path: the
+-- owner's deleted folder at the path back.
+create function p_mydocuments.spdel_{app}_mydocuments(ownerid integer default null, indexid bigint default null)
+returns void language sql as $$
+    update {app}_system set ind_deleted = true, ind_deletedate = now() where ind_id = indexid;
+$$;
+create function p_mydocuments.sprestore_{app}_mydocuments(ownerid integer default null, indexid bigint default null)
+returns void language sql as $$
+    update {app}_system set ind_deleted = false, ind_deletedate = null, ind_updatedate = now() where ind_id = indexid;
+$$;
+create function p_mydocuments.sprestore_{app}_path(ownerid bigint default null, pathtorestore varchar default null)
+returns void language sql as $$
+    update {app}_system s set ind_deleted = false, ind_deletedate = null from {app}_vpool v
+     where v.ind_id = s.ind_id and v.owner_id = ownerid and not v.ind_usingdoc and v.ind_path = pathtorestore;
+$$;
 $t$;
     ddl := replace(replace(replace(replace(replace(replace(ddl, '{app}', app), '{datacols}', frag[1]),
         '{fieldparams}', frag[2]), '{fieldsel}', frag[3]), '{fieldfilter}', frag[4]), '{fieldupdate}', frag[5]);
+    ddl := replace(replace(replace(replace(replace(ddl, '{levelarray}', substr(frag[6], 3)), '{paramarray}', substr(frag[7], 3)),
+        '{fieldcols}', frag[8]), '{fieldvals}', frag[9]), '{fieldset}', frag[10]);
     execute split_part(ddl, '{split}', 1);
     execute (select format('create view %I as select ', app || '_vindexupper') || string_agg(format('%I as %I', c.column_name,
         upper(c.column_name)), ', ' order by c.ordinal_position) || format(' from %I', app || '_vindex')
         from information_schema.columns c where c.table_schema = 'public' and c.table_name = app || '_vindex');
-    execute split_part(ddl, '{split}', 2);
+    execute split_part(split_part(ddl, '{split}', 2), '{pool}', 1);
+    if pool then
+        execute split_part(ddl, '{pool}', 2);
+    end if;
 end $g$;
 
 select create_index_application(app_code) from application where app_code in ('DEF', 'POOL');

@@ -295,6 +295,105 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MyDocuments_FileSavedInAFolder_Listed_MovedToAnotherFolder_DeletedAndRestored()
+        {
+            var pool = AppId("POOL");
+            var user = NewUser();
+            user.PoolCode = "POOL";
+            NewStorage(pool);
+            var docs = new MyDocumentsBiz(new MyDocumentsDataAccess(Connection, new FieldBiz(new FieldDataAccess(Connection)), LogDataAccess, LogXml),
+                FileDataAccess, Connection, FileBiz, LogXml, LogDataAccess, LogBiz, null, null, StorageBiz);
+            Func<string, string[]> list = path => docs.Get(path, "POOL", user.Id, false, false).Rows.Cast<DataRow>()
+                .Select(r => r["FILENAME"] == DBNull.Value ? r["IND_PATH"] + "\\" : r["FILENAME"].ToString()).ToArray();
+
+            var id = docs.AddFile(@"Contratos\2024", "assinado", pool, "POOL", user.Id, "estacao", NewSource("recibo.txt", "recibo"), "recibo.txt", 6,
+                IndexSources.MyDocumentEletronicSource, user, false, LogInfo);
+            Assert.True(docs.CreateFullPath("Arquivo", null, pool, "POOL", user, user.Id, user.Id, "estacao", false, LogInfo));
+            Assert.Equal(new[] { @"Arquivo\", @"Contratos\" }, list(""));
+            Assert.Equal(new[] { @"Contratos\2024\" }, list("Contratos"));
+            Assert.Equal(new[] { "recibo.txt" }, list(@"Contratos\2024"));
+            var info = docs.GetIndexInfo(id, user.Id, "POOL").Rows[0];
+            Assert.Equal(new object[] { @"Contratos\2024", "assinado" }, new[] { info["IND_PATH"], info["IND_OBSERVATION"] });
+            Assert.Equal("recibo", File.ReadAllText(FileBiz.GetFiles(id, pool, "POOL")[0].FullPath));
+
+            docs.MoveToDirectory(new[] { id }, @"Contratos\2024", "Arquivo", user.Id, "POOL", false, user, "http://localhost/", LogInfo);
+            Assert.Empty(list(@"Contratos\2024"));
+            Assert.Equal(new[] { "recibo.txt" }, list("Arquivo"));
+
+            docs.Delete(new[] { id }, user.Id, "POOL", user, LogInfo);
+            Assert.Empty(list("Arquivo"));
+            Assert.Equal(new[] { id }, docs.GetDeleted(user.Id, "POOL").Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["IND_ID"])));
+            docs.Restore(new[] { id }, user, "POOL", pool, "estacao", LogInfo);
+            Assert.Equal(new[] { "recibo.txt" }, list("Arquivo"));
+            int? total;
+            Assert.Equal(new[] { (int)LogTypes.RestoreFile, (int)LogTypes.RemovalFileLogic, (int)LogTypes.MoveFilesToFolderMyDocs },
+                LogBiz.Get(new IndexLogCollection(), id, null, null, null, null, new Filter(1, 10), pool, "POOL", out total).Cast<IndexLogEntity>().Select(l => l.LogTypeId));
+        }
+
+        [Fact]
+        public void PreIndex_CoverSheetFileAdded_Updated_Used_PhysicallyRemoved_DocumentDeletedWithItsCover()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            NewStorage(app);
+            var id = SaveDocument(app, user, "Pré-índice", "1");
+            var pre = new PreIndexBiz(new PreIndexDataAccess(Connection), Connection, FileBiz, LogBiz, IndexBiz, LogXml);
+            Func<long, DataRow> cover = file => pre.Get(new DataTable(), null, file, null, "DEF").Rows.Cast<DataRow>().SingleOrDefault();
+
+            var fileId = pre.AddFileCover(id, Pdf(1), "capa.pdf", 100, 1, null, user.LogOn, app, "DEF", user, LogTypes.CreateDocumentPreIndex, null,
+                System.Xml.Linq.XElement.Parse("<Capa><Lote>L1</Lote></Capa>"), LogInfo);
+            var row = cover(fileId);
+            Assert.Equal(new object[] { id, "<Capa><Lote>L1</Lote></Capa>", false }, new[] { row["IND_ID"], row["CVR_XML"], row["CVR_ISUSED"] });
+            pre.FileCoverUpdate(Convert.ToInt64(row["CVR_ID"]), fileId, false, false, System.Xml.Linq.XElement.Parse("<Capa><Lote>L2</Lote></Capa>"), "DEF");
+            pre.FileCoverUpdateUse("DEF", id);
+            row = cover(fileId);
+            Assert.Equal(new object[] { "L2", true, false }, new[] { System.Xml.Linq.XElement.Parse(row["CVR_XML"].ToString()).Element("Lote").Value, row["CVR_ISUSED"], row["CVR_REUSABLE"] });
+
+            var second = FileBiz.AddFile(id, NewSource("verso.txt", "v"), false, "verso.txt", 1, user.LogOn, 1, app, "DEF", user, LogTypes.AddFileDocument, null, null, LogInfo);
+            pre.AddFileCover(id, second, app, "DEF", user, LogTypes.CreateDocumentPreIndex, System.Xml.Linq.XElement.Parse("<Capa />"));
+            pre.PhysicalDelete(Convert.ToInt64(cover(second)["CVR_ID"]), "DEF");
+            Assert.Null(cover(second));
+
+            pre.Delete(id, "DEF", app, false, LogTypes.DeleteDocumentPreIndex, user, LogInfo);
+            Assert.Null(cover(fileId));
+            Assert.Equal(0, FileBiz.GetIndexFileCount(id, "DEF"));
+            Assert.Contains(id, IndexBiz.GetDeleted(0, 100, null, null, null, app, "DEF", user).Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["IND_ID"])));
+            Assert.Equal("IndexWithoutCover", Assert.Throws<Exception>(() => pre.Delete(id, "DEF", app, false, LogTypes.DeleteDocumentPreIndex, user, LogInfo)).Message);
+        }
+
+        [Fact]
+        public void Join_FilesOfOthersMovedToTheMain_JoinAsVersion_LogTypesByApplicationType()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            NewStorage(app);
+            var main = SaveDocument(app, user, "Principal", "1", NewSource("p.txt", "p"));
+            var other = SaveDocument(app, user, "Outro", "2", NewSource("o.txt", "o"));
+            Func<long[]> deleted = () => IndexBiz.GetDeleted(0, 1000, null, null, null, app, "DEF", user).Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["IND_ID"])).ToArray();
+
+            IndexBiz.Join(main, new[] { main, other }, app, "DEF", user, LogInfo);
+            Assert.Equal(new[] { "p.txt", "o.txt" }, Files(main, app).Select(f => f.AliasFile));
+            Assert.Equal("o", File.ReadAllText(FileBiz.GetFiles(main, app, "DEF")[1].FullPath));
+            Assert.Equal(0, FileBiz.GetIndexFileCount(other, "DEF"));
+            Assert.Contains(other, deleted());
+
+            // The other document's files become the main one's, its own files kept behind them as their previous version.
+            var third = SaveDocument(app, user, "Versão", "3", NewSource("v.txt", "v"));
+            IndexBiz.JoinVersion(new Dictionary<string, bool> { { third.ToString(), true } }, main, app, "DEF", user, LogInfo);
+            var joined = Files(main, app).Single();
+            Assert.Equal(new object[] { "v.txt", 1 }, new object[] { joined.AliasFile, joined.Version });
+            Assert.Equal(new[] { "p.txt", "o.txt" }, FileBiz.GetFileVerion(joined.Id, "DEF").Rows.Cast<DataRow>().Select(r => r["IDXIMG_ALIASFILE"]));
+            Assert.Contains(third, deleted());
+
+            var logTypes = new IndexLogTypeBiz(new IndexLogTypeDataAccess(Connection));
+            Func<int, long[]> ids = appType => logTypes.Get(new IndexLogTypeCollection(), appType).Select(t => t.Id).ToArray();
+            Assert.Contains((long)LogTypes.JoinIndex, ids(1));
+            Assert.DoesNotContain((long)LogTypes.MoveFilesToFolderMyDocs, ids(1));
+            Assert.Contains((long)LogTypes.MoveFilesToFolderMyDocs, ids(2));
+            Assert.Equal("Juntar índice", logTypes.Get(new DataTable(), null).Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["LOGTYPE_ID"]) == 6)["LOGTYPE_DESC"]);
+        }
+
+        [Fact]
         public void ContentQueue_FullTextSearchAndItsLog_SourcesTypes_TransmissionLog_AnonymousLinks()
         {
             var app = AppId("DEF");
