@@ -800,6 +800,45 @@ returns void language sql as $$
     update {app}_system s set ind_deleted = false, ind_deletedate = null from {app}_vpool v
      where v.ind_id = s.ind_id and v.owner_id = ownerid and not v.ind_usingdoc and v.ind_path = pathtorestore;
 $$;
+-- spUpd_{APP}_RenameMyDocument: a folder renamed (the one directory level sent), with all it holds.
+create function p_mydocuments.spupd_{app}_renamemydocument(indexid bigint default null, ownerid integer default null {fieldparams})
+returns void language plpgsql as $$
+declare
+    p varchar[] := array[{paramarray}];
+    k integer := (select min(i) from generate_subscripts(p, 1) i where p[i] is not null);
+    folder varchar[] := (select array[{levelarray}] from {app}_vpool v where v.ind_id = indexid);
+begin
+    update {app}_data d set ind_id = d.ind_id {fieldupdate} from {app}_vpool v
+     where v.ind_id = d.ind_id and v.owner_id = ownerid and (array[{levelarray}])[1:k] is not distinct from folder[1:k];
+end $$;
+
+-- spSave_{APP}_Observation: a record's observation.
+create function p_mydocuments.spsave_{app}_observation(pindexid bigint default null, pobservation varchar default null, puserid integer default null)
+returns void language sql as $$
+    update {app}_system set ind_observation = pobservation, ind_updatedate = now() where ind_id = pindexid;
+$$;
+
+-- spDel_{APP}_MyDocumentsFolder: the owner's folder at the path and all it holds marked deleted; their ids.
+create function p_mydocuments.spdel_{app}_mydocumentsfolder(ownerid integer default null, path varchar default null, received boolean default null)
+returns table (ind_id bigint) language sql as $$
+    update {app}_system s set ind_deleted = true, ind_deletedate = now() from {app}_vpool v
+     where v.ind_id = s.ind_id and v.owner_id = ownerid and not v.ind_deleted and v.recived = coalesce(received, false)
+       and (v.ind_path = path or v.ind_path like replace(replace(path, '\', '\\'), '%', '\%') || '\\%')
+    returning s.ind_id;
+$$;
+
+-- spGet_{APP}_TotalFiles: how many files the owner keeps under the path; spGet_{APP}_Recents: the owner's files, last
+-- changed first.
+create function p_mydocuments.spget_{app}_totalfiles(ownerid integer default null, path varchar default null)
+returns table (total bigint) language sql stable as $$
+    select count(*) from {app}_vpool v where v.owner_id = ownerid and v.ind_usingdoc and not v.ind_deleted
+       and (v.ind_path = path or v.ind_path like replace(replace(path, '\', '\\'), '%', '\%') || '\\%');
+$$;
+create function p_mydocuments.spget_{app}_recents(ownerid integer default null)
+returns setof {app}_vpool language sql stable as $$
+    select v.* from {app}_vpool v where v.owner_id = ownerid and v.ind_usingdoc and not v.ind_deleted
+     order by coalesce(v.ind_updatedate, v.ind_insertdate) desc, v.ind_id desc limit 50;
+$$;
 $t$;
     ddl := replace(replace(replace(replace(replace(replace(ddl, '{app}', app), '{datacols}', frag[1]),
         '{fieldparams}', frag[2]), '{fieldsel}', frag[3]), '{fieldfilter}', frag[4]), '{fieldupdate}', frag[5]);

@@ -394,6 +394,61 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MyDocuments_FolderRenamedWithWhatItHolds_Observation_TotalsAndRecents_FolderDeleted()
+        {
+            var pool = AppId("POOL");
+            var user = NewUser();
+            user.PoolCode = "POOL";
+            NewStorage(pool);
+            var docs = new MyDocumentsBiz(new MyDocumentsDataAccess(Connection, new FieldBiz(new FieldDataAccess(Connection)), LogDataAccess, LogXml),
+                FileDataAccess, Connection, FileBiz, LogXml, LogDataAccess, LogBiz, null, null, StorageBiz);
+            Func<string, DataRow[]> list = path => docs.Get(path, "POOL", user.Id, false, false).Rows.Cast<DataRow>().ToArray();
+            Func<string, string, long> add = (path, name) => docs.AddFile(path, null, pool, "POOL", user.Id, "estacao", NewSource(name, name), name, 2,
+                IndexSources.MyDocumentEletronicSource, user, false, LogInfo);
+            add(@"Notas\Jan", "n1.txt");
+            add(@"Notas\Jan", "n2.txt");
+            var n0 = add("Notas", "n0.txt");
+            Assert.Equal(new[] { 3, 2 }, new[] { docs.GetTotalFiles(new[] { "Notas" }, user.Id, "POOL"), docs.GetTotalFiles(new[] { @"Notas\Jan" }, user.Id, "POOL") });
+
+            var jan = Convert.ToInt64(list("Notas").Single(r => r["FILENAME"] == DBNull.Value)["IND_ID"]);
+            docs.Rename("POOL", jan, 0, user.Id, "Jan", "Fev", false, 2, null, LogInfo);
+            Assert.Equal(new[] { "n1.txt", "n2.txt" }, list(@"Notas\Fev").Select(r => r["FILENAME"]));
+            Assert.Equal(new[] { @"Notas\Fev", "Notas" }, list("Notas").Select(r => r["IND_PATH"]));
+
+            docs.UpdateObservation(new[] { n0 }, "conferido", user);
+            Assert.Equal("conferido", docs.GetIndexInfo(n0, user.Id, "POOL").Rows[0]["IND_OBSERVATION"]);
+            Assert.Equal(n0, Convert.ToInt64(docs.GetRecents("POOL", user.Id).Rows[0]["IND_ID"]));
+
+            var notas = Convert.ToInt64(list("").Single()["IND_ID"]);
+            docs.DeleteFolder(new[] { notas }, user.Id, "POOL", user, LogInfo);
+            Assert.Empty(list(""));
+            Assert.Equal(5, docs.GetDeleted(user.Id, "POOL").Rows.Count);
+        }
+
+        [Fact]
+        public void MyDocuments_DocumentFileSentToTheUsersPool_ReceivedWithItsDocumentType()
+        {
+            var app = AppId("DEF");
+            var pool = AppId("POOL");
+            var user = NewUser();
+            user.PoolCode = "POOL";
+            user.PoolId = pool;
+            NewStorage(app);
+            NewStorage(pool);
+            var id = SaveDocument(app, user, "Enviar", "1", NewSource("enviado.txt", "conteúdo"));
+            var docs = new MyDocumentsBiz(new MyDocumentsDataAccess(Connection, new FieldBiz(new FieldDataAccess(Connection)), LogDataAccess, LogXml),
+                FileDataAccess, Connection, FileBiz, LogXml, LogDataAccess, LogBiz, null, new DocumentTypeBiz(new DocumentTypeDataAccess(Connection)), StorageBiz);
+
+            docs.SendFileToPool(new long[0], new[] { Files(id, app)[0].Id }, "Recebidos", app, "DEF", "Documentos", "estacao", user, LogInfo, IndexBiz);
+            var received = docs.Get("Recebidos", "POOL", user.Id, false, false).Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { "enviado.txt", "Tipo de documento Contrato da aplicação Documentos" }, new[] { received["FILENAME"], received["IND_OBSERVATION"] });
+            Assert.Equal("conteúdo", File.ReadAllText(FileBiz.GetFiles(Convert.ToInt64(received["IND_ID"]), pool, "POOL")[0].FullPath));
+            int? total;
+            Assert.Equal((int)LogTypes.SendToPool, LogBiz.Get(new IndexLogCollection(), id, null, null, null, null, new Filter(1, 10), app, "DEF", out total)
+                .Cast<IndexLogEntity>().First().LogTypeId);
+        }
+
+        [Fact]
         public void ContentQueue_FullTextSearchAndItsLog_SourcesTypes_TransmissionLog_AnonymousLinks()
         {
             var app = AppId("DEF");
