@@ -716,7 +716,7 @@ $$;
 -- the path they stand in (IND_PATH), the file's name (FILENAME, null for a folder) and whether another user sent it.
 create view {app}_vpool as
 select v.*, pool_path(array[{levelarray}]) as ind_path, f.idximg_id, f.idximg_aliasfile as filename, f.idximg_filesize,
-       coalesce(v.user_id <> v.owner_id, false) as recived
+       coalesce(v.user_id <> v.owner_id, false) as recived, v.ind_observation as observation
   from (select s.ind_id, s.app_id, s.user_id, s.owner_id, s.ind_usingdoc, s.ind_deleted, s.ind_deletedate, s.ind_observation,
                s.ind_machine, s.ind_insertdate, s.ind_updatedate, s.ind_lastaccess {fieldsel}
           from {app}_system s left join {app}_data d on d.ind_id = s.ind_id) v
@@ -838,6 +838,20 @@ create function p_mydocuments.spget_{app}_recents(ownerid integer default null)
 returns setof {app}_vpool language sql stable as $$
     select v.* from {app}_vpool v where v.owner_id = ownerid and v.ind_usingdoc and not v.ind_deleted
      order by coalesce(v.ind_updatedate, v.ind_insertdate) desc, v.ind_id desc limit 50;
+$$;
+-- spGet_{APP}_IndexPool: the owner's files whose name or read content holds every term of the search ("a*" and "b*").
+create function p_mydocuments.spget_{app}_indexpool(ownerid integer default null, fulltext varchar default null)
+returns setof {app}_vpool language sql stable as $$
+    select v.* from {app}_vpool v where v.owner_id = ownerid and v.ind_usingdoc and not v.ind_deleted
+       and not exists (select 1 from regexp_matches(coalesce(fulltext, ''), '"([^"*]+)\*?"', 'g') t(m)
+                        where not (v.filename ilike '%' || t.m[1] || '%' or exists (select 1 from {app}_files_content c
+                                   where c.ind_id = v.ind_id and c.fc_content ilike '%' || t.m[1] || '%')))
+     order by v.ind_id;
+$$;
+-- spSave_{APP}_IndexOwner: a file given to another user's pool (received from its sender).
+create function p_mydocuments.spsave_{app}_indexowner(indexid bigint default null, currentownerid integer default null, newownerid integer default null)
+returns void language sql as $$
+    update {app}_system set owner_id = newownerid, user_id = currentownerid, ind_updatedate = now() where ind_id = indexid;
 $$;
 $t$;
     ddl := replace(replace(replace(replace(replace(replace(ddl, '{app}', app), '{datacols}', frag[1]),

@@ -385,6 +385,13 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "p.txt", "o.txt" }, FileBiz.GetFileVerion(joined.Id, "DEF").Rows.Cast<DataRow>().Select(r => r["IDXIMG_ALIASFILE"]));
             Assert.Contains(third, deleted());
 
+            // Join replacing: the main document's files give way to the other's.
+            var target = SaveDocument(app, user, "Alvo", "4", NewSource("antigo.txt", "a"));
+            var replacing = SaveDocument(app, user, "Origem", "5", NewSource("novo.txt", "n"));
+            IndexBiz.JoinReplace(target, replacing, app, "DEF", user, LogInfo);
+            Assert.Equal(new[] { "novo.txt" }, Files(target, app).Select(f => f.AliasFile));
+            Assert.Contains(replacing, deleted());
+
             var logTypes = new IndexLogTypeBiz(new IndexLogTypeDataAccess(Connection));
             Func<int, long[]> ids = appType => logTypes.Get(new IndexLogTypeCollection(), appType).Select(t => t.Id).ToArray();
             Assert.Contains((long)LogTypes.JoinIndex, ids(1));
@@ -409,6 +416,7 @@ namespace Enterprise.Tests
             add(@"Notas\Jan", "n2.txt");
             var n0 = add("Notas", "n0.txt");
             Assert.Equal(new[] { 3, 2 }, new[] { docs.GetTotalFiles(new[] { "Notas" }, user.Id, "POOL"), docs.GetTotalFiles(new[] { @"Notas\Jan" }, user.Id, "POOL") });
+            Assert.Equal(new[] { "n2.txt" }, docs.Get("POOL", user.Id, new[] { "n", "2" }).Rows.Cast<DataRow>().Select(r => r["FILENAME"]));
 
             var jan = Convert.ToInt64(list("Notas").Single(r => r["FILENAME"] == DBNull.Value)["IND_ID"]);
             docs.Rename("POOL", jan, 0, user.Id, "Jan", "Fev", false, 2, null, LogInfo);
@@ -419,10 +427,22 @@ namespace Enterprise.Tests
             Assert.Equal("conferido", docs.GetIndexInfo(n0, user.Id, "POOL").Rows[0]["IND_OBSERVATION"]);
             Assert.Equal(n0, Convert.ToInt64(docs.GetRecents("POOL", user.Id).Rows[0]["IND_ID"]));
 
+            // A file given to another user: it leaves the sender's pool and is among the other's received files.
+            var other = NewUser();
+            var userLog = new Fenbeto.Econtent.Ecm.Library.User.DataAccess.UserLogDataAccess(Connection);
+            var sending = new MyDocumentsBiz(new MyDocumentsDataAccess(Connection, new FieldBiz(new FieldDataAccess(Connection)), LogDataAccess, LogXml),
+                FileDataAccess, Connection, FileBiz, LogXml, LogDataAccess, LogBiz,
+                new Fenbeto.Econtent.Ecm.Library.User.Business.UserBiz(new Fenbeto.Econtent.Ecm.Library.User.DataAccess.UserDataAccess(Connection,
+                    new Fenbeto.Econtent.Ecm.Library.User.Business.UserLogBiz(userLog), userLog), null), null, StorageBiz);
+            sending.SetNewOwner(new[] { n0 }, other.Id, user.Id, "POOL", user, "http://localhost/", LogInfo);
+            var given = docs.GetRecived("Notas", other.Id, "POOL").Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { "n0.txt", $"Arquivo enviado por: {user.Name}\r\nconferido" }, new[] { given["FILENAME"], given["IND_OBSERVATION"] });
+            Assert.DoesNotContain(list("Notas"), r => Convert.ToInt64(r["IND_ID"]) == n0);
+
             var notas = Convert.ToInt64(list("").Single()["IND_ID"]);
             docs.DeleteFolder(new[] { notas }, user.Id, "POOL", user, LogInfo);
             Assert.Empty(list(""));
-            Assert.Equal(5, docs.GetDeleted(user.Id, "POOL").Rows.Count);
+            Assert.Equal(4, docs.GetDeleted(user.Id, "POOL").Rows.Count);
         }
 
         [Fact]
