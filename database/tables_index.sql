@@ -853,6 +853,19 @@ create function p_mydocuments.spsave_{app}_indexowner(indexid bigint default nul
 returns void language sql as $$
     update {app}_system set owner_id = newownerid, user_id = currentownerid, ind_updatedate = now() where ind_id = indexid;
 $$;
+-- spGet_{APP}_AllFileByPath / AllContentByPath: the owner's files (and folders) under the path, at most top.
+create function p_mydocuments.spget_{app}_allcontentbypath(ownerid integer default null, path varchar default null, top integer default null,
+    recived boolean default null)
+returns setof {app}_vpool language sql stable as $$
+    select v.* from {app}_vpool v where v.owner_id = $1 and not v.ind_deleted and v.recived = coalesce($4, false)
+       and ((v.ind_usingdoc and v.ind_path = $2) or v.ind_path like replace(replace($2, '\', '\\'), '%', '\%') || '\\%')
+     order by v.ind_path, v.ind_usingdoc, v.filename limit nullif($3, 0);
+$$;
+create function p_mydocuments.spget_{app}_allfilebypath(ownerid integer default null, path varchar default null, top integer default null,
+    recived boolean default null)
+returns setof {app}_vpool language sql stable as $$
+    select c.* from p_mydocuments.spget_{app}_allcontentbypath(ownerid, path, null, recived) c where c.ind_usingdoc limit nullif(top, 0);
+$$;
 $t$;
     ddl := replace(replace(replace(replace(replace(replace(ddl, '{app}', app), '{datacols}', frag[1]),
         '{fieldparams}', frag[2]), '{fieldsel}', frag[3]), '{fieldfilter}', frag[4]), '{fieldupdate}', frag[5]);

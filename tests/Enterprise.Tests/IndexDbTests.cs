@@ -300,6 +300,7 @@ namespace Enterprise.Tests
             var pool = AppId("POOL");
             var user = NewUser();
             user.PoolCode = "POOL";
+            user.PoolId = pool;
             NewStorage(pool);
             var docs = new MyDocumentsBiz(new MyDocumentsDataAccess(Connection, new FieldBiz(new FieldDataAccess(Connection)), LogDataAccess, LogXml),
                 FileDataAccess, Connection, FileBiz, LogXml, LogDataAccess, LogBiz, null, null, StorageBiz);
@@ -319,6 +320,10 @@ namespace Enterprise.Tests
             docs.MoveToDirectory(new[] { id }, @"Contratos\2024", "Arquivo", user.Id, "POOL", false, user, "http://localhost/", LogInfo);
             Assert.Empty(list(@"Contratos\2024"));
             Assert.Equal(new[] { "recibo.txt" }, list("Arquivo"));
+            docs.CopyToDirectory(new[] { id }, "Arquivo", "Contratos", user, "estacao", "http://localhost/", LogInfo);
+            var copy = Convert.ToInt64(docs.Get("Contratos", "POOL", user.Id, false, false).Rows.Cast<DataRow>().Single(r => r["FILENAME"].Equals("recibo.txt"))["IND_ID"]);
+            Assert.NotEqual(FileBiz.GetFiles(id, pool, "POOL")[0].FullPath, FileBiz.GetFiles(copy, pool, "POOL")[0].FullPath);
+            Assert.Equal("recibo", File.ReadAllText(FileBiz.GetFiles(copy, pool, "POOL")[0].FullPath));
 
             docs.Delete(new[] { id }, user.Id, "POOL", user, LogInfo);
             Assert.Empty(list("Arquivo"));
@@ -326,7 +331,7 @@ namespace Enterprise.Tests
             docs.Restore(new[] { id }, user, "POOL", pool, "estacao", LogInfo);
             Assert.Equal(new[] { "recibo.txt" }, list("Arquivo"));
             int? total;
-            Assert.Equal(new[] { (int)LogTypes.RestoreFile, (int)LogTypes.RemovalFileLogic, (int)LogTypes.MoveFilesToFolderMyDocs },
+            Assert.Equal(new[] { (int)LogTypes.RestoreFile, (int)LogTypes.RemovalFileLogic, (int)LogTypes.CopyToDirectoryMyDocs, (int)LogTypes.MoveFilesToFolderMyDocs },
                 LogBiz.Get(new IndexLogCollection(), id, null, null, null, null, new Filter(1, 10), pool, "POOL", out total).Cast<IndexLogEntity>().Select(l => l.LogTypeId));
         }
 
@@ -417,6 +422,7 @@ namespace Enterprise.Tests
             var n0 = add("Notas", "n0.txt");
             Assert.Equal(new[] { 3, 2 }, new[] { docs.GetTotalFiles(new[] { "Notas" }, user.Id, "POOL"), docs.GetTotalFiles(new[] { @"Notas\Jan" }, user.Id, "POOL") });
             Assert.Equal(new[] { "n2.txt" }, docs.Get("POOL", user.Id, new[] { "n", "2" }).Rows.Cast<DataRow>().Select(r => r["FILENAME"]));
+            Assert.Equal(new[] { 4, 3 }, new[] { docs.GetAllContentInPath("Notas", user.Id, "POOL", 10, false).Rows.Count, docs.GetAllFilesInPath("Notas", user.Id, "POOL", 10, false).Rows.Count });
 
             var jan = Convert.ToInt64(list("Notas").Single(r => r["FILENAME"] == DBNull.Value)["IND_ID"]);
             docs.Rename("POOL", jan, 0, user.Id, "Jan", "Fev", false, 2, null, LogInfo);
