@@ -169,7 +169,7 @@ namespace Enterprise.Tests
         {
             var app = AppId("DEF");
             var user = NewUser();
-            var root = NewStorage(app);
+            NewStorage(app);
             var id = SaveDocument(app, user, "Arquivos", "1", NewSource("a.txt", "a1"), NewSource("b.txt", "b"));
 
             var cId = FileBiz.AddFile(id, NewSource("c.txt", "c"), false, "c.txt", 1, user.LogOn, 1, app, "DEF", user, LogTypes.AddFileDocument, null, "end", LogInfo);
