@@ -17,6 +17,7 @@ using Fenbeto.EContent.Integration.Helper;
 using Fenbeto.EContent.Systray.Entities;
 using WelvoRia;
 using SolraFen;
+using DocumentHelper = Fenbeto.EContent.CloudCapture.Helper.DocumentHelper;
 
 namespace Fenbeto.EContent.Systray.Helper
 {
@@ -763,7 +764,7 @@ namespace Fenbeto.EContent.Systray.Helper
         {
             try
             {
-                string userPath = CloudCapture.UserConnect.GetDirectoryUser(true);
+                string userPath = new ConnectUsers().GetDirectoryUser(true);
                 string computerName = Environment.MachineName;
                 DesktopIntegrationServiceHelper.SaveTransmissionLogDoc(serverAddress, protocol, indexId, identifier,
                     applicationId, computerName, fileSize, server, userLogin, userPath);
@@ -778,7 +779,7 @@ namespace Fenbeto.EContent.Systray.Helper
         {
             try
             {
-                string userPath = CloudCapture.UserConnect.GetDirectoryUser(true);
+                string userPath = new ConnectUsers().GetDirectoryUser(true);
                 string computerName = Environment.MachineName;
                 DesktopIntegrationServiceHelper.SaveTransmissionLogBatch(serverAddress, protocol, indIds, indIdCover, identifier, applicationId, computerName, fileSize, server, userLogin, userPath, applicationCode);
             }
