@@ -43,8 +43,9 @@ namespace Fenbeto.EContent.Systray.Helper
                 {
                     var instanceConnectUsers = new ConnectUsers();
                     List<string> userPaths = new List<string>();
-                    userPaths = instanceConnectUsers.ListDisconnectedUsers(IPAddress.Loopback.ToString());
-                    userPaths.Add(Path.Combine(instanceConnectUsers.GetPathCurrentUser, "TransmissionFiles") + "\\");
+                    try { userPaths = instanceConnectUsers.ListDisconnectedUsers(IPAddress.Loopback.ToString()); } // sem sessões WTS (fora do Windows): segue com o usuário atual
+                    catch (Exception ex) { LogHelper.WriteExceptionLog("VerifyDocumentSituation() - ListDisconnectedUsers error. Error = " + ex.ToString()); }
+                    userPaths.Add(Path.Combine(instanceConnectUsers.GetPathCurrentUser, "TransmissionFiles") + Path.DirectorySeparatorChar);
                     if (userPaths.Count > 0)
                     {
                         VerifyTempxDocument(userPaths);
@@ -338,7 +339,7 @@ namespace Fenbeto.EContent.Systray.Helper
                     if (lockInfo != null)
                     {
                         string currentPath = Path.GetDirectoryName(lockFile);
-                        string logPath = currentPath.Replace("TempCapture", @"Log\EndDocument").Replace(lockInfo.Identifier, "");
+                        string logPath = currentPath.Replace("TempCapture", Path.Combine("Log", "EndDocument")).Replace(lockInfo.Identifier, "");
 
                         string contentLog = string.Empty;
                         string errorMessage = string.Empty;
