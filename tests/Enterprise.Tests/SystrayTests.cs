@@ -84,18 +84,26 @@ namespace Enterprise.Tests
             }
         }
 
+        /// <summary>Runs a callback in an application domain configured as the tray program (settings, WCF endpoint); the callback
+        /// hands its error back as the domain's "error". The domain is not unloaded: Mono crashes unloading a domain that hosted WCF.</summary>
+        private static AppDomain RunAsProgram(string appSettings, CrossAppDomainDelegate callback)
+        {
+            var config = Path.Combine(ProgramRunner.NewFolder(), "app.config");
+            File.WriteAllText(config, "<configuration><appSettings>" + appSettings + "</appSettings><system.serviceModel><client><endpoint " +
+                "name=\"MetadataExchangeHttpBinding_IDesktopIntegration\" address=\"http://127.0.0.1/\" binding=\"basicHttpBinding\" " +
+                "contract=\"DesktopIntegrationService.IDesktopIntegration\" /></client></system.serviceModel></configuration>");
+            var domain = AppDomain.CreateDomain(Path.GetRandomFileName(), null,
+                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            domain.DoCallBack(callback);
+            Assert.Null(domain.GetData("error"));
+            return domain;
+        }
+
         [Fact]
         public void RestructureHelper_FinishesAnInterruptedClosing()
         {
             var log = Path.Combine(ProgramRunner.NewFolder(), "log.xml");
-            var config = Path.Combine(ProgramRunner.NewFolder(), "app.config");
-            File.WriteAllText(config, "<configuration><appSettings><add key=\"users\" value=\"maria:maria123\" /><add key=\"TransmissionLog\" value=\"" + log + "\" />" +
-                "</appSettings><system.serviceModel><client><endpoint name=\"MetadataExchangeHttpBinding_IDesktopIntegration\" address=\"http://127.0.0.1/\" " +
-                "binding=\"basicHttpBinding\" contract=\"DesktopIntegrationService.IDesktopIntegration\" /></client></system.serviceModel></configuration>");
-            var domain = AppDomain.CreateDomain(Path.GetRandomFileName(), null,
-                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
-            domain.DoCallBack(Restructure);
-            Assert.Null(domain.GetData("error"));
+            RunAsProgram("<add key=\"users\" value=\"maria:maria123\" /><add key=\"TransmissionLog\" value=\"" + log + "\" />", Restructure);
 
             var id = "DOC20261211030000000TEST0001";
             var document = XDocument.Load(Path.Combine(ZeevDocs, "TransmissionFiles", "CWD_NOTAS_" + id + ".xml")).Descendants("document").Single();
@@ -175,6 +183,41 @@ namespace Enterprise.Tests
             NotEndedInfoHelper.UpdateLimit(folder, "LOTE1", 20, 7, "tif");
             var restored = NotEndedInfoHelper.RestoreIdentifiers("LOTE1", folder);
             Assert.Equal("20 tif 7", $"{restored.DocumentLimits} {restored.FileKindLimit} {restored.FilesLimit}");
+        }
+
+        [Fact]
+        public void OfficePlugin_RegistersTheAddInForTheCurrentUser()
+        {
+            var domain = RunAsProgram("<add key=\"Version\" value=\"4.3.2\" />", RegisterWordAddIn);
+            Assert.Equal("True False 3 3", domain.GetData("result"));
+        }
+
+        /// <summary>In the domain (Mono keeps the registry in ~/.mono/registry): the Word add-in registered, found, its LoadBehavior set back to 3.</summary>
+        private static void RegisterWordAddIn()
+        {
+            const string addIn = @"Software\Microsoft\Office\Word\AddIns\Fenbeto.OfficeAddin.Word2013";
+            try
+            {
+                Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software").Dispose(); // always there on Windows
+                OfficePlugin.InsertRegistryKeys(Fenbeto.EContent.Systray.Helper.Enums.OfficeType.MicrosoftWord);
+                var result = $"{OfficePlugin.HasInstalledOfficePluginCurrentUser(".docx")} {OfficePlugin.HasInstalledOfficePluginCurrentUser(".xlsx")}";
+                using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(addIn, true))
+                {
+                    result += " " + key.GetValue("LoadBehavior");
+                    key.SetValue("LoadBehavior", 2);
+                }
+                OfficePlugin.InsertRegistryKeys(Fenbeto.EContent.Systray.Helper.Enums.OfficeType.MicrosoftWord);
+                using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(addIn))
+                    AppDomain.CurrentDomain.SetData("result", result + " " + key.GetValue("LoadBehavior"));
+            }
+            catch (Exception e)
+            {
+                AppDomain.CurrentDomain.SetData("error", e.ToString());
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(addIn, false);
+            }
         }
 
         [Fact]
