@@ -15,7 +15,7 @@ using Fenbeto.Security.Criptography;
 namespace EContentServices
 {
     [ServiceContract]
-    public interface IDesktopIntegration
+    public partial interface IDesktopIntegration
     {
         [OperationContract] string TestConnect();
         [OperationContract] string CheckUpdate(string clientVersion, string loggedUserLogin);
@@ -28,7 +28,7 @@ namespace EContentServices
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-    public class DesktopIntegrationService : IDesktopIntegration
+    public partial class DesktopIntegrationService : IDesktopIntegration
     {
         private readonly NameValueCollection _settings;
         private readonly HashSet<string> _tokens = new HashSet<string>();

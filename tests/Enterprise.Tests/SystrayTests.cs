@@ -105,18 +105,24 @@ namespace Enterprise.Tests
             var log = Path.Combine(ProgramRunner.NewFolder(), "log.xml");
             RunAsProgram("<add key=\"users\" value=\"maria:maria123\" /><add key=\"TransmissionLog\" value=\"" + log + "\" />", Restructure);
 
-            var id = "DOC20261211030000000TEST0001";
+            string id = "DOC20261211030000000TEST0001", broken = "DOC20261211030000000TEST0002", logFolder = Path.Combine(ZeevDocs, "Log", "EndDocument");
             var document = XDocument.Load(Path.Combine(ZeevDocs, "TransmissionFiles", "CWD_NOTAS_" + id + ".xml")).Descendants("document").Single();
             Assert.Equal("42", document.Attribute("indid").Value);
             Assert.Equal("123", document.Descendants("field").Single(f => f.Attribute("name").Value == "NUMERO").Attribute("value").Value);
             Assert.Single(document.Descendants("attach"));
             Assert.False(Directory.EnumerateFiles(Path.Combine(ZeevDocs, "TempCapture", id)).Any());
-            Assert.Empty(Directory.GetFiles(Path.Combine(ZeevDocs, "Log", "EndDocument")));
-            var entry = XElement.Parse(File.ReadAllLines(log).Single());
-            Assert.Equal("transmissionDoc " + id + " 42 maria", $"{entry.Name} {entry.Attribute("identifier").Value} {entry.Attribute("indexId").Value} {entry.Attribute("userLogin").Value}");
+            Assert.False(File.Exists(Path.Combine(logFolder, id + "_1.txt")));
+            var entries = File.ReadAllLines(log).Select(XElement.Parse).ToList();
+            var entry = entries.Single(e => e.Name == "transmissionDoc");
+            Assert.Equal(id + " 42 maria", $"{entry.Attribute("identifier").Value} {entry.Attribute("indexId").Value} {entry.Attribute("userLogin").Value}");
+
+            // A closing whose log is empty can't be finished: the server is told, the capture folder goes beside the log.
+            Assert.StartsWith("ContinueEndDocument() - Could not find log file", entries.Single(e => e.Name == "restructureError").Value);
+            Assert.False(Directory.Exists(Path.Combine(ZeevDocs, "TempCapture", broken)));
+            Assert.True(File.Exists(Path.Combine(logFolder, broken, "page1.jpg")));
         }
 
-        /// <summary>In the domain: the stand-in server on a free port, a closing interrupted an hour ago, one pass of the recovery.</summary>
+        /// <summary>In the domain: the stand-in server on a free port, closings interrupted two hours ago, one pass of the recovery.</summary>
         private static void Restructure()
         {
             var culture = Thread.CurrentThread.CurrentCulture;
@@ -128,24 +134,27 @@ namespace Enterprise.Tests
                 probe.Stop();
                 using (new EContentServer(server + "/", System.Configuration.ConfigurationManager.AppSettings))
                 {
-                    var id = "DOC20261211030000000TEST0001";
                     var zeevDocs = Path.Combine(Environment.GetEnvironmentVariable("USERPROFILE"), "Zeev Docs");
-                    var capture = Directory.CreateDirectory(Path.Combine(zeevDocs, "TempCapture", id)).FullName;
-                    var page = Path.Combine(capture, "page1.jpg");
-                    using (var image = new Bitmap(40, 20))
-                        image.Save(page, ImageFormat.Jpeg);
-                    var field = "[{\"Name\":\"NUMERO\",\"Value\":\"123\",\"Display\":\"123\",\"MultiSelect\":false}]";
-                    var lockFile = Path.Combine(capture, "lock.oqtecm");
-                    File.WriteAllText(lockFile, JsonConvert.SerializeObject(new LockEntity
-                    {
-                        Identifier = id, ServerAddress = server, ServerUpload = server + "/webscan/services/upload.asmx", UserLogon = "maria", UserId = 1,
-                        AppId = 3, AppCode = "NOTAS", AppAlias = "Notas", Source = "Capture", Mode = "0", BytesPerPacket = 360000, UploadThreads = 1,
-                        ErrorAttempt = 3, Field = field, Date = DateTime.Now.AddHours(-2)
-                    }));
-                    File.SetLastWriteTime(lockFile, DateTime.Now.AddHours(-2));
                     var logFolder = Directory.CreateDirectory(Path.Combine(zeevDocs, "Log", "EndDocument")).FullName;
-                    File.WriteAllText(Path.Combine(logFolder, id + "_1.txt"), JsonConvert.SerializeObject(new EndProcessLogEntity
-                    { IndexId = 42, Content = new System.Collections.Generic.List<EndFileEntity> { new EndFileEntity { FullPath = page, NotTreatedImage = page } } }));
+                    Action<string, bool> interrupted = (id, logged) =>
+                    {
+                        var capture = Directory.CreateDirectory(Path.Combine(zeevDocs, "TempCapture", id)).FullName;
+                        var page = Path.Combine(capture, "page1.jpg");
+                        using (var image = new Bitmap(40, 20))
+                            image.Save(page, ImageFormat.Jpeg);
+                        var lockFile = Path.Combine(capture, "lock.oqtecm");
+                        File.WriteAllText(lockFile, JsonConvert.SerializeObject(new LockEntity
+                        {
+                            Identifier = id, ServerAddress = server, ServerUpload = server + "/webscan/services/upload.asmx", UserLogon = "maria", UserId = 1,
+                            AppId = 3, AppCode = "NOTAS", AppAlias = "Notas", Source = "Capture", Mode = "0", BytesPerPacket = 360000, UploadThreads = 1,
+                            ErrorAttempt = 3, Field = "[{\"Name\":\"NUMERO\",\"Value\":\"123\",\"Display\":\"123\",\"MultiSelect\":false}]", Date = DateTime.Now.AddHours(-2)
+                        }));
+                        File.SetLastWriteTime(lockFile, DateTime.Now.AddHours(-2)); // Mono's creation time is the older of change and write times
+                        File.WriteAllText(Path.Combine(logFolder, id + "_1.txt"), !logged ? "" : JsonConvert.SerializeObject(new EndProcessLogEntity
+                        { IndexId = 42, Content = new System.Collections.Generic.List<EndFileEntity> { new EndFileEntity { FullPath = page, NotTreatedImage = page } } }));
+                    };
+                    interrupted("DOC20261211030000000TEST0001", true);
+                    interrupted("DOC20261211030000000TEST0002", false);
 
                     Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
                     var restructure = new RestructureHelper(0);
