@@ -72,7 +72,7 @@ namespace BelnoDor
                                     (
                                     Directory.GetCurrentDirectory(),
                                     "BelnoDor.exe",
-                                    ServiceInstaller.WindowsServiceAccountType.LocalSystem
+                                    Fenbeto.EContent.CloudCapture.Helper.Enums.WindowsServiceAccountType.LocalSystem
                                     )
                             );
                                 install.Install();
@@ -84,7 +84,7 @@ namespace BelnoDor
                                     (
                                     Directory.GetCurrentDirectory(),
                                     "BelnoDor.exe",
-                                    ServiceInstaller.WindowsServiceAccountType.LocalService
+                                    Fenbeto.EContent.CloudCapture.Helper.Enums.WindowsServiceAccountType.LocalService
                                     )
                             );
                                 install.Install();
@@ -104,7 +104,7 @@ namespace BelnoDor
                                      (
                                      Directory.GetCurrentDirectory(),
                                      "BelnoDor.exe",
-                                     ServiceInstaller.WindowsServiceAccountType.LocalSystem
+                                     Fenbeto.EContent.CloudCapture.Helper.Enums.WindowsServiceAccountType.LocalSystem
                                      )
                             );
 
@@ -117,7 +117,7 @@ namespace BelnoDor
                                      (
                                      Directory.GetCurrentDirectory(),
                                      "BelnoDor.exe",
-                                     ServiceInstaller.WindowsServiceAccountType.LocalService
+                                     Fenbeto.EContent.CloudCapture.Helper.Enums.WindowsServiceAccountType.LocalService
                                      )
                             );
 

@@ -222,6 +222,7 @@ namespace BelnoDor
                     }
 
                     buffer = reader.ReadBytes((int)(chunkEndIndex - bufferStart));
+                    chunkSize = buffer.Length;
                 }
 
                 //Inicializar o WS
@@ -334,7 +335,7 @@ namespace BelnoDor
             FenbetoFileControl.FileControl sflc = null;
             try
             {
-                string pathLog = Path.GetDirectoryName(this.FilePath) + "\\LOG\\" + DateTime.Now.Year.ToString().PadLeft(4, '0') + DateTime.Now.Month.ToString().PadLeft(2, '0') + DateTime.Now.Day.ToString().PadLeft(2, '0');
+                string pathLog = Path.Combine(Path.GetDirectoryName(this.FilePath), "LOG", DateTime.Now.Year.ToString().PadLeft(4, '0') + DateTime.Now.Month.ToString().PadLeft(2, '0') + DateTime.Now.Day.ToString().PadLeft(2, '0'));
                 if (!Directory.Exists(Path.GetDirectoryName(this.FilePath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(this.FilePath));
@@ -356,7 +357,7 @@ namespace BelnoDor
                     string logContent = string.Format(
                         "<document appId='{0}' appCode='{1}' appAlias='{2}' source='{3}' identifier='{4}' indid='{5}' protocol='{6}'><closure userId='{7}' userName='{8}' date='{9}'/><upload startDate='{10}' endDate='{11}'><server>{12}</server><station>{13}</station></upload>\u003Cfile name='{14}' size='{15}' /><state date='{16}'>{17}</state><errorStation>{18}</errorStation><errorServer>{19}</errorServer></document>",
                         this.AppId, this.AppCode, this.AppAlias, this.Source, this.Identifier, this.IndId, Protocol, this.ClosureUserId, this.ClosureUserName, this.EndDocumentDt, sflc.getINIValue("DOCUMENT", "TRANSMITEDSTARTDT", fileControl), sflc.getINIValue("DOCUMENT", "TRANSMITEDENDDT", fileControl), this.Url, this.Workstation, Path.GetFileName(fileSource), this.Filesize, DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), sflc.getINIValue("DOCUMENT", "STATUS", fileControl), string.IsNullOrEmpty(errorStation) ? string.Empty : "<![CDATA[" + errorStation + "]]>", string.IsNullOrEmpty(errorServer) ? string.Empty : "<![CDATA[" + errorServer + "]]>");
-                    sflc.appendFile(logContent, pathLog + "\\fenbetoUploadLog.xml");
+                    sflc.appendFile(logContent, Path.Combine(pathLog, "fenbetoUploadLog.xml"));
                 }
 
                 if (!File.Exists(fileSource) && File.Exists(fileControl))
@@ -423,7 +424,7 @@ namespace BelnoDor
                         {
                             sflc.writeINIValue("DOCUMENT", "STATUS", "ABORTED", fileControl);
 
-                            string strPathLog = Path.GetDirectoryName(this.FilePath) + "\\LOG\\" + DateTime.Now.Year.ToString().PadLeft(4, '0') + DateTime.Now.Month.ToString().PadLeft(2, '0') + DateTime.Now.Day.ToString().PadLeft(2, '0') + "\\";
+                            string strPathLog = Path.Combine(Path.GetDirectoryName(this.FilePath), "LOG", DateTime.Now.Year.ToString().PadLeft(4, '0') + DateTime.Now.Month.ToString().PadLeft(2, '0') + DateTime.Now.Day.ToString().PadLeft(2, '0')) + Path.DirectorySeparatorChar;
 
                             if (!Directory.Exists(strPathLog))
                             {
@@ -435,7 +436,7 @@ namespace BelnoDor
                             int seq = 0;
                             while (File.Exists(newSource))
                             {
-                                newSource = strPathLog + "\\" + Path.GetFileNameWithoutExtension(FilePath) + "(" + seq.ToString().Trim() + ")" + Path.GetExtension(FilePath);
+                                newSource = strPathLog + Path.GetFileNameWithoutExtension(FilePath) + "(" + seq.ToString().Trim() + ")" + Path.GetExtension(FilePath);
                                 seq++;
                             }
 
