@@ -18,6 +18,9 @@ namespace BelnoDor
     /// </summary>
     public class ServiceUpload : ServiceBase
     {
+        private readonly object cycleLock = new object();
+        private bool stopped;
+
         public ServiceUpload()
         {
             this.ServiceName = "FENBETO Upload Service";
@@ -36,9 +39,16 @@ namespace BelnoDor
             Global.EndCycle();
         }
 
+        /// <summary>
+        /// Espera o ciclo em andamento terminar e para o timer
+        /// </summary>
         protected override void OnStop()
         {
-            Global.TimerPeriod.Stop();
+            lock (cycleLock)
+            {
+                stopped = true;
+                Global.TimerPeriod.Stop();
+            }
         }
 
         /// <summary>
@@ -46,7 +56,18 @@ namespace BelnoDor
         /// </summary>
         private void Cycle()
         {
-            Global.StartCycle();
+            lock (cycleLock)
+            {
+                if (!stopped)
+                {
+                    Global.StartCycle();
+                    SendAll();
+                }
+            }
+        }
+
+        private void SendAll()
+        {
             try
             {
                 ConnectUsers connectUsers = new ConnectUsers();

@@ -75,11 +75,14 @@ namespace Enterprise.Tests
             return Process.Start(info);
         }
 
-        /// <summary>Ends the service as mono-service is told to (SIGTERM: OnStop).</summary>
+        /// <summary>Ends the service as mono-service is told to (SIGTERM: OnStop waits for the cycle in progress).</summary>
         private static void Stop(Process service)
         {
             Process.Start("kill", service.Id.ToString()).WaitForExit();
-            Assert.True(service.WaitForExit(20000));
+            var ended = service.WaitForExit(60000);
+            if (!ended)
+                service.Kill();
+            Assert.True(ended);
         }
 
         private static bool WaitFor(Func<bool> condition, int seconds)
