@@ -95,7 +95,6 @@ namespace ZenleNia
             return new XElement("computer",
                 new XElement("hostname", Dns.GetHostName()),
                 new XElement("username", Environment.UserName),
-                new XElement("domain", Environment.UserDomainName),
                 new XElement("os", Environment.OSVersion.ToString()),
                 new XElement("ip", string.Join(";", addresses))).ToString();
         }
