@@ -853,6 +853,25 @@ create function p_mydocuments.spsave_{app}_indexowner(indexid bigint default nul
 returns void language sql as $$
     update {app}_system set owner_id = newownerid, user_id = currentownerid, ind_updatedate = now() where ind_id = indexid;
 $$;
+-- spSave_{APP}_PathFolder: the owner's folder at the path and its files (received or not) moved to the levels sent (its
+-- sub-folders are moved first, one by one, by MyDocumentsBiz).
+create function p_mydocuments.spsave_{app}_pathfolder(ownerid integer default null, pathtomove varchar default null,
+    issent boolean default null, received boolean default null {fieldparams})
+returns void language sql as $$
+    with m as (insert into {app}_data (ind_id {fieldcols}) select v.ind_id {fieldvals} from {app}_vpool v
+                where v.owner_id = ownerid and not v.ind_deleted and v.recived = coalesce(received, false) and v.ind_path = pathtomove
+               on conflict (ind_id) do update set ind_id = excluded.ind_id {fieldset} returning ind_id)
+    update {app}_system s set ind_updatedate = now() from m where s.ind_id = m.ind_id;
+$$;
+-- spSave_{APP}_PathOwner: all the current owner keeps at or under the path given to another user's pool (received from
+-- him), the observation put before their own.
+create function p_mydocuments.spsave_{app}_pathowner(path varchar default null, currentownerid integer default null,
+    newownerid integer default null, observation varchar default null)
+returns void language sql as $$
+    update {app}_system s set owner_id = $3, user_id = $2, ind_observation = $4 || coalesce(s.ind_observation, ''), ind_updatedate = now()
+      from {app}_vpool v where v.ind_id = s.ind_id and v.owner_id = $2 and not v.ind_deleted
+       and (v.ind_path = $1 or v.ind_path like replace(replace($1, '\', '\\'), '%', '\%') || '\\%');
+$$;
 -- spGet_{APP}_AllFileByPath / AllContentByPath: the owner's files (and folders) under the path, at most top.
 create function p_mydocuments.spget_{app}_allcontentbypath(ownerid integer default null, path varchar default null, top integer default null,
     recived boolean default null)

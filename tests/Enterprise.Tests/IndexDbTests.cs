@@ -452,6 +452,52 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void MyDocuments_FolderMovedIntoAnotherWithWhatItHolds_FolderGivenToAnotherUser()
+        {
+            var pool = AppId("POOL");
+            var user = NewUser();
+            user.PoolCode = "POOL";
+            var other = NewUser();
+            NewStorage(pool);
+            var docs = PoolDocs();
+            Func<string, string[]> list = path => docs.Get(path, "POOL", user.Id, false, false).Rows.Cast<DataRow>()
+                .Select(r => r["FILENAME"] == DBNull.Value ? r["IND_PATH"] + "\\" : r["FILENAME"].ToString()).ToArray();
+            docs.AddFile(@"Pasta\Sub", null, pool, "POOL", user.Id, "estacao", NewSource("b.txt", "b"), "b.txt", 1, IndexSources.MyDocumentEletronicSource, user, false, LogInfo);
+            docs.AddFile("Pasta", null, pool, "POOL", user.Id, "estacao", NewSource("a.txt", "a"), "a.txt", 1, IndexSources.MyDocumentEletronicSource, user, false, LogInfo);
+            Assert.True(docs.CreateFullPath("Destino", null, pool, "POOL", user, user.Id, user.Id, "estacao", false, LogInfo));
+            var pasta = Convert.ToInt64(docs.Get("", "POOL", user.Id, false, false).Rows.Cast<DataRow>().Single(r => r["IND_PATH"].Equals("Pasta"))["IND_ID"]);
+            Environment.SetEnvironmentVariable("POOL_FOLDER", string.Join(",", pasta, user.Id, other.Id, user.Name));
+            AppDomain.Unload(HelperTests.RunWithAppSettings(MoveAndGiveFolder, "NumberLevelsPool", "5"));
+
+            Assert.Equal(new[] { @"Destino\" }, list(""));
+            Assert.Empty(list("Destino"));
+            var given = docs.GetRecived("", other.Id, "POOL").Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { "Pasta", $"Arquivo enviado por: {user.Name}\r\n" }, new[] { given["IND_PATH"], given["IND_OBSERVATION"] });
+            Assert.Equal(new object[] { @"Pasta\Sub", "a.txt" }, docs.GetRecived("Pasta", other.Id, "POOL").Rows.Cast<DataRow>().Select(r => r["FILENAME"] == DBNull.Value ? r["IND_PATH"] : r["FILENAME"]));
+            Assert.Equal(new object[] { "b.txt" }, docs.GetRecived(@"Pasta\Sub", other.Id, "POOL").Rows.Cast<DataRow>().Select(r => r["FILENAME"]));
+        }
+
+        private static MyDocumentsBiz PoolDocs()
+        {
+            var userLog = new Fenbeto.Econtent.Ecm.Library.User.DataAccess.UserLogDataAccess(Connection);
+            return new MyDocumentsBiz(new MyDocumentsDataAccess(Connection, new FieldBiz(new FieldDataAccess(Connection)), LogDataAccess, LogXml),
+                FileDataAccess, Connection, FileBiz, LogXml, LogDataAccess, LogBiz,
+                new Fenbeto.Econtent.Ecm.Library.User.Business.UserBiz(new Fenbeto.Econtent.Ecm.Library.User.DataAccess.UserDataAccess(Connection,
+                    new Fenbeto.Econtent.Ecm.Library.User.Business.UserLogBiz(userLog), userLog), null), null, StorageBiz);
+        }
+
+        /// <summary>In a domain whose settings have NumberLevelsPool (folder moves are refused without it): the folder
+        /// Pasta moved into Destino, then Destino\Pasta given to the other user.</summary>
+        private static void MoveAndGiveFolder()
+        {
+            var ids = Environment.GetEnvironmentVariable("POOL_FOLDER").Split(',');
+            var user = new UserLoggedEntity(null) { Id = int.Parse(ids[1]), Name = ids[3], PoolCode = "POOL" };
+            var docs = PoolDocs();
+            docs.MoveToDirectory(new[] { long.Parse(ids[0]) }, "", "Destino", user.Id, "POOL", false, user, "http://localhost/", LogInfo);
+            docs.SetNewOwner(new[] { long.Parse(ids[0]) }, int.Parse(ids[2]), user.Id, "POOL", user, "http://localhost/", LogInfo);
+        }
+
+        [Fact]
         public void MyDocuments_DocumentFileSentToTheUsersPool_ReceivedWithItsDocumentType()
         {
             var app = AppId("DEF");
