@@ -3,6 +3,9 @@ using Fenbeto.EContent.Systray.Helper;
 using System;
 using System.Configuration;
 using System.Drawing;
+using System.ServiceModel;
+using System.ServiceModel.Web;
+using Fenbeto.EContent.Systray.Helper.Intercaces;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -34,8 +37,15 @@ namespace Fenbeto.EContent.Systray
             var restructure = new RestructureHelper(int.Parse(ConfigurationManager.AppSettings["WaitDocEndProcess"]));
             var verify = new Thread(restructure.VerifyDocumentSituation) { IsBackground = true };
             verify.Start();
+            // serviço REST local da captura (ICloudCapture), na porta CloudCapturePort; o formulário oculto dá ao TWAIN a thread da interface
+            var captureForm = new Form();
+            var captureHandle = captureForm.Handle;
+            var cloudCapture = new WebServiceHost(new Helper.CloudCapture(captureForm), new Uri("http://127.0.0.1:" + ConfigurationManager.AppSettings["CloudCapturePort"] + "/"));
+            cloudCapture.AddServiceEndpoint(typeof(ICloudCapture), new WebHttpBinding(), "");
+            cloudCapture.Open();
             Application.ApplicationExit += (s, e) =>
             {
+                cloudCapture.Close();
                 restructure.EventX.Set();
                 verify.Join();
                 notifyIcon.Dispose();

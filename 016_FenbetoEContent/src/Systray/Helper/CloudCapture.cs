@@ -1,0 +1,232 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Web;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Fenbeto.Econtent.Ecm.Library.Capture;
+using Fenbeto.EContent.CloudCapture.Helper;
+using Fenbeto.EContent.Systray.Helper.Intercaces;
+using Newtonsoft.Json;
+
+namespace Fenbeto.EContent.Systray.Helper
+{
+    /// <summary>
+    /// Serviço REST local (ICloudCapture) pelo qual a página de captura do navegador usa o CaptureActions e o ImageHandler.
+    /// Operações sem correspondente no código respondem NotSupportedException.
+    /// </summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public class CloudCapture : ICloudCapture
+    {
+        private readonly Form form;
+        private CaptureActions capture;
+
+        public CloudCapture(Form form)
+        {
+            this.form = form;
+        }
+
+        private CaptureActions Capture
+        {
+            get
+            {
+                if (capture == null)
+                {
+                    capture = new CaptureActions(false);
+                    capture.CreateControlTwain((IntPtr)form.Invoke(new Func<IntPtr>(() => form.Handle)), form);
+                }
+                return capture;
+            }
+        }
+
+        private static string Success() => JsonConvert.SerializeObject(new { status = "success" });
+
+        private static string NotSupported(string operation) => throw new NotSupportedException(operation + ": sem correspondente no código");
+
+        // Os arquivos na forma que o CaptureActions devolve à página (JustReadBarcode)
+        private string Files(string identifier) => JsonConvert.SerializeObject(Capture.GetFileByIdentifier(identifier).Select(x => new { Id = x.ID, DocumentId = x.DocumentId, File = x.FileName, Size = x.Size, Width = x.Width, Height = x.Height, PageCount = x.PageCount, Source = x.Source, Full_Path = x.FullPath, Color = x.Bit, WithBarcode = x.BreakByBarcode, Details = x.CoverDetails }));
+
+        // O WCF do Mono decodifica a query antes de separá-la e corta um valor no primeiro '=' (os XML de configuração): lê o valor da URI recebida
+        private static string Query(string name) => WebOperationContext.Current.IncomingRequest.UriTemplateMatch.RequestUri.Query.TrimStart('?').Split('&')
+            .Select(p => p.Split(new[] { '=' }, 2)).Where(p => p[0] == name).Select(p => Uri.UnescapeDataString(p[1].Replace('+', ' '))).First();
+
+        private static string[] Split(string list) => (list ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+
+        public string HasInstalled(string version) => JsonConvert.SerializeObject(new { status = "success", version = ConfigurationManager.AppSettings["version"] });
+
+        public string Initialize(string identifier, bool isNewBatch) => Files(identifier);
+
+        public string ConstructXmlSetting(string xml, int countIndex) { Capture.LoadSettings(Query(nameof(xml))); return Success(); }
+
+        public string SelectScanner() => Capture.ChooseScannerDriver();
+
+        public string GetDriverScanners() => Capture.GetDriverScanners();
+
+        public string ConfigScannerInfo(string scanner) => Capture.OpenScannerConfig(scanner);
+
+        public string SaveSnapShot() => Capture.SaveSnapShot();
+
+        public string LoadSnapShot(string scanner) => Capture.LoadSnapShot(scanner);
+
+        public string ConstructureSnapShot(string xml) { Capture.ConstructureSnapShot(Query(nameof(xml))); return Success(); }
+
+        public string ConstructureDictionarySnapShot(int snapId) { Capture.ConstructureDictionarySnapShot(snapId); return Success(); }
+
+        public string ApplySetting(string xmlSetting) { Capture.LoadSettings(Query(nameof(xmlSetting)), true); return Success(); }
+
+        public Task<string> JustAcquireImage(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int quantityAcquire, int breakByFileQuantity, bool coverEnable) =>
+            Task.Run(() => Capture.JustAcquire(identifier, quantityAcquire > 0 ? quantityAcquire : (int?)null, factor, direction, firstStop, jumpStart, jumpEnd, breakByFileQuantity, coverEnable));
+
+        public Task<string> JustApplyFilters(string identifier) => Task.Run(() => Capture.JustApplyFilters(identifier));
+
+        public Task<string> JustReadBarcode(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int breakByFileQuantity, bool coverEnable) =>
+            Task.Run(() => Capture.JustReadBarcode(identifier, factor, direction, firstStop, jumpStart, jumpEnd, breakByFileQuantity, coverEnable));
+
+        public Task<string> ReallocateBatchCoverFiles(string server, int appId, string appCode, string appAlias, int userId, string userName) => Task.FromResult(NotSupported(nameof(ReallocateBatchCoverFiles)));
+
+        public Task<string> AddPage(string identifier, string beforeFileId, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int breakByFileQuantity, bool coverEnable) => Task.FromResult(NotSupported(nameof(AddPage)));
+
+        public Task<string> ReplaceFile(string fileId, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int breakByFileQuantity) =>
+            Task.Run(() => Capture.ReplaceFile(Guid.Parse(fileId), factor, direction, firstStop, jumpStart, jumpEnd, breakByFileQuantity));
+
+        public string RemoveFile(string fileId) { Capture.RemoveFile(Guid.Parse(fileId)); return Success(); }
+
+        public string RemoveMultipleFiles(string identifier, string filesId) { Capture.RemoveMultipleFiles(filesId); return Success(); }
+
+        public string RenameFile(string fileId, string fileName) { Capture.RenameFile(Guid.Parse(fileId), fileName); return Success(); }
+
+        public string MoveUpFile(string identifier, string fileId) { Capture.MoveUpFile(identifier, Guid.Parse(fileId)); return Success(); }
+
+        public string MoveDownFile(string identifier, string fileId) { Capture.MoveDownFile(identifier, Guid.Parse(fileId)); return Success(); }
+
+        public Task<string> AddPageWithoutFilters(string identifier, string scannerCapabilitiesJSon, string saveFilesJSON) => Task.Run(() => Capture.AddPageWithoutFilters(identifier, scannerCapabilitiesJSon, saveFilesJSON));
+
+        public string GetArrayProcessedImage(string identifier, int index) => Capture.GetArrayProcessedImage(identifier, index);
+
+        public Stream ApplyFilters(string fileId, string random) { NotSupported(nameof(ApplyFilters)); return null; }
+
+        public Stream ViewImage(string fileId, string page, string random) => ImageHandler.GetResponseWithImage(Capture.GetFilePath(Guid.Parse(fileId)), page, "0");
+
+        public Stream RotateImage(string fileId, string page, string angle, string random) => ImageHandler.GetResponseWithImage(Capture.GetFilePath(Guid.Parse(fileId)), page, angle);
+
+        public Stream ViewThumbnail(string fileId, string random) => ImageHandler.GetResponseWithImage(Capture.GetThumbnailFilePath(Guid.Parse(fileId)), "1", "0");
+
+        public Stream ViewCroppedImage(string fileId, string x, string y, string h, string w, string cw, string fp, string random) { NotSupported(nameof(ViewCroppedImage)); return null; }
+
+        public string ReloadFilters(string filtersJSON, string filtersSettingsJSON) => NotSupported(nameof(ReloadFilters));
+
+        public Task<string> JustImportFile(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int quantityImport, int breakByFileQuantity, bool coverEnable) =>
+            Task.Run(() => Capture.JustImportFile(identifier, Capture.GetSelectedFilesToImport(), factor, direction, firstStop, jumpStart, jumpEnd, quantityImport, breakByFileQuantity, coverEnable));
+
+        public string ImportFileWithoutSettings(string identifier) => Capture.ImportFileWithoutSettings(identifier);
+
+        public string EndDocument(string documentId, bool partilEnd, string fileIdList, string userLogon, int userId, int appId, string appCode, string appAlias, long indId, string source, bool exist, string mode, int docPerFile, bool appPool, string fields, string serverUpload, int bytesPerPacket, int uploadThreads, int errorAttempt, string serverUploadBackup, string fileLog)
+        {
+            var ids = partilEnd ? Split(fileIdList).ToList() : Capture.GetFileByIdentifier(documentId).Select(f => f.ID.ToString()).ToList();
+            return JsonConvert.SerializeObject(DocumentHelper.EndDocument(documentId, DocumentHelper.GetFieldData(fields), Capture.GetFileByFileIdList(ids), serverUpload, userLogon, userId, exist,
+                appId, appCode, appAlias, indId, source, mode, docPerFile, appPool, serverUploadBackup, bytesPerPacket, uploadThreads, errorAttempt, Capture.GetXmlBarcodeByFileIdList(ids), false));
+        }
+
+        public string EndDocumentBach(string identifiers, string documentList, string userLogon, int userId, int appId, string appCode, string appAlias, string source, bool exist, string mode, int docPerFile, string fields, string serverUpload, int bytesPerPacket, int uploadThreads, int errorAttempt, string serverUploadBackup, string batchesPriority, string serverAddress, string batchToRemove, int actionCover, int limitDocByLoop, string fileLog) => NotSupported(nameof(EndDocumentBach));
+
+        public string GetScannerInfo(bool onlySupported, string scanner) => NotSupported(nameof(GetScannerInfo));
+
+        public string GetSystemInfo() => NotSupported(nameof(GetSystemInfo));
+
+        public string VerifyUploadQueue() => NotSupported(nameof(VerifyUploadQueue));
+
+        public string GetUploadQueue() => NotSupported(nameof(GetUploadQueue));
+
+        public string GetUploadHistoryDate() => NotSupported(nameof(GetUploadHistoryDate));
+
+        public string GetUploadHistory(string path) => NotSupported(nameof(GetUploadHistory));
+
+        public string DeleteUploadFile(string filePath, string protocol) => NotSupported(nameof(DeleteUploadFile));
+
+        public string DeleteUploadFilePool(string filePath, string protocol, string appId, string appCode, string appAlias, string source, string identifier, string indId, string closeUserId, string closeUserName, string closeDate, string urlServer, string station, string fileSize, string fileName, string deleteUserId, string deleteUserLogin) => NotSupported(nameof(DeleteUploadFilePool));
+
+        public string RetransmitUpload(string protocol, string filePath, string historyPath) => NotSupported(nameof(RetransmitUpload));
+
+        public string AddNewCroppedImage(string identifier, string fileId) => NotSupported(nameof(AddNewCroppedImage));
+
+        public string ReplaceCroppedImage(string fileId) => NotSupported(nameof(ReplaceCroppedImage));
+
+        public string DeleteDocument(string documentId) { Capture.DeleteFilesFromDocument(documentId); return Success(); }
+
+        public string DeleteBatch(string batchs) { foreach (var batch in Split(batchs)) Capture.DeleteFilesFromDocument(batch); return Success(); }
+
+        public string DeleteFileList(string identifier, string barcode, Guid fileId) { Capture.DeleteFileList(identifier, barcode, fileId); return Success(); }
+
+        public string BreakBatch(string sourceIdentifier, string newIdentifier, int indexFile, string server, int appId, string appCode, string appAlias, int userId, string userName, int documentLimits, string fileKindLimit, int filesLimit)
+        {
+            NotEndedInfoHelper.CreateAndSaveXml(newIdentifier, "batch", server, appId, appCode, appAlias, userId, userName, documentLimits, fileKindLimit, filesLimit, Capture.PathToSaveTemporarily);
+            return Capture.BreakToNewBatch(sourceIdentifier, newIdentifier, indexFile);
+        }
+
+        public string ReplaceIdentifierDocument(string sourceIdentifier, string newIdentifier) => Capture.ReplaceIdentifierDocument(sourceIdentifier, newIdentifier);
+
+        public string EditBatch(string sourceIdentifier, string newIdentifier, string documentLimit, string fileKindLimit, string fileLimit) => NotSupported(nameof(EditBatch));
+
+        public string LoadBatchFiles(string identifier) => Files(identifier);
+
+        public string BreackDocument(string breakBarcode, string fileId) { Capture.BreakDocument(breakBarcode, Guid.Parse(fileId)); return Success(); }
+
+        public string MoveUpBetweenkDocument(string identifier, string fileId, string breakBarcode) { Capture.MoveUpBetweenkDocument(identifier, Guid.Parse(fileId), breakBarcode); return Success(); }
+
+        public string MoveDownBetweenkDocument(string identifier, string fileId, string breakBarcode) { Capture.MoveDownBetweenkDocument(identifier, Guid.Parse(fileId), breakBarcode); return Success(); }
+
+        public string CheckNotEndeds(string appCode, string server, string type) => JsonConvert.SerializeObject(NotEndedInfoHelper.GetNotEnded(Capture.PathToSaveTemporarily));
+
+        public string CheckBatchExists(string batchName) => JsonConvert.SerializeObject(NotEndedInfoHelper.CheckExists(Path.Combine(Capture.PathToSaveTemporarily, batchName)));
+
+        public string CreateXmlBackup(string identifier, string type, string server, int appId, string appCode, string appAlias, int userId, string userName, int documentLimits, string fileKindLimit, int filesLimit)
+        {
+            NotEndedInfoHelper.CreateAndSaveXml(identifier, type, server, appId, appCode, appAlias, userId, userName, documentLimits, fileKindLimit, filesLimit, Capture.PathToSaveTemporarily);
+            return Success();
+        }
+
+        public string RemoveByIdentifiers(string identifiers) { NotEndedInfoHelper.DiscartIdentifiers(Split(identifiers), Capture.PathToSaveTemporarily); return Success(); }
+
+        public string RestoreByIdentifiers(string identifiers, int breakByFileQuantity) => NotSupported(nameof(RestoreByIdentifiers));
+
+        public string GetBatchesToPreIndex(string identifierList) => Capture.GetBatchesToPreIndex(Split(identifierList));
+
+        public string GetCoversToValidate(string identifierList) => Capture.GetCoversToValidate(Split(identifierList));
+
+        public string LockIdentifier(string identifierList, int appId, string appCode, string appAlias, string userLogon, long userId, long userAssumeId, int documentTypeId, int pendencyId, int queueId, int situationId, string fields, string xmlRules, long docPerFile, string actionCover, string source, bool exist, string mode, string serverAddress, string serverUpload, int bytesPerPacket, int uploadThreads, string serverUploadBackup, bool isBatch) => NotSupported(nameof(LockIdentifier));
+
+        public Task<string> GetIndexPreview() => Task.FromResult(JsonConvert.SerializeObject(Capture.InitPreviewIndexCapture));
+
+        public Task<string> GetPreviewImages(int indexPreview, int startIndex, int endIndex) => Task.Run(() => Capture.GetPreviewImagesCapture(indexPreview, startIndex, endIndex));
+
+        public Stream ViewThumbImage(string fileId, string width, string random) => ImageHandler.GetThumbnailImage(Capture.GetFilePath(Guid.Parse(fileId)), int.Parse(width));
+
+        public Task<string> StopCapture() => Task.FromResult(NotSupported(nameof(StopCapture)));
+
+        public string Shutdown() { form.BeginInvoke(new Action(Application.Exit)); return Success(); }
+
+        public string SelectPrint() => Capture.SelectDriverPrint();
+
+        public string SendToPrint(string url) { Capture.SendToPrint(url); return Success(); }
+
+        public string DownloadToEdit(string urlServer, int indexId, int fileId, int applicationId, string applicationCode, bool isVersion, string userToken, string action) => NotSupported(nameof(DownloadToEdit));
+
+        public string SendFileToDocument(string fullpath, string action) => NotSupported(nameof(SendFileToDocument));
+
+        public string IsEditing(string fullpath) => NotSupported(nameof(IsEditing));
+
+        public string ClearEditingFiles(string fullpath) => NotSupported(nameof(ClearEditingFiles));
+
+        public string IsRefreshFiles(string fileAlias) => NotSupported(nameof(IsRefreshFiles));
+
+        public string ValidateOfficeRequirements(string officeExtension) => JsonConvert.SerializeObject(OfficePlugin.ValidateOfficeRequirements(officeExtension));
+
+        public string IsBeingEdited(string fileAlias) => NotSupported(nameof(IsBeingEdited));
+
+        public string BPMSign(string baseURL, string token, int CodFlowExecute, int CodFlowExecuteTask, string FilePaths) => NotSupported(nameof(BPMSign));
+
+        public string BPMSignV4(string baseURL, string token, int CodFlowExecute, int CodFlowExecuteTask, string FilePaths) => NotSupported(nameof(BPMSignV4));
+    }
+}
