@@ -18,7 +18,7 @@ namespace Fenbeto.EContent.Systray.Helper
     /// Operações sem correspondente no código respondem NotSupportedException.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-    public class CloudCapture : ICloudCapture
+    public partial class CloudCapture : ICloudCapture
     {
         private readonly Form form;
         private CaptureActions capture;
@@ -43,7 +43,7 @@ namespace Fenbeto.EContent.Systray.Helper
 
         private static string Success() => JsonConvert.SerializeObject(new { status = "success" });
 
-        private static string NotSupported(string operation) => throw new NotSupportedException(operation + ": sem correspondente no código");
+        internal static string NotSupported(string operation) => throw new NotSupportedException(operation + ": sem correspondente no código");
 
         // Os arquivos na forma que o CaptureActions devolve à página (JustReadBarcode)
         private string Files(string identifier) => JsonConvert.SerializeObject(Capture.GetFileByIdentifier(identifier).Select(x => new { Id = x.ID, DocumentId = x.DocumentId, File = x.FileName, Size = x.Size, Width = x.Width, Height = x.Height, PageCount = x.PageCount, Source = x.Source, Full_Path = x.FullPath, Color = x.Bit, WithBarcode = x.BreakByBarcode, Details = x.CoverDetails }));
@@ -84,10 +84,6 @@ namespace Fenbeto.EContent.Systray.Helper
         public Task<string> JustReadBarcode(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int breakByFileQuantity, bool coverEnable) =>
             Task.Run(() => Capture.JustReadBarcode(identifier, factor, direction, firstStop, jumpStart, jumpEnd, breakByFileQuantity, coverEnable));
 
-        public Task<string> ReallocateBatchCoverFiles(string server, int appId, string appCode, string appAlias, int userId, string userName) => Task.FromResult(NotSupported(nameof(ReallocateBatchCoverFiles)));
-
-        public Task<string> AddPage(string identifier, string beforeFileId, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int breakByFileQuantity, bool coverEnable) => Task.FromResult(NotSupported(nameof(AddPage)));
-
         public Task<string> ReplaceFile(string fileId, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int breakByFileQuantity) =>
             Task.Run(() => Capture.ReplaceFile(Guid.Parse(fileId), factor, direction, firstStop, jumpStart, jumpEnd, breakByFileQuantity));
 
@@ -105,17 +101,11 @@ namespace Fenbeto.EContent.Systray.Helper
 
         public string GetArrayProcessedImage(string identifier, int index) => Capture.GetArrayProcessedImage(identifier, index);
 
-        public Stream ApplyFilters(string fileId, string random) { NotSupported(nameof(ApplyFilters)); return null; }
-
         public Stream ViewImage(string fileId, string page, string random) => ImageHandler.GetResponseWithImage(Capture.GetFilePath(Guid.Parse(fileId)), page, "0");
 
         public Stream RotateImage(string fileId, string page, string angle, string random) => ImageHandler.GetResponseWithImage(Capture.GetFilePath(Guid.Parse(fileId)), page, angle);
 
         public Stream ViewThumbnail(string fileId, string random) => ImageHandler.GetResponseWithImage(Capture.GetThumbnailFilePath(Guid.Parse(fileId)), "1", "0");
-
-        public Stream ViewCroppedImage(string fileId, string x, string y, string h, string w, string cw, string fp, string random) { NotSupported(nameof(ViewCroppedImage)); return null; }
-
-        public string ReloadFilters(string filtersJSON, string filtersSettingsJSON) => NotSupported(nameof(ReloadFilters));
 
         public Task<string> JustImportFile(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int quantityImport, int breakByFileQuantity, bool coverEnable) =>
             Task.Run(() => Capture.JustImportFile(identifier, Capture.GetSelectedFilesToImport(), factor, direction, firstStop, jumpStart, jumpEnd, quantityImport, breakByFileQuantity, coverEnable));
@@ -128,30 +118,6 @@ namespace Fenbeto.EContent.Systray.Helper
             return JsonConvert.SerializeObject(DocumentHelper.EndDocument(documentId, DocumentHelper.GetFieldData(fields), Capture.GetFileByFileIdList(ids), serverUpload, userLogon, userId, exist,
                 appId, appCode, appAlias, indId, source, mode, docPerFile, appPool, serverUploadBackup, bytesPerPacket, uploadThreads, errorAttempt, Capture.GetXmlBarcodeByFileIdList(ids), false));
         }
-
-        public string EndDocumentBach(string identifiers, string documentList, string userLogon, int userId, int appId, string appCode, string appAlias, string source, bool exist, string mode, int docPerFile, string fields, string serverUpload, int bytesPerPacket, int uploadThreads, int errorAttempt, string serverUploadBackup, string batchesPriority, string serverAddress, string batchToRemove, int actionCover, int limitDocByLoop, string fileLog) => NotSupported(nameof(EndDocumentBach));
-
-        public string GetScannerInfo(bool onlySupported, string scanner) => NotSupported(nameof(GetScannerInfo));
-
-        public string GetSystemInfo() => NotSupported(nameof(GetSystemInfo));
-
-        public string VerifyUploadQueue() => NotSupported(nameof(VerifyUploadQueue));
-
-        public string GetUploadQueue() => NotSupported(nameof(GetUploadQueue));
-
-        public string GetUploadHistoryDate() => NotSupported(nameof(GetUploadHistoryDate));
-
-        public string GetUploadHistory(string path) => NotSupported(nameof(GetUploadHistory));
-
-        public string DeleteUploadFile(string filePath, string protocol) => NotSupported(nameof(DeleteUploadFile));
-
-        public string DeleteUploadFilePool(string filePath, string protocol, string appId, string appCode, string appAlias, string source, string identifier, string indId, string closeUserId, string closeUserName, string closeDate, string urlServer, string station, string fileSize, string fileName, string deleteUserId, string deleteUserLogin) => NotSupported(nameof(DeleteUploadFilePool));
-
-        public string RetransmitUpload(string protocol, string filePath, string historyPath) => NotSupported(nameof(RetransmitUpload));
-
-        public string AddNewCroppedImage(string identifier, string fileId) => NotSupported(nameof(AddNewCroppedImage));
-
-        public string ReplaceCroppedImage(string fileId) => NotSupported(nameof(ReplaceCroppedImage));
 
         public string DeleteDocument(string documentId) { Capture.DeleteFilesFromDocument(documentId); return Success(); }
 
@@ -166,8 +132,6 @@ namespace Fenbeto.EContent.Systray.Helper
         }
 
         public string ReplaceIdentifierDocument(string sourceIdentifier, string newIdentifier) => Capture.ReplaceIdentifierDocument(sourceIdentifier, newIdentifier);
-
-        public string EditBatch(string sourceIdentifier, string newIdentifier, string documentLimit, string fileKindLimit, string fileLimit) => NotSupported(nameof(EditBatch));
 
         public string LoadBatchFiles(string identifier) => Files(identifier);
 
@@ -189,13 +153,9 @@ namespace Fenbeto.EContent.Systray.Helper
 
         public string RemoveByIdentifiers(string identifiers) { NotEndedInfoHelper.DiscartIdentifiers(Split(identifiers), Capture.PathToSaveTemporarily); return Success(); }
 
-        public string RestoreByIdentifiers(string identifiers, int breakByFileQuantity) => NotSupported(nameof(RestoreByIdentifiers));
-
         public string GetBatchesToPreIndex(string identifierList) => Capture.GetBatchesToPreIndex(Split(identifierList));
 
         public string GetCoversToValidate(string identifierList) => Capture.GetCoversToValidate(Split(identifierList));
-
-        public string LockIdentifier(string identifierList, int appId, string appCode, string appAlias, string userLogon, long userId, long userAssumeId, int documentTypeId, int pendencyId, int queueId, int situationId, string fields, string xmlRules, long docPerFile, string actionCover, string source, bool exist, string mode, string serverAddress, string serverUpload, int bytesPerPacket, int uploadThreads, string serverUploadBackup, bool isBatch) => NotSupported(nameof(LockIdentifier));
 
         public Task<string> GetIndexPreview() => Task.FromResult(JsonConvert.SerializeObject(Capture.InitPreviewIndexCapture));
 
@@ -203,30 +163,13 @@ namespace Fenbeto.EContent.Systray.Helper
 
         public Stream ViewThumbImage(string fileId, string width, string random) => ImageHandler.GetThumbnailImage(Capture.GetFilePath(Guid.Parse(fileId)), int.Parse(width));
 
-        public Task<string> StopCapture() => Task.FromResult(NotSupported(nameof(StopCapture)));
-
         public string Shutdown() { form.BeginInvoke(new Action(Application.Exit)); return Success(); }
 
         public string SelectPrint() => Capture.SelectDriverPrint();
 
         public string SendToPrint(string url) { Capture.SendToPrint(url); return Success(); }
 
-        public string DownloadToEdit(string urlServer, int indexId, int fileId, int applicationId, string applicationCode, bool isVersion, string userToken, string action) => NotSupported(nameof(DownloadToEdit));
-
-        public string SendFileToDocument(string fullpath, string action) => NotSupported(nameof(SendFileToDocument));
-
-        public string IsEditing(string fullpath) => NotSupported(nameof(IsEditing));
-
-        public string ClearEditingFiles(string fullpath) => NotSupported(nameof(ClearEditingFiles));
-
-        public string IsRefreshFiles(string fileAlias) => NotSupported(nameof(IsRefreshFiles));
-
         public string ValidateOfficeRequirements(string officeExtension) => JsonConvert.SerializeObject(OfficePlugin.ValidateOfficeRequirements(officeExtension));
 
-        public string IsBeingEdited(string fileAlias) => NotSupported(nameof(IsBeingEdited));
-
-        public string BPMSign(string baseURL, string token, int CodFlowExecute, int CodFlowExecuteTask, string FilePaths) => NotSupported(nameof(BPMSign));
-
-        public string BPMSignV4(string baseURL, string token, int CodFlowExecute, int CodFlowExecuteTask, string FilePaths) => NotSupported(nameof(BPMSignV4));
     }
 }
