@@ -1,48 +1,44 @@
 using System;
+using System.Configuration;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.ServiceModel;
-using System.ServiceModel.Web;
 using System.Threading;
-using System.Windows.Forms;
 using Fenbeto.Econtent.Ecm.Library.Capture;
-using Fenbeto.EContent.Systray.Helper;
-using Fenbeto.EContent.Systray.Helper.Intercaces;
 using Newtonsoft.Json.Linq;
 
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// The CloudCapture service as the tray program hosts it (a hidden form's UI thread, WebServiceHost over WebHttpBinding),
-    /// on a free port of 127.0.0.1, with a fresh USERPROFILE and the folder scanner's folder.
+    /// The tray program started as its users start it (mono Fenbeto.EContent.Systray.exe), serving CloudCapture on
+    /// http://127.0.0.1:CloudCapturePort/, with a fresh USERPROFILE and the folder scanner's folder.
+    /// One process per test: a second WebServiceHost in one Mono process loses requests.
     /// </summary>
     internal sealed class CloudCaptureHost : IDisposable
     {
-        public readonly string Root, Scanner = ProgramRunner.NewFolder();
-        public readonly Thread UiThread;
-        private Form form;
-        private readonly WebServiceHost host;
+        public readonly string Root, Scanner = ProgramRunner.NewFolder(), Profile = ProgramRunner.NewFolder();
+        public readonly Process Tray;
 
         public CloudCaptureHost()
         {
-            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
-            Environment.SetEnvironmentVariable("TWAIN_SCANNER_FOLDER", Scanner);
-            var ready = new ManualResetEvent(false);
-            UiThread = new Thread(() => { form = new Form(); form.Load += (s, e) => ready.Set(); Application.Run(form); }) { IsBackground = true };
-            UiThread.SetApartmentState(ApartmentState.STA);
-            UiThread.Start();
-            if (!ready.WaitOne(60000)) throw new TimeoutException("UI thread");
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Root = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
-            listener.Stop();
-            host = new WebServiceHost(new CloudCapture(form), new Uri(Root));
-            host.AddServiceEndpoint(typeof(ICloudCapture), new WebHttpBinding(), "");
-            host.Open();
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fenbeto.EContent.Systray.exe");
+            var port = ConfigurationManager.OpenExeConfiguration(exe).AppSettings.Settings["CloudCapturePort"].Value;
+            Root = "http://127.0.0.1:" + port + "/";
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            info.EnvironmentVariables["USERPROFILE"] = Profile;
+            info.EnvironmentVariables["TWAIN_SCANNER_FOLDER"] = Scanner;
+            info.EnvironmentVariables["LANG"] = "pt_BR.UTF-8";
+            Tray = Process.Start(info);
+            Tray.BeginOutputReadLine();
+            Tray.BeginErrorReadLine();
+            for (var wait = DateTime.Now.AddMinutes(1); ; Thread.Sleep(200))
+            {
+                try { Get("HasInstalled?version=0"); break; }
+                catch (WebException) when (DateTime.Now < wait && !Tray.HasExited) { }
+            }
         }
 
         /// <summary>A white 600x800 page in the scanner's folder, with a Code 128 barcode when one is given.</summary>
@@ -85,9 +81,9 @@ namespace Enterprise.Tests
 
         public void Dispose()
         {
-            host.Close();
-            if (UiThread.IsAlive) form.BeginInvoke(new Action(form.Close));
-            UiThread.Join(10000);
+            if (!Tray.WaitForExit(0)) Tray.Kill();
+            Tray.WaitForExit();
+            Tray.Dispose();
         }
     }
 }

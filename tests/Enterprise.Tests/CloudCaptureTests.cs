@@ -39,7 +39,7 @@ namespace Enterprise.Tests
                 Assert.Contains("success", host.Json("RemoveFile?fileId=" + id));
                 Assert.Equal((string)files[1]["Id"], (string)host.Files("lote1", 1)[0]["Id"]);
                 Assert.Contains("success", host.Json("Shutdown"));
-                Assert.True(host.UiThread.Join(10000));
+                Assert.True(host.Tray.WaitForExit(30000));
             }
         }
     }
