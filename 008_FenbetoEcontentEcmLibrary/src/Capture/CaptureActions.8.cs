@@ -126,7 +126,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
         /// <param name="dtFilters"></param>
         /// <param name="dtFiltersAdditionalSettings"></param>
         /// <returns></returns>
-        private FilterCollection GetFilterCollectionFromJson(DataTable dtFilters, DataTable dtFiltersAdditionalSettings)
+        public FilterCollection GetFilterCollectionFromJson(DataTable dtFilters, DataTable dtFiltersAdditionalSettings)
         {
             FilterCollection filterCollection = new FilterCollection();
             foreach (DataRow filterRow in dtFilters.Rows)

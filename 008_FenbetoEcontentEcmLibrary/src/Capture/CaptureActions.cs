@@ -240,7 +240,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
 
         private string BeforeIdentifier { get; set; }
 
-        private bool StopProcessCapture { get; set; }
+        public bool StopProcessCapture { get; set; }
 
         private string ScannerSnapShot { get; set; }
 
