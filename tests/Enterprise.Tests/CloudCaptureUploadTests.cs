@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -16,21 +15,6 @@ namespace Enterprise.Tests
 
         [Fact]
         public void TheUploadPageListsDeletesAndRetransmitsTheClosedDocumentsOfTheQueueOverHttp()
-        {
-            // o encerramento data o documento num formato da cultura da estação (GetDateTimeFormats()[48], como em pt-BR)
-            var culture = CultureInfo.DefaultThreadCurrentCulture;
-            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("pt-BR");
-            try
-            {
-                Run();
-            }
-            finally
-            {
-                CultureInfo.DefaultThreadCurrentCulture = culture;
-            }
-        }
-
-        private static void Run()
         {
             using (var host = new CloudCaptureHost())
             {
@@ -51,7 +35,7 @@ namespace Enterprise.Tests
                     "&bytesPerPacket=5000&uploadThreads=1&errorAttempt=3")).Select(p => (string)p).ToArray();
                 Assert.Equal(2, protocols.Length);
 
-                var zeevDocs = Path.Combine(Environment.GetEnvironmentVariable("USERPROFILE"), "Zeev Docs");
+                var zeevDocs = Path.Combine(host.Profile, "Zeev Docs");
                 var transmission = Path.Combine(zeevDocs, "TransmissionFiles");
                 var queue = JArray.Parse(host.Json("GetUploadQueue")).OrderBy(d => Array.IndexOf(protocols, (string)d["protocol"])).ToList();
                 Assert.Equal(protocols, queue.Select(d => (string)d["protocol"]));
@@ -100,8 +84,6 @@ namespace Enterprise.Tests
                 Assert.Equal("[]", host.Json("GetUploadQueue"));
                 var states = JArray.Parse(host.Json("GetUploadHistory?path=" + Q((string)day["path"]))).Where(h => (string)h["protocol"] == protocols[1]).Select(h => (string)h["state"]);
                 Assert.Equal(new[] { "ABORTED", "RETRANSMITED", "DELETED" }, states);
-                // o HttpListener do Mono perde pedidos de conexões keep-alive deixadas abertas para um host já fechado: fecha as deste
-                ServicePointManager.FindServicePoint(new Uri(host.Root)).CloseConnectionGroup(null);
             }
         }
     }
