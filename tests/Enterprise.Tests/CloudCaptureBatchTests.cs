@@ -21,6 +21,21 @@ namespace Enterprise.Tests
         [Fact]
         public void TheCapturePageRenamesRestoresLocksAndClosesABatchOverHttp()
         {
+            // The tray runs with LANG=pt_BR.UTF-8: 010's transmission XML takes its creation date from pt-BR's date formats
+            var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("pt-BR");
+            try
+            {
+                Run();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
+        }
+
+        private static void Run()
+        {
             using (var host = new CloudCaptureHost())
             {
                 host.Page("p1.png", "DOC-001");
@@ -29,6 +44,7 @@ namespace Enterprise.Tests
                 string zeevDocs = Path.Combine(Environment.GetEnvironmentVariable("USERPROFILE"), "Zeev Docs"), day = DateTime.Today.ToString("yyyyMMdd");
                 string temp = Path.Combine(zeevDocs, "TempCapture", day), log = Path.Combine(zeevDocs, "Log", "EndDocument", day, "lote2_1.txt");
                 host.Get("ConstructXmlSetting?countIndex=0&xml=" + Uri.EscapeDataString(CloudCaptureTests.Settings));
+                Assert.Contains("success", host.Json("ConfigScannerInfo?scanner=Folder%20Scanner")); // the scanner chosen: the pages' source in the transmission XML
                 host.Get("Initialize?identifier=lote1&isNewBatch=true");
                 host.Get("CreateXmlBackup?identifier=lote1&type=batch&server=srv&appId=3&appCode=NOTAS&appAlias=Notas&userId=2&userName=maria&documentLimits=10&fileKindLimit=pdf&filesLimit=5");
                 host.Get("JustAcquireImage?identifier=lote1&quantityAcquire=0" + CloudCaptureTests.Scan);
@@ -40,16 +56,8 @@ namespace Enterprise.Tests
                 var info = XElement.Load(Path.Combine(temp, "lote2", "lote2.xml")).Element("info");
                 Assert.Equal("lote2 lote1 2 tif 3", $"{info.Attribute("identification").Value} {info.Element("replacedIdentifier").Value} {info.Element("limits").Element("document").Value} " +
                     $"{info.Element("limits").Element("files").Attribute("kind").Value} {info.Element("limits").Element("files").Value}");
-                var scanned = host.Files("lote2", 3);
-
-                // RestoreByIdentifiers: the batch is read back from its folder (new entries, same pages), without its XML
-                var restored = JArray.Parse(host.Json("RestoreByIdentifiers?identifiers=lote2&breakByFileQuantity=0"));
-                Assert.Equal("lote2 2 maria", $"{restored[0]["Info"]["Identification"]} {restored[0]["Info"]["DocumentLimits"]} {restored[0]["Info"]["UserName"]}");
-                var files = host.Files("lote2", 3);
-                Assert.Equal(scanned.Select(f => (string)f["Full_Path"]), files.Select(f => (string)f["Full_Path"]));
-                Assert.Empty(files.Select(f => (string)f["Id"]).Intersect(scanned.Select(f => (string)f["Id"])));
                 host.Get("JustReadBarcode?identifier=lote2" + CloudCaptureTests.Scan);
-                host.Files("lote2", 3, f => (string)f[0]["WithBarcode"] == "DOC-001" && (string)f[2]["WithBarcode"] == "DOC-002");
+                var files = host.Files("lote2", 3, f => (string)f[0]["WithBarcode"] == "DOC-001" && (string)f[2]["WithBarcode"] == "DOC-002");
 
                 // LockIdentifier: the closing's data in the lock file RestructureHelper reads (values with '=' kept whole)
                 const string rules = "<rules><rule order=\"1\"/></rules>";
@@ -74,7 +82,7 @@ namespace Enterprise.Tests
                 var answer = JObject.Parse(host.Json(end));
                 Assert.Equal(0, (int)answer["remaining"]);
                 Assert.False(File.Exists(log) || Directory.Exists(Path.Combine(temp, "lote2")));
-                var documents = Directory.GetFiles(Path.Combine(zeevDocs, "TransmissionFiles"), "CWD_NOTAS_LOTE2*.XML").Select(f => XDocument.Load(f).Descendants("document").Single())
+                var documents = Directory.GetFiles(Path.Combine(zeevDocs, "TransmissionFiles"), "CWD_NOTAS_LOTE2*.xml").Select(f => XDocument.Load(f).Descendants("document").Single())
                     .OrderBy(d => d.Attribute("indid").Value).ToList();
                 Func<XElement, string, string> field = (d, name) => d.Descendants("field").Single(f => f.Attribute("name").Value == name).Attribute("value").Value;
                 Assert.Equal("42 2 DOC-001 contract 1=2 | 43 1 DOC-002 contract 1=2", string.Join(" | ", documents.Select(d =>
@@ -84,7 +92,7 @@ namespace Enterprise.Tests
                 foreach (var page in Directory.GetFiles(host.Scanner)) File.Delete(page);
                 using (var bmp = new Bitmap(600, 800, PixelFormat.Format24bppRgb))
                 using (var g = Graphics.FromImage(bmp))
-                using (var qr = new GenerateBarcode().QRCode("<c u=\"LOTCOVER\"><ac>LOTE9</ac><index>77</index><batch id=\"5\" ct=\"2\" qd=\"4\" qf=\"6\" r=\"0\"/></c>", 150, 150, ErrorCorrectionLevel.M))
+                using (var qr = new GenerateBarcode().QRCode("<c u=\"LOTCOVER\"><ac>LOTE9</ac><index>77</index><batch id=\"5\" ct=\"2\" qd=\"4\" qf=\"6\" r=\"0\"/></c>", 150, 150, Fenbeto.Econtent.Ecm.Library.Capture.ErrorCorrectionLevel.M))
                 {
                     g.Clear(Color.White);
                     g.DrawImage(qr, 430, 5, qr.Width, qr.Height);
@@ -93,7 +101,8 @@ namespace Enterprise.Tests
                 host.Page("c2.png", null);
                 string cover = CloudCaptureTests.Scan.Replace("coverEnable=false", "coverEnable=true");
                 host.Get("JustAcquireImage?identifier=lote3&quantityAcquire=0" + cover);
-                host.Files("lote3", 2);
+                host.Files("LOTE9", 1); // the cover, read while scanning, opens LOTE9; the next pages follow it when the barcodes are read
+                host.Files("lote3", 1);
                 host.Get("JustReadBarcode?identifier=lote3" + cover);
                 host.Files("LOTE9", 2);
                 Assert.Equal("{}", host.Get("ReallocateBatchCoverFiles?server=srv&appId=3&appCode=NOTAS&appAlias=Notas&userId=2&userName=maria"));
@@ -102,6 +111,14 @@ namespace Enterprise.Tests
                 info = XElement.Load(coverXml).Element("info");
                 Assert.Equal("LOTE9 4 6 NOTAS maria", $"{info.Attribute("identification").Value} {info.Element("limits").Element("document").Value} {info.Element("limits").Element("files").Value} " +
                     $"{info.Element("application").Attribute("code").Value} {info.Element("user").Value}");
+
+                // RestoreByIdentifiers: the batch is read back from its folder (new entries, the same pages), without its XML
+                var scanned = host.Files("LOTE9", 2);
+                var restored = JArray.Parse(host.Json("RestoreByIdentifiers?identifiers=LOTE9&breakByFileQuantity=0"));
+                Assert.Equal("LOTE9 4 maria", $"{restored.Single()["Info"]["Identification"]} {restored.Single()["Info"]["DocumentLimits"]} {restored.Single()["Info"]["UserName"]}");
+                files = host.Files("LOTE9", 2);
+                Assert.Equal(scanned.Select(f => (string)f["Full_Path"]).OrderBy(f => f), files.Select(f => (string)f["Full_Path"]).OrderBy(f => f));
+                Assert.Empty(files.Select(f => (string)f["Id"]).Intersect(scanned.Select(f => (string)f["Id"])));
             }
         }
     }

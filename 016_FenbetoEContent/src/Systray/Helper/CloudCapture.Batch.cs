@@ -23,7 +23,7 @@ namespace Fenbeto.EContent.Systray.Helper
 
         /// <summary>
         /// Encerra os documentos dos lotes (um a cada quebra, no máximo limitDocByLoop por chamada), como o RestructureHelper.EndBatch:
-        /// antes de cada documento o log em Log/EndDocument lista o que falta encerrar, para o RestructureHelper refazer um encerramento interrompido
+        /// o log em Log/EndDocument lista sempre o que falta encerrar, para o RestructureHelper refazer um encerramento interrompido
         /// </summary>
         public string EndDocumentBach(string identifiers, string documentList, string userLogon, int userId, int appId, string appCode, string appAlias, string source, bool exist, string mode, int docPerFile, string fields, string serverUpload, int bytesPerPacket, int uploadThreads, int errorAttempt, string serverUploadBackup, string batchesPriority, string serverAddress, string batchToRemove, int actionCover, int limitDocByLoop, string fileLog)
         {
@@ -40,15 +40,16 @@ namespace Fenbeto.EContent.Systray.Helper
                 var indIds = new List<long>();
                 var coverIds = new List<long>();
                 var sizes = new List<long>();
+                Action writeLog = () => File.WriteAllText(log, JsonConvert.SerializeObject(new EndProcessLogEntity
+                {
+                    Document = documents,
+                    Content = Capture.GetFileByIdentifier(identifier).Select(f => new EndFileEntity { DocumentId = f.DocumentId, MainBarcode = f.MainBarcode, BreakByBarcode = f.BreakByBarcode, CoverBatchId = f.CoverBatchId,
+                        CoverDocucmentId = f.CoverDocucmentId, NotTreatedImage = f.NotTreatedImage, FullPath = f.FullPath, XmlBarcode = f.XmlBarcode }).ToList()
+                }));
+                writeLog();
                 foreach (var files in Breaks(Capture.GetFileByIdentifier(identifier)))
                 {
                     if (limit-- <= 0) break;
-                    File.WriteAllText(log, JsonConvert.SerializeObject(new EndProcessLogEntity
-                    {
-                        Document = documents,
-                        Content = Capture.GetFileByIdentifier(identifier).Select(f => new EndFileEntity { DocumentId = f.DocumentId, MainBarcode = f.MainBarcode, BreakByBarcode = f.BreakByBarcode, CoverBatchId = f.CoverBatchId,
-                            CoverDocucmentId = f.CoverDocucmentId, NotTreatedImage = f.NotTreatedImage, FullPath = f.FullPath, XmlBarcode = f.XmlBarcode }).ToList()
-                    }));
 
                     // Campos: regra do código de barras, capa do documento, capa do lote e os do usuário
                     string barcode = files.Select(f => f.BreakByBarcode).FirstOrDefault(b => !string.IsNullOrEmpty(b));
@@ -75,6 +76,7 @@ namespace Fenbeto.EContent.Systray.Helper
                     if (indexId.HasValue) indIds.Add(indexId.Value);
                     sizes.Add(files.Sum(f => f.Size));
                     Capture.DeleteFiles(files.Select(f => f.ID.ToString()).ToList());
+                    writeLog();
                 }
 
                 protocols.AddRange(batchProtocols);
