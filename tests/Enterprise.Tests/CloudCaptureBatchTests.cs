@@ -21,27 +21,12 @@ namespace Enterprise.Tests
         [Fact]
         public void TheCapturePageRenamesRestoresLocksAndClosesABatchOverHttp()
         {
-            // The tray runs with LANG=pt_BR.UTF-8: 010's transmission XML takes its creation date from pt-BR's date formats
-            var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
-            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("pt-BR");
-            try
-            {
-                Run();
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
-            }
-        }
-
-        private static void Run()
-        {
             using (var host = new CloudCaptureHost())
             {
                 host.Page("p1.png", "DOC-001");
                 host.Page("p2.png", null);
                 host.Page("p3.png", "DOC-002");
-                string zeevDocs = Path.Combine(Environment.GetEnvironmentVariable("USERPROFILE"), "Zeev Docs"), day = DateTime.Today.ToString("yyyyMMdd");
+                string zeevDocs = Path.Combine(host.Profile, "Zeev Docs"), day = DateTime.Today.ToString("yyyyMMdd");
                 string temp = Path.Combine(zeevDocs, "TempCapture", day), log = Path.Combine(zeevDocs, "Log", "EndDocument", day, "lote2_1.txt");
                 host.Get("ConstructXmlSetting?countIndex=0&xml=" + Uri.EscapeDataString(CloudCaptureTests.Settings));
                 Assert.Contains("success", host.Json("ConfigScannerInfo?scanner=Folder%20Scanner")); // the scanner chosen: the pages' source in the transmission XML

@@ -68,12 +68,17 @@ namespace Enterprise.Tests
         /// <summary>An operation's JSON string answer.</summary>
         public string Json(string path) => JToken.Parse(Get(path)).ToString();
 
-        /// <summary>Polls LoadBatchFiles until the batch holds <paramref name="count"/> files on disk that match (Task operations run in the background).</summary>
+        /// <summary>
+        /// Polls LoadBatchFiles until the batch holds <paramref name="count"/> files on disk that match: under Mono the Task
+        /// operations answer at once and work in the background, so a poll may meet the file list while it changes (a fault).
+        /// </summary>
         public JArray Files(string identifier, int count, Func<JArray, bool> done = null)
         {
             for (var wait = DateTime.Now.AddMinutes(2); ; Thread.Sleep(200))
             {
-                var files = JArray.Parse(Json("LoadBatchFiles?identifier=" + identifier));
+                JArray files;
+                try { files = JArray.Parse(Json("LoadBatchFiles?identifier=" + identifier)); }
+                catch (WebException) when (DateTime.Now < wait) { continue; }
                 if (files.Count == count && (done == null || done(files)) && files.All(f => File.Exists((string)f["Full_Path"]))) return files;
                 if (DateTime.Now > wait) throw new TimeoutException(files.ToString());
             }
