@@ -50,7 +50,7 @@ namespace Fenbeto.EContent.Systray.Helper
 
         // O WCF do Mono decodifica a query antes de separá-la e corta um valor no primeiro '=' (os XML de configuração): lê o valor da URI recebida
         private static string Query(string name) => WebOperationContext.Current.IncomingRequest.UriTemplateMatch.RequestUri.Query.TrimStart('?').Split('&')
-            .Select(p => p.Split(new[] { '=' }, 2)).Where(p => p[0] == name).Select(p => Uri.UnescapeDataString(p[1].Replace('+', ' '))).First();
+            .Select(p => p.Split(new[] { '=' }, 2)).Where(p => p[0] == name).Select(p => Uri.UnescapeDataString(p[1].Replace('+', ' '))).FirstOrDefault();
 
         private static string[] Split(string list) => (list ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -115,7 +115,7 @@ namespace Fenbeto.EContent.Systray.Helper
         public string EndDocument(string documentId, bool partilEnd, string fileIdList, string userLogon, int userId, int appId, string appCode, string appAlias, long indId, string source, bool exist, string mode, int docPerFile, bool appPool, string fields, string serverUpload, int bytesPerPacket, int uploadThreads, int errorAttempt, string serverUploadBackup, string fileLog)
         {
             var ids = partilEnd ? Split(fileIdList).ToList() : Capture.GetFileByIdentifier(documentId).Select(f => f.ID.ToString()).ToList();
-            return JsonConvert.SerializeObject(DocumentHelper.EndDocument(documentId, DocumentHelper.GetFieldData(fields), Capture.GetFileByFileIdList(ids), serverUpload, userLogon, userId, exist,
+            return JsonConvert.SerializeObject(DocumentHelper.EndDocument(documentId, DocumentHelper.GetFieldData(Query(nameof(fields))), Capture.GetFileByFileIdList(ids), serverUpload, userLogon, userId, exist,
                 appId, appCode, appAlias, indId, source, mode, docPerFile, appPool, serverUploadBackup, bytesPerPacket, uploadThreads, errorAttempt, Capture.GetXmlBarcodeByFileIdList(ids), false));
         }
 
