@@ -15,7 +15,7 @@ namespace Enterprise.Tests
     public class CaptureTests
     {
         // A white A6-like page at 24 bits, a Code 128 barcode (made by 008's GenerateBarcode) when given
-        private static string Page(string folder, string name, string barcode)
+        internal static string Page(string folder, string name, string barcode)
         {
             using (var bmp = new Bitmap(600, 800, PixelFormat.Format24bppRgb))
             using (var g = Graphics.FromImage(bmp))

@@ -1,13 +1,10 @@
 using System;
 using System.Configuration;
 using System.Diagnostics;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using Fenbeto.Econtent.Ecm.Library.Capture;
 using Newtonsoft.Json.Linq;
 
 namespace Enterprise.Tests
@@ -41,19 +38,8 @@ namespace Enterprise.Tests
             }
         }
 
-        /// <summary>A white 600x800 page in the scanner's folder, with a Code 128 barcode when one is given.</summary>
-        public void Page(string name, string barcode)
-        {
-            using (var bmp = new Bitmap(600, 800, PixelFormat.Format24bppRgb))
-            using (var g = Graphics.FromImage(bmp))
-            {
-                g.Clear(Color.White);
-                if (barcode != null)
-                    using (var code = new GenerateBarcode().Code128(barcode, 400, 120))
-                        g.DrawImage(code, 100, 100, code.Width, code.Height);
-                bmp.Save(Path.Combine(Scanner, name), ImageFormat.Png);
-            }
-        }
+        /// <summary>A page in the scanner's folder (CaptureTests.Page), with a Code 128 barcode when one is given.</summary>
+        public void Page(string name, string barcode) => CaptureTests.Page(Scanner, name, barcode);
 
         public byte[] Data(string path)
         {
