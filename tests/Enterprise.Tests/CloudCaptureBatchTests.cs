@@ -33,7 +33,7 @@ namespace Enterprise.Tests
                 host.Get("Initialize?identifier=lote1&isNewBatch=true");
                 host.Get("CreateXmlBackup?identifier=lote1&type=batch&server=srv&appId=3&appCode=NOTAS&appAlias=Notas&userId=2&userName=maria&documentLimits=10&fileKindLimit=pdf&filesLimit=5");
                 host.Get("JustAcquireImage?identifier=lote1&quantityAcquire=0" + CloudCaptureTests.Scan);
-                host.Files("lote1", 3);
+                host.Files("lote1", 3, CloudCaptureHost.Scanned);
 
                 // EditBatch: the folder, the files and the restore XML take the new name and limits
                 Assert.Contains("success", host.Json("EditBatch?sourceIdentifier=lote1&newIdentifier=lote2&documentLimit=2&fileKindLimit=tif&fileLimit=3"));
@@ -86,8 +86,8 @@ namespace Enterprise.Tests
                 host.Page("c2.png", null);
                 string cover = CloudCaptureTests.Scan.Replace("coverEnable=false", "coverEnable=true");
                 host.Get("JustAcquireImage?identifier=lote3&quantityAcquire=0" + cover);
-                host.Files("LOTE9", 1); // the cover, read while scanning, opens LOTE9; the next pages follow it when the barcodes are read
-                host.Files("lote3", 1);
+                host.Files("LOTE9", 1, CloudCaptureHost.Scanned); // the cover, read while scanning, opens LOTE9; the next pages follow it when the barcodes are read
+                host.Files("lote3", 1, CloudCaptureHost.Scanned);
                 host.Get("JustReadBarcode?identifier=lote3" + cover);
                 host.Files("LOTE9", 2);
                 Assert.Equal("{}", host.Get("ReallocateBatchCoverFiles?server=srv&appId=3&appCode=NOTAS&appAlias=Notas&userId=2&userName=maria"));

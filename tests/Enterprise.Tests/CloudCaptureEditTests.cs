@@ -25,7 +25,7 @@ namespace Enterprise.Tests
                 host.Json("ConstructXmlSetting?countIndex=0&xml=" + Uri.EscapeDataString(CloudCaptureTests.Settings));
                 host.Json("Initialize?identifier=lote1&isNewBatch=true");
                 host.Get("JustAcquireImage?identifier=lote1&quantityAcquire=0" + CloudCaptureTests.Scan);
-                var files = host.Files("lote1", 2);
+                var files = host.Files("lote1", 2, CloudCaptureHost.Scanned);
                 string p1 = (string)files[0]["Id"], p2 = (string)files[1]["Id"];
 
                 // AddPage: a página 400x300 que o scanner dá agora entra antes da segunda

@@ -70,6 +70,9 @@ namespace Enterprise.Tests
             }
         }
 
+        /// <summary>The scan's pages all treated (CaptureActions saves a treated page as "F-" + its name): a next call would race the treatment.</summary>
+        public static bool Scanned(JArray files) => files.All(f => ((string)f["File"]).StartsWith("F-"));
+
         public void Dispose()
         {
             if (!Tray.WaitForExit(0)) Tray.Kill();

@@ -26,7 +26,7 @@ namespace Enterprise.Tests
 
                 // Task<string> operations: the work runs, but Mono's WCF answers the Task itself ({}), not its string
                 Assert.Equal("{}", host.Get("JustAcquireImage?identifier=lote1&quantityAcquire=0" + Scan));
-                var files = host.Files("lote1", 2);
+                var files = host.Files("lote1", 2, CloudCaptureHost.Scanned);
                 host.Get("JustReadBarcode?identifier=lote1" + Scan);
                 files = host.Files("lote1", 2, f => (string)f[0]["WithBarcode"] == "DOC-001");
 

@@ -29,7 +29,7 @@ namespace Enterprise.Tests
                 host.Get("ConstructXmlSetting?countIndex=0&xml=" + Q(CloudCaptureTests.Settings));
                 host.Get("Initialize?identifier=lote1&isNewBatch=true");
                 host.Get("JustAcquireImage?identifier=lote1&quantityAcquire=0" + CloudCaptureTests.Scan);
-                host.Files("lote1", 2);
+                host.Files("lote1", 2, CloudCaptureHost.Scanned);
                 var protocols = JArray.Parse(host.Json("EndDocument?documentId=lote1&partilEnd=false&userLogon=ana&userId=7&appId=3&appCode=APP&appAlias=Contratos" +
                     "&indId=900&source=Desktop&exist=false&mode=FullTime&docPerFile=1&appPool=false&serverUpload=" + Q("http://127.0.0.1/upload.asmx") +
                     "&bytesPerPacket=5000&uploadThreads=1&errorAttempt=3")).Select(p => (string)p).ToArray();
