@@ -92,8 +92,11 @@ namespace Enterprise.Tests
                 host.Files("LOTE9", 2);
                 Assert.Equal("{}", host.Get("ReallocateBatchCoverFiles?server=srv&appId=3&appCode=NOTAS&appAlias=Notas&userId=2&userName=maria"));
                 string coverXml = Path.Combine(temp, "LOTE9", "LOTE9.xml");
-                for (var wait = DateTime.Now.AddMinutes(1); !File.Exists(coverXml) && DateTime.Now < wait; ) Thread.Sleep(200);
-                info = XElement.Load(coverXml).Element("info");
+                for (var wait = DateTime.Now.AddMinutes(1); ; Thread.Sleep(200))
+                {
+                    try { info = XElement.Load(coverXml).Element("info"); break; }
+                    catch (Exception e) when ((e is IOException || e is System.Xml.XmlException) && DateTime.Now < wait) { } // not yet written
+                }
                 Assert.Equal("LOTE9 4 6 NOTAS maria", $"{info.Attribute("identification").Value} {info.Element("limits").Element("document").Value} {info.Element("limits").Element("files").Value} " +
                     $"{info.Element("application").Attribute("code").Value} {info.Element("user").Value}");
 

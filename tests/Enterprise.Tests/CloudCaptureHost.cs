@@ -28,13 +28,25 @@ namespace Enterprise.Tests
             info.EnvironmentVariables["USERPROFILE"] = Profile;
             info.EnvironmentVariables["TWAIN_SCANNER_FOLDER"] = Scanner;
             info.EnvironmentVariables["LANG"] = "pt_BR.UTF-8";
-            Tray = Process.Start(info);
-            Tray.BeginOutputReadLine();
-            Tray.BeginErrorReadLine();
-            for (var wait = DateTime.Now.AddMinutes(1); ; Thread.Sleep(200))
+            for (var attempt = 1; ; attempt++)
             {
-                try { Get("HasInstalled?version=0"); break; }
-                catch (WebException) when (DateTime.Now < wait && !Tray.HasExited) { }
+                Tray = Process.Start(info);
+                var output = new System.Text.StringBuilder();
+                Tray.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                Tray.BeginOutputReadLine();
+                Tray.BeginErrorReadLine();
+                for (var wait = DateTime.Now.AddMinutes(1); ; Thread.Sleep(200))
+                {
+                    try { Get("HasInstalled?version=0"); return; }
+                    catch (WebException) when (DateTime.Now < wait && !Tray.HasExited) { }
+                    catch (WebException e)
+                    {
+                        Tray.WaitForExit();
+                        // under a busy machine Xvfb now and then refuses a new client ("Could not open display"): the program is started again
+                        lock (output) if (attempt == 3 || !output.ToString().Contains("Could not open display")) throw new InvalidOperationException(output.ToString(), e);
+                        break;
+                    }
+                }
             }
         }
 
@@ -71,7 +83,7 @@ namespace Enterprise.Tests
         }
 
         /// <summary>The scan's pages all treated (CaptureActions saves a treated page as "F-" + its name): a next call would race the treatment.</summary>
-        public static bool Scanned(JArray files) => files.All(f => ((string)f["File"]).StartsWith("F-"));
+        public static bool Scanned(JArray files) => files.All(f => ((string)f["File"])?.StartsWith("F-") == true); // a page just acquired has no name yet
 
         public void Dispose()
         {

@@ -163,7 +163,8 @@ namespace Fenbeto.EContent.Systray.Helper
 
         public Stream ViewThumbImage(string fileId, string width, string random) => ImageHandler.GetThumbnailImage(Capture.GetFilePath(Guid.Parse(fileId)), int.Parse(width));
 
-        public string Shutdown() { form.BeginInvoke(new Action(Application.Exit)); return Success(); }
+        // O programa termina depois de a resposta sair: o host do Mono, fechado antes, corta a resposta (e não dá o OperationCompleted)
+        public string Shutdown() { Task.Delay(1000).ContinueWith(t => form.BeginInvoke(new Action(Application.Exit))); return Success(); }
 
         public string SelectPrint() => Capture.SelectDriverPrint();
 
