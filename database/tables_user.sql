@@ -21,8 +21,8 @@ create table authentication_domain (
     attdmn_disabled   boolean not null default false,
     attdmn_insertdate timestamp not null default now()
 );
--- Id 1: the internal users' domain, named "talvilia" by SecurityBiz.
-insert into authentication_domain (attdmn_name, attdmn_alias) values ('talvilia', 'Usuários internos');
+-- Id 1: the internal users' domain, named "econtent" by SecurityBiz.
+insert into authentication_domain (attdmn_name, attdmn_alias) values ('econtent', 'Usuários internos');
 
 create table users (
     user_id                 serial primary key,

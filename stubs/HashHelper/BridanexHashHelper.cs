@@ -1,5 +1,6 @@
 // Stands in for Bridanex.Security.Cryptography.Helper.HashHelper, the maker's password-hash library (not in the tree):
 // a salted PBKDF2 (HMAC-SHA256) hash; the text keeps iterations, salt and hash, so the check needs only the text.
+// No password gives no hash (null).
 using System;
 using System.Security.Cryptography;
 
@@ -13,6 +14,8 @@ namespace Bridanex.Security.Cryptography.Helper
 
         public static string GeneratePasswordHash(string password)
         {
+            if (password == null)
+                return null; // no new password: the stored hash stays (p_User.spsaveuser keeps it on null)
             var salt = new byte[SaltSize];
             using (var random = RandomNumberGenerator.Create())
                 random.GetBytes(salt);

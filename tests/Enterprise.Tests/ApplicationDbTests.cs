@@ -64,7 +64,7 @@ namespace Enterprise.Tests
         {
             var login = "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
             var users = new UserBiz(new UserDataAccess(Connection, UserLogBiz, UserLogDataAccess), new AuthenticationDomainBiz(new AuthenticationDomainDataAccess(Connection)));
-            return (users.Save(null, login, "Senha#123", "Nome " + login, login + "@example.com", 1, "Analista", company, "R1", 1, null, null, false, false, null, "admin", null, null, null, null, fileId, null, 1, LogInfo).Value, login);
+            return (users.Save(null, login, "Senha#123", "Nome " + login, login + "@example.com", 1, "Analista", company, "R1", 1, null, null, false, false, null, "admin", null, null, null, null, fileId, null, 1, LogInfo, false).Value, login);
         }
 
         public void Dispose() => System.Web.HttpContext.Current = null;

@@ -31,6 +31,15 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void SettingsReadingConstructor_LogsWhereItsConfigurationSays()
+        {
+            var logged = new FenbetoCustomException("erro", "mensagem", "informação", Thrown());
+
+            var log = XElement.Load(Path.Combine(logged.PathLog, logged.FileLogName)).Elements("log").Last();
+            Assert.Equal("falha", log.Element("message").Value);
+        }
+
+        [Fact]
         public void PerCodeLog_WritesOneFilePerLogCode_InTheYearMonthDayStructure()
         {
             var folder = ProgramRunner.NewFolder();

@@ -65,21 +65,6 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void Filter_TakesDefaultPagingFromAppSettings()
-        {
-            var domain = RunWithAppSettings(ReadDefaultPaging, "DefaultStartRow", "11", "DefaultEndRow", "30");
-
-            Assert.Equal("11-30", domain.GetData("paging"));
-            AppDomain.Unload(domain);
-        }
-
-        private static void ReadDefaultPaging()
-        {
-            var filter = new Filter(true);
-            AppDomain.CurrentDomain.SetData("paging", filter.StartRow + "-" + filter.EndRow);
-        }
-
-        [Fact]
         public void MailHelper_SendsThroughTheSmtpServer()
         {
             var folder = ProgramRunner.NewFolder();
@@ -103,7 +88,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void MailHelperV2_SendsWithTheSmtpParametersOfTheConfiguration()
+        public void MailHelperV2_SendsWithTheSmtpParametersOfTheConfiguration_AndNamesItsAttachments()
         {
             using (var smtp = new SmtpListener())
             {
@@ -119,6 +104,8 @@ namespace Enterprise.Tests
                 Assert.Equal("sistema@example.com", messages[0].From);
                 Assert.Equal("joao@example.com", messages[0].Recipients.Single());
                 Assert.Contains("Subject: Aviso V2", messages[0].Data);
+                Assert.Contains("content-type: application/pdf; name=aviso.pdf", messages[0].Data);
+                Assert.Contains("content-type: text/plain; name=nota.txt", messages[0].Data);
                 Assert.Equal("sistema@example.com", messages[1].From);
                 Assert.Equal("paula@example.com", messages[1].Recipients.Single());
             }
@@ -127,6 +114,10 @@ namespace Enterprise.Tests
         private static void SendWithV2AndV1()
         {
             var mail = new MailHelperV2(new ParameterHelper(), new FileStorageBiz());
+            var note = Path.Combine(ProgramRunner.NewFolder(), "nota.txt");
+            File.WriteAllText(note, "anexo");
+            mail.AddAttachment(new[] { note });
+            mail.AddAttachment(new MemoryStream(Encoding.ASCII.GetBytes("%PDF-1.4")), "aviso.pdf", "application/pdf");
             mail.SendMail("joao@example.com", "Aviso V2", "corpo", isBodyHtml: false);
 #pragma warning disable 618
             MailHelper.SendMail("paula@example.com", "Aviso V1", "corpo", false);

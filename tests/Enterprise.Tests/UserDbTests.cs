@@ -24,7 +24,7 @@ namespace Enterprise.Tests
     /// </summary>
     public class UserDbTests : IDisposable
     {
-        private const int Talvilia = 1;
+        private const int Econtent = 1;
         private static readonly ConnectionHelperSingleTenant Connection = new ConnectionHelperSingleTenant();
         private static readonly UserLogDataAccess UserLogDataAccess = new UserLogDataAccess(Connection);
         private static readonly UserLogBiz UserLogBiz = new UserLogBiz(UserLogDataAccess);
@@ -49,9 +49,9 @@ namespace Enterprise.Tests
 
         private static string NewLogin() => "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
-        private static int NewUser(string login, string password, int companyId, bool silentLogin = false)
-            => UserBiz.Save(null, login, password, "Nome " + login, login + "@example.com", Talvilia, "Analista", companyId, "R1", 1,
-                "5511", "12", silentLogin, false, null, "admin", null, null, null, null, null, "Home", 1, LogInfo).Value;
+        private static int NewUser(string login, string password, int companyId, bool silentLogin = false, int? id = null, bool forceChange = false)
+            => UserBiz.Save(id, login, password, "Nome " + login, login + "@example.com", Econtent, "Analista", companyId, "R1", 1,
+                "5511", "12", silentLogin, false, null, "admin", null, null, null, null, null, "Home", 1, LogInfo, forceChange).Value;
 
         public void Dispose() => System.Web.HttpContext.Current = null;
 
@@ -70,7 +70,7 @@ namespace Enterprise.Tests
             var id = NewUser(login, "Senha#123", company);
 
             var user = UserBiz.GetUserCompleted(new UserCompletedEntity(), id, null, null);
-            Assert.Equal(new object[] { login, "Nome " + login, "talvilia", "E" + company, "Brasil", "Home", true, false },
+            Assert.Equal(new object[] { login, "Nome " + login, "econtent", "E" + company, "Brasil", "Home", true, false },
                 new object[] { user.LogOn, user.Name, user.AuthenticateName, user.Company, user.Country, user.SilentLoginRedirect, user.Active, user.Locked });
             Assert.Null(user.PasswordExpiration);
             Assert.Throws<Exception>(() => NewUser(login.ToUpper(), "x", company));
@@ -85,7 +85,7 @@ namespace Enterprise.Tests
             UserBiz.Active(id, login, false, "admin", 1, LogInfo);
             Assert.False(UserBiz.Get(new UserDetailsEntity(), id, null, null).Active);
             UserBiz.SaveUserNameAndMail(id, login, "Outro Nome", "outro@example.com", 1, "admin", LogInfo);
-            Assert.Equal("Outro Nome", UserBiz.GetByMail("outro@example.com", "talvilia").Name);
+            Assert.Equal("Outro Nome", UserBiz.GetByMail("outro@example.com", "econtent").Name);
 
             var log = UserLogBiz.get(login, null, null, null, null, null, out int? logCount);
             Assert.Equal(3, logCount);
@@ -108,6 +108,7 @@ namespace Enterprise.Tests
             Assert.Equal(string.Empty, security.GetTokenToLogin(login, "errada", false, false, null, false));
             Assert.True(UserBiz.Get(new UserDetailsEntity(), id, null, null).Locked);
             Assert.Equal("UserLocked", security.GetTokenToLogin(login, "Senha#123", false, false, null, false));
+            Assert.Equal("UserLocked", security.GetTokenToLogin(login, "Senha#123", false, false, null, false));
             UserBiz.UnlockUser(id);
 
             var error = Assert.Throws<Exception>(() => security.UpdatePassword(login, "Senha#123", "fraca1", 1, "admin", false, LogInfo, true, true, true, false, 6, 3));
@@ -116,6 +117,21 @@ namespace Enterprise.Tests
             security.UpdatePassword(login, "Senha#123", "Nova#Senha1", 1, "admin", true, LogInfo, true, true, true, false, 6, 3);
             Assert.Equal("PasswordExpired", security.GetTokenToLogin(login, "Nova#Senha1", false, false, null, false));
             Assert.Equal(string.Empty, security.GetTokenToLogin(login, "Senha#123", false, false, null, false));
+        }
+
+        [Fact]
+        public void NewInternalUser_MustChangeThePassword_AndAnEditWithoutPasswordKeepsIt()
+        {
+            var company = NewCompany();
+            var login = NewLogin();
+            NewUser(login, "Senha#123", company, forceChange: true);
+            var security = NewSecurityBiz();
+            Assert.Equal("PasswordExpired", security.GetTokenToLogin(login, "Senha#123", false, false, null, false));
+
+            login = NewLogin();
+            var id = NewUser(login, "Senha#123", company);
+            NewUser(login, null, company, id: id);
+            Assert.Equal(login, new UserLoggedEntity(security.GetTokenToLogin(login, "Senha#123", false, false, null, false)).LogOn);
         }
 
         [Fact]

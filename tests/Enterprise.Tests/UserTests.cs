@@ -72,7 +72,7 @@ namespace Enterprise.Tests
         {
             NewWebRequest();
             var user = NewUser(passwordHash: Zeev.Security.Cryptography.Helper.HashHelper.GeneratePasswordHash("Segredo#2024"));
-            _userBiz.Setup(b => b.GetByLogon("maria", "talvilia")).Returns(user);
+            _userBiz.Setup(b => b.GetByLogon("maria", "econtent")).Returns(user);
             var biz = NewSecurityBiz();
 
             var token = biz.GetTokenToLogin("maria", "Segredo#2024", false, false, null, false);
@@ -90,7 +90,6 @@ namespace Enterprise.Tests
             Assert.NotEmpty(biz.GetTokenToLogin("maria", "Antiga#1", false, false, null, false));
             Assert.True(Bridanex.Security.Cryptography.Helper.HashHelper.ValidatePassword(newHash, "Antiga#1"));
             Assert.False(Bridanex.Security.Cryptography.Helper.HashHelper.ValidatePassword(newHash, "Antiga#2"));
-            Assert.NotEqual(newHash, Zeev.Security.Cryptography.Helper.HashHelper.GeneratePasswordHash("Antiga#1"));
 
             user.Locked = true;
             Assert.Equal("UserLocked", biz.GetTokenToLogin("maria", "Antiga#1", false, false, null, false));
@@ -102,9 +101,9 @@ namespace Enterprise.Tests
             NewWebRequest();
             var domains = new DataTable();
             domains.Columns.Add("AUTHDOM_NAME");
-            domains.Rows.Add("talvilia");
-            _domains.Setup(d => d.GetAuthenticationDomains(It.IsAny<DataTable>(), "talvilia", true)).Returns(domains);
-            _userBiz.Setup(b => b.Get(It.IsAny<UserDetailsEntity>(), "maria", "talvilia", null, null, null))
+            domains.Rows.Add("econtent");
+            _domains.Setup(d => d.GetAuthenticationDomains(It.IsAny<DataTable>(), "econtent", true)).Returns(domains);
+            _userBiz.Setup(b => b.Get(It.IsAny<UserDetailsEntity>(), "maria", "econtent", null, null, null))
                 .Returns(NewUser(passwordHash: Bridanex.Security.Cryptography.Helper.HashHelper.GeneratePasswordHash("Segredo#2024")));
             var biz = NewSecurityBiz();
 

@@ -34,7 +34,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
             if (_mailMessage == null) _mailMessage = new MailMessage();
             foreach (var attatchment in attachments)
             {
-                Attachment attachment = new Attachment(_fileStorageBiz.GetStream(attatchment), _fileStorageBiz.GetMimeType(attatchment));
+                Attachment attachment = new Attachment(_fileStorageBiz.GetStream(attatchment), Path.GetFileName(attatchment), _fileStorageBiz.GetMimeType(attatchment));
                 attachment.ContentDisposition.FileName = Path.GetFileName(attatchment);
                 _mailMessage.Attachments.Add(attachment);
             }
@@ -44,7 +44,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
         {
             if (_mailMessage == null) _mailMessage = new MailMessage();
             fileType = fileType ?? _fileStorageBiz.GetMimeType(fileName);
-            Attachment attachment = new Attachment(attatchment, fileType);
+            Attachment attachment = new Attachment(attatchment, fileName, fileType);
             attachment.ContentDisposition.FileName = fileName;
             _mailMessage.Attachments.Add(attachment);
         }

@@ -90,14 +90,19 @@ namespace Fenbeto.Econtent.Ecm.Library.User.Business
         public string GetTokenToLogin(string logOn, string password, bool forced, bool web, string cookieDomain,
             bool silentLogin)
         {
-            var user = this._userBiz.GetByLogon(logOn, "talvilia");
+            var user = this._userBiz.GetByLogon(logOn, "econtent");
             if (user == null || user.LogOn == null)
             {
-                user = this._userBiz.GetByMail(logOn, "talvilia");
+                user = this._userBiz.GetByMail(logOn, "econtent");
                 if (user == null || user.LogOn == null)
                 {
                     return string.Empty;
                 }
+            }
+
+            if (user.Locked)
+            {
+                return "UserLocked";
             }
 
             if (!forced)
@@ -127,11 +132,6 @@ namespace Fenbeto.Econtent.Ecm.Library.User.Business
             if (!user.Active)
             {
                 return "UserInactive";
-            }
-
-            if (user.Locked)
-            {
-                return "UserLocked";
             }
 
             if (!silentLogin && user.OnlyIntegration)
@@ -297,7 +297,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.Business
 
             if (splitUserDomain.Length == 1)
             {
-                domain = "talvilia";
+                domain = "econtent";
             }
             else
             {
