@@ -249,18 +249,17 @@ namespace Enterprise.Tests
             Assert.False(signatures.HasSignature(Pdf(folder, "sem.pdf", 1)));
         }
 
-        [Fact]
-        public void NFeXml_FillsTheDanfeForm_OnePagePerTenItems()
+        /// <summary>A PDF form template: one page, a text field per name.</summary>
+        private static string Form(params string[] names)
         {
-            var folder = ProgramRunner.NewFolder();
-            var danfe = Path.Combine(folder, "danfe.pdf");
+            var danfe = Path.Combine(ProgramRunner.NewFolder(), "danfe.pdf");
             using (var template = new PdfDocument())
             {
                 var page = template.AddPage();
                 var annots = new PdfArray(template);
                 var fields = new PdfArray(template);
                 var y = 100;
-                foreach (var name in new[] { "RazaoSocial", "ChaveAcesso", "FolhaNF", "CNPJEmitent", "DtEmissao", "ValorTotalNota", "EnderecoEmitente" })
+                foreach (var name in names)
                 {
                     var field = new PdfDictionary(template);
                     field.Elements.SetName("/Type", "/Annot");
@@ -280,6 +279,13 @@ namespace Enterprise.Tests
                 template.Internals.Catalog.Elements.SetReference("/AcroForm", form);
                 template.Save(danfe);
             }
+            return danfe;
+        }
+
+        [Fact]
+        public void NFeXml_FillsTheDanfeForm_OnePagePerTenItems()
+        {
+            var danfe = Form("RazaoSocial", "ChaveAcesso", "FolhaNF", "CNPJEmitent", "DtEmissao", "ValorTotalNota", "EnderecoEmitente");
             XNamespace ns = "http://www.portalfiscal.inf.br/nfe";
             var key = "35240512345678000195550010000012341000012345";
             var xml = new XElement(ns + "nfeProc",
@@ -311,6 +317,25 @@ namespace Enterprise.Tests
                 Assert.Equal("Rua A, 10 - Centro - Campinas/SP", Value("EnderecoEmitente", 0));
                 Assert.All(pdf.Pages.Cast<PdfPage>(), p => Assert.NotNull(p.Resources.Elements.GetDictionary("/XObject")));
             }
+        }
+
+        /// <summary>An NF-e event (procEventoNFe) signed with a certificate whose CN is "name:CNPJ" (made with openssl).</summary>
+        [Fact]
+        public void NFeEventXml_FillsTheEventForm_WithTheCertificatesName()
+        {
+            XNamespace ns = "http://www.portalfiscal.inf.br/nfe", ds = "http://www.w3.org/2000/09/xmldsig#";
+            var key = "35240512345678000195550010000012341000012345";
+            var certificate = "MIIBoTCCAUegAwIBAgIUNZwudZCWfORrKlDrS7g6fcoUvQkwCgYIKoZIzj0EAwIwJjEkMCIGA1UEAwwbRkVOQkVUTyBMVERBOjEyMzQ1Njc4MDAwMTk1MB4XDTI2MTIxMTA3MTM0N1oXDTM2MTIwODA3MTM0N1owJjEkMCIGA1UEAwwbRkVOQkVUTyBMVERBOjEyMzQ1Njc4MDAwMTk1MFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAEh/qcDEEmSJliUpb7zX65KCz/0Vg9OaC4k+pLQAmmWaRcrzPuVpFkyVXyG+4Arku/0ktezmRX+MXzUcGttZ5usaNTMFEwHQYDVR0OBBYEFEKlQP6zrbi2qO5fkVY5vq8Vr2pMMB8GA1UdIwQYMBaAFEKlQP6zrbi2qO5fkVY5vq8Vr2pMMA8GA1UdEwEB/wQFMAMBAf8wCgYIKoZIzj0EAwIDSAAwRQIgee0y3H1yrUTQI5b6YIRum//USeCzJe7riZY3+hdpaHwCIQDNitTPOe1quE54uU9lOs0bPgO6UjjfB5Xkz/KY6VafaQ==";
+            var xml = new XElement(ns + "procEventoNFe",
+                new XElement(ns + "evento", new XElement(ns + "infEvento", new XElement(ns + "chNFe", key), new XElement(ns + "tpAmb", "1")),
+                    new XElement(ds + "Signature", new XElement(ds + "KeyInfo", new XElement(ds + "X509Data", new XElement(ds + "X509Certificate", certificate))))),
+                new XElement(ns + "retEvento", new XElement(ns + "infEvento", new XElement(ns + "cStat", "135"))));
+
+            var bytes = new PdfAsposeXmlConverter().ConvertCNFeXmlToByteArray(Form("EmitenteNome", "ChaveAcesso", "Ambiente", "CodStatusResposta"), xml, "1.00");
+
+            using (var pdf = PdfReader.Open(new MemoryStream(bytes), PdfDocumentOpenMode.Import))
+                Assert.Equal(new[] { "FENBETO LTDA", key, "1 - Produção", "135" }, pdf.Internals.Catalog.Elements.GetDictionary("/AcroForm").Elements
+                    .GetArray("/Fields").Elements.Select(r => ((PdfDictionary)((PdfReference)r).Value).Elements.GetString("/V")));
         }
     }
 }

@@ -259,6 +259,27 @@ namespace Enterprise.Tests
                 unsupported.Single().GetType().GetProperty("FileName").GetValue(unsupported.Single()) });
         }
 
+        /// <summary>A page captured as 008 saves it (a JPEG written by System.Drawing, which libgdiplus reads back at 0 DPI)
+        /// printed through 011's converter: one page, its size taken at 96 DPI.</summary>
+        [Fact]
+        public void Files_CapturedJpegPage_PrintedIntoOnePdf()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            NewStorage(app);
+            var jpg = Path.Combine(ProgramRunner.NewFolder(), "pagina.jpg");
+            using (var bitmap = new System.Drawing.Bitmap(960, 480)) bitmap.Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
+            var id = SaveDocument(app, user, "Captura", "1", jpg);
+            var fileBiz = new IndexFileBiz(Connection, FileDataAccess, StorageBiz, null, LogXml, LogBiz, new FileStorageBiz(), new ImageBiz(new FileStorageBiz()),
+                new PdfAsposeFileConverter(), new DigitalSignatureBiz(new FileStorageBiz(), new PdfSharpDigitalSignatureBiz()), new PdfSharpDocument(), null);
+            var printed = Path.Combine(ProgramRunner.NewFolder(), "impressao.pdf");
+
+            fileBiz.MergeFilesToPrintPdf(fileBiz.GetFiles(id, app, "DEF").ToArray(), printed, out var pages, out _, out _, app, "DEF", null, user.Id, "Página", IndexBiz);
+
+            var pdf = PdfReader.Open(printed, PdfDocumentOpenMode.Import);
+            Assert.Equal((1, 1, 720.0, 360.0), (pages, pdf.PageCount, pdf.Pages[0].Width.Point, pdf.Pages[0].Height.Point));
+        }
+
         /// <summary>In a domain of its own: once System.Web is at work (IndexLogXmlHelper reads HttpRuntime when a
         /// document is saved) Mono reads the settings as a web application's, so the document is saved outside.</summary>
         private static void MakeThumbnails()

@@ -69,7 +69,7 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
                 case FileExtension.Png:
                 case FileExtension.Tif:
                 case FileExtension.Tiff:
-                    // One page per frame, the size of the image at its resolution
+                    // One page per frame, the size of the image at its resolution (96 DPI where libgdiplus reads 0: a JPEG without DPI units)
                     using (var image = System.Drawing.Image.FromFile(filePath))
                         for (var frame = 0; frame < image.GetFrameCount(FrameDimension.Page); frame++)
                         {
@@ -81,8 +81,8 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
                                 using (var picture = XImage.FromStream(png))
                                 {
                                     var page = output.AddPage();
-                                    page.Width = XUnit.FromPoint(image.Width * 72.0 / image.HorizontalResolution);
-                                    page.Height = XUnit.FromPoint(image.Height * 72.0 / image.VerticalResolution);
+                                    page.Width = XUnit.FromPoint(image.Width * 72.0 / (image.HorizontalResolution > 0 ? image.HorizontalResolution : 96));
+                                    page.Height = XUnit.FromPoint(image.Height * 72.0 / (image.VerticalResolution > 0 ? image.VerticalResolution : 96));
                                     using (var graphics = XGraphics.FromPdfPage(page))
                                         graphics.DrawImage(picture, 0, 0, page.Width.Point, page.Height.Point);
                                 }

@@ -251,8 +251,7 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
 
             var signatureNamespaces = XNamespace.Get("http://www.w3.org/2000/09/xmldsig#");
 
-            X509Certificate certificate = new X509Certificate();
-            certificate.Import(Convert.FromBase64String(xml.Descendants(signatureNamespaces + "X509Certificate").First().Value));
+            X509Certificate certificate = new X509Certificate(Convert.FromBase64String(xml.Descendants(signatureNamespaces + "X509Certificate").First().Value));
 
             string cert = certificate.Subject.ToString();
             int indexCerti = cert.IndexOf(":", StringComparison.Ordinal);
