@@ -142,7 +142,8 @@ namespace Enterprise.Tests
             ProgramRunner.Run("Fenbeto.Econtent.AutoStore.exe", "/send", "contratos.profile", files[0]);
 
             var document = Documents().Single();
-            Assert.Equal("0 2", $"{document.Attribute("indid").Value} {document.Descendants("attach").Count()}");
+            Assert.Equal("0 2 http://127.0.0.1:8086/webscan/services/upload.asmx",
+                $"{document.Attribute("indid").Value} {document.Descendants("attach").Count()} {document.Descendants("server").Single().Value}");
             Assert.Empty(PreIndexes());
             Assert.Equal(new[] { "older.pdf" }, Directory.GetFiles(_scan).Select(Path.GetFileName));
         }

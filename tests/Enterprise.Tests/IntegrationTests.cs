@@ -193,6 +193,52 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Send_ClosesEachFileForTheUploadServiceOfTheProgramSettings()
+        {
+            NewConfiguration();
+            var user = (UserLoggedEntity)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(UserLoggedEntity));
+            user.Id = 2; user.Name = "maria"; user.Token = "t1";
+            new IntegrationConfigurationHelper().SaveAuthentication("http://127.0.0.1:1", user, "maria", 1, "POOL", "Meus Documentos", true);
+            var folder = ProgramRunner.NewFolder();
+            var files = new[] { "a.txt", "b.txt" }.Select(f => Path.Combine(folder, f)).ToArray();
+            foreach (var file in files)
+                File.WriteAllText(file, file);
+
+            // The program with its own App.config; its server off-line, the default user's pool is chosen.
+            var domain = AppDomain.CreateDomain(Path.GetRandomFileName(), null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fenbeto.EContent.Integration.exe.config") });
+            domain.SetData("files", files);
+            domain.DoCallBack(Send);
+            Assert.Null(domain.GetData("error"));
+
+            var documents = Directory.GetFiles(Path.Combine(ZeevDocs, "TransmissionFiles"), "*.xml").Select(f => XDocument.Load(f).Descendants("document").Single()).ToList();
+            Assert.Equal(2, documents.Count);
+            Assert.All(documents, d => Assert.Equal("POOL true http://127.0.0.1:8086/webscan/services/upload.asmx",
+                $"{d.Attribute("appcode").Value} {d.Attribute("appPool").Value} {d.Descendants("server").Single().Value}"));
+        }
+
+        /// <summary>In the domain: the program's window made for the files, "Enviar" clicked.</summary>
+        private static void Send()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");
+                var program = new Fenbeto.EContent.Integration.Program((string[])AppDomain.CurrentDomain.GetData("files"));
+                typeof(Fenbeto.EContent.Integration.Program).GetMethod("Send_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(program, new object[] { program, EventArgs.Empty });
+            }
+            catch (Exception e)
+            {
+                AppDomain.CurrentDomain.SetData("error", e.ToString());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void EventLogHelper_WritesEachMessageToADatedFileOfTheUser()
         {
             new EventLogHelper().Write("Zeev Send File - teste");
