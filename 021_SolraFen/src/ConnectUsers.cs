@@ -1103,8 +1103,8 @@ namespace SolraFen
                     if (element != null)
                     {
                         data = GetStringValueAtribute(element.Attribute("date"));
-                        userId = GetIntValueElement(element.Element("userid"));
-                        username = GetStringValueElement(element.Element("username"));
+                        userId = GetIntValueAtribute(element.Attribute("userid"));
+                        username = GetStringValueAtribute(element.Attribute("username"));
                         if (element.Element("computer") != null)
                         {
                             station = GetStringValueElement(element.Element("computer").Element("hostname"));

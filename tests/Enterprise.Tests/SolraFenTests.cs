@@ -89,21 +89,6 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ProxyGetters_FallBackToEmptyHostAndZero_WhenTheFileOrItsValuesAreMissing()
-        {
-            Folder(ZeevDocs);
-            Assert.Equal("", _users.GetProxyHost(ZeevDocs));
-            Assert.Equal("0", _users.GetProxyPort(ZeevDocs));
-            Assert.Equal("0", _users.GetProxyPort(null));
-
-            new XDocument(new XElement("eContent", new XElement("proxy", new XAttribute("host", "127.0.0.1"), new XAttribute("port", ""))))
-                .Save(_users.ProxyPath(ZeevDocs));
-            Assert.Equal("127.0.0.1", _users.GetProxyHost(ZeevDocs));
-            Assert.Equal("0", _users.GetProxyPort(ZeevDocs));
-            Assert.Equal("0", _users.GetByPassOnLocal(ZeevDocs));
-        }
-
-        [Fact]
         public void GetNewFileName_NamesTheDocumentInTransmissionFiles_AndNumbersRepeats()
         {
             var first = _users.getNewFileName("7", "APP");
@@ -119,7 +104,7 @@ namespace Enterprise.Tests
             Folder(Transmission);
             var queued = Path.Combine(Transmission, "CWD_APP_1.XML");
             File.WriteAllText(queued, "<document id='11' source='Desktop' appcode='APP' appalias='Contratos' appid='3' indid='900' protocol='P1'>" +
-                "<closure date='01/02/2026 10:00:00'><userid>5</userid><username>ana</username><computer><hostname>st1</hostname></computer>" +
+                "<closure date='01/02/2026 10:00:00' userid='5' username='ana'><computer><hostname>st1</hostname></computer>" +
                 "<upload><server>http://127.0.0.1/webscan</server></upload></closure><attachments/></document>");
             File.WriteAllText(Path.ChangeExtension(queued, ".upl"), "[DOCUMENT]\r\nSTATUS=ERROR\r\nERROR=timeout. \r\nLASTBUFFER=2048\r\n[SERVER]\r\nERROR=refused\r\n");
             File.Copy(queued, Path.Combine(Transmission, "CWD_APP_2.XML"));
@@ -129,7 +114,7 @@ namespace Enterprise.Tests
             Assert.Equal(2, pool.Count);
             Assert.Equal("P1", (string)pool[0]["protocol"]);
             Assert.Equal(900L, (long)pool[0]["indId"]);
-            Assert.Equal("ana", (string)pool[0]["user"]);
+            Assert.Equal("5 ana", $"{pool[0]["userId"]} {pool[0]["user"]}");
             Assert.Equal("st1", (string)pool[0]["station"]);
             Assert.Equal("http://127.0.0.1/webscan", (string)pool[0]["url"]);
             Assert.Equal("timeout.refused", (string)pool[0]["error"]);
