@@ -85,11 +85,20 @@ namespace EContentServices
             return new UserLoggedEntity(token);
         }
 
-        /// <summary>The user's current state: null once the user is no longer among the settings' users.</summary>
+        /// <summary>The user's current state under a fresh token (the user XML stamped with its issue time), as a server issues one:
+        /// null once the user is no longer among the settings' users.</summary>
         public UserLoggedEntity GetUpdatedUserUserLogged(string token)
         {
             var user = GetUserUserLoggedEntity(token);
-            return user != null && Users.Any(u => string.Equals(u[0], user.LogOn, StringComparison.OrdinalIgnoreCase)) ? user : null;
+            if (user == null || !Users.Any(u => string.Equals(u[0], user.LogOn, StringComparison.OrdinalIgnoreCase)))
+                return null;
+            var key = new TripleDESText(_settings["CriptografyKey"]);
+            var xml = XElement.Parse(key.Decrypt(token));
+            xml.SetElementValue("Issued", DateTime.Now.Ticks);
+            var fresh = key.Encrypt(xml.ToString(SaveOptions.DisableFormatting));
+            lock (_tokens)
+                _tokens.Add(fresh);
+            return new UserLoggedEntity(fresh);
         }
 
         public bool SaveTransmissionLogDoc(string[] protocol, long? indexId, string identifier, int applicationId, string workstation, long fileSize, string server, string userLogin, string endPath)
