@@ -31,7 +31,11 @@ namespace Fenbeto.EContent.Systray
                 Console.WriteLine(title + ": " + message);
                 notifyIcon.ShowBalloonTip(5000, title, message, ToolTipIcon.Info);
             }, null);
-            pipeServer.PipeCallbackReload += () => context.Post(_ => notifyIcon.Visible = new IntegrationConfigurationHelper().Preference.ShowSystray, null);
+            pipeServer.PipeCallbackReload += () => context.Post(_ =>
+            {
+                notifyIcon.Visible = new IntegrationConfigurationHelper().Preference.ShowSystray;
+                Console.WriteLine("Zeev Docs: preferências recarregadas, ícone " + (notifyIcon.Visible ? "visível" : "oculto"));
+            }, null);
             pipeServer.InitializePipes();
 
             var restructure = new RestructureHelper(int.Parse(ConfigurationManager.AppSettings["WaitDocEndProcess"]));

@@ -38,7 +38,7 @@ namespace Enterprise.Tests
         private string ZeevDocs => Path.Combine(_profile, "Zeev Docs");
 
         [Fact]
-        public void TrayProgram_ShowsTheTransmissionNotificationsSentOverThePipe()
+        public void TrayProgram_ShowsTheTransmissionNotificationsAndReloadsThePreferencesSentOverThePipes()
         {
             var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fenbeto.EContent.Systray.exe") + "\"")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
@@ -76,6 +76,17 @@ namespace Enterprise.Tests
                             writer.WriteLine("Documento DOC1 transmitido");
                     }
                     Assert.NotNull(wait("documento: Documento DOC1 transmitido"));
+
+                    // The preferences saved without the icon, a line on "ReloadConfiguration" hides it.
+                    var configuration = new Fenbeto.EContent.Integration.Helper.IntegrationConfigurationHelper();
+                    configuration.SavePreference(configuration.Preference.TransmissionPath, false, true, true, null, null, null);
+                    using (var pipe = new NamedPipeClientStream(Environment.MachineName, "ReloadConfiguration", PipeDirection.Out))
+                    {
+                        pipe.Connect(3000);
+                        using (var writer = new StreamWriter(pipe))
+                            writer.WriteLine();
+                    }
+                    Assert.NotNull(wait("oculto"));
                 }
                 finally
                 {
