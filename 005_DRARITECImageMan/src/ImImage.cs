@@ -126,13 +126,13 @@ namespace DRARITEC.ImageMan
         internal static Bitmap Build(int[] argb, int w, int h, PixelFormat format, Color[] palette, float dpiX, float dpiY) {
             Bitmap bmp;
             if (!IsIndexed(format)) {
-                bmp = new Bitmap(w, h, PixelFormat.Format32bppArgb);
+                bmp = new Bitmap(w, h, PixelFormat.Format24bppRgb == format ? format : PixelFormat.Format32bppArgb);
                 BitmapData data = bmp.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
                 for (int y = 0; y < h; y++) {
                     Marshal.Copy(argb, y * w, data.Scan0 + y * data.Stride, w);
                 }
                 bmp.UnlockBits(data);
-                if (PixelFormat.Format32bppArgb != format) {
+                if (bmp.PixelFormat != format) {
                     Bitmap conv = bmp.Clone(new Rectangle(0, 0, w, h), format);
                     bmp.Dispose();
                     bmp = conv;

@@ -27,7 +27,8 @@ namespace DRARITEC.ImageMan.Barcode
             if (ZXing.BarcodeFormat.QR_CODE == format.Value)
                 writer.Options.Hints[ZXing.EncodeHintType.ERROR_CORRECTION] = new[] { ZXing.QrCode.Internal.ErrorCorrectionLevel.L, ZXing.QrCode.Internal.ErrorCorrectionLevel.M,
                     ZXing.QrCode.Internal.ErrorCorrectionLevel.Q, ZXing.QrCode.Internal.ErrorCorrectionLevel.H }[(int)ErrorCorrectionLevel];
-            return new ImImage(writer.Write(Content), true);
+            // Code 39's start/stop asterisks are the symbol's own, not data
+            return new ImImage(writer.Write(ZXing.BarcodeFormat.CODE_39 == format.Value ? Content.Trim('*') : Content), true);
         }
     }
 }
