@@ -309,5 +309,89 @@ namespace Enterprise.Tests
                 Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.Direction.TopDown, false, 1, 1);
             Assert.Contains("COVER-7", xml);
         }
+
+        [Fact]
+        public void GeneratedCode39IsReadBack()
+        {
+            string path = Path.Combine(ProgramRunner.NewFolder(), "c39.png");
+            using (var code = new GenerateBarcode().Code39("doc 39/AB", 400, 120))
+            using (var page = new Bitmap(600, 400, PixelFormat.Format24bppRgb))
+            using (var g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.White);
+                g.DrawImage(code, 100, 100, code.Width, code.Height);
+                page.Save(path, ImageFormat.Png);
+            }
+            var setting = System.Xml.Linq.XDocument.Parse("<barcodeSetting><barcodes><barcode name=\"code39\"/></barcodes><rules/></barcodeSetting>");
+            string xml = Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.FindBarcode(path,
+                Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.GetPossibleFormats(setting), null, 1,
+                Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.BarcodeArea.Quadrant_0_1_2_3,
+                Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.Direction.TopDown, false, 1, 1);
+            Assert.Equal("39/AB", System.Xml.Linq.XElement.Parse(xml).Element("barcode").Value);
+        }
+
+        [Fact]
+        public void AddPageWithoutFiltersSavesTheScannedPage()
+        {
+            string scanner = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            Environment.SetEnvironmentVariable("TWAIN_SCANNER_FOLDER", scanner);
+            Page(scanner, "p1.png", null);
+            var form = UiForm();
+            using (var capture = new CaptureActions(SaveSettings("jpg", 8, 24, ""), false))
+            {
+                capture.CreateControlTwain((IntPtr)form.Invoke(new Func<IntPtr>(() => form.Handle)), form);
+                var page = JObject.Parse(capture.AddPageWithoutFilters("b"));
+                using (var saved = new Bitmap((string)page["FullPath"]))
+                    Assert.Equal(800, saved.Height);
+            }
+            form.Invoke(new Action(form.Close));
+        }
+
+        [Fact]
+        public void GreyScaleJpegIsSavedGrey()
+        {
+            string scanner = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            Environment.SetEnvironmentVariable("TWAIN_SCANNER_FOLDER", scanner);
+            using (var red = new Bitmap(200, 200))
+            {
+                using (var g = Graphics.FromImage(red))
+                    g.Clear(Color.Red);
+                red.Save(Path.Combine(scanner, "red.png"), ImageFormat.Png);
+            }
+            var form = UiForm();
+            using (var capture = new CaptureActions(SaveSettings("jpg", 8, 24, "").Replace("</additionalSetting>", "<item name=\"grayScale\" value=\"1\"/></additionalSetting>"), false))
+            {
+                capture.CreateControlTwain((IntPtr)form.Invoke(new Func<IntPtr>(() => form.Handle)), form);
+                capture.JustAcquire("g", null, 1, "TOPDOWN", false, 1, 1, 0, false);
+                var files = JArray.Parse(capture.JustReadBarcode("g", 1, "TOPDOWN", false, 1, 1, 0, false));
+                using (var page = new Bitmap((string)files[0]["Full_Path"]))
+                    Assert.InRange(page.GetPixel(100, 100).R - page.GetPixel(100, 100).B, -3, 3);
+            }
+            form.Invoke(new Action(form.Close));
+        }
+
+        [Fact]
+        public void MultipageTiffIsImportedPageByPage()
+        {
+            string tiff = Path.Combine(ProgramRunner.NewFolder(), "three.tif");
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            using (var viewer = new DRARITEC.ImageMan.Winforms.Viewer())
+            {
+                for (int i = 1; i <= 3; i++)
+                    using (var page = new Bitmap(100 * i, 200, PixelFormat.Format24bppRgb))
+                        viewer.Images.Add(new DRARITEC.ImageMan.ImImage(page));
+                viewer.Save(tiff, new DRARITEC.ImageMan.Codecs.TifEncoder());
+            }
+            using (var capture = new CaptureActions(SaveSettings("jpg", 8, 24, ""), false))
+            {
+                ImportAndRead(capture, "j", new[] { tiff });
+                Assert.Equal(new[] { 100, 200, 300 }, capture.GetFileByIdentifier("j").Select(x => Image.FromFile(x.FullPath).Width));
+            }
+            using (var capture = new CaptureActions(SaveSettings("tif", 4, 1, ""), false))
+            using (var tif = BitMiracle.LibTiff.Classic.Tiff.Open((string)ImportAndRead(capture, "t", new[] { tiff })[0]["Full_Path"], "r"))
+                Assert.Equal(3, tif.NumberOfDirectories());
+        }
 }
 }

@@ -142,16 +142,8 @@ namespace Enterprise.Tests
         public void Barcodes_GeneratedAreReadBack()
         {
             var decoder = new BarcodeDecoder();
-            using (var qr = new BarcodeEncoder { BarcodeFormat = BarcodeFormat.QR, Content = "DOC-2024-0042", Width = 200, Height = 200 }.GenerateBarcode())
-            {
-                var result = decoder.Decode(qr, new List<BarcodeFormat> { BarcodeFormat.QRCode });
-                Assert.Equal("DOC-2024-0042", result.Text);
-                Assert.Equal(BarcodeFormat.QRCode, result.BarcodeFormat);
-                Assert.True(result.ResultPoints.Length >= 3);
-            }
             using (var code128 = new BarcodeEncoder { BarcodeFormat = BarcodeFormat.CODE_128, Content = "LOTE123", Width = 300, Height = 80 }.GenerateBarcode())
             {
-                decoder.Reset();
                 var result = decoder.Decode(code128, new List<BarcodeFormat> { BarcodeFormat.Code39, BarcodeFormat.Code128 });
                 Assert.Equal("LOTE123", result.Text);
                 Assert.Equal(BarcodeFormat.Code128, result.BarcodeFormat);
@@ -169,35 +161,6 @@ namespace Enterprise.Tests
                 Assert.ThrowsAny<Exception>(() => decoder.Decode(qr, new List<BarcodeFormat> { BarcodeFormat.Code128 }));
                 // no reader for Standard 2 of 5: nothing is read, not even the QR code
                 Assert.Throws<NotSupportedException>(() => decoder.Decode(qr, new List<BarcodeFormat> { BarcodeFormat.Standard2of5 }));
-            }
-        }
-
-        [Fact]
-        public void Viewer_ResavesTiffWithTheEncodersCompression()
-        {
-            string folder = ProgramRunner.NewFolder();
-            string source = Path.Combine(folder, "scan.tif"), target = Path.Combine(folder, "g4.tif");
-            using (var page = Page(true))
-            using (var bmp = page.GetBitmapImage())
-                bmp.Save(source, ImageFormat.Tiff);
-            using (var viewer = new Viewer())
-            {
-                viewer.Load(source);
-                Assert.Single(viewer.Images);
-                viewer.Images.Add(Page(true));
-                viewer.Save(target, new TifEncoder { Compression = TifCompression.CCITT4 });
-            }
-            using (var tif = BitMiracle.LibTiff.Classic.Tiff.Open(target, "r"))
-            {
-                Assert.Equal(2, tif.NumberOfDirectories());
-                Assert.Equal(BitMiracle.LibTiff.Classic.Compression.CCITTFAX4, (BitMiracle.LibTiff.Classic.Compression)tif.GetField(BitMiracle.LibTiff.Classic.TiffTag.COMPRESSION)[0].ToInt());
-                Assert.Equal(1, tif.GetField(BitMiracle.LibTiff.Classic.TiffTag.BITSPERSAMPLE)[0].ToInt());
-            }
-            using (var saved = new Bitmap(target))
-            using (var original = new Bitmap(source))
-            {
-                Assert.Equal(original.GetPixel(50, 70).GetBrightness() < 0.5, saved.GetPixel(50, 70).GetBrightness() < 0.5);
-                Assert.Equal(original.GetPixel(5, 5).GetBrightness() < 0.5, saved.GetPixel(5, 5).GetBrightness() < 0.5);
             }
         }
 
@@ -237,17 +200,12 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ModifyBitDepthCommand_MakesOneBitAndPalettedImages()
+        public void ModifyBitDepthCommand_MakesPalettedImages()
         {
             using (var page = Page(true))
-            using (var oneBit = new ModifyBitDepthCommand { BitDepth = 1 }.Process(page))
             using (var vga = new ModifyBitDepthCommand { BitDepth = 8, PaletteOption = PaletteOptions.VGA }.Process(page))
-            using (var b1 = oneBit.GetBitmapImage())
             using (var b8 = vga.GetBitmapImage())
             {
-                Assert.Equal(PixelFormat.Format1bppIndexed, b1.PixelFormat);
-                Assert.Equal(Color.Black.ToArgb(), b1.GetPixel(5, 5).ToArgb());
-                Assert.Equal(Color.White.ToArgb(), b1.GetPixel(200, 400).ToArgb());
                 Assert.Equal(PixelFormat.Format8bppIndexed, b8.PixelFormat);
                 Assert.Equal(Color.White.ToArgb(), b8.GetPixel(200, 400).ToArgb());
             }

@@ -123,6 +123,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
 
                                 for (int i = 0; i < v.Images.Count; i++)
                                 {
+                                    if (i > 0)
+                                        newTempFile = CheckFilename(newTempFile);
                                     v.Save(newTempFile, i, 1, jpgEncoder);
 
                                     var fileInfo = new FileInfo(newTempFile);
@@ -140,7 +142,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                                     if (v.Images.Count > 1 && i > 0)
                                     {
 
-                                        AllFiles.Insert(id, new AcquiredFileEntity(tempFile.DocumentId, newTempFile, originalName, fileExtension, tempFile.ThumbnailFullPath, fileInfo.Length, v.Images.CurrentImage.Width, v.Images.CurrentImage.Height, tempFile.Source, bitsPixel, tempFile.MainBarcode, tempFile.XmlBarcode, 0, true, false, string.Empty, true, InputOrder));
+                                        AllFiles.Insert(id++, new AcquiredFileEntity(tempFile.DocumentId, newTempFile, Path.GetFileName(newTempFile), fileExtension, tempFile.ThumbnailFullPath, fileInfo.Length, v.Images.CurrentImage.Width, v.Images.CurrentImage.Height, tempFile.Source, bitsPixel, tempFile.MainBarcode, tempFile.XmlBarcode, 0, true, false, string.Empty, true, InputOrder));
                                         InputOrder++;
                                     }
                                     else
@@ -172,14 +174,9 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                                 }
                                 else if (string.Equals(fileExtension, "tif", StringComparison.CurrentCultureIgnoreCase) || string.Equals(fileExtension, "tifr", StringComparison.CurrentCultureIgnoreCase))
                                 {
-                                    var codecInfo = ImageCodecInfo.GetImageDecoders().Where(x => x.FormatID == ImageFormat.Tiff.Guid).Select(x => x).FirstOrDefault();
-                                    var encoderParameters = new EncoderParameters(2);
-                                    encoderParameters.Param[0] = new EncoderParameter(Encoder.ColorDepth, (long)bitsPixel);
-                                    encoderParameters.Param[1] = new EncoderParameter(Encoder.Compression, GetTifCompressionEncoder(GetValueAdditionalSetting(saveFileAdditionalSetting, "compression")));
-
-                                    var img = v.Images.CurrentImage.GetBitmapImage();
-                                    img.Save(newTempFile, codecInfo, encoderParameters);
-                                    img.Dispose();
+                                    var tifEncoder = new TifEncoder();
+                                    tifEncoder.Compression = GetTiffCompression(saveFileAdditionalSetting);
+                                    v.Save(newTempFile, tifEncoder);
                                 }
 
                                 FileInfo info = new FileInfo(newTempFile);

@@ -517,7 +517,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                 int pageCount = 0;
 
                 Viewer view = new DRARITEC.ImageMan.Winforms.Viewer();
-                view.Load(acquiredFile.NotTreatedImage);
+                view.Images.Add(new ImImage(acquiredFile.RawImage));
 
                 if (fileExtension == "pdf")
                 {
