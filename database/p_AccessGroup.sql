@@ -16,7 +16,8 @@ language sql immutable as $$
       from unnest(string_to_array(list, ',')) i where trim(i) <> '';
 $$;
 
--- spGetAccessGroup: the groups by the AccessGroupEntity filters, those of a user (userId), paged and ordered.
+-- spGetAccessGroup: the groups by the AccessGroupEntity filters, those of a user (userId), paged and ordered; of a logged
+-- user, those of the companies where he holds the permission (permissionName; any when null) (user_granted).
 create function p_accessgroup.spgetaccessgroup(groupid integer default null, groupname varchar default null,
     userlogin varchar default null, groupdisabled boolean default null, compid integer default null,
     compalias varchar default null, userid integer default null, loggeduserid integer default null,
@@ -41,7 +42,8 @@ begin
                and (groupdisabled is null or g.accgrp_disabled = groupdisabled)
                and (compid is null or g.comp_id = compid)
                and (compalias is null or upper(c.comp_alias) = upper(compalias))
-               and (userid is null or exists (select 1 from accessgroup_users gu where gu.accgrp_id = g.accgrp_id and gu.user_id = userid))) l
+               and (userid is null or exists (select 1 from accessgroup_users gu where gu.accgrp_id = g.accgrp_id and gu.user_id = userid))
+               and user_granted(loggeduserid, 'p', permissionname, g.comp_id, null, null)) l
      where l.rn >= coalesce(startrow, 1) and l.rn <= coalesce(endrow, l.rn)
      order by l.rn;
 end $$;

@@ -9,8 +9,8 @@ language sql stable as $$
 $$;
 
 -- 007 Application (ApplicationDataAccess): the applications, their structure and document types.
--- The user/permission parameters (userId, permissionName, integration, web) are taken but not applied: the access
--- groups they name belong to 014's tables.
+-- The user/permission parameters (userId, permissionName, integration, web) keep the applications on which the user
+-- holds the permission (any one when none is named) through an access group of that kind (user_granted, tables_user.sql).
 create type p_application.tapp as (
     app_id integer, app_code varchar, app_name varchar, app_alias varchar, ownr_id integer, ownr_name varchar,
     ownr_alias varchar, comp_id integer, comp_name varchar, comp_alias varchar, app_active boolean,
@@ -23,7 +23,7 @@ create type p_application.tapppaged as (
     app_insertdate timestamp, app_updatedate timestamp, totalrecords bigint);
 create type p_application.tid as (id integer);
 
--- spGetApplicationDetails: one application by id, code or uid.
+-- spGetApplicationDetails: one application by id, code or uid (of the user's).
 create function p_application.spgetapplicationdetails(
     applicationid integer default null, applicationcode varchar default null, applicationuid varchar default null,
     userid integer default null, permissionname varchar default null, integration boolean default null,
@@ -36,6 +36,7 @@ begin
      where (applicationid is null or v.app_id = applicationid)
        and (applicationcode is null or upper(v.app_code) = upper(applicationcode))
        and (applicationuid is null or v.app_uid::text = lower(applicationuid))
+       and user_granted(userid, 'p', permissionname, null, null, v.app_id, integration, web)
      order by v.app_code;
 end $$;
 
@@ -47,7 +48,8 @@ create function p_application.spgetapplication(
 returns setof p_application.tapp
 language plpgsql stable as $$
 begin
-    return query select * from p_application.spgetapplicationdetails(applicationid, applicationcode, applicationuid);
+    return query select * from p_application.spgetapplicationdetails(applicationid, applicationcode, applicationuid, userid,
+        permissionname, integration, web);
 end $$;
 
 -- spGetApplicationFullText: the applications (by id or code) whose full-text search is on (or off).
@@ -58,7 +60,7 @@ returns setof p_application.tapp
 language plpgsql stable as $$
 begin
     return query
-    select d.* from p_application.spgetapplicationdetails(applicationid, applicationcode) d
+    select d.* from p_application.spgetapplicationdetails(applicationid, applicationcode, null, userid, permissionname) d
      where enabledfulltext is null or d.app_fulltext = enabledfulltext;
 end $$;
 
@@ -89,7 +91,8 @@ begin
              where (appalias is null or v.app_alias ilike '%' || appalias || '%')
                and (compalias is null or v.comp_alias ilike '%' || compalias || '%')
                and (owneralias is null or v.ownr_alias ilike '%' || owneralias || '%')
-               and (active is null or v.app_active = active)) l
+               and (active is null or v.app_active = active)
+               and user_granted(userid, 'p', null, null, null, v.app_id)) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;
@@ -141,6 +144,7 @@ begin
        and (ownrname is null or v.ownr_name ilike '%' || ownrname || '%')
        and (active is null or v.app_active = active)
        and (apptypeid is null or v.apptype_id = apptypeid)
+       and user_granted(currentuserid, 'p', permissionname, null, null, v.app_id, integration, web)
      order by v.comp_name, v.ownr_name, v.app_name;
 end $$;
 
@@ -155,12 +159,13 @@ begin
      order by v.app_code;
 end $$;
 
--- spGetApplicationId: the id of an application code.
+-- spGetApplicationId: the id of an application code (when the user holds a permission on it).
 create function p_application.spgetapplicationid(applicationcode varchar default null, userid integer default null)
 returns table (app_id integer)
 language plpgsql stable as $$
 begin
-    return query select a.app_id from application a where upper(a.app_code) = upper(applicationcode);
+    return query select a.app_id from application a where upper(a.app_code) = upper(applicationcode)
+                                                      and user_granted(userid, 'p', null, null, null, a.app_id);
 end $$;
 
 -- spGetApplicationHomeStructure: the active applications whose code, name or alias, owner or company holds filter.
@@ -176,6 +181,7 @@ begin
        and (apptypeid is null or v.apptype_id = apptypeid)
        and (filter is null or concat_ws(' ', v.app_code, v.app_name, v.app_alias, v.ownr_name, v.ownr_alias,
                                          v.comp_name, v.comp_alias) ilike '%' || filter || '%')
+       and user_granted(currentuserid, 'p', permissionname, null, null, v.app_id, integration, web)
      order by v.comp_name, v.ownr_name, v.app_name;
 end $$;
 
@@ -264,15 +270,17 @@ begin
 end $$;
 
 -- 014 User
--- spGetApplicationPool (014 UserDataAccess): the code and alias of a user's application pool.
+-- spGetApplicationPool (014 UserDataAccess): the code and alias of a user's application pool (the user's own).
 create function p_application.spgetapplicationpool(applicationid integer default null, userid integer default null)
 returns table (app_id integer, app_code varchar, app_alias varchar)
 language plpgsql stable as $$
 begin
-    return query select a.app_id, a.app_code, a.app_alias from application a where a.app_id = applicationid;
+    return query select a.app_id, a.app_code, a.app_alias from application a where a.app_id = applicationid
+       and (userid is null or exists (select 1 from users u where u.user_id = userid and u.apppool_id = a.app_id));
 end $$;
 
--- spGetUserByDomain: the users of an authentication domain (the UserEntity columns).
+-- spGetUserByDomain: the users of an authentication domain (the UserEntity columns) of the companies where the logged
+-- user holds the permission.
 create function p_application.spgetuserbydomain(domainid integer default null, loggeduserid integer default null,
     permissionid integer default null)
 returns table (user_id integer, user_name varchar, user_login varchar, attdmn_name varchar, user_mail varchar,
@@ -283,7 +291,8 @@ begin
     return query
     select v.user_id, v.user_name::varchar, v.user_login::varchar, v.attdmn_name::varchar, v.user_mail::varchar, v.comp_alias::varchar,
            v.user_password::varchar, v.user_password_hash::varchar, v.authentication_type, v.user_active, v.apppool_id
-      from vuser v where v.attdmn_id = domainid order by v.user_name;
+      from vuser v where v.attdmn_id = domainid and user_granted(loggeduserid, 'p', permissionid::varchar, v.comp_id, null, null)
+     order by v.user_name;
 end $$;
 
 -- spGetCountUserRelationDomain: how many users the domain holds (column COUNT).

@@ -13,8 +13,8 @@ create type p_company.tcompany as (
 
 -- spGetCompany: the companies filtered by the entity's [AllowFilter] names (id, name, alias, registration; names
 -- match with LIKE), active only (showActive true), disabled only (false) or all, ordered by orderBy (a column name)
--- and sortDir, rows startRow..endRow; TOTALRECORDS before paging. currentUserId/permissionId are not applied
--- (014's access groups).
+-- and sortDir, rows startRow..endRow; TOTALRECORDS before paging; of a user (currentUserId), those where the user
+-- holds the permission (permissionId; any when null) globally or at the company (user_granted, tables_user.sql).
 create function p_company.spgetcompany(
     companyid varchar default null, companyname varchar default null, companyalias varchar default null,
     companyregistration varchar default null, startrow integer default null, endrow integer default null,
@@ -42,7 +42,8 @@ begin
                and (companyname is null or upper(c.comp_name) like upper(companyname))
                and (companyalias is null or upper(c.comp_alias) like upper(companyalias))
                and (companyregistration is null or c.comp_registration = companyregistration)
-               and (showactive is null or c.comp_disabled = not showactive)) l
+               and (showactive is null or c.comp_disabled = not showactive)
+               and user_granted(currentuserid, 'p', permissionid::varchar, c.comp_id, null, null)) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;

@@ -1,6 +1,6 @@
 -- Package p_DocumentGroup: document groups (007 DocumentGroupDataAccess), schema p_documentgroup. plpgsql, so the
--- tables (tables_application.sql) are read at call time. The user/permission parameters are taken but not applied
--- (014's access groups).
+-- tables (tables_application.sql) are read at call time. Of a user (userId), the groups of the companies (or the
+-- application) where the user holds the permission (permissionName; any when null) (user_granted, tables_user.sql).
 create schema p_documentgroup;
 
 create type p_documentgroup.tid as (id integer);
@@ -42,7 +42,8 @@ begin
                                   and (typecompanyalias is null or upper(tc.comp_alias) like upper(typecompanyalias))
                                   and (applicationid is null or exists (select 1 from app_doctype k
                                                                          where k.doctype_id = t.doctype_id and k.app_id = applicationid))))
-               and (compid is null or g.comp_id = compid or (coalesce(showglobal, false) and g.comp_id is null))) l
+               and (compid is null or g.comp_id = compid or (coalesce(showglobal, false) and g.comp_id is null))
+               and user_granted(userid, 'p', permissionname, g.comp_id, null, applicationid)) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;
@@ -67,7 +68,8 @@ language plpgsql stable as $$
 begin
     return query
     select count(*) from documentgroup g
-     where upper(g.groupdoc_name) = upper(documentgroupname) and g.comp_id is not distinct from compid;
+     where upper(g.groupdoc_name) = upper(documentgroupname) and g.comp_id is not distinct from compid
+       and user_granted(userid, 'p', permissionname, g.comp_id, null, null);
 end $$;
 
 -- spSaveDocumentGroup: inserts (id null) or updates a group; its id comes back as "id".

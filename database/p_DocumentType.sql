@@ -1,7 +1,8 @@
 -- Package p_DocumentType: document types and the application-link checks of types, queues, situations and pendency
 -- reasons (007 DocumentTypeDataAccess, QueueDataAccess, SituationDocumentDataAccess, PendencyDataAccess), schema
--- p_documenttype. plpgsql, so the tables (tables_application.sql) are read at call time. The user/permission
--- parameters are taken but not applied (014's access groups).
+-- p_documenttype. plpgsql, so the tables (tables_application.sql) are read at call time. Of a user (userId), the
+-- types of the companies (or the application) where the user holds the permission (permissionName; any when null),
+-- and, for a permission named, only the types granted to the user (accgrp_doctype) (user_granted, tables_user.sql).
 create schema p_documenttype;
 
 create type p_documenttype.tid as (id integer);
@@ -40,7 +41,9 @@ begin
                and (documentgroupid is null or t.groupdoc_id = documentgroupid)
                and (applicationid is null or exists (select 1 from app_doctype k
                                                       where k.doctype_id = t.doctype_id and k.app_id = applicationid))
-               and (compid is null or t.comp_id = compid or (coalesce(showglobal, false) and t.comp_id is null))) l
+               and (compid is null or t.comp_id = compid or (coalesce(showglobal, false) and t.comp_id is null))
+               and user_granted(userid, 'p', permissionname, t.comp_id, null, applicationid)
+               and (permissionname is null or user_granted(userid, 'd', t.doctype_id::varchar, t.comp_id, null, applicationid))) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;
@@ -78,7 +81,7 @@ begin
     return query
     select count(*) from documenttype t
      where t.groupdoc_id = groupdocid and upper(t.doctype_name) = upper(doctypename)
-       and t.comp_id is not distinct from compid;
+       and t.comp_id is not distinct from compid and user_granted(userid, 'p', null, t.comp_id, null, null);
 end $$;
 
 -- spGetRelatedDocType: how many applications a type is linked to (COUNT).
@@ -135,7 +138,7 @@ language plpgsql stable as $$
 begin
     return query
     select d.* from p_documenttype.spgetdocumenttype(documenttypeid => doctypeids,
-                                                      applicationid => spgetdocumenttypebyids.app_id) d;
+                                                      applicationid => spgetdocumenttypebyids.app_id, userid => currentuserid) d;
 end $$;
 
 -- spGetQueueAssociate, spGetSituationAssociate, spGetPendencyAssociate: 1 when linked to the application, else 0.

@@ -96,18 +96,24 @@ begin
     return query execute format('select %I::text from %I where ind_id = $1', lower(fieldname), lower(appcode) || '_data') using indid;
 end $$;
 
--- GetLastDocumentsAccessed: the documents last opened, over the applications (at most rowsAmount).
+-- GetLastDocumentsAccessed: the documents last opened, over the applications, that the user sees (on an application
+-- where he holds the permission, of his kind, their queue and type granted: user_granted, user_sees_document), the
+-- last first, at most rowsAmount.
 create function p_index.getlastdocumentsaccessed(currentuserid integer default null, permissionname varchar default null,
     rowsamount integer default null, integration boolean default null, web boolean default null)
 returns table (app_id integer, app_code varchar, app_alias varchar, ind_id bigint, ind_lastaccess timestamp)
 language plpgsql stable as $$
 declare
-    a record;
+    q text;
 begin
-    for a in select ap.app_id, ap.app_code, ap.app_alias from application ap where to_regclass(lower(ap.app_code) || '_system') is not null loop
-        return query execute format('select $1, $2, $3, s.ind_id, s.ind_lastaccess from %I s where s.ind_lastaccess is not null
-            and not s.ind_deleted', lower(a.app_code) || '_system') using a.app_id, a.app_code, a.app_alias;
-    end loop;
+    select string_agg(format('select %s, %L::varchar, %L::varchar, s.ind_id, s.ind_lastaccess from %I s where s.ind_lastaccess is not null
+            and not s.ind_deleted and user_sees_document($1, %1$s, s.idxqueue_id, s.doctype_id)', ap.app_id, ap.app_code, ap.app_alias,
+            lower(ap.app_code) || '_system'), ' union all ') into q
+      from application ap where to_regclass(lower(ap.app_code) || '_system') is not null
+       and user_granted(currentuserid, 'p', permissionname, null, null, ap.app_id, integration, web);
+    if q is not null then
+        return query execute q || ' order by 5 desc, 4 limit nullif($2, 0)' using currentuserid, rowsamount;
+    end if;
 end $$;
 
 -- spSaveTransmissionLog: an upload of a captured document (by its protocol) recorded or brought up to date; each
@@ -144,7 +150,8 @@ begin
 end $$;
 
 -- spGetTransmissionLog: the uploads by protocol, document, identifier, application, workstation, dates and status,
--- with the status's name, its last change, SUCCESS and TOTALRECORDS, rows startRow..endRow.
+-- with the status's name, its last change, SUCCESS and TOTALRECORDS, rows startRow..endRow; of a user (currentUserId),
+-- those of the applications where he holds a permission (user_granted, tables_user.sql).
 create function p_index.spgettransmissionlog(protocol uuid default null, indexid bigint default null, identifier varchar default null,
     applicationid integer default null, workstation varchar default null, startclosingdate timestamp default null,
     endclosingdate timestamp default null, transstatusid integer default null, startdate timestamp default null,
@@ -169,7 +176,8 @@ begin
                and (workstation is null or t.trnlog_workstation = workstation)
                and (startclosingdate is null or t.trnlog_closingdate >= startclosingdate) and (endclosingdate is null or t.trnlog_closingdate <= endclosingdate)
                and (transstatusid is null or t.trnstt_id = transstatusid)
-               and (startdate is null or t.trnlog_initdate >= startdate) and (enddate is null or t.trnlog_initdate <= enddate)) q
+               and (startdate is null or t.trnlog_initdate >= startdate) and (enddate is null or t.trnlog_initdate <= enddate)
+               and user_granted(currentuserid::integer, 'p', null, null, null, t.app_id)) q
      where (startrow is null or q.rn >= startrow) and (endrow is null or q.rn <= endrow) order by q.rn;
 end $$;
 

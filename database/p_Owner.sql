@@ -5,7 +5,8 @@ create schema p_owner;
 create type p_owner.tid as (id integer);
 
 -- spGetOwners: one owner (ownerId) or those of a company, active only (showActive true), disabled only (false)
--- or all, ordered by orderBy (a column name) and sortDir, rows startRow..endRow; TOTALRECORDS before paging.
+-- or all, ordered by orderBy (a column name) and sortDir, rows startRow..endRow; TOTALRECORDS before paging; of a
+-- user (currentUserId), those where the user holds the permission (permissionId; any when null) (user_granted).
 create function p_owner.spgetowners(
     ownerid integer default null, companyid integer default null, startrow integer default null,
     endrow integer default null, detailed integer default null, showactive boolean default null,
@@ -34,7 +35,8 @@ begin
               left join ownertype t on t.ownrtype_id = o.ownrtype_id
              where (ownerid is null or o.ownr_id = ownerid)
                and (companyid is null or o.comp_id = companyid)
-               and (showactive is null or o.ownr_disabled = not showactive)) l
+               and (showactive is null or o.ownr_disabled = not showactive)
+               and user_granted(currentuserid, 'p', permissionid::varchar, o.comp_id, o.ownr_id, null)) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;

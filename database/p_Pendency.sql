@@ -1,6 +1,7 @@
 -- Package p_Pendency: Motivos de pendência (pendency reasons) of the companies and their link to the applications (007 PendencyDataAccess),
--- schema p_pendency. plpgsql, so the tables (tables_application.sql) are read at call time. The user/permission
--- parameters are taken but not applied (014's access groups). The rows carry the detailed columns and TOTALRECORDS.
+-- schema p_pendency. plpgsql, so the tables (tables_application.sql) are read at call time. Of a user (userId), the
+-- rows of the companies (or the application) where the user holds the permission (permissionName; any when null)
+-- (user_granted, tables_user.sql). The rows carry the detailed columns and TOTALRECORDS.
 create schema p_pendency;
 
 create type p_pendency.tid as (id integer);
@@ -34,7 +35,8 @@ begin
                and (pendencyalias is null or upper(q.pndrsn_alias) like upper(pendencyalias))
                and (companyalias is null or upper(c.comp_alias) like upper(companyalias))
                and (applicationid is null or exists (select 1 from app_pendreason k where k.pndrsn_id = q.pndrsn_id and k.app_id = applicationid))
-               and (compid is null or q.comp_id = compid or (coalesce(showglobal, false) and q.comp_id is null))) l
+               and (compid is null or q.comp_id = compid or (coalesce(showglobal, false) and q.comp_id is null))
+               and user_granted(userid, 'p', permissionname, q.comp_id, null, applicationid)) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;
@@ -49,7 +51,7 @@ returns setof p_pendency.trow
 language plpgsql stable as $$
 begin
     return query select * from p_pendency.spgetpendenciespaged(pendencyid => pendencyid, applicationid => applicationid,
-                                                   compid => compid, showglobal => showglobal);
+                                                   compid => compid, showglobal => showglobal, permissionname => permissionname, userid => userid);
 end $$;
 
 -- spgetpendreasonbyname: by name, of a company (or of none when compId is null).

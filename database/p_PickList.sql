@@ -6,7 +6,8 @@ create schema p_picklist;
 create type p_picklist.tid as (id integer);
 
 -- spGetPickList: one picklist (pickListId) or a filtered, paged list; TOTALRECORDS = rows before paging.
--- The details columns are filled when detailed.
+-- The details columns are filled when detailed. Of a user (userId), the picklists of the companies where the user
+-- holds the permission (permissionName; any when null) (user_granted, tables_user.sql).
 create function p_picklist.spgetpicklist(
     picklistid integer default null, name varchar default null, alias varchar default null,
     compid integer default null, compalias varchar default null, userid integer default null,
@@ -47,7 +48,8 @@ begin
                and (spgetpicklist.alias is null or p.pick_alias ilike '%' || spgetpicklist.alias || '%')
                and (compid is null or p.comp_id = compid)
                and (compalias is null or c.comp_alias = compalias)
-               and (isactive is null or p.pick_active = isactive)) l
+               and (isactive is null or p.pick_active = isactive)
+               and user_granted(userid, 'p', permissionname, p.comp_id, null, null)) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;

@@ -78,7 +78,8 @@ begin
 end $$;
 
 -- spGetProcessPublishedFile: the published file of an active process, found by id, by name, or by event and
--- application with its routing (queue, situation, pendency, document type and group; null matches any).
+-- application with its routing (queue, situation, pendency, document type and group; null matches any); of a user
+-- (userId), only on an application where the user holds a permission (user_granted, tables_user.sql).
 create function p_process.spgetprocesspublishedfile(
     id integer default null, name varchar default null, eventname varchar default null,
     applicationid integer default null, queueid integer default null, situationid integer default null,
@@ -101,6 +102,7 @@ begin
        and (pendencyid is null or v.pndrsn_id is null or v.pndrsn_id = pendencyid)
        and (groupdocumentid is null or v.groupdoc_id is null or v.groupdoc_id = groupdocumentid)
        and (documenttypeid is null or v.doctype_id is null or v.doctype_id = documenttypeid)
+       and user_granted(userid, 'p', null, null, null, v.app_id)
      order by v.idxqueue_id nulls last, v.doctype_id nulls last, v.proc_order, v.proc_id
      limit 1;
 end $$;
@@ -115,7 +117,8 @@ begin
       from process p where p.proc_id = processid;
 end $$;
 
--- spGetProcessGlobalScritpPublishedFile (cut to 30 characters): the active GlobalScript processes of an application.
+-- spGetProcessGlobalScritpPublishedFile (cut to 30 characters): the active GlobalScript processes of an application
+-- (on which the user holds a permission).
 create function p_process.spgetprocessglobalscritppublis(applicationid integer default null, userid integer default null)
 returns table (proc_id integer, proc_name varchar, proc_publishedfile text, proc_hashcode integer)
 language plpgsql stable as $$
@@ -124,6 +127,7 @@ begin
     select v.proc_id, v.proc_name, v.proc_publishedfile, v.proc_hashcode
       from vprocess v
      where v.app_id = applicationid and v.event_name = 'GlobalScript' and v.proc_active
+       and user_granted(userid, 'p', null, null, null, v.app_id)
      order by v.proc_order, v.proc_id;
 end $$;
 

@@ -5,9 +5,11 @@ create type p_profile.tid as (id integer);
 create type p_profile.tprofile as (prf_id integer, prf_name varchar, prf_description varchar, comp_id integer, comp_alias varchar,
     prf_insertdate timestamp, prf_updatedate timestamp, user_login varchar, prf_disabled boolean, totalrecords bigint);
 
--- The profiles that match (names match a part, ignoring case), ordered by orderBy and sortDir, rows startRow..endRow.
+-- The profiles that match (names match a part, ignoring case), ordered by orderBy and sortDir, rows startRow..endRow;
+-- of a user (userId), those of the companies where the user holds the permission (any when null) (user_granted).
 create function p_profile.fprofiles(id integer, name varchar, companyalias varchar, disabled boolean, companyid integer,
-    processid integer, orderby varchar, sortdir varchar, startrow integer, endrow integer)
+    processid integer, orderby varchar, sortdir varchar, startrow integer, endrow integer, userid integer default null,
+    permissionname varchar default null)
 returns setof p_profile.tprofile
 language plpgsql stable as $$
 begin
@@ -21,20 +23,21 @@ begin
              where (id is null or p.prf_id = id) and (name is null or p.prf_name ilike '%' || name || '%')
                and (companyalias is null or upper(c.comp_alias) = upper(companyalias))
                and (disabled is null or p.prf_disabled = disabled) and (companyid is null or p.comp_id = companyid)
-               and (processid is null or exists (select 1 from process_profile pp where pp.prf_id = p.prf_id and pp.proc_id = processid))) l
+               and (processid is null or exists (select 1 from process_profile pp where pp.prf_id = p.prf_id and pp.proc_id = processid))
+               and user_granted(userid, 'p', permissionname, p.comp_id, null, null)) l
      where l.rn >= coalesce(startrow, 1) and l.rn <= coalesce(endrow, l.rn)
      order by l.rn;
 end $$;
 
--- spGetProfile / spGetProfileByPermission / spGetProfileByProcess (currentUserId, permissionName: accepted, the list
--- is not narrowed by them).
+-- spGetProfile / spGetProfileByPermission / spGetProfileByProcess: of the user (currentUserId) that holds the
+-- permission (permissionName; any when null).
 create function p_profile.spgetprofile(id integer default null, name varchar default null, companyalias varchar default null,
     disabled boolean default null, companyid integer default null, currentuserid integer default null,
     startrow integer default null, endrow integer default null)
 returns setof p_profile.tprofile
 language plpgsql stable as $$
 begin
-    return query select * from p_profile.fprofiles(id, name, companyalias, disabled, companyid, null, null, null, startrow, endrow);
+    return query select * from p_profile.fprofiles(id, name, companyalias, disabled, companyid, null, null, null, startrow, endrow, currentuserid);
 end $$;
 
 create function p_profile.spgetprofilebypermission(name varchar default null, companyalias varchar default null,
@@ -43,7 +46,8 @@ create function p_profile.spgetprofilebypermission(name varchar default null, co
 returns setof p_profile.tprofile
 language plpgsql stable as $$
 begin
-    return query select * from p_profile.fprofiles(null, name, companyalias, null, companyid, null, orderby, sortdir, startrow, endrow);
+    return query select * from p_profile.fprofiles(null, name, companyalias, null, companyid, null, orderby, sortdir, startrow, endrow,
+        currentuserid, permissionname);
 end $$;
 
 create function p_profile.spgetprofilebyprocess(processid integer default null, currentuserid integer default null,
@@ -51,7 +55,8 @@ create function p_profile.spgetprofilebyprocess(processid integer default null, 
 returns setof p_profile.tprofile
 language plpgsql stable as $$
 begin
-    return query select * from p_profile.fprofiles(null, null, null, null, companyid, processid, null, null, null, null);
+    return query select * from p_profile.fprofiles(null, null, null, null, companyid, processid, null, null, null, null,
+        currentuserid, permissionname);
 end $$;
 
 create function p_profile.spsaveprofile(id integer default null, name varchar default null, description varchar default null,

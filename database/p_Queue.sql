@@ -1,6 +1,8 @@
 -- Package p_Queue: Filas de pesquisa (queues) of the companies and their link to the applications (007 QueueDataAccess),
--- schema p_queue. plpgsql, so the tables (tables_application.sql) are read at call time. The user/permission
--- parameters are taken but not applied (014's access groups). The rows carry the detailed columns and TOTALRECORDS.
+-- schema p_queue. plpgsql, so the tables (tables_application.sql) are read at call time. Of a user (userId), the rows
+-- of the companies (or the application) where the user holds the permission (permissionName; any when null), and, for a
+-- permission named, only the queues granted to the user (accgrp_queue) (user_granted, tables_user.sql). The rows carry
+-- the detailed columns and TOTALRECORDS.
 create schema p_queue;
 
 create type p_queue.tid as (id integer);
@@ -34,7 +36,9 @@ begin
                and (queuealias is null or upper(q.idxqueue_alias) like upper(queuealias))
                and (companyalias is null or upper(c.comp_alias) like upper(companyalias))
                and (applicationid is null or exists (select 1 from app_idxqueue k where k.idxqueue_id = q.idxqueue_id and k.app_id = applicationid))
-               and (compid is null or q.comp_id = compid or (coalesce(showglobal, false) and q.comp_id is null))) l
+               and (compid is null or q.comp_id = compid or (coalesce(showglobal, false) and q.comp_id is null))
+               and user_granted(userid, 'p', permissionname, q.comp_id, null, applicationid)
+               and (permissionname is null or user_granted(userid, 'q', q.idxqueue_id::varchar, q.comp_id, null, applicationid))) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;
@@ -49,7 +53,7 @@ returns setof p_queue.trow
 language plpgsql stable as $$
 begin
     return query select * from p_queue.spgetqueuespaged(queueid => queueid, applicationid => applicationid,
-                                                   compid => compid, showglobal => showglobal);
+                                                   compid => compid, showglobal => showglobal, permissionname => permissionname, userid => userid);
 end $$;
 
 -- spgetqueuebyname: by name, of a company (or of none when compId is null).

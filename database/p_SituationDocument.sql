@@ -1,6 +1,7 @@
 -- Package p_SituationDocument: Situações de documento (document situations) of the companies and their link to the applications (007 SituationDocumentDataAccess),
--- schema p_situationdocument. plpgsql, so the tables (tables_application.sql) are read at call time. The user/permission
--- parameters are taken but not applied (014's access groups). The rows carry the detailed columns and TOTALRECORDS.
+-- schema p_situationdocument. plpgsql, so the tables (tables_application.sql) are read at call time. Of a user
+-- (userId), the rows of the companies (or the application) where the user holds the permission (permissionName; any
+-- when null) (user_granted, tables_user.sql). The rows carry the detailed columns and TOTALRECORDS.
 create schema p_situationdocument;
 
 create type p_situationdocument.tid as (id integer);
@@ -34,7 +35,8 @@ begin
                and (situationdocumentalias is null or upper(q.idxsitdoc_alias) like upper(situationdocumentalias))
                and (companyalias is null or upper(c.comp_alias) like upper(companyalias))
                and (applicationid is null or exists (select 1 from app_idxsituationdoc k where k.idxsitdoc_id = q.idxsitdoc_id and k.app_id = applicationid))
-               and (compid is null or q.comp_id = compid or (coalesce(showglobal, false) and q.comp_id is null))) l
+               and (compid is null or q.comp_id = compid or (coalesce(showglobal, false) and q.comp_id is null))
+               and user_granted(userid, 'p', permissionname, q.comp_id, null, applicationid)) l
      where (startrow is null or l.rn >= startrow)
        and (endrow is null or l.rn <= endrow)
      order by l.rn;
@@ -49,7 +51,7 @@ returns setof p_situationdocument.trow
 language plpgsql stable as $$
 begin
     return query select * from p_situationdocument.spgetsituationsdocumentpaged(situationdocumentid => situationdocumentid, applicationid => applicationid,
-                                                   compid => compid, showglobal => showglobal);
+                                                   compid => compid, showglobal => showglobal, permissionname => permissionname, userid => userid);
 end $$;
 
 -- spgetsituationbyname: by name, of a company (or of none when compId is null).

@@ -15,10 +15,12 @@ create type p_user.tuser as (
 create type p_user.tuserid as (userid integer);
 
 -- The users that match the filters (null matches any; names and logins ignore case, names match a part), ordered
--- by orderBy (a column name, default the name) and sortDir, rows startRow..endRow.
+-- by orderBy (a column name, default the name) and sortDir, rows startRow..endRow; of a logged user, those of the
+-- companies where he holds the permission (permissionId; any when null) (user_granted, tables_user.sql).
 create function p_user.fusers(userid integer, username varchar, userlogin varchar, usermail varchar, domain varchar,
     useractive boolean, companyid integer, companyalias varchar, domainalias varchar, userloginlike varchar,
-    orderby varchar, sortdir varchar, startrow integer, endrow integer)
+    orderby varchar, sortdir varchar, startrow integer, endrow integer, loggeduserid integer default null,
+    permissionid integer default null)
 returns setof p_user.tuser
 language plpgsql stable as $$
 begin
@@ -38,13 +40,14 @@ begin
                and (domainalias is null or upper(v.attdmn_name) = upper(domainalias))
                and (useractive is null or v.user_active = useractive)
                and (companyid is null or v.comp_id = companyid)
-               and (companyalias is null or upper(v.comp_alias) = upper(companyalias))) l
+               and (companyalias is null or upper(v.comp_alias) = upper(companyalias))
+               and user_granted(loggeduserid, 'p', permissionid::varchar, v.comp_id, null, null)) l
      where l.rn >= coalesce(startrow, 1) and l.rn <= coalesce(endrow, l.rn)
      order by l.rn;
 end $$;
 
 -- spGetUser / spGetUserDetails: by id, name, login, mail, domain, state (UserDataAccess.Get), or by the
--- UserEntity filters with paging (loggedUserId, permissionId: accepted, the list is not narrowed by them).
+-- UserEntity filters with paging (of the logged user's companies, see fusers).
 create function p_user.spgetuserdetails(userid integer default null, username varchar default null,
     userlogin varchar default null, usermail varchar default null, domain varchar default null,
     useractive boolean default null, companyid integer default null, loggeduserid integer default null,
@@ -55,7 +58,7 @@ returns setof p_user.tuser
 language plpgsql stable as $$
 begin
     return query select * from p_user.fusers(userid, username, userlogin, usermail, domain, useractive, companyid,
-        companyalias, domainalias, userloginlike, orderby, sortdir, startrow, endrow);
+        companyalias, domainalias, userloginlike, orderby, sortdir, startrow, endrow, loggeduserid, permissionid);
 end $$;
 
 create function p_user.spgetuser(userid integer default null, username varchar default null,
@@ -68,7 +71,7 @@ returns setof p_user.tuser
 language plpgsql stable as $$
 begin
     return query select * from p_user.fusers(userid, username, userlogin, usermail, domain, useractive, companyid,
-        companyalias, domainalias, userloginlike, orderby, sortdir, startrow, endrow);
+        companyalias, domainalias, userloginlike, orderby, sortdir, startrow, endrow, loggeduserid, permissionid);
 end $$;
 
 -- spGetUserToLoginByLogin / ByEmail: the user of a domain with that login (or e-mail).
@@ -86,12 +89,13 @@ begin
     return query select * from p_user.fusers(null, null, null, useremail, domain, null, null, null, null, null, null, null, null, null);
 end $$;
 
--- spGetUserCompleted: one user with every column.
+-- spGetUserCompleted: one user with every column (of the logged user's companies, see fusers).
 create function p_user.spgetusercompleted(userid integer default null, loggeduserid integer default null, permissionid integer default null)
 returns setof p_user.tuser
 language plpgsql stable as $$
 begin
-    return query select * from p_user.fusers(userid, null, null, null, null, null, null, null, null, null, null, null, null, null);
+    return query select * from p_user.fusers(userid, null, null, null, null, null, null, null, null, null, null, null, null, null,
+        loggeduserid, permissionid);
 end $$;
 
 -- spGetUsersByCompanyId: the users of a company.
@@ -125,7 +129,8 @@ begin
     offset coalesce(startrow, 1) - 1 limit coalesce(endrow - coalesce(startrow, 1) + 1, null);
 end $$;
 
--- spGetUserToAddAccessGroup: the users not yet in the access group, by name and state, paged.
+-- spGetUserToAddAccessGroup: the users not yet in the access group, by name and state, paged (of the logged user's
+-- companies, see fusers).
 create function p_user.spgetusertoaddaccessgroup(accessgroupid integer default null, username varchar default null,
     useractive boolean default null, loggeduserid integer default null, startrow integer default null,
     endrow integer default null, permissionid integer default null)
@@ -134,13 +139,15 @@ language plpgsql stable as $$
 begin
     return query
     select (jsonb_populate_record(null::p_user.tuser, to_jsonb(f) || jsonb_build_object('totalrecords', count(*) over ()))).*
-      from (select f.* from p_user.fusers(null, username, null, null, null, useractive, null, null, null, null, null, null, null, null) f
+      from (select f.* from p_user.fusers(null, username, null, null, null, useractive, null, null, null, null, null, null, null, null,
+                                         loggeduserid, permissionid) f
              where not exists (select 1 from accessgroup_users gu where gu.accgrp_id = accessgroupid and gu.user_id = f.user_id)
              order by f.user_name, f.user_id) f
     offset coalesce(startrow, 1) - 1 limit coalesce(endrow - coalesce(startrow, 1) + 1, null);
 end $$;
 
--- spGetUserToAssume: the users whose substitute the logged user is today (userId, userName, companyAlias narrow), paged.
+-- spGetUserToAssume: the users whose substitute the logged user is today (userId, userName, companyAlias narrow) and
+-- who hold the permission (permissionId; any when null) at their company (user_granted, tables_user.sql), paged.
 create function p_user.spgetusertoassume(startrow integer default null, endrow integer default null, userid integer default null,
     username varchar default null, companyalias varchar default null, permissionid integer default null, loggeduserid integer default null)
 returns setof p_user.tuser
@@ -151,6 +158,7 @@ begin
       from (select f.* from p_user.fusers(userid, username, null, null, null, true, null, companyalias, null, null, null, null, null, null) f
              where exists (select 1 from user_substitute s where s.user_id = f.user_id and s.sbt_user_id = loggeduserid
                               and now() between coalesce(s.usersbt_periodinitial, '-infinity') and coalesce(s.usersbt_periodend, 'infinity'))
+               and user_granted(f.user_id, 'p', permissionid::varchar, f.comp_id, null, null)
              order by f.user_name, f.user_id) f
     offset coalesce(startrow, 1) - 1 limit coalesce(endrow - coalesce(startrow, 1) + 1, null);
 end $$;
@@ -317,7 +325,7 @@ begin
 end $$;
 
 -- User profiles: spGetUserProfile (the profiles of a user / users of a profile), spGetUserProfileGroup (by user
--- name and state), spSaveUserProfile / spDeleteUserProfile (comma lists of profile and user ids: every pair; for the
+-- name and state, of the logged user's companies as in fusers), spSaveUserProfile / spDeleteUserProfile (comma lists of profile and user ids: every pair; for the
 -- delete, a list left null (UserProfileDataAccess sends an empty one so) matches any, both null none).
 create function p_user.spgetuserprofile(profileid integer default null, userid integer default null,
     startrow integer default null, endrow integer default null)
@@ -347,6 +355,7 @@ begin
       left join company c on c.comp_id = p.comp_id
      where (profileid is null or up.prf_id = profileid) and (username is null or u.user_name ilike '%' || username || '%')
        and (useractive is null or u.user_active = useractive)
+       and user_granted(loggeduserid, 'p', permissionid::varchar, u.comp_id, null, null)
      order by u.user_name, p.prf_name
     offset coalesce(startrow, 1) - 1 limit coalesce(endrow - coalesce(startrow, 1) + 1, null);
 end $$;

@@ -328,23 +328,27 @@ begin
 end $$;
 
 -- spGet_{APP}_IndexFieldDataById / IndexFieldDataService: one document with its fields (its last access noted), the
--- columns named in upper case as Oracle gives them ({app}_vindexupper; IndexFileBiz's PDF footer matches them by name).
+-- columns named in upper case as Oracle gives them ({app}_vindexupper; IndexFileBiz's PDF footer matches them by name),
+-- when the user sees it (user_sees_document, tables_user.sql).
 create function p_index.spget_{app}_indexfielddatabyid(indexid bigint default null, papp_id integer default null,
     pcurrentuserid integer default null, embedded boolean default null)
 returns setof {app}_vindexupper language plpgsql as $$
 begin
-    update {app}_system set ind_lastaccess = now() where ind_id = indexid;
-    return query select v.* from {app}_vindexupper v where v."IND_ID" = indexid;
+    update {app}_system s set ind_lastaccess = now() where s.ind_id = indexid and user_sees_document(pcurrentuserid, s.app_id, s.idxqueue_id, s.doctype_id);
+    return query select v.* from {app}_vindexupper v where v."IND_ID" = indexid
+                                                       and user_sees_document(pcurrentuserid, v."APP_ID", v."IDXQUEUE_ID", v."DOCTYPE_ID");
 end $$;
 create function p_index.spget_{app}_indexfielddataservice(indexid bigint default null, papp_id integer default null,
     pcurrentuserid integer default null)
 returns setof {app}_vindexupper language plpgsql stable as $$
 begin
-    return query select v.* from {app}_vindexupper v where v."IND_ID" = indexid;
+    return query select v.* from {app}_vindexupper v where v."IND_ID" = indexid
+                                                       and user_sees_document(pcurrentuserid, v."APP_ID", v."IDXQUEUE_ID", v."DOCTYPE_ID");
 end $$;
 
 -- spGet_{APP}_IndexFieldData: the documents whose fields and system columns match the filters (text fields by part,
--- between-fields by their _A/_B bounds, lists as comma-separated ids), rows startRow..endRow, with TOTALRECORDS.
+-- between-fields by their _A/_B bounds, lists as comma-separated ids) that the user sees (user_sees_document; all queues
+-- or all types when allQueue/allDoc), sorted by sortExpr (a column) and sortDir, rows startRow..endRow, with TOTALRECORDS.
 create function p_index.spget_{app}_indexfielddata(indexid bigint default null {fieldparams},
     pgroupdoc_id varchar default null, pdoctype_id varchar default null, pidxqueue_id varchar default null,
     pidxsitdoc_id varchar default null, ppndrsn_id varchar default null, pidsblocklist varchar default null,
@@ -362,10 +366,13 @@ begin
     return query
     select (r.v).*, r.total from (
         select v, count(*) over () as total,
-               row_number() over (order by case when upper(sortdir) = 'DESC' then -v.ind_id else v.ind_id end) as rn
+               row_number() over (order by case when upper(sortdir) = 'DESC' then to_jsonb(v) -> lower(sortexpr) end desc,
+                   case when coalesce(upper(sortdir), 'ASC') <> 'DESC' then to_jsonb(v) -> lower(sortexpr) end,
+                   case when upper(sortdir) = 'DESC' then -v.ind_id else v.ind_id end) as rn
           from {app}_vindex v
          where (indexid is null or v.ind_id = indexid)
            and (coalesce(pind_deleted, false) or not v.ind_deleted)
+           and user_sees_document(pcurrentuserid, v.app_id, v.idxqueue_id, v.doctype_id, allqueue, alldoc)
            and (listindexids is null or v.ind_id::text = any (string_to_array(replace(listindexids, ' ', ''), ',')))
            and (pgroupdoc_id is null or v.groupdoc_id::text = any (string_to_array(pgroupdoc_id, ',')))
            and (pdoctype_id is null or v.doctype_id::text = any (string_to_array(pdoctype_id, ',')))
@@ -392,7 +399,8 @@ begin
      order by r.rn;
 end $$;
 
--- spGet_{APP}_IndexFieldDataId: the ids (at most top) of the documents that match the fields and system columns.
+-- spGet_{APP}_IndexFieldDataId: the ids (at most top) of the documents that match the fields and system columns (and
+-- that the user sees).
 create function p_index.spget_{app}_indexfielddataid(indexid bigint default null {fieldparams},
     pgroupdoc_id integer default null, pdoctype_id integer default null, pidxqueue_id integer default null,
     pidxsitdoc_id integer default null, ppndrsn_id integer default null, pind_machine varchar default null,
@@ -403,6 +411,7 @@ returns table (ind_id bigint) language plpgsql stable as $$
 begin
     return query select v.ind_id from {app}_vindex v
      where not v.ind_deleted and (indexid is null or v.ind_id = indexid)
+       and user_sees_document(pcurrentuserid, v.app_id, v.idxqueue_id, v.doctype_id)
        and (pgroupdoc_id is null or v.groupdoc_id = pgroupdoc_id) and (pdoctype_id is null or v.doctype_id = pdoctype_id)
        and (pidxqueue_id is null or v.idxqueue_id = pidxqueue_id) and (pidxsitdoc_id is null or v.idxsitdoc_id = pidxsitdoc_id)
        and (ppndrsn_id is null or v.pndrsn_id = ppndrsn_id) and (pind_barcode is null or v.ind_barcode = pind_barcode)
@@ -495,17 +504,20 @@ begin
      order by v.ind_id limit nullif(rowcount, 0);
 end $$;
 
--- spGet_{APP}_IndexByPermission: whether the document exists and is not deleted (the user's access groups are 014's).
+-- spGet_{APP}_IndexByPermission: whether the document exists, is not deleted, the user sees it (user_sees_document) and
+-- holds the permission on its application through an access group of the kind asked (user_granted, tables_user.sql).
 create function p_index.spget_{app}_indexbypermission(indexid bigint default null, papp_id integer default null,
     pcurrentuserid integer default null, permissionid integer default null, isintegration boolean default null,
     isweb boolean default null)
 returns table (ispermittedindexid boolean) language plpgsql stable as $$
 begin
-    return query select exists (select 1 from {app}_system s where s.ind_id = indexid and not s.ind_deleted);
+    return query select exists (select 1 from {app}_system s where s.ind_id = indexid and not s.ind_deleted
+        and user_sees_document(pcurrentuserid, s.app_id, s.idxqueue_id, s.doctype_id)
+        and user_granted(pcurrentuserid, 'p', permissionid::varchar, null, null, s.app_id, isintegration, isweb));
 end $$;
 
 -- spGet_{APP}_DocumentFulltext / Freetext (and the MyDocument ones): documents whose file contents or fields hold
--- the key, best first (at most topRank).
+-- the key, best first (at most topRank), that the user sees (user_sees_document).
 create function p_index.spget_{app}_documentfulltext(key varchar default null, toprank integer default null,
     currentuserid integer default null, appid integer default null)
 returns table (rank1 integer, app_id integer, ind_id bigint, idximg_id bigint, idximg_aliasfile varchar, fc_content text,
@@ -521,6 +533,7 @@ begin
       from {app}_files_content c join {app}_files f on f.idximg_id = c.idximg_id join {app}_system s on s.ind_id = c.ind_id
       left join storage st on st.str_id = f.str_id
      where not s.ind_deleted and not f.idximg_deleted and to_tsvector('simple', c.fc_content) @@ plainto_tsquery('simple', words)
+       and user_sees_document(currentuserid, s.app_id, s.idxqueue_id, s.doctype_id)
      order by 1 desc, s.ind_id limit nullif(toprank, 0);
 end $$;
 create function p_index.spget_{app}_documentfreetext(key varchar default null, toprank integer default null,
@@ -777,23 +790,23 @@ returns setof {app}_vpool language sql stable as $$
     select v.* from {app}_vpool v where v.owner_id = ownerid and v.ind_deleted order by v.ind_deletedate desc, v.ind_id;
 $$;
 
--- spSave_{APP}_Path: a file moved to the path.
+-- spSave_{APP}_Path: a file of the owner moved to the path.
 create function p_mydocuments.spsave_{app}_path(ownerid integer default null, indexid bigint default null {fieldparams})
 returns void language sql as $$
-    insert into {app}_data (ind_id {fieldcols}) values (indexid {fieldvals})
+    insert into {app}_data (ind_id {fieldcols}) select indexid {fieldvals} from {app}_system s where s.ind_id = indexid and s.owner_id = ownerid
     on conflict (ind_id) do update set ind_id = excluded.ind_id {fieldset};
-    update {app}_system set ind_updatedate = now() where ind_id = indexid;
+    update {app}_system set ind_updatedate = now() where ind_id = indexid and owner_id = ownerid;
 $$;
 
--- spDel_{APP}_MyDocuments / spRestore_{APP}_MyDocuments: a record marked deleted / back; spRestore_{APP}_Path: the
+-- spDel_{APP}_MyDocuments / spRestore_{APP}_MyDocuments: a record of the owner marked deleted / back; spRestore_{APP}_Path: the
 -- owner's deleted folder at the path back.
 create function p_mydocuments.spdel_{app}_mydocuments(ownerid integer default null, indexid bigint default null)
 returns void language sql as $$
-    update {app}_system set ind_deleted = true, ind_deletedate = now() where ind_id = indexid;
+    update {app}_system set ind_deleted = true, ind_deletedate = now() where ind_id = indexid and owner_id = ownerid;
 $$;
 create function p_mydocuments.sprestore_{app}_mydocuments(ownerid integer default null, indexid bigint default null)
 returns void language sql as $$
-    update {app}_system set ind_deleted = false, ind_deletedate = null, ind_updatedate = now() where ind_id = indexid;
+    update {app}_system set ind_deleted = false, ind_deletedate = null, ind_updatedate = now() where ind_id = indexid and owner_id = ownerid;
 $$;
 create function p_mydocuments.sprestore_{app}_path(ownerid bigint default null, pathtorestore varchar default null)
 returns void language sql as $$
@@ -812,10 +825,10 @@ begin
      where v.ind_id = d.ind_id and v.owner_id = ownerid and (array[{levelarray}])[1:k] is not distinct from folder[1:k];
 end $$;
 
--- spSave_{APP}_Observation: a record's observation.
+-- spSave_{APP}_Observation: the observation of a record of the user's.
 create function p_mydocuments.spsave_{app}_observation(pindexid bigint default null, pobservation varchar default null, puserid integer default null)
 returns void language sql as $$
-    update {app}_system set ind_observation = pobservation, ind_updatedate = now() where ind_id = pindexid;
+    update {app}_system set ind_observation = pobservation, ind_updatedate = now() where ind_id = pindexid and owner_id = puserid;
 $$;
 
 -- spDel_{APP}_MyDocumentsFolder: the owner's folder at the path and all it holds marked deleted; their ids.

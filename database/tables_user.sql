@@ -251,3 +251,46 @@ create table access_log (
     acclog_details        text,
     acclog_insertdate     timestamp not null default now()
 );
+
+-- user_granted(user, kind, item, company, owner, application, integration, web): whether an enabled access group of the
+-- user, of the kind asked (integration, web; either when neither is), grants the item globally or at the company, owner
+-- or application (an application's owner and an owner's company read from their tables): the levels that 014's token
+-- recalculation reads (p_AccessControl.spGetGroupedPermissions). Kind 'p': a permission by name or id (any when null),
+-- 'q': a queue (accgrp_queue), 'd': a document type (accgrp_doctype). No user: true.
+create function user_granted(userid integer, kind char, item varchar, compid integer, ownrid integer, appid integer,
+    integration boolean default null, web boolean default null)
+returns boolean language sql stable as $$
+    select userid is null or exists (
+        select 1 from accessgroup_users gu
+          join access_group g on g.accgrp_id = gu.accgrp_id and not g.accgrp_disabled
+          join (select accgrp_id, 'p' as k, prm_id as id, comp_id, ownr_id, app_id from accgrp_permission
+                union all select accgrp_id, 'q', idxqueue_id, comp_id, ownr_id, app_id from accgrp_queue
+                union all select accgrp_id, 'd', doctype_id, comp_id, ownr_id, app_id from accgrp_doctype) gp
+            on gp.accgrp_id = g.accgrp_id and gp.k = kind
+          left join permission p on kind = 'p' and p.prm_id = gp.id
+          left join application a on a.app_id = appid
+          left join owner o on o.ownr_id = coalesce(ownrid, a.ownr_id)
+         where gu.user_id = userid and (item is null or gp.id::text = item or upper(p.prm_name) = upper(item))
+           and (g.accgrp_integration or not coalesce(integration, false)) and (g.accgrp_web or not coalesce(web, false))
+           and (gp.app_id = appid or gp.app_id is null and (gp.ownr_id = o.ownr_id or gp.ownr_id is null
+                and (gp.comp_id = coalesce(compid, o.comp_id) or gp.comp_id is null))));
+$$;
+
+-- user_sees_document(user, application, queue, document type, all queues, all types): a permission on the application
+-- and, unless all are allowed, the document's queue and type granted to the user (a document without them passes).
+create function user_sees_document(userid integer, appid integer, queueid integer, doctypeid integer,
+    allqueue boolean default false, alldoc boolean default false)
+returns boolean language sql stable as $$
+    select user_granted(userid, 'p', null, null, null, appid)
+       and (coalesce(allqueue, false) or queueid is null or user_granted(userid, 'q', queueid::varchar, null, null, appid))
+       and (coalesce(alldoc, false) or doctypeid is null or user_granted(userid, 'd', doctypeid::varchar, null, null, appid));
+$$;
+
+-- The administrator (user 1, "admin"): a member of "Administradores" (web and integration), which grants every
+-- permission, queue and document type globally.
+insert into users (user_login, user_name, comp_id) select 'admin', 'Administrador', comp_id from company where comp_alias = 'FENBETO';
+insert into access_group (accgrp_name, accgrp_description, user_login, accgrp_integration) values ('Administradores', 'Todas as permissões', 'admin', true);
+insert into accessgroup_users select g.accgrp_id, u.user_id from access_group g, users u where g.accgrp_name = 'Administradores' and u.user_login = 'admin';
+insert into accgrp_permission (accgrp_id, prm_id) select g.accgrp_id, p.prm_id from access_group g, permission p where g.accgrp_name = 'Administradores';
+insert into accgrp_queue (accgrp_id, idxqueue_id) select g.accgrp_id, q.idxqueue_id from access_group g, idxqueue q where g.accgrp_name = 'Administradores';
+insert into accgrp_doctype (accgrp_id, doctype_id) select g.accgrp_id, d.doctype_id from access_group g, documenttype d where g.accgrp_name = 'Administradores';

@@ -88,7 +88,9 @@ namespace Enterprise.Tests
             var code = Unique("A");
             var company = NewCompany(Unique("C"));
             var owner = NewOwner(company, Unique("O"));
-            var user = Login(NewUser(company, null).login);
+            var (userId, login) = NewUser(company, null);
+            Scalar($"insert into accessgroup_users select accgrp_id, {userId} from access_group where accgrp_name = 'Administradores'");
+            var user = Login(login);
             var app = ApplicationBiz.Save(null, code, "Aplicação " + code, "alias " + code, owner, true, "descrição", true, 1, false, null, null, null, null, user, LogInfo);
             var log = UserLogBiz.get(user.LogOn, null, null, null, UserLogTypes.CreateApplication, null, out int? logCount);
             Assert.Equal(1, logCount);

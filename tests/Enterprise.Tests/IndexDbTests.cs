@@ -57,11 +57,13 @@ namespace Enterprise.Tests
 
         private static int AppId(string code) => Convert.ToInt32(Scalar($"select app_id from application where app_code = '{code}'"));
 
-        /// <summary>A user of its own and a storage folder of its own for DEF (the last storage is the one files go to).</summary>
+        /// <summary>A user of its own (in the seeded "Administradores" group) and a storage folder of its own for DEF (the
+        /// last storage is the one files go to).</summary>
         private static UserLoggedEntity NewUser()
         {
             var login = "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var id = Convert.ToInt32(Scalar($"insert into users (user_login, user_name) values ('{login}', 'Usuário {login}') returning user_id"));
+            Scalar($"insert into accessgroup_users select accgrp_id, {id} from access_group where accgrp_name = 'Administradores'");
             return new UserLoggedEntity(null) { Id = id, LogOn = login, Name = "Usuário " + login };
         }
 

@@ -265,6 +265,7 @@ namespace Enterprise.Tests
         {
             var company = NewCompany();
             var owner = NewUser(NewLogin(), "Senha#123", company);
+            Scalar($"insert into accessgroup_users select accgrp_id, {owner} from access_group where accgrp_name = 'Administradores'");
             var substitute = NewUser(NewLogin(), "Senha#123", company);
             var biz = new UserSubstituteBiz(new UserSubstituteDataAccess(Connection, new UserSubstituteLogDataAccess(Connection)));
 
