@@ -571,5 +571,75 @@ namespace Enterprise.Tests
             Assert.Equal(0, anonymous.Get(expired).Id);
             Assert.Equal(0, anonymous.Get("desconhecido").Id);
         }
+
+        /// <summary>A user outside the seeded group; with docView, in a group that grants DocView (4) on the application,
+        /// its first queue and the type Contrato.</summary>
+        private static UserLoggedEntity Outsider(int app, bool docView)
+        {
+            var user = NewUser();
+            Scalar($"delete from accessgroup_users where user_id = {user.Id}");
+            if (!docView)
+                return user;
+            var queue = Scalar("select min(idxqueue_id) from idxqueue");
+            var type = Scalar("select doctype_id from documenttype where doctype_name = 'Contrato'");
+            var group = UserDbTests.GroupBiz.Save(null, "grupo " + user.LogOn, "leitura", "admin", false, null, new[] { $"a|{app}|4" },
+                new[] { $"a|{app}|{queue}" }, new[] { $"a|{app}|{type}" }, 0, 1, LogInfo);
+            UserDbTests.GroupBiz.AddUser(new[] { group }, new[] { user.Id }, null, new[] { group }, 1, "admin", LogInfo);
+            return user;
+        }
+
+        [Fact]
+        public void AccessGroup_TheApplicationAndItsDocumentsSeenOnlyThroughIt()
+        {
+            var app = AppId("DEF");
+            NewStorage(app);
+            var id = SaveDocument(app, NewUser(), "Grupo", "1");
+            var applications = new ApplicationBiz(new ApplicationDataAccess(Connection), null, null, null, null, null);
+            foreach (var granted in new[] { false, true })
+            {
+                var user = Outsider(app, granted);
+                Assert.Equal(granted ? app : 0, applications.Get(new ApplicationEntity(), app, user.Id, null).Id);
+                Assert.Equal(granted ? 1 : 0, IndexBiz.GetFieldData(new DataTable(), id, app, "DEF", user).Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void IsPermittedDocument_OnlyForThePermissionTheGroupGrants()
+        {
+            var app = AppId("DEF");
+            NewStorage(app);
+            var id = SaveDocument(app, NewUser(), "Permitido", "1");
+            var user = Outsider(app, true);
+            Assert.True(IndexBiz.IsPermittedDocument(id, app, "DEF", user.Id, 4, false));
+            Assert.False(IndexBiz.IsPermittedDocument(id, app, "DEF", user.Id, 5, false));
+            Assert.False(IndexBiz.IsPermittedDocument(id, app, "DEF", Outsider(app, false).Id, 4, false));
+        }
+
+        [Fact]
+        public void MyDocuments_AnotherOwnersFileLeftAlone()
+        {
+            var pool = AppId("POOL");
+            var user = NewUser();
+            user.PoolCode = "POOL";
+            NewStorage(pool);
+            var docs = PoolDocs();
+            var id = docs.AddFile("Pasta", null, pool, "POOL", user.Id, "estacao", NewSource("a.txt", "a"), "a.txt", 1,
+                IndexSources.MyDocumentEletronicSource, user, false, LogInfo);
+            var other = NewUser();
+            docs.Delete(new[] { id }, other.Id, "POOL", other, LogInfo);
+            Assert.Empty(docs.GetDeleted(user.Id, "POOL").Rows);
+        }
+
+        [Fact]
+        public void LastDocumentsAccessed_AtMostTheRowsAsked_TheLastFirst()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            NewStorage(app);
+            var ids = new[] { SaveDocument(app, user, "Primeiro", "1"), SaveDocument(app, user, "Segundo", "2") };
+            foreach (var id in ids)
+                IndexBiz.GetFieldData(new DataTable(), id, app, "DEF", user);
+            Assert.Equal(new[] { ids[1] }, IndexBiz.GetLastDocumentsAccessed(user.Id, null, false, 1).Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["IND_ID"])));
+        }
     }
 }

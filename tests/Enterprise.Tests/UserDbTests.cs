@@ -33,7 +33,7 @@ namespace Enterprise.Tests
         private static readonly UserBiz UserBiz = new UserBiz(UserDataAccess, DomainBiz);
         private static readonly AccessGroupLogDataAccess GroupLogDataAccess = new AccessGroupLogDataAccess(Connection);
         private static readonly AccessGroupDataAccess GroupDataAccess = new AccessGroupDataAccess(Connection, GroupLogDataAccess);
-        private static readonly AccessGroupBiz GroupBiz = new AccessGroupBiz(GroupLogDataAccess, GroupDataAccess, Connection, UserBiz, UserLogBiz);
+        internal static readonly AccessGroupBiz GroupBiz = new AccessGroupBiz(GroupLogDataAccess, GroupDataAccess, Connection, UserBiz, UserLogBiz);
         private static readonly AccessControlBiz AccessControlBiz = new AccessControlBiz(new AccessControlDataAccess(Connection), GroupDataAccess);
         private static readonly CommonLogInformation LogInfo = new CommonLogInformation { IsSsl = true, MachineClient = "estacao", IpClient = "127.0.0.1", Url = "http://app.example/usuarios" };
         private static readonly Random Random = new Random();
