@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -58,6 +59,42 @@ namespace Enterprise.Tests
                 Assert.Equal(800, (int)host.Files("lote1", 4)[0]["Width"]);
 
                 Assert.Equal("{}", host.Get("StopCapture"));
+            }
+        }
+
+        [Fact]
+        public void AddPageKeepsTheDocumentSplitOverHttp()
+        {
+            using (var host = new CloudCaptureHost())
+            {
+                host.Page("p1.png", "DOC-001");
+                host.Page("p2.png", null);
+                host.Page("p3.png", "DOC-002");
+                host.Json("ConstructXmlSetting?countIndex=0&xml=" + Uri.EscapeDataString(CloudCaptureTests.Settings));
+                host.Get("JustAcquireImage?identifier=lote1&quantityAcquire=0" + CloudCaptureTests.Scan);
+                var ids = host.Files("lote1", 3, f => CloudCaptureHost.Scanned(f) && (string)f[0]["WithBarcode"] == "DOC-001" && (string)f[2]["WithBarcode"] == "DOC-002").Select(f => (string)f["Id"]).ToList();
+
+                // a página nova entra antes da segunda, no primeiro documento; a terceira segue abrindo o segundo
+                foreach (var page in Directory.GetFiles(host.Scanner)) File.Delete(page);
+                host.Page("p4.png", null);
+                host.Get("AddPage?identifier=lote1&beforeFileId=" + ids[1] + CloudCaptureTests.Scan);
+                var files = host.Files("lote1", 4, f => !ids.Contains((string)f[1]["Id"]) && (string)f[3]["WithBarcode"] == "DOC-002");
+                Assert.Equal(new[] { "DOC-001", "", "", "DOC-002" }, files.Select(f => (string)f["WithBarcode"]));
+                Assert.Equal(new[] { ids[0], ids[1], ids[2] }, new[] { (string)files[0]["Id"], (string)files[2]["Id"], (string)files[3]["Id"] });
+            }
+        }
+
+        [Fact]
+        public void ApplyFiltersWithNoFilterKeepsThePageOverHttp()
+        {
+            using (var host = new CloudCaptureHost())
+            {
+                host.Page("p1.png", null);
+                host.Json("ConstructXmlSetting?countIndex=0&xml=" + Uri.EscapeDataString(CloudCaptureTests.Settings));
+                host.Get("JustAcquireImage?identifier=lote1&quantityAcquire=0" + CloudCaptureTests.Scan);
+                var id = (string)host.Files("lote1", 1, CloudCaptureHost.Scanned)[0]["Id"];
+                Assert.Equal(new Size(600, 800), Picture(host.Data("ApplyFilters/" + id + "/0")));
+                Assert.True(File.Exists((string)JArray.Parse(host.Json("LoadBatchFiles?identifier=lote1"))[0]["Full_Path"]));
             }
         }
     }

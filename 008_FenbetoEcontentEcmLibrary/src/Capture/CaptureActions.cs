@@ -571,7 +571,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
         }
 
         // Digitaliza uma página (a captura limitada a 1) e a devolve depois dos filtros e da leitura de códigos
-        private AcquiredFileEntity AcquireOne(string identifier, int? pagesCount, int factor, string direction,
+        public AcquiredFileEntity AcquireOne(string identifier, int? pagesCount, int factor, string direction,
             bool firstStop, int jumpStart, int jumpEnd, int breakByFileQuantity, bool coverEnable)
         {
             addedPage = Guid.Empty;
