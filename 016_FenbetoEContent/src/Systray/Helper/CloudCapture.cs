@@ -105,17 +105,25 @@ namespace Fenbeto.EContent.Systray.Helper
 
         public Stream RotateImage(string fileId, string page, string angle, string random) => ImageHandler.GetResponseWithImage(Capture.GetFilePath(Guid.Parse(fileId)), page, angle);
 
-        public Stream ViewThumbnail(string fileId, string random) => ImageHandler.GetResponseWithImage(Capture.GetThumbnailFilePath(Guid.Parse(fileId)), "1", "0");
+        // A miniatura da página, na largura da appSetting ThumbWidth (o CaptureActions não grava miniaturas)
+        public Stream ViewThumbnail(string fileId, string random) => ImageHandler.GetThumbnailImage(Capture.GetFilePath(Guid.Parse(fileId)), int.Parse(ConfigurationManager.AppSettings["ThumbWidth"]));
 
-        public Task<string> JustImportFile(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int quantityImport, int breakByFileQuantity, bool coverEnable) =>
-            Task.Run(() => Capture.JustImportFile(identifier, Capture.GetSelectedFilesToImport(), factor, direction, firstStop, jumpStart, jumpEnd, quantityImport, breakByFileQuantity, coverEnable));
+        // O diálogo de arquivos abre na thread da interface do formulário oculto, como o scanner é conduzido; a importação segue em segundo plano
+        public Task<string> JustImportFile(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int quantityImport, int breakByFileQuantity, bool coverEnable)
+        {
+            var files = (string[])form.Invoke(new Func<string[]>(Capture.GetSelectedFilesToImport));
+            return Task.Run(() => Capture.JustImportFile(identifier, files, factor, direction, firstStop, jumpStart, jumpEnd, quantityImport, breakByFileQuantity, coverEnable));
+        }
 
         public string ImportFileWithoutSettings(string identifier) => Capture.ImportFileWithoutSettings(identifier);
 
         public string EndDocument(string documentId, bool partilEnd, string fileIdList, string userLogon, int userId, int appId, string appCode, string appAlias, long indId, string source, bool exist, string mode, int docPerFile, bool appPool, string fields, string serverUpload, int bytesPerPacket, int uploadThreads, int errorAttempt, string serverUploadBackup, string fileLog)
         {
             var ids = partilEnd ? Split(fileIdList).ToList() : Capture.GetFileByIdentifier(documentId).Select(f => f.ID.ToString()).ToList();
-            return JsonConvert.SerializeObject(DocumentHelper.EndDocument(documentId, DocumentHelper.GetFieldData(Query(nameof(fields))), Capture.GetFileByFileIdList(ids), serverUpload, userLogon, userId, exist,
+            var files = Capture.GetFileByFileIdList(ids);
+            // Um documento sem páginas não vai à fila de envio
+            if (files.Count == 0) throw new InvalidOperationException(documentId + ": documento sem páginas");
+            return JsonConvert.SerializeObject(DocumentHelper.EndDocument(documentId, DocumentHelper.GetFieldData(Query(nameof(fields))), files, serverUpload, userLogon, userId, exist,
                 appId, appCode, appAlias, indId, source, mode, docPerFile, appPool, serverUploadBackup, bytesPerPacket, uploadThreads, errorAttempt, Capture.GetXmlBarcodeByFileIdList(ids), false));
         }
 
