@@ -25,6 +25,7 @@ namespace EContentServices
         [OperationContract] bool SaveTransmissionLogDoc(string[] protocol, long? indexId, string identifier, int applicationId, string workstation, long fileSize, string server, string userLogin, string endPath);
         [OperationContract] bool SaveTransmissionLogBatch(string[] protocol, long[] indIds, long[] indIdCover, string[] identifier, int applicationId, string workstation, long[] fileSize, string server, string userLogin, string endPath, string applicationCode);
         [OperationContract] bool SaveLogEndDocumentError(long id, int userId, string applicationCode, string error, int? userAssumeId);
+        [OperationContract] byte[] DownloadEdit(int fileId, int applicationId, string applicationCode);
     }
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
@@ -112,6 +113,12 @@ namespace EContentServices
         {
             return Log(new XElement("endDocumentError", new XAttribute("id", id), new XAttribute("userId", userId),
                 new XAttribute("applicationCode", applicationCode ?? ""), error));
+        }
+
+        /// <summary>A document's file to edit: the file named by its id in the application's folder under appSetting EditFiles.</summary>
+        public byte[] DownloadEdit(int fileId, int applicationId, string applicationCode)
+        {
+            return File.ReadAllBytes(Path.Combine(_settings["EditFiles"] ?? "EditFiles", applicationCode, fileId.ToString()));
         }
 
         /// <summary>Appends one line to the log file (appSetting TransmissionLog).</summary>

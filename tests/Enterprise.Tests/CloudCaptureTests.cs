@@ -1,5 +1,9 @@
+using System.Collections.Specialized;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using EContentServices;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -40,6 +44,31 @@ namespace Enterprise.Tests
                 Assert.Equal((string)files[1]["Id"], (string)host.Files("lote1", 1)[0]["Id"]);
                 Assert.Contains("success", host.Json("Shutdown"));
                 Assert.True(host.Tray.WaitForExit(30000));
+            }
+        }
+
+        [Fact]
+        public void GetScannerInfoAnswersTheScannersCapabilitiesOverHttp()
+        {
+            using (var host = new CloudCaptureHost())
+            {
+                var capabilities = JArray.Parse(host.Json("GetScannerInfo?onlySupported=true&scanner=Folder%20Scanner"));
+                Assert.Equal(5, capabilities.Count);
+                Assert.Equal("200", (string)capabilities.Single(c => (string)c["Capability"] == "ICAP_XRESOLUTION")["CurrentValue"]);
+            }
+        }
+
+        [Fact]
+        public void DownloadToEditSavesTheServersFileForTheUserOverHttp()
+        {
+            var held = ProgramRunner.NewFolder();
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(held, "CONTRATOS")).FullName, "5"), "contrato 5");
+            using (new EContentServer("http://127.0.0.1:8085/", new NameValueCollection { { "EditFiles", held } }))
+            using (var host = new CloudCaptureHost())
+            {
+                var path = (string)JObject.Parse(host.Json("DownloadToEdit?urlServer=127.0.0.1:8085&indexId=7&fileId=5&applicationId=2&applicationCode=CONTRATOS&isVersion=false&userToken=t&action=edit"))["path"];
+                Assert.StartsWith(host.Profile, path);
+                Assert.Equal("contrato 5", File.ReadAllText(path));
             }
         }
     }

@@ -48,7 +48,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
         private string sourceCapture;
         private int InputOrder { get; set; }
 
-        private CapabilityCollection capabilityCollection;
+        public CapabilityCollection capabilityCollection;
         private ModifyBitDepthCommand commandToSaveCapture;
         private bool notApplyImportCapture;
         private bool notVerifyBarcodeCapture;

@@ -1,12 +1,19 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 
 namespace Fenbeto.EContent.Systray.Helper
 {
     public partial class CloudCapture
     {
-        public string DownloadToEdit(string urlServer, int indexId, int fileId, int applicationId, string applicationCode, bool isVersion, string userToken, string action) => NotSupported(nameof(DownloadToEdit));
+        // O arquivo do servidor (DesktopIntegration DownloadEdit) vai para a pasta de edição do usuário, "Zeev Docs\Edit\<aplicação>\<documento>\<arquivo>"; o serviço só dá o conteúdo
+        public string DownloadToEdit(string urlServer, int indexId, int fileId, int applicationId, string applicationCode, bool isVersion, string userToken, string action)
+        {
+            string path = Path.Combine(Directory.CreateDirectory(Path.Combine(connectedUser.GetDirectoryUser(false), "Edit", applicationCode, indexId.ToString())).FullName, fileId.ToString());
+            File.WriteAllBytes(path, Fenbeto.EContent.Integration.Helper.DesktopIntegrationServiceHelper.DownloadEdit(urlServer, fileId, applicationId, applicationCode));
+            return JsonConvert.SerializeObject(new { status = "success", path });
+        }
 
         public string SendFileToDocument(string fullpath, string action) => NotSupported(nameof(SendFileToDocument));
 

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using SolraFen;
 using ZenleNia;
 
@@ -14,8 +16,8 @@ namespace Fenbeto.EContent.Systray.Helper
         // Pasta de transmissão que o Boomerang envia (CustomTransmissionFiles ou "Zeev Docs\TransmissionFiles" do usuário)
         private string TransmissionPath => connectedUser.GetTransmissionFilePath(true);
 
-        // O CaptureActions guarda as capacidades do scanner (LoadCapabilities) em membro privado e nada público as devolve
-        public string GetScannerInfo(bool onlySupported, string scanner) => NotSupported(nameof(GetScannerInfo));
+        // As capacidades do scanner que o CaptureActions carrega (LoadCapabilities) ao criar o controle TWAIN e ao escolher o scanner
+        public string GetScannerInfo(bool onlySupported, string scanner) => JsonConvert.SerializeObject(Capture.capabilityCollection.Where(c => c.Supported || !onlySupported), new StringEnumConverter());
 
         public string GetSystemInfo() => new FileManager().SystemInfo();
 
