@@ -1,4 +1,4 @@
-using System.Collections.Specialized;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -58,17 +58,31 @@ namespace Enterprise.Tests
             }
         }
 
+        private static EContentServer server;
+
+        // The stand-in server in a domain of its own, as the other tests run it (Mono's WCF host left later tests of this domain a completed TransactionScope)
+        private static void Serve() => server = new EContentServer("http://127.0.0.1:8085/", ConfigurationManager.AppSettings);
+
+        private static void Stop() => server.Dispose();
+
         [Fact]
         public void DownloadToEditSavesTheServersFileForTheUserOverHttp()
         {
             var held = ProgramRunner.NewFolder();
             File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(held, "CONTRATOS")).FullName, "5"), "contrato 5");
-            using (new EContentServer("http://127.0.0.1:8085/", new NameValueCollection { { "EditFiles", held } }))
-            using (var host = new CloudCaptureHost())
+            var domain = HelperTests.RunWithAppSettings(Serve, "EditFiles", held);
+            try
             {
-                var path = (string)JObject.Parse(host.Json("DownloadToEdit?urlServer=127.0.0.1:8085&indexId=7&fileId=5&applicationId=2&applicationCode=CONTRATOS&isVersion=false&userToken=t&action=edit"))["path"];
-                Assert.StartsWith(host.Profile, path);
-                Assert.Equal("contrato 5", File.ReadAllText(path));
+                using (var host = new CloudCaptureHost())
+                {
+                    var path = (string)JObject.Parse(host.Json("DownloadToEdit?urlServer=127.0.0.1:8085&indexId=7&fileId=5&applicationId=2&applicationCode=CONTRATOS&isVersion=false&userToken=t&action=edit"))["path"];
+                    Assert.StartsWith(host.Profile, path);
+                    Assert.Equal("contrato 5", File.ReadAllText(path));
+                }
+            }
+            finally
+            {
+                domain.DoCallBack(Stop);
             }
         }
     }
