@@ -108,12 +108,9 @@ namespace Fenbeto.EContent.Systray.Helper
         // A miniatura da página, na largura da appSetting ThumbWidth (o CaptureActions não grava miniaturas)
         public Stream ViewThumbnail(string fileId, string random) => ImageHandler.GetThumbnailImage(Capture.GetFilePath(Guid.Parse(fileId)), int.Parse(ConfigurationManager.AppSettings["ThumbWidth"]));
 
-        // O diálogo de arquivos abre na thread da interface do formulário oculto, como o scanner é conduzido; a importação segue em segundo plano
-        public Task<string> JustImportFile(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int quantityImport, int breakByFileQuantity, bool coverEnable)
-        {
-            var files = (string[])form.Invoke(new Func<string[]>(Capture.GetSelectedFilesToImport));
-            return Task.Run(() => Capture.JustImportFile(identifier, files, factor, direction, firstStop, jumpStart, jumpEnd, quantityImport, breakByFileQuantity, coverEnable));
-        }
+        // O diálogo de arquivos abre na thread da interface do formulário oculto, pedido de dentro da tarefa em segundo plano (o pedido não prende o host)
+        public Task<string> JustImportFile(string identifier, int factor, string direction, bool firstStop, int jumpStart, int jumpEnd, int quantityImport, int breakByFileQuantity, bool coverEnable) =>
+            Task.Run(() => Capture.JustImportFile(identifier, (string[])form.Invoke(new Func<string[]>(Capture.GetSelectedFilesToImport)), factor, direction, firstStop, jumpStart, jumpEnd, quantityImport, breakByFileQuantity, coverEnable));
 
         public string ImportFileWithoutSettings(string identifier) => Capture.ImportFileWithoutSettings(identifier);
 
