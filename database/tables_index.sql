@@ -379,6 +379,8 @@ begin
            and (pidxqueue_id is null or v.idxqueue_id::text = any (string_to_array(pidxqueue_id, ',')))
            and (pidxsitdoc_id is null or v.idxsitdoc_id::text = any (string_to_array(pidxsitdoc_id, ',')))
            and (ppndrsn_id is null or v.pndrsn_id::text = any (string_to_array(ppndrsn_id, ',')))
+           and (pidsblocklist is null or exists (select 1 from {app}_locked lk where lk.ind_id = v.ind_id
+                    and lk.user_id::text = any (string_to_array(pidsblocklist, ','))))
            and (pind_machine is null or v.ind_machine ilike '%' || pind_machine || '%')
            and (pind_barcode is null or v.ind_barcode ilike '%' || pind_barcode || '%')
            and (pind_identifier is null or v.ind_identifier ilike '%' || pind_identifier || '%')
@@ -390,10 +392,16 @@ begin
            and (pind_usingdoc is null or v.ind_usingdoc = pind_usingdoc)
            and (pidximg_aliasfile is null or exists (select 1 from {app}_files fl where fl.ind_id = v.ind_id
                     and not fl.idximg_deleted and fl.idximg_aliasfile ilike '%' || pidximg_aliasfile || '%'))
+           and (pidximg_signed is null or exists (select 1 from {app}_files fl where fl.ind_id = v.ind_id
+                    and not fl.idximg_deleted and fl.idximg_signed) = pidximg_signed::boolean)
            and (pcodflowexecuteuid is null or exists (select 1 from {app}_flow fw where fw.ind_id = v.ind_id
                     and fw.codflowexecuteuid::text = lower(pcodflowexecuteuid)))
            and (pcodflowexecuteid is null or exists (select 1 from {app}_flow fw where fw.ind_id = v.ind_id
                     and fw.codflowexecute = pcodflowexecuteid))
+           and (pcodflowexecutetaskuid is null or exists (select 1 from {app}_flow fw where fw.ind_id = v.ind_id
+                    and fw.codflowexecutetaskuid::text = lower(pcodflowexecutetaskuid)))
+           and (pcodflowexecutetaskid is null or exists (select 1 from {app}_flow fw where fw.ind_id = v.ind_id
+                    and fw.codflowexecutetask = pcodflowexecutetaskid))
            {fieldfilter}) r
      where (startrow is null or r.rn >= startrow) and (endrow is null or r.rn <= endrow)
      order by r.rn;
@@ -415,6 +423,9 @@ begin
        and (pgroupdoc_id is null or v.groupdoc_id = pgroupdoc_id) and (pdoctype_id is null or v.doctype_id = pdoctype_id)
        and (pidxqueue_id is null or v.idxqueue_id = pidxqueue_id) and (pidxsitdoc_id is null or v.idxsitdoc_id = pidxsitdoc_id)
        and (ppndrsn_id is null or v.pndrsn_id = ppndrsn_id) and (pind_barcode is null or v.ind_barcode = pind_barcode)
+       and (pind_machine is null or v.ind_machine ilike '%' || pind_machine || '%') and (pind_pagecount is null or v.ind_pagecount = pind_pagecount)
+       and (pind_insertdate is null or v.ind_insertdate = pind_insertdate) and (pind_updatedate is null or v.ind_updatedate = pind_updatedate)
+       and (pind_usingdoc is null or v.ind_usingdoc = pind_usingdoc)
        {fieldfilter}
      order by v.ind_id limit nullif(top, 0);
 end $$;

@@ -318,6 +318,36 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Search_SignedFile_FlowTask_PageCount_OnlyTheMatchingDocument()
+        {
+            var app = AppId("DEF");
+            var user = NewUser();
+            NewStorage(app);
+            var nome = "Critério " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var ids = new[] { SaveDocument(app, user, nome, "1", NewSource("a.txt", "a")), SaveDocument(app, user, nome, "2", NewSource("b.txt", "b")), SaveDocument(app, user, nome, "3") };
+            FileBiz.AddFile(ids[0], NewSource("s.txt", "s"), false, "s.txt", 1, user.LogOn, 1, app, "DEF", user, LogTypes.AddFileDocument, null, "end", LogInfo, true);
+            var task = Guid.NewGuid();
+            new FlowBiz(new FlowDataAccess(Connection), IndexDataAccess).Save(ids[1], Guid.NewGuid(), null, task, 7, "DEF", user, LogTypes.EditDocument, LogInfo);
+            Func<string, string, string, string, IEnumerable<long>> search = (name, value, taskUid, taskId) =>
+            {
+                var fields = new IndexFieldDataCollection();
+                fields.Add("NOME", nome);
+                if (name != null) fields.Add(name, value);
+                int count;
+                return IndexBiz.GetFieldData(new DataTable(), fields, null, app, "DEF", user, null, false, null, null, new Filter(1, 10), null, null, taskUid, taskId, out count)
+                    .Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r["IND_ID"])).ToArray();
+            };
+            Assert.Equal(new[] { ids[0] }, search("IDXIMG_SIGNED", "True", null, null));
+            Assert.Equal(new[] { ids[1], ids[2] }, search("IDXIMG_SIGNED", "False", null, null));
+            Assert.Equal(new[] { ids[1] }, search(null, null, task.ToString(), null));
+            Assert.Equal(new[] { ids[1] }, search(null, null, null, "7"));
+            var pages = new IndexFieldDataCollection();
+            pages.Add("NOME", nome);
+            pages.Add("IND_PAGECOUNT", "2");
+            Assert.Equal(new[] { ids[0] }, IndexBiz.GetFieldDataId(pages, app, "DEF", user, 10));
+        }
+
+        [Fact]
         public void MyDocuments_FileSavedInAFolder_Listed_MovedToAnotherFolder_DeletedAndRestored()
         {
             var pool = AppId("POOL");
