@@ -2,6 +2,7 @@ using System;
 using System.Drawing.Imaging;
 using System.IO;
 using Fenbeto.Econtent.Ecm.Library.IO.Aspose.Interfaces;
+using Fenbeto.Econtent.Ecm.Library.IO.Business;
 using Fenbeto.Econtent.Ecm.Library.IO.Enums;
 using Fenbeto.Econtent.Ecm.Library.IO.PdfSharp;
 using global::PdfSharp.Drawing;
@@ -88,6 +89,33 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
                                 }
                             }
                         }
+                    break;
+
+                case FileExtension.Doc:
+                case FileExtension.Docx:
+                case FileExtension.Htm:
+                case FileExtension.Html:
+                case FileExtension.Odt:
+                case FileExtension.Rtf:
+                case FileExtension.Txt:
+                case FileExtension.Wpd:
+                case FileExtension.Wps:
+                case FileExtension.Xml:
+                case FileExtension.Ods:
+                case FileExtension.Xls:
+                case FileExtension.Xlsb:
+                case FileExtension.Xlsx:
+                case FileExtension.Odp:
+                case FileExtension.Ppt:
+                case FileExtension.Pptx:
+                    // Word, Excel and PowerPoint files: their pages rendered to a TIFF as TiffAsposeFileConverter does, then added as an image is
+                    var tiff = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tiff");
+                    try
+                    {
+                        new TiffAsposeFileConverter(new FileStorageBiz()).ConvertFile(filePath, tiff);
+                        AddFile(output, tiff, FileExtension.Tiff);
+                    }
+                    finally { File.Delete(tiff); }
                     break;
 
                 default:
