@@ -386,8 +386,28 @@ namespace Enterprise.Tests
             }
             using (var capture = new CaptureActions(SaveSettings("jpg", 8, 24, ""), false))
             {
-                ImportAndRead(capture, "j", new[] { tiff });
+                Assert.Equal(new[] { 100, 200, 300 }, ImportAndRead(capture, "j", new[] { tiff }).Select(x => (int)x["Width"]));
                 Assert.Equal(new[] { 100, 200, 300 }, capture.GetFileByIdentifier("j").Select(x => Image.FromFile(x.FullPath).Width));
+            }
+            // text, blank, text (turned): the blank page is dropped, pages 1 and 3 keep their files
+            string folder = Path.GetDirectoryName(tiff), blank = Path.Combine(folder, "blank.tif");
+            using (var viewer = new DRARITEC.ImageMan.Winforms.Viewer())
+            using (var text = new Bitmap(FramedPage(folder, "t.png")))
+            using (var white = new Bitmap(500, 700, PixelFormat.Format24bppRgb))
+            {
+                using (var g = Graphics.FromImage(white)) g.Clear(Color.White);
+                viewer.Images.Add(new DRARITEC.ImageMan.ImImage(text));
+                viewer.Images.Add(new DRARITEC.ImageMan.ImImage(white));
+                text.RotateFlip(RotateFlipType.Rotate90FlipNone);
+                viewer.Images.Add(new DRARITEC.ImageMan.ImImage(text));
+                viewer.Save(blank, new DRARITEC.ImageMan.Codecs.TifEncoder());
+            }
+            using (var capture = new CaptureActions(SaveSettings("jpg", 8, 24, "<filter id=\"7\" type=\"BLANKPAGEREMOVAL\" enabled=\"1\"><additionalSetting><item name=\"size\" value=\"12000\"/></additionalSetting></filter>"), false))
+            {
+                Assert.Equal(new[] { 600, 800 }, ImportAndRead(capture, "k", new[] { blank }).Select(x => (int)x["Width"]));
+                var kept = capture.GetFileByIdentifier("k");
+                Assert.Equal(new[] { 600, 800 }, kept.Select(x => Image.FromFile(x.FullPath).Width));
+                Assert.Equal(2, Directory.GetFiles(Path.GetDirectoryName(kept[0].FullPath)).Length);
             }
             using (var capture = new CaptureActions(SaveSettings("tif", 4, 1, ""), false))
             using (var tif = BitMiracle.LibTiff.Classic.Tiff.Open((string)ImportAndRead(capture, "t", new[] { tiff })[0]["Full_Path"], "r"))

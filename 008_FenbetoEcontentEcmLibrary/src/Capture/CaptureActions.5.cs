@@ -136,18 +136,20 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                                             File.Delete(newTempFile);
                                         }
 
-                                        AllFiles.Remove(tempFile);
+                                        if (i == 0 && AllFiles.Remove(tempFile))
+                                            id--;
+                                        continue;
                                     }
 
                                     if (v.Images.Count > 1 && i > 0)
                                     {
 
-                                        AllFiles.Insert(id++, new AcquiredFileEntity(tempFile.DocumentId, newTempFile, Path.GetFileName(newTempFile), fileExtension, tempFile.ThumbnailFullPath, fileInfo.Length, v.Images.CurrentImage.Width, v.Images.CurrentImage.Height, tempFile.Source, bitsPixel, tempFile.MainBarcode, tempFile.XmlBarcode, 0, true, false, string.Empty, true, InputOrder));
+                                        AllFiles.Insert(id++, new AcquiredFileEntity(tempFile.DocumentId, newTempFile, Path.GetFileName(newTempFile), fileExtension, tempFile.ThumbnailFullPath, fileInfo.Length, v.Images[i].Width, v.Images[i].Height, tempFile.Source, bitsPixel, tempFile.MainBarcode, tempFile.XmlBarcode, 0, true, false, string.Empty, true, InputOrder));
                                         InputOrder++;
                                     }
                                     else
                                     {
-                                        tempFile.Update(tempFile.DocumentId, newTempFile, originalName, fileExtension, tempFile.ThumbnailFullPath, fileInfo.Length, v.Images.CurrentImage.Width, v.Images.CurrentImage.Height, tempFile.Source, bitsPixel, tempFile.MainBarcode, tempFile.XmlBarcode, 0, true, false, true);
+                                        tempFile.Update(tempFile.DocumentId, newTempFile, originalName, fileExtension, tempFile.ThumbnailFullPath, fileInfo.Length, v.Images[i].Width, v.Images[i].Height, tempFile.Source, bitsPixel, tempFile.MainBarcode, tempFile.XmlBarcode, 0, true, false, true);
                                     }
                                 }
 
