@@ -261,34 +261,17 @@ namespace Enterprise.Tests
                 unsupported.Single().GetType().GetProperty("FileName").GetValue(unsupported.Single()) });
         }
 
-        /// <summary>A page captured as 008 saves it (a JPEG written by System.Drawing, which libgdiplus reads back at 0 DPI)
-        /// printed through 011's converter: one page, its size taken at 96 DPI.</summary>
+        /// <summary>A page captured as 008 saves it (a JPEG written by System.Drawing, which libgdiplus reads back at 0 DPI),
+        /// a PDF, a text and a Word file printed through 011's converter into one PDF: the page's size taken at 96 DPI, the
+        /// text and Word files rendered to pages as 011 converts them to TIFF.</summary>
         [Fact]
-        public void Files_CapturedJpegPage_PrintedIntoOnePdf()
+        public void Files_CapturedJpegPdfTextAndWordFiles_PrintedIntoOnePdf()
         {
             var app = AppId("DEF");
             var user = NewUser();
             NewStorage(app);
             var jpg = Path.Combine(ProgramRunner.NewFolder(), "pagina.jpg");
             using (var bitmap = new System.Drawing.Bitmap(960, 480)) bitmap.Save(jpg, System.Drawing.Imaging.ImageFormat.Jpeg);
-            var id = SaveDocument(app, user, "Captura", "1", jpg);
-            var fileBiz = new IndexFileBiz(Connection, FileDataAccess, StorageBiz, null, LogXml, LogBiz, new FileStorageBiz(), new ImageBiz(new FileStorageBiz()),
-                new PdfAsposeFileConverter(), new DigitalSignatureBiz(new FileStorageBiz(), new PdfSharpDigitalSignatureBiz()), new PdfSharpDocument(), null);
-            var printed = Path.Combine(ProgramRunner.NewFolder(), "impressao.pdf");
-
-            fileBiz.MergeFilesToPrintPdf(fileBiz.GetFiles(id, app, "DEF").ToArray(), printed, out var pages, out _, out _, app, "DEF", null, user.Id, "Página", IndexBiz);
-
-            var pdf = PdfReader.Open(printed, PdfDocumentOpenMode.Import);
-            Assert.Equal((1, 1, 720.0, 360.0), (pages, pdf.PageCount, pdf.Pages[0].Width.Point, pdf.Pages[0].Height.Point));
-        }
-
-        /// <summary>A document's text and Word files printed with its PDF: rendered to pages as 011 converts them to TIFF.</summary>
-        [Fact]
-        public void Files_PdfTextAndWordFiles_PrintedIntoOnePdf()
-        {
-            var app = AppId("DEF");
-            var user = NewUser();
-            NewStorage(app);
             var docx = Path.Combine(ProgramRunner.NewFolder(), "contrato.docx");
             FilesHelper.CreateZipFile(new Dictionary<string, string> {
                 ["[Content_Types].xml"] = NewSource("t.xml", "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/>"
@@ -296,14 +279,15 @@ namespace Enterprise.Tests
                 ["_rels/.rels"] = NewSource("r.xml", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" "
                     + "Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"word/document.xml\"/></Relationships>"),
                 ["word/document.xml"] = NewSource("d.xml", "<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body><w:p><w:r><w:t>Cláusula primeira</w:t></w:r></w:p></w:body></w:document>") }, docx);
-            var id = SaveDocument(app, user, "Impressão", "1", Pdf(2), NewSource("notas.txt", "primeira linha\nsegunda linha"), docx);
+            var id = SaveDocument(app, user, "Impressão", "1", jpg, Pdf(2), NewSource("notas.txt", "primeira linha\nsegunda linha"), docx);
             var fileBiz = new IndexFileBiz(Connection, FileDataAccess, StorageBiz, null, LogXml, LogBiz, new FileStorageBiz(), new ImageBiz(new FileStorageBiz()),
                 new PdfAsposeFileConverter(), new DigitalSignatureBiz(new FileStorageBiz(), new PdfSharpDigitalSignatureBiz()), new PdfSharpDocument(), null);
             var printed = Path.Combine(ProgramRunner.NewFolder(), "impressao.pdf");
 
             var unsupported = fileBiz.MergeFilesToPrintPdf(fileBiz.GetFiles(id, app, "DEF").ToArray(), printed, out var pages, out _, out var converted, app, "DEF", null, user.Id, "Página", IndexBiz).Item1;
 
-            Assert.Equal((0, 3, 4, 4), (unsupported.Length, converted, pages, PdfReader.Open(printed, PdfDocumentOpenMode.Import).PageCount));
+            var pdf = PdfReader.Open(printed, PdfDocumentOpenMode.Import);
+            Assert.Equal((0, 4, 5, 5, 720.0, 360.0), (unsupported.Length, converted, pages, pdf.PageCount, pdf.Pages[0].Width.Point, pdf.Pages[0].Height.Point));
         }
 
         /// <summary>In a domain of its own: once System.Web is at work (IndexLogXmlHelper reads HttpRuntime when a
