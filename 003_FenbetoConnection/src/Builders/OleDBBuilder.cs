@@ -152,7 +152,8 @@ namespace Fenbeto.Connection.Builders
             }
             else if (typeof(TResult).Equals(typeof(IDataReader)))
             {
-                OleDbDataReader reader = this.Command.ExecuteReader();
+                OleDbDataReader reader = this.Command.ExecuteReader(wasClosed ? CommandBehavior.CloseConnection : CommandBehavior.Default);
+                wasClosed = false;
                 value = reader;
             }
             else if (typeof(TResult).Equals(typeof(DataTable)))
