@@ -44,6 +44,14 @@ namespace Oracle.ManagedDataAccess.Client
 
         public IDataReader ExecuteReader() => Run().CreateDataReader();
 
+        /// <summary>The rows are read at once, so CloseConnection closes the connection before the reader is handed on.</summary>
+        public IDataReader ExecuteReader(CommandBehavior behavior)
+        {
+            var reader = ExecuteReader();
+            if (behavior == CommandBehavior.CloseConnection) Connection.Close();
+            return reader;
+        }
+
         public int ExecuteNonQuery()
         {
             if (CommandType == CommandType.StoredProcedure)

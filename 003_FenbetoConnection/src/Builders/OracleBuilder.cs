@@ -199,7 +199,7 @@ namespace Fenbeto.Connection.Builders
                 oraAdapter.SelectCommand = Command;
 
                 if (startRow.HasValue && endRow.HasValue)
-                    oraAdapter.Fill(dataSet, startRow.Value, endRow.Value, "DataSetPaged");
+                    oraAdapter.Fill(dataSet, startRow.Value, endRow.Value - startRow.Value + 1, "DataSetPaged");
                 else
                     oraAdapter.Fill(dataSet);
 
@@ -207,7 +207,8 @@ namespace Fenbeto.Connection.Builders
             }
             else if (typeof(TResult).Equals(typeof(IDataReader)))
             {
-                var reader = Command.ExecuteReader();
+                var reader = Command.ExecuteReader(isClosedConnection ? CommandBehavior.CloseConnection : CommandBehavior.Default);
+                isClosedConnection = false;
                 returnValue = reader;
             }
             else if (typeof(TResult).Equals(typeof(DataTable)))
@@ -730,7 +731,7 @@ namespace Fenbeto.Connection.Builders
             foreach (var field in query.Tables[0].Fields)
             {
                 queryBuiled.Append(repeated + field.Name);
-                values.Append(repeated + GetDelimiterDataType(field.DataType.Value) + field.Value + GetDelimiterDataType(field.DataType.Value));
+                values.Append(repeated + GetDelimiterDataType(field.DataType.Value) + EscapeValue(field.Value) + GetDelimiterDataType(field.DataType.Value));
 
                 repeated = ", ";
             }
@@ -755,7 +756,7 @@ namespace Fenbeto.Connection.Builders
             queryBuiled.Append("Update " + query.Tables[0].Name + " Set ");
             foreach (var field in query.Tables[0].Fields)
             {
-                queryBuiled.Append(repeated + field.Name + " = " + GetDelimiterDataType(field.DataType.Value) + field.Value + GetDelimiterDataType(field.DataType.Value));
+                queryBuiled.Append(repeated + field.Name + " = " + GetDelimiterDataType(field.DataType.Value) + EscapeValue(field.Value) + GetDelimiterDataType(field.DataType.Value));
 
                 repeated = ", ";
             }
@@ -855,6 +856,7 @@ namespace Fenbeto.Connection.Builders
                     if (!tablesAdded.Contains(join.TableName))
                     {
                         tables.Append(GetJoinType(join.JoinType) + join.TableName + " on ( ");
+                        joinRepeated = false;
                         foreach (var field in join.Fields)
                         {
                             if (joinRepeated)
@@ -889,7 +891,7 @@ namespace Fenbeto.Connection.Builders
 
             var firstClausulaWhere = false;
 
-            if (query.WhereClauses.Count > 0)
+            if (query.WhereClauses.Count > 0 || query.Top.HasValue)
             {
                 clausulaWhere.Append(" Where ");
 
@@ -920,22 +922,22 @@ namespace Fenbeto.Connection.Builders
                         switch (clausulaWhereItem.ConditionType)
                         {
                             case ConditionType.Between:
-                                groupWhere.Append(GetDelimiterDataType(clausulaWhereItem.DataType) + clausulaWhereItem.Values[0] + GetDelimiterDataType(clausulaWhereItem.DataType) + " and " +
-                                          GetDelimiterDataType(clausulaWhereItem.DataType) + (clausulaWhereItem.Values.Count > 1 ? clausulaWhereItem.Values[1] : clausulaWhereItem.Values[0])
+                                groupWhere.Append(GetDelimiterDataType(clausulaWhereItem.DataType) + EscapeValue(clausulaWhereItem.Values[0]) + GetDelimiterDataType(clausulaWhereItem.DataType) + " and " +
+                                          GetDelimiterDataType(clausulaWhereItem.DataType) + EscapeValue(clausulaWhereItem.Values.Count > 1 ? clausulaWhereItem.Values[1] : clausulaWhereItem.Values[0])
                                           + GetDelimiterDataType(clausulaWhereItem.DataType));
                                 break;
                             case ConditionType.Like:
-                                groupWhere.Append(GetDelimiterDataType(clausulaWhereItem.DataType) + clausulaWhereItem.Values[0] + GetDelimiterDataType(clausulaWhereItem.DataType));
+                                groupWhere.Append(GetDelimiterDataType(clausulaWhereItem.DataType) + EscapeValue(clausulaWhereItem.Values[0]) + GetDelimiterDataType(clausulaWhereItem.DataType));
                                 break;
                             case ConditionType.In:
                             case ConditionType.NotIn:
                                 groupWhere.Append("(" + GetDelimiterDataType(clausulaWhereItem.DataType) + string.Join(GetDelimiterDataType(clausulaWhereItem.DataType) + "," +
-                                          GetDelimiterDataType(clausulaWhereItem.DataType), clausulaWhereItem.Values) + GetDelimiterDataType(clausulaWhereItem.DataType) + ")");
+                                          GetDelimiterDataType(clausulaWhereItem.DataType), clausulaWhereItem.Values.Select(v => EscapeValue(v))) + GetDelimiterDataType(clausulaWhereItem.DataType) + ")");
                                 break;
                             case ConditionType.IsNull:
                                 break;
                             default:
-                                groupWhere.Append(GetDelimiterDataType(clausulaWhereItem.DataType) + clausulaWhereItem.Values[0] + GetDelimiterDataType(clausulaWhereItem.DataType));
+                                groupWhere.Append(GetDelimiterDataType(clausulaWhereItem.DataType) + EscapeValue(clausulaWhereItem.Values[0]) + GetDelimiterDataType(clausulaWhereItem.DataType));
                                 break;
                         }
 
@@ -951,6 +953,11 @@ namespace Fenbeto.Connection.Builders
             return clausulaWhere.ToString();
         }
 
+        private static string EscapeValue(object value)
+        {
+            return value == null ? null : value.ToString().Replace("'", "''");
+        }
+
         /// <summary>
         /// Gets the procedure parameters informations.
         /// </summary>
@@ -961,8 +968,15 @@ namespace Fenbeto.Connection.Builders
         {
             using (var cmd = new OracleCommand(procedureName, Connection))
             {
+                var isClosedConnection = Connection.State == ConnectionState.Closed;
+                if (isClosedConnection)
+                    Connection.Open();
+
                 cmd.CommandType = CommandType.StoredProcedure;
                 OracleCommandBuilder.DeriveParameters(cmd);
+
+                if (isClosedConnection)
+                    Connection.Close();
 
                 foreach (OracleParameter param in cmd.Parameters)
                 {
