@@ -83,6 +83,7 @@ namespace Fenbeto.Connection.Builders
         {
             if (Transaction != null)
                 Transaction.Rollback();
+            Transaction = null;
         }
 
         public override TResult Execute<TResult>(TResult result, string packageName, string procedureName,
@@ -142,7 +143,8 @@ namespace Fenbeto.Connection.Builders
             }
             else if (typeof (TResult).Equals(typeof (IDataReader)))
             {
-                sqlDataReader = Command.ExecuteReader();
+                sqlDataReader = isClosed ? Command.ExecuteReader(CommandBehavior.CloseConnection) : Command.ExecuteReader();
+                isClosed = false;
                 executeResult = sqlDataReader;
             }
             else if (typeof (TResult).Equals(typeof (DataTable)))
@@ -158,7 +160,7 @@ namespace Fenbeto.Connection.Builders
                      typeof (TResult).Equals(typeof (Int64)) ||
                      typeof (TResult).Equals(typeof (Int16)) ||
                      typeof (TResult).Equals(typeof (Int32)))
-                executeResult = Command.ExecuteNonQuery();
+                executeResult = Convert.ChangeType(Command.ExecuteNonQuery(), typeof (TResult));
             else
                 executeResult = Command.ExecuteScalar();
 
@@ -360,8 +362,9 @@ namespace Fenbeto.Connection.Builders
                 case DbType.Single:
                     return SqlDbType.Real;
                 case DbType.AnsiString:
-                case DbType.String:
                     return SqlDbType.VarChar;
+                case DbType.String:
+                    return SqlDbType.NVarChar;
                 case DbType.Time:
                     return SqlDbType.Time;
                 case DbType.AnsiStringFixedLength:
@@ -436,7 +439,7 @@ namespace Fenbeto.Connection.Builders
             foreach (var field in query.Tables[0].Fields)
             {
                 script.Append(delimiter + field.Name);
-                values.Append(delimiter + GetDelimiterDataType(field.DataType.Value) + field.Value +
+                values.Append(delimiter + GetDelimiterDataType(field.DataType.Value) + EscapeLiteral(field.Value) +
                               GetDelimiterDataType(field.DataType.Value));
                 delimiter = ", ";
             }
@@ -457,7 +460,7 @@ namespace Fenbeto.Connection.Builders
 
             foreach (Field field in query.Tables[0].Fields)
             {
-                script.Append(delimiter + field.Name + " = " + GetDelimiterDataType(field.DataType.Value) + field.Value +
+                script.Append(delimiter + field.Name + " = " + GetDelimiterDataType(field.DataType.Value) + EscapeLiteral(field.Value) +
                               GetDelimiterDataType(field.DataType.Value));
                 delimiter = ", ";
             }
@@ -539,7 +542,7 @@ namespace Fenbeto.Connection.Builders
 
                 if (!tablesAdded.Contains(tables.Name))
                 {
-                    from.Append(tables.Name);
+                    from.Append((tablesAdded.Count > 0 ? ", " : string.Empty) + tables.Name);
 
                     tablesAdded.Add(tables.Name);
                 }
@@ -641,14 +644,14 @@ namespace Fenbeto.Connection.Builders
                         {
                             case ConditionType.Between:
                                 levelWhereStringBuilder.Append(
-                                    GetDelimiterDataType(where.DataType) + where.Values[0] +
+                                    GetDelimiterDataType(where.DataType) + EscapeLiteral(where.Values[0]) +
                                     GetDelimiterDataType(where.DataType) + " and " +
                                     GetDelimiterDataType(where.DataType) +
-                                    (where.Values.Count > 1 ? where.Values[1] : where.Values[0]) +
+                                    EscapeLiteral(where.Values.Count > 1 ? where.Values[1] : where.Values[0]) +
                                     GetDelimiterDataType(where.DataType));
                                 break;
                             case ConditionType.Like:
-                                levelWhereStringBuilder.Append(GetDelimiterDataType(where.DataType) + where.Values[0] +
+                                levelWhereStringBuilder.Append(GetDelimiterDataType(where.DataType) + EscapeLiteral(where.Values[0]) +
                                                                GetDelimiterDataType(where.DataType));
                                 break;
                             case ConditionType.In:
@@ -656,13 +659,13 @@ namespace Fenbeto.Connection.Builders
                                 levelWhereStringBuilder.Append("(" + GetDelimiterDataType(where.DataType) +
                                                string.Join(
                                                    GetDelimiterDataType(where.DataType) + "," +
-                                                   GetDelimiterDataType(where.DataType), where.Values) +
+                                                   GetDelimiterDataType(where.DataType), where.Values.Cast<object>().Select(v => EscapeLiteral(v))) +
                                                GetDelimiterDataType(where.DataType) + ")");
                                 break;
                             case ConditionType.IsNull:
                                 break;
                             default:
-                                levelWhereStringBuilder.Append(GetDelimiterDataType(where.DataType) + where.Values[0] +
+                                levelWhereStringBuilder.Append(GetDelimiterDataType(where.DataType) + EscapeLiteral(where.Values[0]) +
                                                                GetDelimiterDataType(where.DataType));
                                 break;
                         }
