@@ -113,7 +113,11 @@ namespace Fenbeto.Connection
             this.InitializeData();
         }
 
-        public void SetTimeOut(int commandTimeout) => this._commandTimeout = commandTimeout;
+        public void SetTimeOut(int commandTimeout)
+        {
+            this._commandTimeout = commandTimeout;
+            this.InitializeData();
+        }
 
         private void InitializeData()
         {
