@@ -55,6 +55,7 @@ namespace Fenbeto.CustomException
         public FenbetoCustomException(string code, string message, object aditionalInformation, Exception unexpectedException)
             : base(message)
         {
+            this.Code = code;
             this.InitializeCustomException(aditionalInformation, unexpectedException);
         }
 
@@ -90,6 +91,7 @@ namespace Fenbeto.CustomException
         public FenbetoCustomException(string code, string message, Exception innerException)
             : base(message, innerException)
         {
+            this.Code = code;
             this.InitializeCustomException(null, innerException);
         }
 
@@ -251,7 +253,7 @@ namespace Fenbeto.CustomException
 
             var logElements =
                 (from xml in XElement.Load(this.GetStructLogPath()).Elements("log")
-                 select new { xml, stack = xml.Element("stackTrace").Value.Replace("\n", string.Empty).Replace("\r", string.Empty) } into p
+                 select new { xml, stack = string.Concat(xml.Element("stackTrace").Nodes().OfType<XText>().Select(t => t.Value)).Replace("\n", string.Empty).Replace("\r", string.Empty) } into p
                  where p.stack.Equals(stackTrace) && dateComparer < Convert.ToDateTime(p.xml.Attribute("dateOcurred").Value, CultureInfo.CurrentCulture)
                  select p.xml).ToArray();
 
