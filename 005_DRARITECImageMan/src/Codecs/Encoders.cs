@@ -92,7 +92,7 @@ namespace DRARITEC.ImageMan.Codecs
                     tif.SetField(TiffTag.SAMPLESPERPIXEL, samples);
                     tif.SetField(TiffTag.PHOTOMETRIC, bw ? Photometric.MINISWHITE : gray ? Photometric.MINISBLACK : Photometric.RGB);
                     tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-                    tif.SetField(TiffTag.COMPRESSION, !bw && ccitt ? BitMiracle.LibTiff.Classic.Compression.LZW : compression);
+                    tif.SetField(TiffTag.COMPRESSION, (!bw && ccitt) || (bw && BitMiracle.LibTiff.Classic.Compression.JPEG == compression) ? BitMiracle.LibTiff.Classic.Compression.LZW : compression);
                     tif.SetField(TiffTag.FILLORDER, TifFillOrder.NotSetOrder2 == FillOrder ? BitMiracle.LibTiff.Classic.FillOrder.LSB2MSB : BitMiracle.LibTiff.Classic.FillOrder.MSB2LSB);
                     tif.SetField(TiffTag.ROWSPERSTRIP, h);
                     tif.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
