@@ -23,7 +23,7 @@ namespace DRARITEC.ImageMan.Commands
                 if (ImImage.Luminance(argb[i]) < 128) dark.Add(i);
             }
             int step = Math.Max(1, dark.Count / 20000);
-            double bestAngle = 0, bestScore = -1;
+            double bestAngle = 0, bestScore = 0;
             for (double angle = -10; angle <= 10.001; angle += 0.25) {
                 double tan = Math.Tan(angle * Math.PI / 180.0);
                 Dictionary<int, int> rows = new Dictionary<int, int>();
