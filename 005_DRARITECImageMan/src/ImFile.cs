@@ -128,25 +128,29 @@ namespace DRARITEC.ImageMan
         if (null != stream && stream.CanRead)
         {
           cnt = 0;
-          ch  = imFile._stream.ReadByte();
+          ch  = -1;
           if (0 < n)
           {
-            while ('\n' != ch && -1 != ch)
+            while (cnt < n - 1)
             {
+              ch = imFile._stream.ReadByte();
+              if ('\n' == ch || -1 == ch)
+                break;
               *(str + cnt) = (sbyte)ch;
               ++cnt;
-              ch = imFile._stream.ReadByte();
-              if (cnt >= n)
-                break;
             }
 
-            if (0 < cnt)
+            if (0 < cnt || '\n' == ch)
               pstr  = str;
           }
-          if ('\n' == ch && cnt < n)
+          if ('\n' == ch && cnt < n - 1)
           {
             *(str+cnt+0) = (sbyte)'\n';
             *(str+cnt+1) = 0;
+          }
+          else if (0 < n)
+          {
+            *(str+cnt) = 0;
           }
         }
       }
