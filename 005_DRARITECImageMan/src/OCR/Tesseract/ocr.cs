@@ -69,7 +69,7 @@ namespace DRARITEC.ImageMan.OCR.Tesseract
       _pointSize    = echar->point_size;
       blanks        = Math.Max((int)echar->blanks, _blanks);
       _blanks       = blanks;
-      _formatting   = (int)echar->formatting | blanks;
+      _formatting   = (int)echar->formatting;
     }
 
     protected internal void SetLastWordOnLine([MarshalAs(UnmanagedType.U1)]
