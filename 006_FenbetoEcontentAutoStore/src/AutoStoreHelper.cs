@@ -166,6 +166,7 @@ namespace Fenbeto.Econtent.AutoStore
             {
                 var fileList = new List<string>();
                 fileList.Add(f);
+                protocol = null;
 
                 #region PreIndex
                 try
