@@ -50,6 +50,7 @@ namespace Fenbeto.Econtent.AutoStore
                     catch (Exception ex)
                     {
                         AutoStoreHelper.WriteEventViewer($"Erro ao encerrar documento - {ex.ToString()}");
+                        break;
                     }
 
                     //Limpa os arquivos
