@@ -520,7 +520,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
             }
 
             /// Colando pastões
-            var directories = Directory.GetDirectories(appPath);
+            var directories = Directory.Exists(appPath) ? Directory.GetDirectories(appPath) : new string[0];
             foreach (var directoryAppName in directories)
             {
                 var app = Path.GetFileName(directoryAppName);
