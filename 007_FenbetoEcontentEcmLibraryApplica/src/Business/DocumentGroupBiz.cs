@@ -140,7 +140,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
 
             return new DocumentGroupDetailsEntity(dataTable.Rows[0]["GROUPDOC_ID"].ToString().ToInt(),
                 dataTable.Rows[0]["GROUPDOC_NAME"].ToString(), dataTable.Rows[0]["GROUPDOC_DESC"].ToString(),
-                dataTable.Rows[0]["GROUPDOC_INSERTDATE"].ToString().ToDateTime(), dataTable.Rows[0]["GROUPDOC_INSERTDATE"].ToString().ToDateTime(),
+                dataTable.Rows[0]["GROUPDOC_INSERTDATE"].ToString().ToDateTime(), dataTable.Rows[0]["GROUPDOC_UPDATEDATE"].ToString().ToDateTime(),
                 dataTable.Rows[0]["COMP_ID"].ToString().ToNullableInt(), dataTable.Rows[0]["COMP_Alias"].ToString());
         }
 
