@@ -86,7 +86,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.Business
             
             try
             {
-                returnId = _dataAccess.Save(id, name, fileName, Convert.ToBase64String(Encoding.UTF8.GetBytes(rawData)), rawData, userLogin);
+                returnId = _dataAccess.Save(id, name, fileName, alias, Convert.ToBase64String(Encoding.UTF8.GetBytes(rawData)), userLogin);
             }
             catch (FenbetoCustomException e)
             {
