@@ -46,7 +46,12 @@ namespace Fenbeto.Econtent.Ecm.Library.Application.DataAccess
             connection.Open();
             result = resultType == FieldType.Common ? connection.Execute(result, "p_Field", "spGetField", parameters) : connection.Execute(result, "p_Field", "spGetFieldRecognize", parameters);
             connection.Close();
-            return result.Select(string.Empty, "FLD_ORDER ASC").CopyToDataTable();
+            if (result != null && result.Rows.Count > 0)
+            {
+                return result.Select(string.Empty, "FLD_ORDER ASC").CopyToDataTable();
+            }
+
+            return result;
         }
         public DataTable GetByApplication(int applicationId, IFenbetoConnection connection)
         {
