@@ -671,12 +671,11 @@ namespace Fenbeto.Econtent.Ecm.Library.BarcodeManager
             {
                 if (slicePosition % 2 == 0)
                 {
-                    slicePosition = slicePosition / 2;
+                    slicePosition = (numberOfSlices + 1) / 2 + slicePosition / 2;
                 }
                 else
                 {
-                    invert = true;
-                    slicePosition = (slicePosition + 1) / 2;
+                    slicePosition = (numberOfSlices + 1) / 2 - (slicePosition - 1) / 2;
                 }
             }
 
