@@ -152,7 +152,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
 
         public string AddFile(String documentId, String completeFilename)
         {
-            return JsonConvert.SerializeObject(AddFile(documentId, completeFilename, false, null));
+            return AddFile(documentId, completeFilename, false, null);
         }
 
 
@@ -205,7 +205,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
 
         public string ReplaceFile(String fileId, string completeFilename)
         {
-            return JsonConvert.SerializeObject(ReplaceFile(fileId, completeFilename, false));
+            return ReplaceFile(fileId, completeFilename, false);
         }
 
 
