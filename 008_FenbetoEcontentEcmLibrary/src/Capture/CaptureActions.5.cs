@@ -218,6 +218,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                             switch (fileExtension)
                             {
                                 case "tif":
+                                case "tifr":
                                     tempFile.RawImage.Save(newTempFile, tifCodecInfo, tifEncoderParameters);
                                     break;
                                 case "jpg":
@@ -278,7 +279,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                                 }
                             }
 
-                            tempFile.UpdateFullPath(newTempFile, Path.GetFileName(newTempFile), saveAfterReduce.Length, true);
+                            if (saveAfterReduce != null)
+                                tempFile.UpdateFullPath(newTempFile, Path.GetFileName(newTempFile), saveAfterReduce.Length, true);
                         }
 
                         if (v.Images.Count > 0)
@@ -293,6 +295,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
             }
             catch (Exception)
             {
+                v.Dispose();
+                throw;
             }
 
             v.Refresh();
