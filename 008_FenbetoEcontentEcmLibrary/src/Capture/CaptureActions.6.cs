@@ -134,7 +134,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                 }
             }
 
-            if (breakByFileQuantity != 0)
+            if (breakByFileQuantity != 0 && listReturn != null)
             {
                 listReturn = this.GetBreakFileQuantityList(documentId, listReturn, breakByFileQuantity, coverEnable);
             }
@@ -146,6 +146,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                 {
                     this.ReallocateFilesByIdentity(documentId, listReturn);
                 }));
+                Task.WaitAll(this.TaskQueueReallocateFiles.ToArray());
             }
 
             if (listReturn != null)
