@@ -492,6 +492,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
                 }
 
                 acquireDefault = false;
+                addedPage = Guid.Empty;
                 string tempArgument = "0,0," + HandleForm;
                 string tempValue = "";
 
@@ -510,6 +511,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
 
                 // Get the last page scanned to execute the filter
                 var acquiredFile = AllFiles.Where(x => x.ID == addedPage).Select(x => x).FirstOrDefault();
+                if (acquiredFile == null)
+                    return null;
 
                 string filename = "file" + DateTime.Now.ToString("MMddHHmmssfff") + "." + fileExtension;
                 string filePath = Path.Combine(pathTempCapture, filename);
