@@ -4,6 +4,6 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
     public enum CustomCAP : ushort
     {
         ICAP_AUTOMATICDESKEW = 0x1151,
-        ICAP_AUTOMATICROTATE = 0x115E
+        ICAP_AUTOMATICROTATE = 0x1152
     }
 }
