@@ -120,7 +120,7 @@ public class Computer
 
                 if ((Regex.IsMatch(line, "ENDERE[^/d]{1}O IP")
                     && !Regex.IsMatch(line, "IPV6"))
-                    || (Regex.IsMatch(line, "IP ADDRESS")
+                    || (Regex.IsMatch(line, "IP(V4)? ADDRESS")
                     && !Regex.IsMatch(line, "IPV6"))
                     || (Regex.IsMatch(line, "DIRECCI[^/d]N IP")
                     && !Regex.IsMatch(line, "IPV6")))
@@ -152,8 +152,8 @@ public class Computer
                 if (Regex.IsMatch(line, "SERVIDORES DNS") ||
                     Regex.IsMatch(line, "DNS SERVERS"))
                     objAdp.DNS1 = ValueProp;
-                if (Regex.IsMatch(srOutput[lineIndex - 1], "SERVIDORES DNS")||
-                    Regex.IsMatch(srOutput[lineIndex - 1], "DNS SERVERS"))
+                if ((Regex.IsMatch(srOutput[lineIndex - 1], "SERVIDORES DNS")||
+                    Regex.IsMatch(srOutput[lineIndex - 1], "DNS SERVERS")) && !line.Contains(". ."))
                     objAdp.DNS2 = line.Trim();
 
                 if (Regex.IsMatch(line, "SERVIDOR WINS") ||
