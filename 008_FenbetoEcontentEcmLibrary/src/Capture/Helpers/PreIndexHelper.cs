@@ -17,7 +17,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture.Helpers
                 ? new ProcessStartInfo(file) { Verb = "printto", Arguments = "\"" + printerName + "\"" }
                 : new ProcessStartInfo("lp", "-d \"" + printerName + "\" \"" + file + "\"") { UseShellExecute = false };
             using (var process = System.Diagnostics.Process.Start(start))
-                process.WaitForExit();
+                if (process != null) process.WaitForExit();
         }
     }
 }
