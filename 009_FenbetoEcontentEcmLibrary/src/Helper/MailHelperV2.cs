@@ -97,12 +97,14 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
                       {
                           smtpClient.Dispose();
                           _mailMessage.Dispose();
+                          _mailMessage = null;
                       };
 
-                      smtpClient.SendAsync(_mailMessage, null);
+                      smtpClient.SendMailAsync(_mailMessage).GetAwaiter().GetResult();
                   }
               });
                 sender.Start();
+                sender.GetAwaiter().GetResult();
                 success = true;
             }
             catch (FormatException)
@@ -120,7 +122,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
             try
             {
                 string check = emailAddress;
-                Regex rg = new Regex(@"\w+@[a-zA-Z_]+?\.[a-zA-Z]{2,3}");
+                Regex rg = new Regex(@"^[\w.!#$%&'*+/=?^`{|}~-]+@[a-zA-Z0-9_-]+(\.[a-zA-Z0-9_-]+)*\.[a-zA-Z]{2,}$");
 
                 if (rg.IsMatch(check))
                     return true;
