@@ -16,6 +16,9 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
 	/// </summary>
 	public static class WebServiceProxyHelper
 	{
+		private static readonly Dictionary<string, Assembly> proxyAssemblies = new Dictionary<string, Assembly>();
+		private static readonly Dictionary<string, string> proxyServiceNames = new Dictionary<string, string>();
+
 		/// <summary>
 		/// Get Service name from the WebReferences
 		/// Example WebServiceProxyHelper.GetServiceInstanceName("http://localhost/service/service.asmx");
@@ -62,6 +65,14 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
 		/// <returns></returns>
 		public static object GetServiceInstance(string webServiceAsmxUrl)
 		{
+			string proxyKey = webServiceAsmxUrl + "?wsdl";
+			lock (proxyAssemblies)
+			{
+				Assembly cachedAssembly;
+				if (proxyAssemblies.TryGetValue(proxyKey, out cachedAssembly))
+					return cachedAssembly.CreateInstance(proxyServiceNames[proxyKey]);
+			}
+
 			Stream stream = null;
 
 			WebClient client = new WebClient();
@@ -119,6 +130,12 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
 				if (results.Errors.Count > 0)
 				{
 					throw new Exception("Compile Error Occured calling webservice. Check Debug ouput window.");
+				}
+
+				lock (proxyAssemblies)
+				{
+					proxyAssemblies[proxyKey] = results.CompiledAssembly;
+					proxyServiceNames[proxyKey] = serviceName;
 				}
 
 				object wsvcClass = results.CompiledAssembly.CreateInstance(serviceName);
