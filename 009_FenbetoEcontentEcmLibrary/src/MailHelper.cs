@@ -291,19 +291,29 @@ namespace Fenbeto.Econtent.Ecm.Library
                         smtpClient.EnableSsl = enableSsl;
                         smtpClient.Port = port;
 
+                        var completion = new TaskCompletionSource<Exception>();
+
                         /* Ação depois do envio do e-mail. */
                         smtpClient.SendCompleted += (s, e) =>
                         {
                             smtpClient.Dispose();
                             mailMessage.Dispose();
+                            completion.SetResult(e.Error);
                         };
 
                         /* Realiza o envio. */
                         smtpClient.SendAsync(mailMessage, null);
 
+                        Exception sendError = completion.Task.Result;
+                        if (sendError != null)
+                        {
+                            throw sendError;
+                        }
+
                     });
 
                 task.Start();
+                task.GetAwaiter().GetResult();
 
                 result = true;
             }
@@ -331,7 +341,7 @@ namespace Fenbeto.Econtent.Ecm.Library
             try
             {
                 string email = emailAddress;
-                Regex rex = new Regex(@"\w+@[a-zA-Z_]+?\.[a-zA-Z]{2,3}");
+                Regex rex = new Regex(@"^[\w.!#$%&'*+/=?^`{|}~-]+@[a-zA-Z0-9_-]+(\.[a-zA-Z0-9_-]+)*\.[a-zA-Z]{2,}$");
 
                 if (rex.IsMatch(email))
                 {
