@@ -1174,16 +1174,10 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                 systemInput.SetSourceFileCollection(soruceFileIdsToDelete);
                 xml = _indexLogXmlHelper.GenerateXml(null, systemInput);
 
-                // delete main document files to keep
+                // collect main document files to keep
                 foreach (var file in listFileMain)
                 {
-                    mainfilePath = Path.Combine(path, file.ChildPath);
                     documentSourceFile.Add(file.ChildPath, file.AliasFile, file.FileSize, file.UserName, file.SourceId, file.Version, file.StorageId, file.Signed);
-
-                    if (File.Exists(mainfilePath))
-                    {
-                        File.Delete(mainfilePath);
-                    }
                 }
 
                 // opens connection
@@ -1218,6 +1212,17 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 
                 // commit the connection
                 connection.CommitTransaction();
+
+                // delete main document files from storage
+                foreach (var file in listFileMain)
+                {
+                    mainfilePath = Path.Combine(file.Storage(_storageBiz).ParentPath, file.ChildPath);
+
+                    if (File.Exists(mainfilePath))
+                    {
+                        File.Delete(mainfilePath);
+                    }
+                }
             }
             catch (Exception ex)
             {
@@ -1320,6 +1325,10 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     if (moveIdxImgIds != null && moveIdxImgIds.Length > 0)
                     {
                         this.NewFileVersionJoin(soruceFiles, string.Join(",", moveIdxImgIds), indexId, false, applicationId, applicationCode, user, connection, commonLogInformation);
+                    }
+                    else
+                    {
+                        _indexFileBiz.AddFiles(indexId, soruceFiles, applicationId, applicationCode, false, user, connection, null, null, commonLogInformation);
                     }
 
                     // delete other indexes, the base index will keep
@@ -1758,7 +1767,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     connection.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
 
                     // save document indexes
-                    indexId = _dataAccess.SaveIndexSystem((IndexSystemInputEntity)indexInput, applicationId, applicationCode, currentUser, logType, commonLogInformation);
+                    indexId = _dataAccess.SaveIndexSystem((IndexSystemInputEntity)indexInput, applicationId, applicationCode, currentUser, logType, connection, commonLogInformation);
 
                     // delete document indexes
                     this._myDocumentsBiz.Delete(myDocumentIndexId, currentUser.Id, currentUser.PoolCode, null, commonLogInformation, connection);
@@ -2197,7 +2206,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 
             var user = _dataAccess.GetBlockedUser(id, applicationCode);
 
-            if (user == currentUser.Name)
+            if (string.IsNullOrEmpty(user) || user == currentUser.Name)
             {
                 return false;
             }
