@@ -989,6 +989,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     var filesDetails = GetFilesDetails(indexSourceFile.Path);
                     indexSourceFile.Hash256 = filesDetails.Hash256;
                     indexSourceFile.PageQuantity = filesDetails.PageQuantity;
+                    totalFilesSize += indexSourceFile.FileSize;
                 }
 
                 _storageBiz.AddFiles(storage, indexSourceFiles, false, null);
@@ -1303,6 +1304,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
             var hasFooter = !string.IsNullOrEmpty(footerTextTemplate);
             //For 1 request, all files has same index id. Avoid query database for each file
             var lastIndexId = 0L;
+            string lastFooterTextData = null;
 
             foreach (IndexFilePrintEntity file in sourceFiles)
             {
@@ -1322,11 +1324,12 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     var footerTextData = GetFooterTextData(lastIndexId, applicationId,
                         applicationCode, footerTextTemplate,
                         userId, indexBiz, myDocumentsBiz);
+                    lastFooterTextData = footerTextData;
                     filesToMerge.Add((file.FullPath, extension, footerTextData));
                 }
                 else
                 {
-                    filesToMerge.Add((file.FullPath, extension, null));
+                    filesToMerge.Add((file.FullPath, extension, lastFooterTextData));
                 }
             }
 
@@ -1403,13 +1406,14 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                 connection.BeginTransaction(IsolationLevel.ReadCommitted);
 
                 //Adiciona arquivos antes de remover
+                var newSourceFiles = indexSourceFiles.Cast<IndexSourceFileEntity>().Where(x => !x.StorageId.HasValue).ToList();
                 var newIds = AddFiles(indexId, indexSourceFiles, applicationId, applicationCode, true, null, connection,
                     null, null,
                     commonLogInformation, filesToRemove.Count == totalFiles);
 
-                for (var i = 0; i < newIds.Count; i++)
+                for (var i = 0; newIds != null && i < newIds.Count; i++)
                 {
-                    indexSourceFiles[i].NewId = newIds[i];
+                    newSourceFiles[i].NewId = newIds[i];
                 }
 
                 _indexLogBiz.Insert(indexId, logType, user.Id, url,
@@ -1613,7 +1617,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     newFilesIds = AddFiles(indexId, indexSourceFiles, applicationId, applicationCode, removeSource, user
                     ,
                     connection, null, null,
-                    commonLogInformation);
+                    commonLogInformation) ?? indexSourceFiles.Select(x => x.NewId).ToList();
 
                     var sbNewFileIds = newFilesIds.Select(s => s).Aggregate(new StringBuilder(), (sb, n) => sb.Append(n).Append(","));
                     if (existingFiles.Count > 0)
@@ -1788,7 +1792,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     long pagesNumber = 0;
                     if (!string.IsNullOrEmpty(encryptedName))
                     {
-                        var fileNewPath = System.IO.Path.Combine(restoredFile["STR_PARENTPATH"].ToString(), fileId);
+                        var fileNewPath = System.IO.Path.Combine(storage.ParentPath, fileId);
                         pagesNumber = GetFilesDetails(fileNewPath).PageQuantity;
                     }
 
