@@ -613,6 +613,8 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
             if (string.IsNullOrEmpty(path))
                 return true;
 
+            try
+            {
             if (createConn)
             {
                 connection = _connectionHelper.FenbetoConnection;
@@ -639,7 +641,18 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
             if (createConn)
             {
                 connection.CommitTransaction();
-                connection.Close();
+            }
+            }
+            catch (Exception)
+            {
+                if (createConn)
+                    connection.RollbackTransaction();
+                throw;
+            }
+            finally
+            {
+                if (createConn)
+                    connection.Close();
             }
 
             return alreadyExist;
@@ -872,7 +885,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     string indexPath = dt.Rows[0]["IND_PATH"].ToString().TrimEnd('\\');
 
                     #region "Verifica de "
-                    if (!CheckPaths(indexPath, destPath) && !receivedToMyDoc)
+                    if ((!CheckPaths(indexPath, destPath) || (file && (destPath + "\\").StartsWith(indexPath + "\\", StringComparison.CurrentCultureIgnoreCase))) && !receivedToMyDoc)
                     {
                         throw new FenbetoCustomException("SamePath", "O caminho de destino não pode ser dentro da pasta de origem.");
                     }
