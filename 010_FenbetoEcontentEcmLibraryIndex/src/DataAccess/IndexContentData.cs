@@ -108,7 +108,10 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 
                 connection.Execute(dtRetFile, "p_IndexFile", "spUpdateFileToIndexed", paramColl);
 
-                connection.CommitTransaction();
+                if (localTransaction)
+                {
+                    connection.CommitTransaction();
+                }
             }
             catch (FenbetoCustomException exception)
             {
@@ -170,7 +173,10 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 
                 connection.Execute(dtRetFile, "p_IndexFile", "spInsertContentFile", paramColl);
 
-                connection.CommitTransaction();
+                if (localTransaction)
+                {
+                    connection.CommitTransaction();
+                }
             }
             catch (FenbetoCustomException exception)
             {
