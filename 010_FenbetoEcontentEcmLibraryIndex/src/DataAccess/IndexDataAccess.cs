@@ -606,7 +606,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 
                 if (logType == LogTypes.ServiceImport && !isInsertMode)
                 {
-                    index.GetFieldDataCollection.Clear();
+                    index.GetFieldDataCollection?.Clear();
                 }
 
 
@@ -723,9 +723,14 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
                     index.SetFieldDataCollection(new IndexFieldDataCollection());
                 }
 
-                index.GetFieldDataCollection.Add("IDXQUEUE_ID", index.QueueId.ToString(), _queueBiz.Get(new QueueEntity(), index.QueueId, userId, connection).Alias);
-                index.GetFieldDataCollection.Add("IDXSITDOC_ID", index.SituationId.ToString(), _situationDocumentBiz.Get(new SituationDocumentEntity(), index.SituationId, null, userId, connection).Alias);
-                index.GetFieldDataCollection.Add("PNDRSN_ID", index.PendencyId.ToString(), _pendencyBiz.Get(new PendencyEntity(), index.PendencyId, null, userId, connection).Alias);
+                var queue = _queueBiz.Get(new QueueEntity(), index.QueueId, userId, connection);
+                var situation = _situationDocumentBiz.Get(new SituationDocumentEntity(), index.SituationId, null, userId, connection);
+                var pendency = _pendencyBiz.Get(new PendencyEntity(), index.PendencyId, null, userId, connection);
+                string na = "N/A";
+
+                index.GetFieldDataCollection.Add("IDXQUEUE_ID", index.QueueId.ToString(), queue == null ? na : queue.Alias);
+                index.GetFieldDataCollection.Add("IDXSITDOC_ID", index.SituationId.ToString(), situation == null ? na : situation.Alias);
+                index.GetFieldDataCollection.Add("PNDRSN_ID", index.PendencyId.ToString(), pendency == null ? na : pendency.Alias);
                 _indexLogDataAccess.Insert(index.Id.Value, userId, applicationCode, null, index, connection,
                                 logType, indexData, userAssumeId, commonLogInformation);
 
@@ -1010,9 +1015,13 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
                 index.ApplicationId = applicationId;
 
                 //Necessita de informações atualizadas para editar o xml de log.
-                fieldDataCollection.Add("IDXQUEUE_ID", queueId.ToString(), _queueBiz.Get(new QueueEntity(), queueId, currentUser.Id).Alias);
-                fieldDataCollection.Add("IDXSITDOC_ID", situationId.ToString(), _situationDocumentBiz.Get(new SituationDocumentEntity(), situationId, null, currentUser.Id).Alias);
-                fieldDataCollection.Add("PNDRSN_ID", pendencyId.ToString(), _pendencyBiz.Get(new PendencyEntity(), pendencyId, null, (UserLoggedEntity)currentUser).Alias);
+                var queue = _queueBiz.Get(new QueueEntity(), queueId, currentUser.Id);
+                var situation = _situationDocumentBiz.Get(new SituationDocumentEntity(), situationId, null, currentUser.Id);
+                var pendency = _pendencyBiz.Get(new PendencyEntity(), pendencyId, null, (UserLoggedEntity)currentUser);
+                string na = "N/A";
+                fieldDataCollection.Add("IDXQUEUE_ID", queueId.ToString(), queue == null ? na : queue.Alias);
+                fieldDataCollection.Add("IDXSITDOC_ID", situationId.ToString(), situation == null ? na : situation.Alias);
+                fieldDataCollection.Add("PNDRSN_ID", pendencyId.ToString(), pendency == null ? na : pendency.Alias);
 
                 index.SetFieldDataCollection(fieldDataCollection);
 
