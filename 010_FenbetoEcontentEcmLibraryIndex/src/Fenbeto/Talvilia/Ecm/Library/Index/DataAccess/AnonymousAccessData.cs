@@ -47,6 +47,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
             var fenbetoCnn = this.ConnectionHelper.FenbetoConnection;
             fenbetoCnn.Open();
             dtTable = fenbetoCnn.Execute<DataTable>(dtTable, "p_Index", "spGetAnonymousAccess", ParameterCollection);
+            fenbetoCnn.Close();
 
             return dtTable;
         }
@@ -61,6 +62,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
             var fenbetoCnn = this.ConnectionHelper.FenbetoConnection;
             fenbetoCnn.Open();
             dtTable = fenbetoCnn.Execute<DataTable>(dtTable, "p_Index", "spGetLastAnonymousAccessByIndexId", ParameterCollection);
+            fenbetoCnn.Close();
 
             return dtTable;
         }
