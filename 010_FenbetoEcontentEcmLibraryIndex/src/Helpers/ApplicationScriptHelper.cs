@@ -318,6 +318,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 
             SourceAppType = copyApplication.ApplicationTypeId;
             SourceAppVersion = copyApplication.VersionControl;
+            SourceFullText = copyApplication.Fulltext;
 
             return appScript.Replace("{APP_ACTIVE}",
                                      copyApplication.Active ? "1" : "0")
@@ -437,7 +438,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
             var scriptValidationBuild = new StringBuilder();
             var countPickIdVariable = 0;
             string pickIdVariable = string.Empty;
-            foreach (DataRow item in dtField.Rows)
+            foreach (DataRow item in (dtField ?? new DataTable()).Rows)
             {
                 if (item["PICKLIST_ID"] != null && ExtendsHelper.ToInt(item["PICKLIST_ID"].ToString()) > 0)
                 {
@@ -534,7 +535,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
                                              .Replace("{PICK_USERNAME}", EscapeSqlText(GetRowValue(rowPicklist["PICK_USERNAME"])))
                                              .Replace("{PICK_PASSWORD}", EscapeSqlText(GetRowValue(rowPicklist["PICK_PASSWORD"])))
                                              .Replace("{PICK_PACKAGE}", EscapeSqlText(GetRowValue(rowPicklist["PICK_PACKAGE"])))
-                                             .Replace("{COMP_ID}", rowPicklist["COMP_ID"] != null ? $@"'{CompanyId}'" : "NULL")
+                                             .Replace("{COMP_ID}", GetRowValue(rowPicklist["COMP_ID"]) != null ? $@"'{CompanyId}'" : "NULL")
                                              .Replace("{PICK_ACTIVE}", rowPicklist["PICK_ACTIVE"].ToString().ToBoolean() ? "1" : "0")
             );
 
@@ -846,7 +847,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
                                                         .Replace("{PRF_DESCRIPTION}", EscapeSqlText(profile.Description))
                                                         .Replace("{USER_LOGIN}", EscapeSqlText(UserLogin))
                                                         .Replace("{PRF_DISABLED}", profile.Disabled ? "1" : "0")
-                                                        .Replace("{COMP_ID}", profile.CompanyId == 0 ? "NULL" : profile.CompanyId.ToString()));
+                                                        .Replace("{COMP_ID}", profile.CompanyId == 0 ? "NULL" : CompanyId.ToString()));
                     }
 
                     scriptBuild.Append(
