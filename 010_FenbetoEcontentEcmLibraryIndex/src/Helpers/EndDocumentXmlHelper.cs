@@ -170,7 +170,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
                         {
                             strAppPool = objXMLDoc.Root.Element("document").Attribute("appPool").Value;
                         }
-                        if (objXMLDoc.Root.Element("document").Element("closure") != null)
+                        if (objXMLDoc.Root.Element("document").Attribute("protocol") != null)
                         {
                             throw (new Exception("Arquivo já foi encerrado."));
                         }
@@ -490,6 +490,12 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 					pathEndBatch = pathEndBatch + @"//";
 				}
 
+				objXMLDoc.Root.Element("document").Element("closure").Element("upload").ReplaceNodes(
+					new XElement("server", serverUpload),
+					new XElement("bufferSize", bufferSize.ToString()),
+					new XElement("threads", threads.ToString()),
+					new XElement("backup", new XAttribute("enabled", (backupEnabled ? "1" : "0")), backupPath),
+					new XElement("error", new XAttribute("attempt", errorAttempt.ToString())));
 				objXMLDoc.Root.Element("document").Add(new XAttribute("protocol", strGuid));
 				objXMLDoc.Save(PathXML);
 			}
