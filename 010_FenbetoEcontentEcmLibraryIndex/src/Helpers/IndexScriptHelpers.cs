@@ -439,11 +439,10 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
 
             foreach (string filePath in files)
             {
-                using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     StreamReader streamReader = new StreamReader(fs, System.Text.Encoding.UTF8);
                     fileColumnsBuilder.AppendLine(streamReader.ReadToEnd());
-                    fs.Flush();
                     fs.Close();
                 }
             }
