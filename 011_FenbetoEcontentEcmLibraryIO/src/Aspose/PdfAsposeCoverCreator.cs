@@ -35,6 +35,7 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
                 using (var ms = new MemoryStream()) 
                 {
                     image.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    ms.Position = 0;
                     PdfFileMend fileMend = new PdfFileMend();
                     fileMend.BindPdf(pdfDocument);
                     fileMend.AddImage(ms, 1, lowerLeftX, lowerLeftY, upperRightX, upperRightY);
@@ -101,6 +102,7 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
                 image.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
                 PdfFileMend fileMend = new PdfFileMend();
                 fileMend.BindPdf(pdfDocument);
+                ms.Position = 0;
                 fileMend.AddImage(ms, 1, lowerLeftX, lowerLeftY, upperRightX, upperRightY);
              }
         }
