@@ -53,6 +53,8 @@ namespace Aspose.Imaging
 
         internal string SourcePath;
 
+        public abstract void Save(string filePath, TiffOptions options);
+
         public abstract void Dispose();
     }
 
@@ -62,7 +64,7 @@ namespace Aspose.Imaging
 
         internal RasterImage(IEnumerable<Bitmap> bitmaps) { Bitmaps = bitmaps.ToList(); }
 
-        public void Save(string filePath, TiffOptions options) => TiffWriter.Write(Bitmaps, filePath, options);
+        public override void Save(string filePath, TiffOptions options) => TiffWriter.Write(Bitmaps, filePath, options);
 
         /// <summary>Black and white at the Otsu threshold of each frame's gray levels.</summary>
         public void BinarizeOtsu()

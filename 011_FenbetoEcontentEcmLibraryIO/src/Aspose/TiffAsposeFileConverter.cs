@@ -183,12 +183,12 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
         private void ProcessImage(string sourceFilePath, string outputFilePath)
         {
             Stream stream = null;
-            RasterImage image = null;
+            Image image = null;
 
             try
             {
                 stream = _fileStorageBiz.GetStream(sourceFilePath);
-                using (image = (RasterImage)Image.Load(stream))
+                using (image = Image.Load(stream))
                 {
                     image.Save(outputFilePath, new TiffOptions(TiffExpectedFormat.TiffNoCompressionRgba));
                 }
@@ -338,7 +338,7 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
                 Directory.CreateDirectory(path);
             }
 
-            return Path.Combine(path, fileName + "-Temp-" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".tiff");
+            return Path.Combine(path, fileName + "-Temp-" + DateTime.Now.ToString("yyyyMMddHHmmss") + "-" + Guid.NewGuid().ToString("N") + ".tiff");
         }
 
         private void CreateDestinyFilePathAndDeleteFile(string destinyFileName)
