@@ -55,10 +55,17 @@ namespace Aspose.Pdf.Facades
     public class PdfFileSignature : IDisposable
     {
         private PdfDocument _pdf;
+        private byte[] _bytes;
 
-        public void BindPdf(Document document) { _pdf = document.Pdf; }
+        public void BindPdf(Document document) { _pdf = document.Pdf; _bytes = null; }
 
-        public void BindPdf(Stream input) { _pdf = PdfReader.Open(input, PdfDocumentOpenMode.Import); }
+        public void BindPdf(Stream input)
+        {
+            var copy = new MemoryStream();
+            input.CopyTo(copy);
+            _bytes = copy.ToArray();
+            _pdf = PdfReader.Open(new MemoryStream(_bytes), PdfDocumentOpenMode.Import);
+        }
 
         /// <summary>Names of the signed signature fields.</summary>
         public IList<string> GetSignNames() => SignatureFields().Select(f => f.Elements.GetString("/T")).ToList();
@@ -80,6 +87,21 @@ namespace Aspose.Pdf.Facades
                 : null;
             if (time != null) return time.SigningTime.ToLocalTime();
             return SignatureValue(signName)?.Elements.GetDateTime("/M", DateTime.MinValue) ?? DateTime.MinValue;
+        }
+
+        /// <summary>Whether the signature matches the bytes that its /ByteRange covers (of the stream bound).</summary>
+        public bool VerifySigned(string signName)
+        {
+            var cms = ReadSignature(signName);
+            var range = SignatureValue(signName)?.Elements.GetArray("/ByteRange");
+            if (cms == null || range == null || _bytes == null) return false;
+            var content = new MemoryStream();
+            for (var i = 0; i + 1 < range.Elements.Count; i += 2)
+                content.Write(_bytes, range.Elements.GetInteger(i), range.Elements.GetInteger(i + 1));
+            var signed = new SignedCms(new ContentInfo(content.ToArray()), true);
+            signed.Decode(cms.Encode());
+            try { signed.CheckSignature(true); return true; }
+            catch (CryptographicException) { return false; }
         }
 
         /// <summary>Signs the page (numbered from 1) when the document is saved.</summary>

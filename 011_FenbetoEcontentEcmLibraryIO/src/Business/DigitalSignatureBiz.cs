@@ -52,7 +52,9 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Business
                 List<DigitalSignatureStatus> signaturesStatus = new List<DigitalSignatureStatus>();
                 foreach ((X509Certificate2 cert, string sigName) in certificates)
                 {
-                    DigitalSignatureStatus status = ValidateSignature(cert, _pdfFileSignature.GetDateTime(sigName));
+                    DigitalSignatureStatus status = _pdfFileSignature.VerifySigned(sigName)
+                        ? ValidateSignature(cert, _pdfFileSignature.GetDateTime(sigName))
+                        : DigitalSignatureStatus.IsInvalidCertificate;
                     signaturesStatus.Add(status);
                 }
 
@@ -70,7 +72,9 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Business
                 foreach ((X509Certificate2 certificate, string sigName) in certificates)
                 {
                     DateTime signDate = _pdfFileSignature.GetDateTime(sigName);
-                    DigitalSignatureStatus status = ValidateSignature(certificate, signDate);
+                    DigitalSignatureStatus status = _pdfFileSignature.VerifySigned(sigName)
+                        ? ValidateSignature(certificate, signDate)
+                        : DigitalSignatureStatus.IsInvalidCertificate;
                     signaturesStatus.Add(status);
                     signaturesDetails.Add(new SignaturesDetailsEntity(certificate, signDate));
                 }
