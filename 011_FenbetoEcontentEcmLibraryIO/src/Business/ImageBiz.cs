@@ -114,7 +114,11 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Business
                 FrameDimension frameDimension = new FrameDimension(image.FrameDimensionsList[0]);
                 image.SelectActiveFrame(frameDimension, pageNumber);
                 image.Save(ms, ImageFormat.Png);
-                return Image.FromStream(ms);
+                ms.Position = 0;
+                using (Image pageImage = Image.FromStream(ms))
+                {
+                    return new Bitmap(pageImage);
+                }
             }
         }
     }
