@@ -38,13 +38,21 @@ public class PdfSharpDigitalSignatureBiz : IPdfSharpDigitalSignatureBiz
     {
         return page.Annotations.OfType<global::PdfSharp.Pdf.Annotations.PdfAnnotation>()
             .Where(annotation =>
-                annotation.Elements.GetString("/Subtype") == "/Widget" && annotation.Elements.GetString("/FT") == "/Sig");
+                annotation.Elements.GetString("/Subtype") == "/Widget" && annotation.Elements.GetString("/FT") == "/Sig"
+                && GetSignatureValue(annotation) != null);
+    }
+
+    private static global::PdfSharp.Pdf.PdfDictionary? GetSignatureValue(
+        global::PdfSharp.Pdf.Annotations.PdfAnnotation annotation)
+    {
+        var item = annotation.Elements["/V"];
+        if (item is global::PdfSharp.Pdf.Advanced.PdfReference reference) item = reference.Value;
+        return item as global::PdfSharp.Pdf.PdfDictionary;
     }
 
     private X509Certificate2 GetSignatureX509Certificate(global::PdfSharp.Pdf.Annotations.PdfAnnotation annotation)
     {
-        var value = (global::PdfSharp.Pdf.PdfDictionary)(((global::PdfSharp.Pdf.Advanced.PdfReference)annotation
-            .Elements["/V"])!).Value;
+        var value = GetSignatureValue(annotation)!;
         var content = value.Elements.GetString("/Contents");
         var signedCms = new System.Security.Cryptography.Pkcs.SignedCms(); // Mono's X509Certificate2 doesn't read PKCS#7
         signedCms.Decode(ConvertToBytes(content));
