@@ -116,7 +116,7 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
             {
                 int qtdDuplicatas = 1;
 
-                foreach (var fatura in xml.XPathSelectElement("ns:cobr", xmlNamespaceManager).Elements())
+                foreach (var fatura in xml.XPathSelectElement("ns:cobr", xmlNamespaceManager).Elements(xmlNamespace + "dup"))
                 {
                     if (fatura.Element(xmlNamespace + "dVenc") != null && DateTime.TryParse(fatura.Element(xmlNamespace + "dVenc").Value, out var dueDate))
                         SetFieldOnPdfDocument(pdfDocument, string.Format(CultureInfo.InvariantCulture, "DtVencimento.{0}", qtdDuplicatas), dueDate.ToString("dd/MM/yyyy"));
@@ -147,8 +147,8 @@ namespace Fenbeto.Econtent.Ecm.Library.IO.Aspose
 
                     if ((version == "3.10") || (version == "4.00"))
                     {
-                        if (productQuantity != null && int.TryParse(productQuantity.Value, NumberStyles.Any, CultureInfo.InvariantCulture.NumberFormat, out int quantity))
-                            SetFieldOnPdfDocument(pdfDocument, string.Format(CultureInfo.InvariantCulture, "QtdProd.{0}", i), quantity.ToString());
+                        if (productQuantity != null && decimal.TryParse(productQuantity.Value, NumberStyles.Any, CultureInfo.InvariantCulture.NumberFormat, out decimal quantity))
+                            SetFieldOnPdfDocument(pdfDocument, string.Format(CultureInfo.InvariantCulture, "QtdProd.{0}", i), quantity.ToString("0.####"));
                     }
                     else if (productQuantity != null && decimal.TryParse(productQuantity.Value, NumberStyles.Any, CultureInfo.InvariantCulture.NumberFormat, out decimal decQuantity))
                         SetFieldOnPdfDocument(pdfDocument, string.Format(CultureInfo.InvariantCulture, "QtdProd.{0}", i), string.Format("{0:0.00}", decQuantity));
