@@ -88,7 +88,7 @@ namespace Fenbeto.Econtent.Ecm.Library.PickList.Business
                             startRow, endRow, out count, orderBy, sortDir, returnType, isActive), type);
                         break;
                     case "DataTable":
-                        objReturn = _dataAccess.Get(null, null, null, compId, compAlias, userId,
+                        objReturn = _dataAccess.Get(id, name, alias, compId, compAlias, userId,
                             permissionName, startRow, endRow, out count, orderBy, sortDir, returnType, isActive);
                         break;
                     default:
