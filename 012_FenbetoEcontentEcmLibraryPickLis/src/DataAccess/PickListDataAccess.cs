@@ -227,7 +227,7 @@ namespace Fenbeto.Econtent.Ecm.Library.PickList.DataAccess
             switch (type)
             {
                 case DbType.Int32:
-                    return value.ToString();
+                    return Convert.ToInt32(value, CultureInfo.CurrentCulture).ToString(CultureInfo.InvariantCulture);
                 case DbType.String:
                     return string.Format(CultureInfo.CurrentCulture, "'{0}'", EscapeLiteral(value));
                 case DbType.DateTime:
