@@ -26,9 +26,13 @@ namespace Fenbeto.Econtent.Ecm.Library.Process.DataAccess
             parameters.Add("cCursor", ParameterDirection.Output, null, DbType.Object);
 
             IFenbetoConnection fenbetoConnection = ConnectionHelper.FenbetoConnection;
+            fenbetoConnection.Open();
+            try
             {
-                fenbetoConnection.Open();
                 result = (type == ResultType.Noraml) ? fenbetoConnection.Execute<DataTable>(result, "p_Event", "spGetEvent", parameters) : fenbetoConnection.Execute<DataTable>(result, "p_Event", "spGetEventDetails", parameters);
+            }
+            finally
+            {
                 fenbetoConnection.Close();
             }
 
@@ -47,13 +51,16 @@ namespace Fenbeto.Econtent.Ecm.Library.Process.DataAccess
             parameters.Add("cCursor", ParameterDirection.Output, null, DbType.Object);
 
             IFenbetoConnection fenbetoConnection = ConnectionHelper.FenbetoConnection;
+            fenbetoConnection.Open();
+            try
             {
-                fenbetoConnection.Open();
                 result = fenbetoConnection.Execute<DataTable>(result, "p_Event", "spGetEventPaged", parameters);
 
                 if (fenbetoConnection.OutputParameters.Count > 0 && !string.IsNullOrEmpty(fenbetoConnection.OutputParameters["totalRecords"].Value.ToString()))
                     count = fenbetoConnection.OutputParameters["totalRecords"].Value.ToString().ToInt();
-
+            }
+            finally
+            {
                 fenbetoConnection.Close();
             }
 
