@@ -21,8 +21,14 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess
 
             IFenbetoConnection connection = ConnectionHelper.FenbetoConnection;
             connection.Open();
-            connection.Execute<int>(response, "p_Profile", "spDeleteProfile", parameters);
-            connection.Close();
+            try
+            {
+                connection.Execute<int>(response, "p_Profile", "spDeleteProfile", parameters);
+            }
+            finally
+            {
+                connection.Close();
+            }
         }
 
         public void Disabled(int id, bool disabled, string userLogin)
@@ -58,9 +64,15 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess
 
             IFenbetoConnection connection = ConnectionHelper.FenbetoConnection;
             connection.Open();
-            response = connection.Execute<DataTable>(response, "p_Profile", "spGetProfile", parameters);
-            count = response != null && response.Rows.Count > 0 ? Convert.ToInt32(response.Rows[0]["TOTALRECORDS"]) : 0;
-            connection.Close();
+            try
+            {
+                response = connection.Execute<DataTable>(response, "p_Profile", "spGetProfile", parameters);
+                count = response != null && response.Rows.Count > 0 ? Convert.ToInt32(response.Rows[0]["TOTALRECORDS"]) : 0;
+            }
+            finally
+            {
+                connection.Close();
+            }
 
             return response;
         }
@@ -84,9 +96,15 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess
 
             IFenbetoConnection connection = ConnectionHelper.FenbetoConnection;
             connection.Open();
-            response = connection.Execute<DataTable>(response, "p_Profile", "spGetProfileByPermission", parameters);
-            count = response != null && response.Rows.Count > 0 ? Convert.ToInt32(response.Rows[0]["TOTALRECORDS"]) : 0;
-            connection.Close();
+            try
+            {
+                response = connection.Execute<DataTable>(response, "p_Profile", "spGetProfileByPermission", parameters);
+                count = response != null && response.Rows.Count > 0 ? Convert.ToInt32(response.Rows[0]["TOTALRECORDS"]) : 0;
+            }
+            finally
+            {
+                connection.Close();
+            }
 
             return response;
         }
@@ -123,12 +141,17 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess
 
             IFenbetoConnection connection = ConnectionHelper.FenbetoConnection;
             connection.Open();
-            connection.Execute<int>(response, "p_Profile", "spSaveProfile", parameters);
+            try
+            {
+                connection.Execute<int>(response, "p_Profile", "spSaveProfile", parameters);
 
-            if (connection.OutputParameters.Count > 0 && !String.IsNullOrEmpty(connection.OutputParameters["id"].Value.ToString()))
-                response = connection.OutputParameters["id"].Value.ToString().ToInt();
-
-            connection.Close();
+                if (connection.OutputParameters.Count > 0 && !String.IsNullOrEmpty(connection.OutputParameters["id"].Value.ToString()))
+                    response = connection.OutputParameters["id"].Value.ToString().ToInt();
+            }
+            finally
+            {
+                connection.Close();
+            }
 
             return response;
         }
