@@ -180,7 +180,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess
             #region Observation
 
             string newObservation = "<xmllog><observation>\"{0}\"</observation></xmllog>";
-            newObservation = newObservation.Replace("{0}", observation);
+            newObservation = newObservation.Replace("{0}", System.Security.SecurityElement.Escape(observation));
 
             #endregion
 
