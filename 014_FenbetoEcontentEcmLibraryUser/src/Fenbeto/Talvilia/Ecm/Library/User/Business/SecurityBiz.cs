@@ -631,7 +631,12 @@ namespace Fenbeto.Econtent.Ecm.Library.User.Business
 
         public bool IsLogged()
         {
-            var user = new UserLoggedEntity(this.CurrentToken);
+            var token = this.CurrentToken;
+            if (string.IsNullOrEmpty(token))
+            {
+                return false;
+            }
+            var user = new UserLoggedEntity(token);
             return user == null ? false : true;
         }
 
