@@ -146,7 +146,7 @@ namespace Fenbeto.EContent.Integration.Helper
                 {
                     SaveDefault(this.DefaultAccess.Server, this.DefaultAccess.Login, user.PoolCode);
                 }
-                else
+                else if (user.PoolId == null)
                 {
                     SaveDefault(this.DefaultAccess.Server, this.DefaultAccess.Login, string.Empty);
                 }
