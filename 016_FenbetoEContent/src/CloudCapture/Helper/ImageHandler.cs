@@ -38,7 +38,7 @@ namespace Fenbeto.EContent.CloudCapture.Helper
             try
             {
                 List<Image> images = new List<Image>();
-                using (var image = Image.FromFile(fullPath))
+                using (var image = Image.FromStream(new MemoryStream(File.ReadAllBytes(fullPath))))
                 {
                     if (extension.IndexOf(".tif", StringComparison.CurrentCultureIgnoreCase) >= 0)
                         image.SelectActiveFrame(FrameDimension.Page, page);
@@ -123,7 +123,7 @@ namespace Fenbeto.EContent.CloudCapture.Helper
 
             if (rotate == 0) return File.OpenRead(fullPath); //Quando não tem rotação apenas retorna a imagem
 
-            using (Bitmap originalImage = new Bitmap(fullPath))
+            using (Bitmap originalImage = new Bitmap(new MemoryStream(File.ReadAllBytes(fullPath))))
             {
                 var encoder = System.Drawing.Imaging.Encoder.Quality;
                 EncoderParameters parameters = new EncoderParameters(1);
