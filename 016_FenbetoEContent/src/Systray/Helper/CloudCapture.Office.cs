@@ -10,7 +10,11 @@ namespace Fenbeto.EContent.Systray.Helper
         // O arquivo do servidor (DesktopIntegration DownloadEdit) vai para a pasta de edição do usuário, "Zeev Docs\Edit\<aplicação>\<documento>\<arquivo>"; o serviço só dá o conteúdo
         public string DownloadToEdit(string urlServer, int indexId, int fileId, int applicationId, string applicationCode, bool isVersion, string userToken, string action)
         {
-            string path = Path.Combine(Directory.CreateDirectory(Path.Combine(connectedUser.GetDirectoryUser(false), "Edit", applicationCode, indexId.ToString())).FullName, fileId.ToString());
+            string editRoot = Path.GetFullPath(Path.Combine(connectedUser.GetDirectoryUser(false), "Edit"));
+            string editDir = Path.GetFullPath(Path.Combine(editRoot, applicationCode, indexId.ToString()));
+            if (!editDir.StartsWith(editRoot.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                throw new ArgumentException("Invalid application code.", nameof(applicationCode));
+            string path = Path.Combine(Directory.CreateDirectory(editDir).FullName, fileId.ToString());
             File.WriteAllBytes(path, Fenbeto.EContent.Integration.Helper.DesktopIntegrationServiceHelper.DownloadEdit(urlServer, fileId, applicationId, applicationCode));
             return JsonConvert.SerializeObject(new { status = "success", path });
         }
