@@ -253,7 +253,7 @@ namespace Fenbeto.EContent.Systray.Helper
 
                     RegistryKey subKey = key.OpenSubKey(subkey, true);
 
-					var directory = System.Environment.CurrentDirectory;
+					var directory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\');
 					var manifest = "file:///" + directory + "\\" + officeAddInName + ".vsto|vstolocal";
 
 					if (subKey == null || subKey.ValueCount <= 0)
