@@ -75,6 +75,7 @@ namespace Fenbeto.Security.Criptography
                         throw new CryptographicException(keyException);
 
                     this._keySize = (RSAKeySize)value;
+                    this.RSACrypt = new RSACryptoServiceProvider(this.KeySize);
 
                 }
                 catch (CryptographicException ex) { throw new CryptographicException(ex.ToString()); }
@@ -167,9 +168,6 @@ namespace Fenbeto.Security.Criptography
                     throw new IOException(fileNotFound);
 
 
-                File.Delete(destinyFilePath);
-
-
                 // chave pública
                 RSACrypt.FromXmlString(publicKey);
 
@@ -216,6 +214,7 @@ namespace Fenbeto.Security.Criptography
 
                 // escrevendo dentro do arquivo especificado como parâmetro
                 // (será criado se não existir)
+                File.Delete(destinyFilePath);
                 sw = new StreamWriter(destinyFilePath);
                 sw.Write(sb.ToString());
                 sw.Close();
