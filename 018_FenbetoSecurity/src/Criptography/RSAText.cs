@@ -63,6 +63,7 @@ namespace Fenbeto.Security.Criptography
                         throw new CryptographicException(keyException);
 
                     this._keySize = (RSAKeySize)value;
+                    RSACrypt = new RSACryptoServiceProvider(value);
 
                 }
                 catch (CryptographicException ex) { throw new CryptographicException(ex.ToString()); }
@@ -153,7 +154,7 @@ namespace Fenbeto.Security.Criptography
                 // GAMBIARRA, porém funciona
                 // calculando onde o texto será dividido
                 // para criptografar
-                int BufferSize = (KeySize / 8) - 42;
+                int BufferSize = (RSACrypt.KeySize / 8) - 42;
 
 
                 // convertendo o texto para bytes no padrão
@@ -248,9 +249,9 @@ namespace Fenbeto.Security.Criptography
 
                 // cálculo BASE64, pois para descriptografar o mesmo deve possuir o mesmo lenght
                 // (t / 3) * 4 + 4, ou seja o mesmo utilizado para criptografar 
-                int BufferSize = ((KeySize / 8) % 3 != 0)
-                    ? ((((KeySize / 8) / 3) * 4) + 4)
-                    : (((KeySize / 8) / 3) * 4);
+                int BufferSize = ((RSACrypt.KeySize / 8) % 3 != 0)
+                    ? ((((RSACrypt.KeySize / 8) / 3) * 4) + 4)
+                    : (((RSACrypt.KeySize / 8) / 3) * 4);
 
                 // faz a quebra do texto para cada processo de criptografia
                 int TotalBufferSize = text.Length / BufferSize;
