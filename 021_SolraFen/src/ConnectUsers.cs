@@ -416,7 +416,7 @@ namespace SolraFen
 
                 foreach (var pathTransmission in listPaths)
                 {
-                    string pathCheckUploadPaths = pathTransmission.Replace("TransmissionFiles", "uploadPaths.xml");
+                    string pathCheckUploadPaths = pathTransmission.TrimEnd('\\').Replace("TransmissionFiles", "uploadPaths.xml");
                     if (Directory.Exists(pathTransmission))
                     {
                         returnPaths.Add(pathTransmission);
