@@ -106,7 +106,7 @@ namespace ZenleNia
                     }
 
                     if ((Regex.IsMatch(ipconfigRows[i], @"ENDERE[^/d]{1}O IP") && !Regex.IsMatch(ipconfigRows[i], @"IPV6")) ||
-                        (Regex.IsMatch(ipconfigRows[i], @"IP ADDRESS") && !Regex.IsMatch(ipconfigRows[i], @"IPV6")) ||
+                        (Regex.IsMatch(ipconfigRows[i], @"IP(V4)? ADDRESS") && !Regex.IsMatch(ipconfigRows[i], @"IPV6")) ||
                         (Regex.IsMatch(ipconfigRows[i], @"DIRECCI[^/d]N IP") && !Regex.IsMatch(ipconfigRows[i], @"IPV6")))
                     {
                         adapter.IPv4 = infoData;
@@ -137,7 +137,7 @@ namespace ZenleNia
                         adapter.DNS1 = infoData;
                     }
 
-                    if (Regex.IsMatch(ipconfigRows[i - 1], @"SERVIDORES DNS") || Regex.IsMatch(ipconfigRows[i - 1], @"DNS SERVERS"))
+                    if ((Regex.IsMatch(ipconfigRows[i - 1], @"SERVIDORES DNS") || Regex.IsMatch(ipconfigRows[i - 1], @"DNS SERVERS")) && !Regex.IsMatch(ipconfigRows[i], @"\.\s*:"))
                     {
                         adapter.DNS2 = ipconfigRows[i].Trim();
                     }
