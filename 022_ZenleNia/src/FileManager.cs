@@ -128,7 +128,7 @@ namespace ZenleNia
         public string GetProxyPort() => ProxyUri()?.Port.ToString() ?? string.Empty;
 
         public string GetByPassOnLocal()
-            => (WebRequest.DefaultWebProxy as WebProxy)?.BypassProxyOnLocal.ToString() ?? string.Empty;
+            => (WebRequest.DefaultWebProxy as WebProxy ?? WebProxy.GetDefaultProxy())?.BypassProxyOnLocal.ToString() ?? string.Empty;
 
         private XDocument LoadPaths()
         {
