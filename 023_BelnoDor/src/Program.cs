@@ -70,7 +70,7 @@ namespace BelnoDor
                                 ServiceInstaller.WindowsServiceInstallUtil install = new ServiceInstaller.WindowsServiceInstallUtil(
                                     new ServiceInstaller.WindowsServiceInstallInfo
                                     (
-                                    Directory.GetCurrentDirectory(),
+                                    Path.GetDirectoryName(typeof(Program).Assembly.Location),
                                     "BelnoDor.exe",
                                     Fenbeto.EContent.CloudCapture.Helper.Enums.WindowsServiceAccountType.LocalSystem
                                     )
@@ -82,7 +82,7 @@ namespace BelnoDor
                                 ServiceInstaller.WindowsServiceInstallUtil install = new ServiceInstaller.WindowsServiceInstallUtil(
                                     new ServiceInstaller.WindowsServiceInstallInfo
                                     (
-                                    Directory.GetCurrentDirectory(),
+                                    Path.GetDirectoryName(typeof(Program).Assembly.Location),
                                     "BelnoDor.exe",
                                     Fenbeto.EContent.CloudCapture.Helper.Enums.WindowsServiceAccountType.LocalService
                                     )
@@ -102,7 +102,7 @@ namespace BelnoDor
                                 ServiceInstaller.WindowsServiceInstallUtil install = new ServiceInstaller.WindowsServiceInstallUtil(
                                     new ServiceInstaller.WindowsServiceInstallInfo
                                      (
-                                     Directory.GetCurrentDirectory(),
+                                     Path.GetDirectoryName(typeof(Program).Assembly.Location),
                                      "BelnoDor.exe",
                                      Fenbeto.EContent.CloudCapture.Helper.Enums.WindowsServiceAccountType.LocalSystem
                                      )
@@ -115,7 +115,7 @@ namespace BelnoDor
                                 ServiceInstaller.WindowsServiceInstallUtil install = new ServiceInstaller.WindowsServiceInstallUtil(
                                     new ServiceInstaller.WindowsServiceInstallInfo
                                      (
-                                     Directory.GetCurrentDirectory(),
+                                     Path.GetDirectoryName(typeof(Program).Assembly.Location),
                                      "BelnoDor.exe",
                                      Fenbeto.EContent.CloudCapture.Helper.Enums.WindowsServiceAccountType.LocalService
                                      )
