@@ -274,7 +274,8 @@ namespace Fenbeto.Connection.Builders
             }
             else if (typeof(TResult).Equals(typeof(IDataReader)))
             {
-                var reader = Command.ExecuteReader();
+                var reader = Command.ExecuteReader(isClosedConnection ? CommandBehavior.CloseConnection : CommandBehavior.Default);
+                isClosedConnection = false;
                 returnValue = reader;
             }
             else if (typeof(TResult).Equals(typeof(DataTable)))
@@ -340,7 +341,8 @@ namespace Fenbeto.Connection.Builders
             }
             else if (typeof(TResult).Equals(typeof(IDataReader)))
             {
-                var reader = Command.ExecuteReader();
+                var reader = Command.ExecuteReader(isClosedConnection ? CommandBehavior.CloseConnection : CommandBehavior.Default);
+                isClosedConnection = false;
                 returnValue = reader;
             }
             else if (typeof(TResult).Equals(typeof(DataTable)))
