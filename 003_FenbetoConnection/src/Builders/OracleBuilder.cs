@@ -846,7 +846,7 @@ namespace Fenbeto.Connection.Builders
                 if (!tablesAdded.Contains(table.Name))
                 {
                     if (!tables.ToString().Contains(table.Name))
-                        tables.Append(table.Name);
+                        tables.Append((tablesAdded.Count > 0 ? ", " : string.Empty) + table.Name);
 
                     if (!tablesAdded.Contains(table.Name))
                         tablesAdded.Add(table.Name);
