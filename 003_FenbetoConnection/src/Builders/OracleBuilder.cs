@@ -664,7 +664,7 @@ namespace Fenbeto.Connection.Builders
                 }
                 else
                 {
-                    parameters.Append(param.Name + " => '" + param.Value + "', ");
+                    parameters.Append(param.Name + " => '" + EscapeValue(param.Value) + "', ");
                 }
             }
 
