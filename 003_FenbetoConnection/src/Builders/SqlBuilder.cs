@@ -135,7 +135,7 @@ namespace Fenbeto.Connection.Builders
                 sqlDataAdapter.SelectCommand = Command;
 
                 if (startRow.HasValue && endRow.HasValue)
-                    sqlDataAdapter.Fill(dataSet, startRow.Value, endRow.Value, "DataSetPaged");
+                    sqlDataAdapter.Fill(dataSet, startRow.Value, endRow.Value - startRow.Value + 1, "DataSetPaged");
                 else
                     sqlDataAdapter.Fill(dataSet);
 
