@@ -204,7 +204,8 @@ namespace Fenbeto.Connection.Builders
             }
             else if (typeof (TResult).Equals(typeof (IDataReader)))
             {
-                sqlDataReader = Command.ExecuteReader();
+                sqlDataReader = isClosed ? Command.ExecuteReader(CommandBehavior.CloseConnection) : Command.ExecuteReader();
+                isClosed = false;
                 executeResult = sqlDataReader;
             }
             else if (typeof (TResult).Equals(typeof (DataTable)))
@@ -261,7 +262,8 @@ namespace Fenbeto.Connection.Builders
             }
             else if (typeof (TResult).Equals(typeof (IDataReader)))
             {
-                sqlDataReader = Command.ExecuteReader();
+                sqlDataReader = isClosed ? Command.ExecuteReader(CommandBehavior.CloseConnection) : Command.ExecuteReader();
+                isClosed = false;
                 executeResult = sqlDataReader;
             }
             else if (typeof (TResult).Equals(typeof (DataTable)))
