@@ -594,8 +594,16 @@ namespace Fenbeto.Connection.Builders
         {
             using (var cmd = new SqlCommand(procedureName, Connection))
             {
+                var isClosed = Connection.State == ConnectionState.Closed;
+                if (isClosed)
+                    Connection.Open();
+
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlCommandBuilder.DeriveParameters(cmd);
+
+                if (isClosed)
+                    Connection.Close();
+
                 foreach (SqlParameter param in cmd.Parameters)
                 {
                     if (param.Direction == ParameterDirection.Input ||
