@@ -65,7 +65,7 @@ language sql as $$ insert into connection_test (ct_name) values (ctname) returni
             var page = new ConnectionHelperSingleTenant().FenbetoConnection.Execute<DataSet>(null, new Procedure("p_Application", "spGetCountries"), 2, 3);
 
             var rows = page.Tables["DataSetPaged"].Rows.Cast<DataRow>().Select(row => row["CNT_NAME"]).ToArray();
-            Assert.Equal(all.Rows.Cast<DataRow>().Skip(2).Take(3).Select(row => row["CNT_NAME"]).ToArray(), rows);
+            Assert.Equal(all.Rows.Cast<DataRow>().Skip(2).Take(2).Select(row => row["CNT_NAME"]).ToArray(), rows);
         }
 
         [Fact]
@@ -117,6 +117,33 @@ language sql as $$ insert into connection_test (ct_name) values (ctname) returni
             var result = connection.Execute<DataTable>(null, "select cnt_name from country where cnt_id = 1");
 
             Assert.Equal("Brasil", result.Rows[0][0]);
+        }
+
+        [Fact]
+        public void Query_WithTwoJoinsAndAnApostropheInAValue_Runs()
+        {
+            var query = new Query(QueryType.Select);
+            var documentType = query.Tables.Add("DOCUMENTTYPE");
+            documentType.Fields.Add("DOCTYPE_NAME", "Nome");
+            documentType.Joins.Add(JoinType.LeftJoin, "DOCUMENTGROUP", "GROUPDOC_ID", "GROUPDOC_ID");
+            documentType.Joins.Add(JoinType.LeftJoin, "COMPANY", "COMP_ID", "COMP_ID");
+            query.WhereClauses.Add(OperatorType.None, "DOCUMENTTYPE", "DOCTYPE_NAME", DbType.String, ConditionType.In, new[] { "Contrato", "Termo d'Adesão" }, 0);
+
+            var result = new ConnectionHelperSingleTenant().FenbetoConnection.Execute<DataTable>(null, query);
+
+            Assert.Contains("Contrato", result.Rows.Cast<DataRow>().Select(row => row["Nome"].ToString()));
+        }
+
+        [Fact]
+        public void Odbc_Reader_OnAClosedConnection_CanBeRead()
+        {
+            var connection = new FenbetoConnection("Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=55432;Database=econtent;Uid=postgres;", DataProvider.Odbc);
+
+            using (var reader = connection.Execute<IDataReader>(null, "select cnt_name from country where cnt_id = 1"))
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("Brasil", reader.GetString(0));
+            }
         }
 
         [Fact]

@@ -21,13 +21,27 @@ namespace Enterprise.Tests
             var folder = ProgramRunner.NewFolder();
             var inner = Thrown();
 
-            new FenbetoCustomException("erro", inner, "Log", folder, "Daily", "0", "3600");
-            var again = new FenbetoCustomException("erro", inner, "Log", folder, "Daily", "0", "3600");
+            new FenbetoCustomException("erro", inner, "Log", folder, "Daily", "0", "0");
+            var again = new FenbetoCustomException("erro", inner, "Log", folder, "Daily", "0", "0");
 
             Assert.True(again.RegisteredLog);
             var log = XElement.Load(Directory.GetFiles(folder).Single()).Elements("log").Single();
             Assert.Equal("falha", log.Element("message").Value);
             Assert.Equal("2", log.Element("stackTrace").Attribute("Count").Value);
+        }
+
+        [Fact]
+        public void DailyLog_WithinTheCycle_DoesNotLogTheSameStackTraceAgain()
+        {
+            var folder = ProgramRunner.NewFolder();
+            var inner = Thrown();
+
+            new FenbetoCustomException("erro", inner, "Log", folder, "Daily", "0", "3600");
+            var again = new FenbetoCustomException("erro", inner, "Log", folder, "Daily", "0", "3600");
+
+            Assert.False(again.RegisteredLog);
+            var log = XElement.Load(Directory.GetFiles(folder).Single()).Elements("log").Single();
+            Assert.Equal("1", log.Element("stackTrace").Attribute("Count").Value);
         }
 
         [Fact]
