@@ -338,6 +338,7 @@ namespace Enterprise.Tests
 
             fields.Remove(cpf.Id.Value);
             Assert.Single(fields.GetByApplication(new FieldCollection(), app));
+            Assert.Null(fields.Get(new FieldEntity(), cpf.Id.Value).Id); // a removed field: an empty entity
         }
 
         [Fact]
@@ -347,6 +348,8 @@ namespace Enterprise.Tests
             var id = files.Save(null, "logo", "logo.png", "Logotipo", new byte[] { 1, 2, 3, 250 }, "admin");
             var file = files.Get(new FileEntity(), id);
             Assert.Equal(new object[] { "logo.png", Convert.ToBase64String(new byte[] { 1, 2, 3, 250 }), "admin" }, new object[] { file.FileName, file.RawData, file.UserLogin });
+            var text = files.Get(new FileEntity(), files.Save(null, "termo", "termo.txt", "Termo", "aceito", "admin"));
+            Assert.Equal(new[] { "Termo", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("aceito")) }, new[] { text.Alias, text.RawData });
 
             var company = NewCompany(Unique("C"));
             Assert.Equal(file.RawData, files.GetUserImageProfile(NewUser(company, id).id));

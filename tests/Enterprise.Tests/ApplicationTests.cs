@@ -57,5 +57,20 @@ namespace Enterprise.Tests
             Assert.Equal("<form>APP1</form>", File.ReadAllText(Path.Combine(content, "Application", "APP1", "Forms", "index.xml")));
             Assert.False(Directory.Exists(Path.Combine(content, "Application", "APP2")));
         }
+
+        [Fact]
+        public void ApplyConfiguration_PackageOfPicklistsOnly_CopiesThem()
+        {
+            var folder = ProgramRunner.NewFolder();
+            var source = Directory.CreateDirectory(Path.Combine(folder, "source", "Picklist", "XML")).FullName;
+            File.WriteAllText(Path.Combine(source, "uf.xml"), "<picklist/>");
+            var package = Path.Combine(folder, "picklists.zip");
+            new FastZip().CreateZip(package, Path.Combine(folder, "source"), true, null);
+            var content = Directory.CreateDirectory(Path.Combine(folder, "content", "Picklist", "XML")).FullName;
+
+            ApplicationBiz.ApplyConfiguration(null, package, Path.Combine(folder, "content"));
+
+            Assert.True(File.Exists(Path.Combine(content, "uf.xml")));
+        }
     }
 }

@@ -162,6 +162,19 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void Send_EndingFails_LogsTheErrorAndKeepsTheFiles()
+        {
+            Profile("contratos.profile", "", oneDocPerFile: false, preIndex: false);
+            var files = Scan("a.pdf");
+            File.WriteAllText(Path.Combine(ZeevDocs, "TransmissionFiles"), ""); // a file where the folder should be: the document cannot be closed
+
+            ProgramRunner.Run("Fenbeto.Econtent.AutoStore.exe", "/send", "contratos.profile", files[0]);
+
+            Assert.StartsWith("Zeev AutoStore: Erro ao encerrar documento", Events().Single());
+            Assert.True(File.Exists(files[0]));
+        }
+
+        [Fact]
         public void Send_MissingOrMalformedProfile_EndsWithItsMessageAndKeepsTheFiles()
         {
             Directory.CreateDirectory(Path.Combine(ZeevDocs, "Profiles"));

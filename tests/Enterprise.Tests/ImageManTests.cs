@@ -182,6 +182,33 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void TifEncoder_Jpeg_WritesOneBitPagesToo()
+        {
+            string path = Path.Combine(ProgramRunner.NewFolder(), "pages.tif");
+            using (var viewer = new Viewer())
+            {
+                viewer.Images.Add(new ModifyBitDepthCommand { BitDepth = 1 }.Process(Page(true)));
+                viewer.Images.Add(Page(true));
+                viewer.Save(path, new TifEncoder { Compression = TifCompression.JPEG });
+                viewer.Load(path);
+                Assert.Equal(2, viewer.Images.Count);
+            }
+        }
+
+        [Fact]
+        public void DeskewCommand_LeavesABlankPageUnturned()
+        {
+            using (var bmp = new Bitmap(200, 100, PixelFormat.Format24bppRgb))
+            {
+                using (var g = Graphics.FromImage(bmp))
+                    g.Clear(Color.White);
+                using (var blank = new ImImage(bmp))
+                using (var result = new DeskewCommand().Process(blank))
+                    Assert.Equal(new[] { 200, 100, 0 }, new[] { result.Width, result.Height, DarkPixels(result, new Rectangle(0, 0, 200, 100)) });
+            }
+        }
+
+        [Fact]
         public void ImageCollection_ProcessImage_ReplacesOnlyForNewImageCommands()
         {
             using (var viewer = new Viewer())
