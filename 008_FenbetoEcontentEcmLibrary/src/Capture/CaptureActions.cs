@@ -317,6 +317,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
             switch (fileExtension)
             {
                 case "tif":
+                case "tifr":
                     tifCodecInfo = ImageCodecInfo.GetImageDecoders().Where(x => x.FormatID == ImageFormat.Tiff.Guid).Select(x => x).FirstOrDefault();
                     tifEncoderParameters = new EncoderParameters(2);
                     tifEncoderParameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.ColorDepth, bitsPixel);
