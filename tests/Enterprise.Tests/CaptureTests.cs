@@ -91,6 +91,7 @@ namespace Enterprise.Tests
                 capture.RemoveFile(second);
                 Assert.False(File.Exists(renamed));
                 Assert.Null(capture.GetFilePath(second));
+                Assert.Equal("b", (string)JArray.Parse(capture.AddFile("batch2", pages[1]))[0]["FileName"]);
             }
         }
 
@@ -328,6 +329,11 @@ namespace Enterprise.Tests
                 Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.BarcodeArea.Quadrant_0_1_2_3,
                 Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.Direction.TopDown, false, 1, 1);
             Assert.Equal("39/AB", System.Xml.Linq.XElement.Parse(xml).Element("barcode").Value);
+            // three slices, only the first read: middle-to-tip starts at the middle one, where the code is
+            Assert.Contains("39/AB", Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.FindBarcode(path,
+                Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.GetPossibleFormats(setting), null, 3,
+                Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.BarcodeArea.Quadrant_0_1_2_3,
+                Fenbeto.Econtent.Ecm.Library.BarcodeManager.ImageProcessing.Direction.MiddleTipVertically, false, 1, 1));
         }
 
         [Fact]
@@ -344,6 +350,8 @@ namespace Enterprise.Tests
                 var page = JObject.Parse(capture.AddPageWithoutFilters("b"));
                 using (var saved = new Bitmap((string)page["FullPath"]))
                     Assert.Equal(800, saved.Height);
+                File.Delete(Path.Combine(scanner, "p1.png"));
+                Assert.Null(capture.AddPageWithoutFilters("b"));
             }
             form.Invoke(new Action(form.Close));
         }
@@ -368,6 +376,24 @@ namespace Enterprise.Tests
                 var files = JArray.Parse(capture.JustReadBarcode("g", 1, "TOPDOWN", false, 1, 1, 0, false));
                 using (var page = new Bitmap((string)files[0]["Full_Path"]))
                     Assert.InRange(page.GetPixel(100, 100).R - page.GetPixel(100, 100).B, -3, 3);
+            }
+            form.Invoke(new Action(form.Close));
+        }
+
+        [Fact]
+        public void ScannedPageIsSavedAsTifr()
+        {
+            string scanner = ProgramRunner.NewFolder();
+            Environment.SetEnvironmentVariable("USERPROFILE", ProgramRunner.NewFolder());
+            Environment.SetEnvironmentVariable("TWAIN_SCANNER_FOLDER", scanner);
+            Page(scanner, "p1.png", null);
+            var form = UiForm();
+            using (var capture = new CaptureActions(SaveSettings("tifr", 4, 24, ""), false))
+            {
+                capture.CreateControlTwain((IntPtr)form.Invoke(new Func<IntPtr>(() => form.Handle)), form);
+                capture.JustAcquire("r", null, 1, "TOPDOWN", false, 1, 1, 0, false);
+                var files = JArray.Parse(capture.JustReadBarcode("r", 1, "TOPDOWN", false, 1, 1, 0, false));
+                Assert.True(File.Exists((string)files[0]["Full_Path"]));
             }
             form.Invoke(new Action(form.Close));
         }

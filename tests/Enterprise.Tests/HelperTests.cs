@@ -70,6 +70,7 @@ namespace Enterprise.Tests
             var folder = ProgramRunner.NewFolder();
             var attachment = Path.Combine(folder, "report.txt");
             File.WriteAllText(attachment, "conteudo do anexo");
+            int port;
 
             using (var smtp = new SmtpListener())
             {
@@ -84,7 +85,14 @@ namespace Enterprise.Tests
                 Assert.Equal(new[] { "ana@example.com", "bia@example.com" }, message.Recipients);
                 Assert.Contains("report.txt", message.Data);
                 Assert.Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("conteudo do anexo")), message.Data);
+                port = smtp.Port;
             }
+
+            // the server gone: the send is reported failed, not sent
+#pragma warning disable 618
+            Assert.ThrowsAny<Exception>(() => MailHelper.SendMail("econtent@example.com", "eContent", "ana@example.com", "Assunto", "corpo", false, "127.0.0.1", port, null, false));
+#pragma warning restore 618
+            Assert.True(MailHelper.ValidateEmailAddress("ana.silva@minha-empresa2.com.br"));
         }
 
         [Fact]
