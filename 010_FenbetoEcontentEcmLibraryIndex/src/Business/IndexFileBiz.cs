@@ -1685,7 +1685,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                     connection.BeginTransaction(IsolationLevel.ReadCommitted);
                     newFilesIds = AddFiles(indexId, indexSourceFiles, applicationId, applicationCode,
                         removeSource, user, connection, null,
-                        null, commonLogInformation);
+                        null, commonLogInformation) ?? indexSourceFiles.Select(x => x.NewId).ToList();
 
                     var sbNewFileIds = newFilesIds.Select(s => s).Aggregate(new StringBuilder(), (sb, n) => sb.Append(n).Append(","));
 
