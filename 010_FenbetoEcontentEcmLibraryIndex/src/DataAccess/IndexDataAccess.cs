@@ -714,7 +714,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.DataAccess
 
                 if (logType == LogTypes.ServiceImport && !isInsertMode)
                 {
-                    index.GetFieldDataCollection.Clear();
+                    index.GetFieldDataCollection?.Clear();
                 }
 
 
