@@ -1007,7 +1007,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Helpers
         {
             var fullFileName = Path.Combine(SqlTemplatesPath, fileName);
             var resultText = string.Empty;
-            using (var fileContent = new FileStream(fullFileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+            using (var fileContent = new FileStream(fullFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 resultText = new StreamReader(fileContent, Encoding.UTF8).ReadToEnd();
                 fileContent.Flush();
