@@ -130,6 +130,7 @@ namespace Enterprise.Tests
             Assert.Equal(user.LogOn, IndexBiz.GetBlockedUser(id, "DEF"));
             IndexBiz.UnBlockDocument(id, "DEF", owner, user, LogInfo);
             Assert.False(IndexBiz.IsBlocked(id, "DEF"));
+            Assert.False(IndexBiz.IsBlocked(id, "DEF", user));
 
             IndexBiz.Delete(id, app, "DEF", user, false, LogTypes.RemovalDocumentLogic, LogInfo);
             Assert.Equal(0, IndexDataAccess.GetFieldData(search, null, app, "DEF", user.Id, null, false, null, null, new Filter(1, 10), null, null, null, null, out count, null).Rows.Count);
@@ -259,6 +260,10 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "Documento Rodapé de 7.5 ", "Impresso: Rodapé" }, footers.Where(f => f != null));
             Assert.Equal(new object[] { 2, 1, 2, "notas.xyz" }, new object[] { pages, converted, PdfReader.Open(printed, PdfDocumentOpenMode.Import).PageCount,
                 unsupported.Single().GetType().GetProperty("FileName").GetValue(unsupported.Single()) });
+            // Two files of the same document: each is printed with the footer.
+            footers.Clear();
+            fileBiz.MergeFilesToPrintPdf(new[] { files[0], files[0] }, printed, out pages, out _, out converted, app, "DEF", "Impresso: {NOME}", user.Id, "Página", IndexBiz);
+            Assert.Equal(new[] { "Impresso: Rodapé", "Impresso: Rodapé" }, footers);
         }
 
         /// <summary>A page captured as 008 saves it (a JPEG written by System.Drawing, which libgdiplus reads back at 0 DPI),
@@ -450,12 +455,19 @@ namespace Enterprise.Tests
             Assert.Equal(new object[] { "v.txt", 1 }, new object[] { joined.AliasFile, joined.Version });
             Assert.Equal(new[] { "p.txt", "o.txt" }, FileBiz.GetFileVerion(joined.Id, "DEF").Rows.Cast<DataRow>().Select(r => r["IDXIMG_ALIASFILE"]));
             Assert.Contains(third, deleted());
+            // Into a document without files: the other's files become its own.
+            var empty = SaveDocument(app, user, "Vazio", "6");
+            IndexBiz.JoinVersion(new Dictionary<string, bool> { { SaveDocument(app, user, "Cheio", "7", NewSource("x.txt", "x")).ToString(), true } }, empty, app, "DEF", user, LogInfo);
+            Assert.Equal(new[] { "x.txt" }, Files(empty, app).Select(f => f.AliasFile));
 
             // Join replacing: the main document's files give way to the other's.
             var target = SaveDocument(app, user, "Alvo", "4", NewSource("antigo.txt", "a"));
+            var old = FileBiz.GetFiles(target, app, "DEF")[0].FullPath;
+            NewStorage(app);
             var replacing = SaveDocument(app, user, "Origem", "5", NewSource("novo.txt", "n"));
             IndexBiz.JoinReplace(target, replacing, app, "DEF", user, LogInfo);
             Assert.Equal(new[] { "novo.txt" }, Files(target, app).Select(f => f.AliasFile));
+            Assert.False(File.Exists(old));
             Assert.Contains(replacing, deleted());
 
             var logTypes = new IndexLogTypeBiz(new IndexLogTypeDataAccess(Connection));

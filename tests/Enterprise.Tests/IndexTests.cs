@@ -266,7 +266,7 @@ namespace Enterprise.Tests
             indexData.Setup(d => d.GetDbType(It.IsAny<int>())).Returns(DbType.String);
             var app = new Mock<IApplicationBiz>();
             app.SetReturnsDefault(new Fenbeto.Econtent.Ecm.Library.Application.Entities.ApplicationEntity { Id = 5 });
-            app.SetReturnsDefault(new Fenbeto.Econtent.Ecm.Library.Application.Entities.ApplicationDetailsEntity { Name = "Contratos", Alias = "Contratos", ApplicationTypeId = 1, VersionControl = true });
+            app.SetReturnsDefault(new Fenbeto.Econtent.Ecm.Library.Application.Entities.ApplicationDetailsEntity { Name = "Contratos", Alias = "Contratos", ApplicationTypeId = 1, VersionControl = true, Fulltext = true });
             var storage = new Mock<Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces.IStorageBiz>();
             storage.SetReturnsDefault(new Fenbeto.Econtent.Ecm.Library.Application.Entities.StorageCollection());
             var parameters = new Mock<Fenbeto.Econtent.Ecm.Library.Parameter.Helpers.Interfaces.IParameterHelper>();
@@ -288,7 +288,7 @@ namespace Enterprise.Tests
             Assert.Equal(2, copies.Length);
             Assert.All(copies, f => Assert.Equal(script, File.ReadAllText(f)));
             Assert.Single(Directory.GetFiles(Path.Combine(content, "Application", "NEW", "ScriptDB"), "NEW_*_SQL_IndexScript.sql"));
-            foreach (var part in new[] { "Application Code: CTR", "New Application Code: NEW", "Contratos", "'O''Cpf'", "/storage/NEW", "STOR_NEW", "CREATE TABLE [dbo].[NEW_DATA]", "CREATE TABLE [dbo].[NEW_FILES_VERSION]", "[dbo].[spSave_NEW_IdxSystem]" })
+            foreach (var part in new[] { "Application Code: CTR", "New Application Code: NEW", "Contratos", "'O''Cpf'", "/storage/NEW", "STOR_NEW", "CREATE TABLE [dbo].[NEW_DATA]", "CREATE TABLE [dbo].[NEW_FILES_VERSION]", "[dbo].[spSave_NEW_IdxSystem]", "[vw_NEW_FullText]" })
                 Assert.Contains(part, script);
             Assert.DoesNotMatch(@"\{[A-Za-z0-9_]+\}", script);
         }
