@@ -35,6 +35,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
 
             image.SelectActiveFrame(frameDimensions, pageNumber);
             image.Save(ms, ImageFormat.Png);
+            ms.Position = 0;
 
             return Image.FromStream(ms);
         }
