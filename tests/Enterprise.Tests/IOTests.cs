@@ -120,6 +120,20 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void TiffConverter_MergesTwoFilesOfTheSameName()
+        {
+            var folder = ProgramRunner.NewFolder();
+            var converter = new TiffAsposeFileConverter(Storage);
+            converter.Setup(IOCompression.Lzw, IOColor.Rgb, 150, null);
+            var sources = new[] { "a", "b" }.Select(d => Png(Directory.CreateDirectory(Path.Combine(folder, d)).FullName, "p.png", Color.Red)).ToList();
+            converter.ConvertFile(sources[0], Path.Combine(folder, "warm.tif")); // warmed up: both files converted in the same second
+            converter.ProcessFiles(sources, Path.Combine(folder, "tmp"), Path.Combine(folder, "two.tif"));
+
+            using (var tiff = Image.FromFile(Path.Combine(folder, "two.tif")))
+                Assert.Equal(2, tiff.GetFrameCount(FrameDimension.Page));
+        }
+
+        [Fact]
         public void TiffConverter_WritesTheCompressionColourDpiAndTagsAsked()
         {
             var folder = ProgramRunner.NewFolder();
@@ -249,7 +263,28 @@ namespace Enterprise.Tests
             Assert.False(signatures.HasSignature(Pdf(folder, "sem.pdf", 1)));
         }
 
-        /// <summary>A PDF form template: one page, a text field per name.</summary>
+        [Fact]
+        public void PdfSharpSignatures_SkipAnUnsignedSignatureField()
+        {
+            var path = Path.Combine(ProgramRunner.NewFolder(), "campo.pdf");
+            using (var document = new PdfDocument())
+            {
+                var page = document.AddPage();
+                var field = new PdfDictionary(document);
+                field.Elements.SetName("/Subtype", "/Widget");
+                field.Elements.SetName("/FT", "/Sig");
+                field.Elements.SetString("/T", "Assinatura");
+                field.Elements["/Rect"] = new PdfRectangle(new XRect(40, 40, 200, 50));
+                document.Internals.AddObject(field);
+                page.Elements["/Annots"] = new PdfArray(document, field.Reference);
+                document.Save(path);
+            }
+
+            using (var stream = Storage.GetStream(path))
+                Assert.Empty(new PdfSharpDigitalSignatureBiz().ExtractCertificates(stream));
+        }
+
+        /// <summary>A PDF form template: one page, a text field per name ("a.b": field b, kid of field a).</summary>
         private static string Form(params string[] names)
         {
             var danfe = Path.Combine(ProgramRunner.NewFolder(), "danfe.pdf");
@@ -265,12 +300,21 @@ namespace Enterprise.Tests
                     field.Elements.SetName("/Type", "/Annot");
                     field.Elements.SetName("/Subtype", "/Widget");
                     field.Elements.SetName("/FT", "/Tx");
-                    field.Elements.SetString("/T", name);
+                    field.Elements.SetString("/T", name.Split('.').Last());
                     field.Elements.SetString("/DA", "/Helv 8 Tf 0 g");
                     field.Elements["/Rect"] = new PdfRectangle(new XRect(40, y += 20, 300, 14));
                     template.Internals.AddObject(field);
                     annots.Elements.Add(field.Reference);
-                    fields.Elements.Add(field.Reference);
+                    var top = field;
+                    if (name.Contains('.'))
+                    {
+                        top = new PdfDictionary(template);
+                        top.Elements.SetString("/T", name.Split('.')[0]);
+                        top.Elements["/Kids"] = new PdfArray(template, field.Reference);
+                        template.Internals.AddObject(top);
+                        field.Elements.SetReference("/Parent", top);
+                    }
+                    fields.Elements.Add(top.Reference);
                 }
                 page.Elements["/Annots"] = annots;
                 var form = new PdfDictionary(template);
@@ -317,6 +361,23 @@ namespace Enterprise.Tests
                 Assert.Equal("Rua A, 10 - Centro - Campinas/SP", Value("EnderecoEmitente", 0));
                 Assert.All(pdf.Pages.Cast<PdfPage>(), p => Assert.NotNull(p.Resources.Elements.GetDictionary("/XObject")));
             }
+        }
+
+        [Fact]
+        public void NFeXml_FillsTheInstallmentsAfterTheInvoice_AndAFractionalQuantity()
+        {
+            XNamespace ns = "http://www.portalfiscal.inf.br/nfe";
+            var xml = new XElement(ns + "nfeProc", new XAttribute("xmlns", ns.NamespaceName),
+                new XElement(ns + "NFe", new XElement(ns + "infNFe", new XAttribute("Id", "NFe35240512345678000195550010000012341000012345"),
+                    new XElement(ns + "det", new XElement(ns + "prod", new XElement(ns + "qCom", "2.5000"))),
+                    new XElement(ns + "cobr", new XElement(ns + "fat", new XElement(ns + "nFat", "1234")), new XElement(ns + "dup", new XElement(ns + "nDup", "001"))))));
+
+            var bytes = new PdfAsposeXmlConverter().ConvertNFeXmlToByteArray(Form("NumDuplicata.1", "QtdProd.0"), xml, "4.00");
+
+            using (var pdf = PdfReader.Open(new MemoryStream(bytes), PdfDocumentOpenMode.Import))
+                Assert.Equal(new[] { "001", 2.5m.ToString("0.####") }, pdf.Internals.Catalog.Elements.GetDictionary("/AcroForm").Elements
+                    .GetArray("/Fields").Elements.Select(r => ((PdfDictionary)((PdfReference)r).Value).Elements.GetArray("/Kids").Elements
+                    .Select(k => ((PdfDictionary)((PdfReference)k).Value).Elements.GetString("/V")).Single()));
         }
 
         /// <summary>An NF-e event (procEventoNFe) signed with a certificate whose CN is "name:CNPJ" (made with openssl).</summary>

@@ -60,6 +60,9 @@ on conflict do nothing;";
             var list = biz.Get(new PickListCollection(), null, name, null, null, null, null, null, 1, 10, out count, "PICK_NAME", "ASC", ResultType.Detailed, true);
             Assert.Equal(1, count);
             Assert.Equal(id, Assert.IsType<PickListDetailsEntity>(list.Single()).Id);
+            SaveCities(biz, Unique("Outra"), DatabaseTypes.Oracle, Npgsql, PicklistType.Advanced);
+            var table = biz.Get(new DataTable(), null, name, null, null, null, null, null, 1, 10, out count, "PICK_NAME", "ASC", ResultType.Basic, true);
+            Assert.Equal(new[] { id }, table.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["PICK_ID"])));
 
             biz.ActiveDeactive(id, false);
             Assert.False(biz.Get(new PickListEntity(), id).Active);

@@ -68,6 +68,9 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void IsLogged_IsFalse_WithoutASessionCookie() => Assert.False(NewSecurityBiz().IsLogged());
+
+        [Fact]
         public void PasswordLogin_ChecksSaltedHash_CountsFailures_AndMovesLegacyPasswordToHash()
         {
             NewWebRequest();
