@@ -285,8 +285,6 @@ namespace Fenbeto.Security.Criptography
                 if (!File.Exists(sourceFilePath))
                     throw new IOException(fileNotFound);
 
-                File.Delete(destinyFilePath);
-
                 // carrega informações da string para os dados da chave
                 // passando @privateKey(chave privada) como parâmetro
                 RSACrypt.FromXmlString(privateKey);
@@ -328,6 +326,7 @@ namespace Fenbeto.Security.Criptography
                 // escreve o texto descriptografado no arquivo de destino
                 // convertendo os bytes a partir do padrão UTF32 para que sejam 
                 // respeitados os símbolos
+                File.Delete(destinyFilePath);
                 sw = new StreamWriter(destinyFilePath);
                 sw.Write(Encoding.UTF32.GetString(arrayList.ToArray(Type.GetType("System.Byte")) as byte[]));
                 sw.Close();
