@@ -174,7 +174,7 @@ namespace Fenbeto.Security.Criptography
                 // GAMBIARRA, porém funciona
                 // calculando onde o arquivo será dividido
                 // para criptografar
-                int BufferSize = (KeySize / 8) - 42;
+                int BufferSize = (RSACrypt.KeySize / 8) - 42;
 
                 // lendo arquivo do início ao fim e convertendo todo o
                 // conteúdo para bytes no padrão UTF32 para que seja
@@ -299,9 +299,9 @@ namespace Fenbeto.Security.Criptography
 
                 // cálculo BASE64, pois para descriptografar o mesmo deve possuir o mesmo lenght
                 // (t / 3) * 4 + 4, ou seja o mesmo utilizado para criptografar 
-                int BufferSize = ((KeySize / 8) % 3 != 0)
-                    ? ((((KeySize / 8) / 3) * 4) + 4)
-                    : (((KeySize / 8) / 3) * 4);
+                int BufferSize = ((RSACrypt.KeySize / 8) % 3 != 0)
+                    ? ((((RSACrypt.KeySize / 8) / 3) * 4) + 4)
+                    : (((RSACrypt.KeySize / 8) / 3) * 4);
 
                 // faz a quebra do texto para cada processo de criptografia
                 int TotalBufferSize = text.Length / BufferSize;
