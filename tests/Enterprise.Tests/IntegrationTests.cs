@@ -99,8 +99,14 @@ namespace Enterprise.Tests
             Assert.Equal("NOTAS", read.GetApplicationPool("http://srv", "maria").Code);
             Assert.Equal("http://srv maria NOTAS", $"{read.DefaultAccess.Server} {read.DefaultAccess.Login} {read.DefaultAccess.Application}");
 
+            // A new token whose pool is the default application keeps it the default.
+            user.PoolId = 3; user.PoolCode = "NOTAS"; user.PoolAlias = "Notas";
+            read.UpdateAuthentication("http://srv", user, "maria");
+            read = new IntegrationConfigurationHelper();
+            Assert.Equal("NOTAS", read.DefaultAccess.Application);
+
             // A new token without a pool empties the user's applications; the default application goes with it.
-            user.Token = "t2";
+            user.Token = "t2"; user.PoolId = null;
             read.UpdateAuthentication("http://srv", user, "maria");
             read = new IntegrationConfigurationHelper();
             Assert.Equal("t2", read.GetToken("http://srv", "maria"));

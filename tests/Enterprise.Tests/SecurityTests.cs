@@ -36,6 +36,32 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void RSAText_UsesTheKeySizeSetAndTheSizeOfTheKeyGiven()
+        {
+            var rsa = new RSAText(RSAKeySize.Bits1024) { KeySize = 2048 };
+            rsa.GenerateKeys();
+            var text = new string('x', 300);
+
+            Assert.Equal(256, System.Convert.FromBase64String(System.Xml.Linq.XElement.Parse(rsa.PublicKey).Element("Modulus").Value).Length);
+            Assert.Equal(text, new RSAText(RSAKeySize.Bits1024).Decrypt(rsa.Encrypt(text), rsa.PrivateKey));
+        }
+
+        [Fact]
+        public void RSAFile_EncryptsAndDecryptsInPlace_WithAKeyOfAnotherSize()
+        {
+            var file = Path.Combine(ProgramRunner.NewFolder(), "plain.txt");
+            File.WriteAllText(file, new string('z', 400));
+            var keys = new RSAFile(RSAKeySize.Bits2048);
+            keys.GenerateKeys();
+            var rsa = new RSAFile(RSAKeySize.Bits1024);
+
+            rsa.Encrypt(file, file, keys.PublicKey);
+            Assert.NotEqual(new string('z', 400), File.ReadAllText(file));
+            rsa.Decrypt(file, file, keys.PrivateKey);
+            Assert.Equal(new string('z', 400), File.ReadAllText(file));
+        }
+
+        [Fact]
         public void TripleDESText_RoundTripsOnlyWithTheSameKey()
         {
             var encrypted = new TripleDESText("chave").Encrypt("Server=127.0.0.1;Senha=ç");
