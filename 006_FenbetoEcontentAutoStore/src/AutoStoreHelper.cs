@@ -107,7 +107,7 @@ namespace Fenbeto.Econtent.AutoStore
         /// Encerra o documento na plataforma.
         /// </summary>
         /// <param name="files">Arquivo</param>
-        public void EndDocment(string[] files)
+        public void EndDocument(string[] files)
         {
             long? protocol = null;
             if (PreIndex && !AppPool)

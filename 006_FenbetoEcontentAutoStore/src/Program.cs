@@ -45,7 +45,7 @@ namespace Fenbeto.Econtent.AutoStore
             
                     try
                     {
-                        helper.EndDocment(filesSend);
+                        helper.EndDocument(filesSend);
                     }
                     catch (Exception ex)
                     {

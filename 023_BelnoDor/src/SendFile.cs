@@ -71,15 +71,15 @@ namespace BelnoDor
         {
             PiecesLeft--;
 
-            string casfoPath = Path.ChangeExtension(FilePath, ".upl");
+            string pathFileUpload = Path.ChangeExtension(FilePath, ".upl");
             FenbetoFileControl.FileControl sflc = new FenbetoFileControl.FileControl();
-            string Status = sflc.getINIValue("DOCUMENT", "STATUS", casfoPath);
+            string Status = sflc.getINIValue("DOCUMENT", "STATUS", pathFileUpload);
             //Não é finalizado caso status seja ABORTED
 
             if (PiecesLeft == 0 && (Status != "ABORTED"))
             {
-                if (File.Exists(Path.ChangeExtension(casfoPath, ".success")) &&
-                    File.ReadAllText(Path.ChangeExtension(casfoPath, ".success")).IndexOf('0') == -1)
+                if (File.Exists(Path.ChangeExtension(pathFileUpload, ".success")) &&
+                    File.ReadAllText(Path.ChangeExtension(pathFileUpload, ".success")).IndexOf('0') == -1)
                 {
                     try
                     {
@@ -99,7 +99,7 @@ namespace BelnoDor
                 {
 
                     int attempt = 0;
-                    int.TryParse(sflc.getINIValue("DOCUMENT", "ATTEMPT", casfoPath), out attempt);
+                    int.TryParse(sflc.getINIValue("DOCUMENT", "ATTEMPT", pathFileUpload), out attempt);
 
                     Global.ProcessingFiles.Remove(FilePath);
                     if (attempt >= System.Convert.ToInt32(MaxAttempts))
@@ -136,8 +136,8 @@ namespace BelnoDor
                     FenbetoFileControl.FileControl sflc = new FenbetoFileControl.FileControl();
 
                     //Verificar se o arquivo de controle existe
-                    string casfoPath = Path.ChangeExtension(this.FilePath, ".upl");
-                    if (!File.Exists(casfoPath))
+                    string pathFileUpload = Path.ChangeExtension(this.FilePath, ".upl");
+                    if (!File.Exists(pathFileUpload))
                     {
                         return;
                     }
@@ -145,7 +145,7 @@ namespace BelnoDor
                     if (this.NetworkAvaible)
                     {
 
-                        SendChunk(index, bufferStart, totalChunks, casfoPath);
+                        SendChunk(index, bufferStart, totalChunks, pathFileUpload);
 
                     }
                 }

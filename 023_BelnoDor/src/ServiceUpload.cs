@@ -169,8 +169,8 @@ namespace BelnoDor
             sendFile.HashCode = Global.GetHashCodeFromFile(file);
 
             int totalChunks = (int)((sendFile.Filesize + sendFile.Buffer - 1) / sendFile.Buffer);
-            string casfoPath = Path.ChangeExtension(file, ".upl");
-            if (!File.Exists(casfoPath))
+            string pathFileUpload = Path.ChangeExtension(file, ".upl");
+            if (!File.Exists(pathFileUpload))
             {
                 if (sendFile.Backup && !string.IsNullOrEmpty(sendFile.PathBkp))
                 {
@@ -180,8 +180,8 @@ namespace BelnoDor
 
                 sendFile.StartTransmission();
                 FenbetoFileControl.FileControl sflc = new FenbetoFileControl.FileControl();
-                sflc.writeINIValue("DOCUMENT", "STATUS", "TRANSMITING", casfoPath);
-                sflc.writeINIValue("DOCUMENT", "TRANSMITEDSTARTDT", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), casfoPath);
+                sflc.writeINIValue("DOCUMENT", "STATUS", "TRANSMITING", pathFileUpload);
+                sflc.writeINIValue("DOCUMENT", "TRANSMITEDSTARTDT", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), pathFileUpload);
             }
             if (!File.Exists(Path.ChangeExtension(file, ".success")))
             {

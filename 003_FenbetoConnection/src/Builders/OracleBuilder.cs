@@ -903,9 +903,9 @@ namespace Fenbeto.Connection.Builders
                     haveClausulaWhere = true;
                 }
 
-                var groupsClausCulaWhere = query.WhereClauses.GroupBy(t => t.Level).Select(whereClauses => whereClauses);
+                var groupsClausulaWhere = query.WhereClauses.GroupBy(t => t.Level).Select(whereClauses => whereClauses);
 
-                foreach (var groupClausulasWhere in groupsClausCulaWhere)
+                foreach (var groupClausulasWhere in groupsClausulaWhere)
                 {
                     var groupWhere = new StringBuilder();
                     firstClausulaWhere = true;

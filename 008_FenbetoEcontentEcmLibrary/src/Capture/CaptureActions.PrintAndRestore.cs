@@ -89,7 +89,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
             catch (Exception ex1) { throw new Exception(ex1.Message); }
         }
 
-        public void AddFileRetored(string documentId, string fullPath)
+        public void AddFileRestored(string documentId, string fullPath)
         {
             var filename = Path.GetFileName(fullPath);
             var extension = Path.GetExtension(fullPath);

@@ -102,22 +102,22 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
 
         public CaptureActions(bool imageManDebugOn)
         {
-            IniatilizeCaptureActions(imageManDebugOn);
+            InitializeCaptureActions(imageManDebugOn);
             discartedBarcodes = new AcquiredFileCollection();
         }
 
         public CaptureActions(string xmlSetting, bool imageManDebugOn)
         {
-            IniatilizeCaptureActions(imageManDebugOn);
+            InitializeCaptureActions(imageManDebugOn);
             discartedBarcodes = new AcquiredFileCollection();
             LoadSettings(xmlSetting);
         }
 
-        private void IniatilizeCaptureActions(bool imageManDebugOn)
+        private void InitializeCaptureActions(bool imageManDebugOn)
         {
             ConnectedUser = new ConnectUsers();
             IniatilizeImageManControlsAndLicensies();
-            IniatilizeLogFolders(imageManDebugOn);
+            InitializeLogFolders(imageManDebugOn);
             AllFiles = new AcquiredFileCollection();
         }
 
@@ -128,7 +128,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Capture
             twainControl.RegistrationKey = "<TWAIN_CONTROL_REGISTRATION_KEY>";
         }
 
-        private void IniatilizeLogFolders(bool imageManDebugOn)
+        private void InitializeLogFolders(bool imageManDebugOn)
         {
             string userDirectory = ConnectedUser.GetDirectoryUser(false);
             string logPath = Path.Combine(userDirectory, "Log");

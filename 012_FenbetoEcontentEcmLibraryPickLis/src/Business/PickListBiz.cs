@@ -443,7 +443,7 @@ namespace Fenbeto.Econtent.Ecm.Library.PickList.Business
         {
             try
             {
-                _dataAccess.ActiveDeacite(id, active);
+                _dataAccess.ActiveDeactive(id, active);
             }
             catch (FenbetoCustomException ex)
             {

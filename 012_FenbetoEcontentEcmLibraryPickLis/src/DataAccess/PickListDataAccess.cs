@@ -324,7 +324,7 @@ namespace Fenbeto.Econtent.Ecm.Library.PickList.DataAccess
             return id.Value;
         }
 
-        public void ActiveDeacite(int id, bool active)
+        public void ActiveDeactive(int id, bool active)
         {
             ParameterCollection parameters = new ParameterCollection();
             parameters.Add("picklistId", ParameterDirection.Input, id, DbType.Int32, false);

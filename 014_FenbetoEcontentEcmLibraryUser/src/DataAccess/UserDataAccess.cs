@@ -52,7 +52,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable userTableByLogin = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("userLogin", ParameterDirection.Input, logOn, DbType.String, false);
             _parameterCollection.Add("domain", ParameterDirection.Input, domain, DbType.String, false);
@@ -76,7 +76,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
         public DataTable GetUserByEmail(string email, string domain) {
             DataTable userByMail = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection parameterCollection = new ParameterCollection();
             parameterCollection.Add("userEmail", ParameterDirection.Input, email, DbType.String, false);
             parameterCollection.Add("domain", ParameterDirection.Input, domain, DbType.String, false);
@@ -101,7 +101,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable usersTable = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConection"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("userId", ParameterDirection.Input, id, DbType.Int32, false);
             _parameterCollection.Add("userName", ParameterDirection.Input, name, DbType.String, false);
@@ -150,7 +150,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable usersTable = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConection"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = FiltersHelper.Translate(typeof(UserEntity), filter);
 
             _parameterCollection.Add("startRow", ParameterDirection.Input, filter == null ? null : filter.StartRow, DbType.Int32, true);
@@ -185,7 +185,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable usersTable = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConection"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("accessGroupId", ParameterDirection.Input, accessGroupId, DbType.Int32, false);
             _parameterCollection.Add("userName", ParameterDirection.Input, userName, DbType.String, true);
@@ -213,7 +213,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable usersTable = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("userId", ParameterDirection.Input, id, DbType.Int32, false);
             _parameterCollection.Add("loggedUserId", ParameterDirection.Input, currentUserId, DbType.Int32, true);
@@ -238,7 +238,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable usersTable = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConection"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("applicationId", ParameterDirection.Input, applicationId, DbType.Int32, false);
             _parameterCollection.Add("startRow", ParameterDirection.Input, startRow, DbType.Int32, false);
@@ -264,7 +264,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable applicationPools = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection parameters = new ParameterCollection();
             parameters.Add("applicationId", ParameterDirection.Input, applicationId, DbType.Int32, false);
             parameters.Add("cCursor", ParameterDirection.Output, DBNull.Value, DbType.Object, false);
@@ -288,7 +288,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable applicationPoolTable = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConection"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("applicationId", ParameterDirection.Input, id, DbType.Int32, false);
             _parameterCollection.Add("userId", ParameterDirection.Input, currentUserId, DbType.Int32, false);
@@ -311,7 +311,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable users = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection parameters = new ParameterCollection();
             parameters.Add("domainId", ParameterDirection.Input, domainId, DbType.Int32, false);
             parameters.Add("loggedUserId", ParameterDirection.Input, currentUserId, DbType.Int32, true);
@@ -333,7 +333,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable domains = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection parameters = new ParameterCollection();
             parameters.Add("domainId", ParameterDirection.Input, domainId, DbType.Int32, false);
 
@@ -352,7 +352,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable usersTable = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConection"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("startRow", ParameterDirection.Input, pager == null ? (int?)null : pager.StartRow, DbType.Int32, true);
             _parameterCollection.Add("endRow", ParameterDirection.Input, pager == null ? (int?)null : pager.EndRow, DbType.Int32, true);
@@ -385,7 +385,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             int returnValue = int.MinValue;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("userLogin", ParameterDirection.Input, logOn, DbType.String, true);
             _parameterCollection.Add("userPassword", ParameterDirection.Input, password, DbType.String, true);
@@ -418,7 +418,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             int returnValue = int.MinValue;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection parameterCollection = new ParameterCollection();
             parameterCollection.Add("userLogin", ParameterDirection.Input, logOn, DbType.String, true);
             parameterCollection.Add("userPassword", ParameterDirection.Input, password, DbType.String, true);
@@ -448,7 +448,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
         /// <param name="adminUserName">Nome do usuário administrador que está desativando ou reativando o usuário</param>
         /// <param name="adminUserId">Id do usuário administrador que está desativando ou reativando o usuário</param>
         public void Active(int id, string logOn, bool active, string adminUserName, int adminUserId, CommonLogInformation logInfo) {
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection parameters = new ParameterCollection();
             parameters.Add("userId", ParameterDirection.Input, id, DbType.Int32, true);
             parameters.Add("userActive", ParameterDirection.Input, active, DbType.Boolean, true);
@@ -479,7 +479,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             UserLogTypes userAction = id != null ? UserLogTypes.AlterUser : UserLogTypes.CreaterUser;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("userId", ParameterDirection.InputOutput, id, DbType.Int32, true);
             _parameterCollection.Add("login", ParameterDirection.Input, logOn, DbType.String, false);
@@ -541,7 +541,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             int returnValue = int.MinValue;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("userId", ParameterDirection.Input, id, DbType.Int32, true);
             _parameterCollection.Add("retryValue", ParameterDirection.Input, retryCount, DbType.Int32, true);
@@ -571,7 +571,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable returnValue = new DataTable();
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("userId", ParameterDirection.Input, id, DbType.Int32, false);
             _parameterCollection.Add("password", ParameterDirection.Input, password, DbType.String, false);
@@ -601,7 +601,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             string screenRedirect = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection parameters = new ParameterCollection();
             parameters.Add("userId", ParameterDirection.Input, id, DbType.Int32, false);
 
@@ -623,7 +623,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
         public void SaveUserNameAndMail(int id, string logOn, string name, string mail, int adminUserid, string adminUserName, CommonLogInformation logInfo) {
             int returnValue = 0;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection _parameterCollection = new ParameterCollection();
             _parameterCollection.Add("userId", ParameterDirection.Input, id, DbType.Int32, false);
             _parameterCollection.Add("name", ParameterDirection.Input, name, DbType.String, false);
@@ -656,7 +656,7 @@ namespace Fenbeto.Econtent.Ecm.Library.User.DataAccess {
 
             DataTable users = null;
 
-            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConecction"
+            // Preenche a collection de parâmetros que serão passados para a classe "FenbetoConnection"
             ParameterCollection parameterCollection = new ParameterCollection();
             parameterCollection.Add("companyId", ParameterDirection.Input, companyId, DbType.Int32, false);
 

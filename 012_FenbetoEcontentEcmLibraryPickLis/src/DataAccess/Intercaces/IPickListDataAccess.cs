@@ -9,7 +9,7 @@ namespace Fenbeto.Econtent.Ecm.Library.PickList.DataAccess.Intercaces
 
     public interface IPickListDataAccess
     {
-        void ActiveDeacite(int id, bool active);
+        void ActiveDeactive(int id, bool active);
 
         DataTable Execute(string connectionString, DatabaseTypes databaseType, string selectString, bool convergeConnection);
 

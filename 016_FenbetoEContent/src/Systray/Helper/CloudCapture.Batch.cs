@@ -114,7 +114,7 @@ namespace Fenbeto.EContent.Systray.Helper
                 if (info == null) continue;
                 string folder = Path.Combine(Capture.PathToSaveTemporarily, identifier);
                 foreach (var file in Directory.GetFiles(folder).Where(f => f != Path.Combine(folder, identifier + ".xml") && Path.GetFileName(f) != "lock.oqtecm").OrderBy(f => f, StringComparer.Ordinal))
-                    Capture.AddFileRetored(identifier, file);
+                    Capture.AddFileRestored(identifier, file);
                 restored.Add(new { Info = info, CountBreakFile = Capture.GetInitialCountBreakFile(identifier, breakByFileQuantity) });
             }
             return JsonConvert.SerializeObject(restored);

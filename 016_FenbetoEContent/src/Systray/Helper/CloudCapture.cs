@@ -156,7 +156,7 @@ namespace Fenbeto.EContent.Systray.Helper
             return Success();
         }
 
-        public string RemoveByIdentifiers(string identifiers) { NotEndedInfoHelper.DiscartIdentifiers(Split(identifiers), Capture.PathToSaveTemporarily); return Success(); }
+        public string RemoveByIdentifiers(string identifiers) { NotEndedInfoHelper.DiscardIdentifiers(Split(identifiers), Capture.PathToSaveTemporarily); return Success(); }
 
         public string GetBatchesToPreIndex(string identifierList) => Capture.GetBatchesToPreIndex(Split(identifierList));
 

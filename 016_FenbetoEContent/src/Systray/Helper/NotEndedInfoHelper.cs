@@ -138,7 +138,7 @@ namespace Fenbeto.EContent.Systray.Helper
         /// </summary>
         /// <param name="identifiers"></param>
         /// <param name="path"></param>
-        public static void DiscartIdentifiers(string[] identifiers, string path)
+        public static void DiscardIdentifiers(string[] identifiers, string path)
         {
             foreach (var item in identifiers)
             {
