@@ -121,9 +121,9 @@ namespace BelnoDor
             try
             {
                 //Converter parâmetros
-                long bufferStart = (long)Convert.ToInt64(info.GetType().GetProperty("BufferStart").GetValue(info, null));
-                int index = (int)Convert.ToInt32(info.GetType().GetProperty("Index").GetValue(info, null));
-                int totalChunks = (int)Convert.ToInt32(info.GetType().GetProperty("TotalChunks").GetValue(info, null));
+                long bufferStart = Convert.ToInt64(info.GetType().GetProperty("BufferStart").GetValue(info, null));
+                int index = Convert.ToInt32(info.GetType().GetProperty("Index").GetValue(info, null));
+                int totalChunks = Convert.ToInt32(info.GetType().GetProperty("TotalChunks").GetValue(info, null));
 
                 try
                 {

@@ -3,6 +3,7 @@ using Fenbeto.Connection.Helpers;
 using FenbetoCustomException = Fenbeto.CustomException;
 using Fenbeto.Econtent.Ecm.Library.Application.Business.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Application.Entities;
+using Fenbeto.Econtent.Ecm.Library.Application.Enumerators;
 using Fenbeto.Econtent.Ecm.Library.Helper;
 using Fenbeto.Econtent.Ecm.Library.Index.Business.Interfaces;
 using Fenbeto.Econtent.Ecm.Library.Index.DataAccess.Interfaces;
@@ -2028,7 +2029,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
 
                 var index = new DataTable();
                 var appBiz = _applicationBiz.Get(new ApplicationEntity(), applicationId, userId, null);
-                if (appBiz.ApplicationTypeId == 1)
+                if (appBiz.ApplicationTypeId == (int)ApplicationType.Default)
                 {
                     index = indexBiz.GetFieldData(index, lastIndexId, applicationId, applicationCode, userId);
                 }
@@ -2048,7 +2049,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Business
                         key.ToString().IndexOf('}') - key.ToString().IndexOf('{') - 1);
                     var footerText = string.Empty;
 
-                    if (appBiz.ApplicationTypeId == 1)
+                    if (appBiz.ApplicationTypeId == (int)ApplicationType.Default)
                     {
                         if (index.Columns.Cast<DataColumn>().ToList().Select(x => x.ColumnName).ToList()
                             .Any(x => x.Equals("PICK_LIST_DISP" + column)))

@@ -63,14 +63,14 @@ namespace Fenbeto.Econtent.Ecm.Library.Index.Entities
 
         public StorageEntity Storage(Connection.IFenbetoConnection connection, IStorageBiz storageBiz)
         {
-            if ((object)storage == null)
+            if (storage == null)
                 storage = storageBiz.Get<StorageEntity>(storage, StorageId, connection);
             return storage;
         }
 
         public StorageEntity Storage(IStorageBiz storageBiz)
         {
-            if ((object)storage == null)
+            if (storage == null)
                 storage = storageBiz.Get<StorageEntity>(storage, StorageId);
             return storage;
         }
