@@ -193,19 +193,18 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
             {
                 Directory.CreateDirectory(directoryName);
             }
-            using (ZipFile zipFile2 = ZipFile.Create(zipFile))
+            using (ZipFile zip = ZipFile.Create(zipFile))
             {
-                zipFile2.BeginUpdate();
-                string[] array = sourceFiles;
-                foreach (string path in array)
+                zip.BeginUpdate();
+                foreach (string path in sourceFiles)
                 {
                     if (File.Exists(path))
                     {
-                        zipFile2.Add(path, Path.GetFileName(path));
+                        zip.Add(path, Path.GetFileName(path));
                     }
                 }
-                zipFile2.CommitUpdate();
-                zipFile2.Close();
+                zip.CommitUpdate();
+                zip.Close();
             }
         }
 
@@ -216,18 +215,18 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
             {
                 Directory.CreateDirectory(directoryName);
             }
-            using (ZipFile zipFile2 = ZipFile.Create(zipFile))
+            using (ZipFile zip = ZipFile.Create(zipFile))
             {
-                zipFile2.BeginUpdate();
+                zip.BeginUpdate();
                 foreach (KeyValuePair<string, string> sourceFile in sourceFiles)
                 {
                     if (File.Exists(sourceFile.Value))
                     {
-                        zipFile2.Add(sourceFile.Value, sourceFile.Key);
+                        zip.Add(sourceFile.Value, sourceFile.Key);
                     }
                 }
-                zipFile2.CommitUpdate();
-                zipFile2.Close();
+                zip.CommitUpdate();
+                zip.Close();
             }
         }
 
@@ -236,8 +235,7 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
             byte[] buffer = new byte[8192];
             using (ZipOutputStream zipOutputStream = new ZipOutputStream(stream))
             {
-                string[] array = sourceFiles;
-                foreach (string path in array)
+                foreach (string path in sourceFiles)
                 {
                     if (File.Exists(path))
                     {
@@ -281,25 +279,24 @@ namespace Fenbeto.Econtent.Ecm.Library.Helper
             {
                 Directory.CreateDirectory(directoryName);
             }
-            using (ZipFile zipFile2 = ZipFile.Create(zipFile))
+            using (ZipFile zip = ZipFile.Create(zipFile))
             {
-                zipFile2.BeginUpdate();
-                string[] array = ReadFolderContent(tempFile);
-                foreach (string text in array)
+                zip.BeginUpdate();
+                foreach (string text in ReadFolderContent(tempFile))
                 {
                     if (File.Exists(text))
                     {
-                        zipFile2.Add(text, text.Replace(tempFile, string.Empty));
+                        zip.Add(text, text.Replace(tempFile, string.Empty));
                         continue;
                     }
                     string text2 = text.Replace(tempFile, string.Empty);
                     if (!string.IsNullOrEmpty(text2))
                     {
-                        zipFile2.AddDirectory(text2);
+                        zip.AddDirectory(text2);
                     }
                 }
-                zipFile2.CommitUpdate();
-                zipFile2.Close();
+                zip.CommitUpdate();
+                zip.Close();
             }
         }
 
