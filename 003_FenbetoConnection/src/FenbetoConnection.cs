@@ -77,6 +77,7 @@ namespace Fenbeto.Connection
         /// <inheritdoc />
         public FenbetoConnection()
         {
+            this._connectionHelper = new Helpers.v2.ConnectionHelperSingleTenant();
             this.ConnectionString = this._connectionHelper.ConnectionString;
             this.ProviderType = this._connectionHelper.ProviderType;
 

@@ -55,6 +55,7 @@ language sql as $$ insert into connection_test (ct_name) values (ctname) returni
             var brasil = result.Rows.Cast<DataRow>().Single(row => row["CNT_NAME"].ToString() == "Brasil");
             Assert.Equal("1", brasil["CNT_ID"].ToString());
             Assert.True(result.Rows.Count >= 8);
+            Assert.Equal(result.Rows.Count, new FenbetoConnection().Execute<DataTable>(null, "p_Application", "spGetCountries").Rows.Count);
         }
 
         [Fact]
