@@ -284,13 +284,17 @@ namespace Fenbeto.CustomException
 
             this.CreateDirectoryLog();
 
-            if (this.PerLogCode)
+            if (unexpectedException == null)
+            {
+                this.RegisteredLog = false;
+            }
+            else if (this.PerLogCode)
             {
                 this.RegisteredLog = true;
             }
             else
             {
-                this.RegisteredLog = this.ReadLogAndConfirmClicle(unexpectedException.StackTrace);
+                this.RegisteredLog = this.ReadLogAndConfirmClicle(unexpectedException.StackTrace ?? string.Empty);
             }
 
             if (this.RegisteredLog)
@@ -309,7 +313,7 @@ namespace Fenbeto.CustomException
 
             var logElement = this.GenerateLog(unexpectedException);
 
-            this.WriteLog(logElement, unexpectedException.StackTrace.GetHashCode().ToString());
+            this.WriteLog(logElement, (unexpectedException.StackTrace ?? string.Empty).GetHashCode().ToString());
         }
 
         /// <summary>
@@ -437,9 +441,9 @@ namespace Fenbeto.CustomException
             logElement.Add(node);
 
             node = new XElement("stackTrace");
-            node.Add(new XAttribute("Hascode", exception.StackTrace.GetHashCode()));
+            node.Add(new XAttribute("Hascode", (exception.StackTrace ?? string.Empty).GetHashCode()));
             node.Add(new XAttribute("Count", 1));
-            node.Value = exception.StackTrace;
+            node.Value = exception.StackTrace ?? string.Empty;
             node.Add(new XElement("lastOccurrence", logDateOccurred));
             logElement.Add(node);
 

@@ -45,6 +45,20 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void DailyLog_OfAnExceptionNeverThrown_AndOfNone()
+        {
+            var folder = ProgramRunner.NewFolder();
+
+            var logged = new FenbetoCustomException("erro", new InvalidOperationException("nunca lançada"), "Log", folder, "Daily", "0", "0");
+            var none = new FenbetoCustomException("erro", null, "Log", folder, "Daily", "0", "0");
+
+            Assert.True(logged.RegisteredLog);
+            Assert.False(none.RegisteredLog);
+            var log = XElement.Load(Directory.GetFiles(folder).Single()).Elements("log").Single();
+            Assert.Equal("nunca lançada", log.Element("message").Value);
+        }
+
+        [Fact]
         public void SettingsReadingConstructor_LogsWhereItsConfigurationSays()
         {
             var logged = new FenbetoCustomException("erro", "mensagem", "informação", Thrown());
