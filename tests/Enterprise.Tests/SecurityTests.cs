@@ -33,6 +33,11 @@ namespace Enterprise.Tests
             rsa.Decrypt(Path.Combine(folder, "crypt.bin"), Path.Combine(folder, "back.bin"));
 
             Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(Path.Combine(folder, "back.bin")));
+            var bytes = new byte[] { 0x25, 0x50, 0x44, 0x46, 0x00, 0xE7, 0xFF, 0x80, 0x0A };
+            File.WriteAllBytes(source, bytes);
+            rsa.Encrypt(source, Path.Combine(folder, "crypt.bin"));
+            rsa.Decrypt(Path.Combine(folder, "crypt.bin"), Path.Combine(folder, "back.bin"));
+            Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(folder, "back.bin")));
         }
 
         [Fact]

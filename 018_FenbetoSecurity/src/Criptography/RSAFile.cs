@@ -176,12 +176,9 @@ namespace Fenbeto.Security.Criptography
                 // para criptografar
                 int BufferSize = (RSACrypt.KeySize / 8) - 42;
 
-                // lendo arquivo do início ao fim e convertendo todo o
-                // conteúdo para bytes no padrão UTF32 para que seja
-                // respeitado cada caractere/símbolo
-                sr = new StreamReader(sourceFilePath);
-                byte[] bytes = Encoding.UTF32.GetBytes(sr.ReadToEnd());
-                sr.Close();
+                // lendo os bytes do arquivo do início ao fim, como estão,
+                // para que seja respeitado cada byte (texto ou binário)
+                byte[] bytes = File.ReadAllBytes(sourceFilePath);
 
 
                 // calculando os blocos/pedaços que será criptografado por passada
@@ -323,13 +320,10 @@ namespace Fenbeto.Security.Criptography
                 }
 
 
-                // escreve o texto descriptografado no arquivo de destino
-                // convertendo os bytes a partir do padrão UTF32 para que sejam 
-                // respeitados os símbolos
+                // escreve os bytes descriptografados no arquivo de destino,
+                // os mesmos do arquivo original
                 File.Delete(destinyFilePath);
-                sw = new StreamWriter(destinyFilePath);
-                sw.Write(Encoding.UTF32.GetString(arrayList.ToArray(Type.GetType("System.Byte")) as byte[]));
-                sw.Close();
+                File.WriteAllBytes(destinyFilePath, arrayList.ToArray(Type.GetType("System.Byte")) as byte[]);
 
             }
             catch (IOException ex) { throw new IOException(ex.ToString()); }
